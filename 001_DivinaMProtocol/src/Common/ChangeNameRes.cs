@@ -1,0 +1,11 @@
+using JsonFx.Json;
+
+namespace DivinaMProtocol.Common
+{
+    /// <summary>
+    /// Empty reply to the name change.
+    /// </summary>
+    public  class ChangeNameRes : GameServerRes
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DivinaMProtocol.Common
+{
+    /// <summary>
+    /// Requests the current server time.
+    /// </summary>
+    public  class ServerTimeSyncReq : GameServerReq
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DivinaMProtocol.Territory
+{
+    /// <summary>
+    /// Requests the trades currently available.
+    /// </summary>
+    public class GetTransactableListReq : GameServerReq
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DivinaMProtocol.Territory
+{
+    /// <summary>
+    /// Empty reply to the tutorial gold mine harvest.
+    /// </summary>
+    public class TutorialHarvestGoldMineRes : GameServerRes
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace DivinaMProtocol.WorldTree
+{
+    /// <summary>
+    /// Requests the world tree state.
+    /// </summary>
+    public class GetWorldTreeInfoReq : GameServerReq
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace DivinaMProtocol.WorldTree
+{
+    /// <summary>
+    /// Rerolls the chance that a skill transfer succeeds.
+    /// </summary>
+    public class RefreshTransferRateReq : GameServerReq
+    {
+        public override long GetDBflag()
+        {
+            return 64L;
+        }
+    }
+}

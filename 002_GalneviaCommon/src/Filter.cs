@@ -1,0 +1,4 @@
+namespace Galnevia.Common
+{
+    public delegate bool Filter<T>(T source);
+}

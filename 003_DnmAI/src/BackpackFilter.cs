@@ -1,0 +1,9 @@
+/// <summary>
+/// Backpack filter keyed on item type flags.
+/// </summary>
+public class BackpackFilter : ItemFilter<DivinaMProtocol.ItemType>{
+
+	public BackpackFilter(string name, DivinaMProtocol.ItemType[] typeList): base(name, typeList){
+	}
+
+}

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+
+public static class ListExtension
+{
+    public static void Shuffle<T>(this List<T> lst)
+    {
+        // Seeding from the clock means two shuffles started at the same tick give the same order.
+        Random rand = new Random((int)DateTime.Now.Ticks);
+        for (int i = 0; i < lst.Count - 1; i++)
+        {
+            // Picking only from indices above i means no element ever stays in place, so this is
+            // Sattolo's single-cycle shuffle rather than a uniform shuffle.
+            int n = rand.Next(i + 1, lst.Count);
+            T tmp = lst[n];
+            lst[n] = lst[i];
+            lst[i] = tmp;
+        }
+    }
+}

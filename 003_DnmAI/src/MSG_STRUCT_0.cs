@@ -1,0 +1,14 @@
+public struct TextParam
+{
+	public string title;
+	public string content;
+}
+/// <summary>
+/// Describes the outcome of one normal attack against the target with this id.
+/// </summary>
+public struct stNormalAtkInfo
+{
+	public long TargetID;
+	public int nAllHp;
+	public int nCritical;
+}
