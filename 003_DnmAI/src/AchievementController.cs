@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using DNMUnityLib;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
-using DNMClient;
 using Galnevia.Common;
 
 /// <summary>

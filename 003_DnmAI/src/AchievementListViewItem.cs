@@ -1,6 +1,4 @@
 using UnityEngine;
-using DNMClient;
-using DNMConstPool;
 using DivinaMProtocol.Common;
 using DivinaMProtocol;
 

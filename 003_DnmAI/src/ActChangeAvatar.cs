@@ -62,7 +62,7 @@ public class ActChangeAvatar : CSyntax_Action
         // The model ID is written before the escape state is entered, so that state already sees
         // the new model.
         myMachine.MyCreature.FullID = m_nModelID;
-        myMachine.SwitchState( DnmAI.DnmAISTATE.e_STATE_ESCAPE );
+        myMachine.SwitchState( DnmAISTATE.e_STATE_ESCAPE );
         return 1;
     }
 }

@@ -68,7 +68,7 @@ public class ActivityListViewItem : AbstractItemRenderer
 		{
 			// Banner type 1 gives ACTIVITY_BANNER_CASH, type 2 gives ACTIVITY_BANNER_CASH + 1, and
 			// so on. This relies on the sprite keys being consecutive in this order.
-			this.backgroundSprite.spriteName = ResourceLibrary.GetUISpritePath(UISpriteKey.ACTIVITY_BANNER_CASH + (activityData.n_BANNER_TYPE - (int)ACTIVITY_BANNER_TYPE.MONEY));
+			this.backgroundSprite.spriteName = string.Format("U_MAIN_021_{0:00}", activityData.n_BANNER_TYPE);
 		}
 		
 		// The AP cost group is always hidden for activities.

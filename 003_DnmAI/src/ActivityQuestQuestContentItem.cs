@@ -524,7 +524,7 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
                     if (itemData != null)
                     {
                         BackpackItem item = new BackpackItem(itemInfo, itemData);
-                        Singleton<UIManager>.Instance.Popup(item.IsEquipment() ? UIName.BackpackEquipmentInfo : UIName.BackpackItemInfo, item);
+                        Singleton<UIManager>.Instance.Popup(item.IsEquipment() ? UIName.EquipmentDetail : UIName.ItemDetail, item);
                     }
                     break;
                 }

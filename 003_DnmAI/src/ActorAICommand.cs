@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Galnevia.Common;
 using DivinaMProtocol;
 using DivinaMProtocol.Battle;
-using DivinaMProtocol.Skill;
 using DivinaMProtocol.Common;
 
 /// <summary>

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.UI;
-using DnbBattle;
 
 /// <summary>
 /// Thin wrapper over Actor3DBehaviour; most members assume m_Behaviour is set.

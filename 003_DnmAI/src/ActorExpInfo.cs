@@ -1,5 +1,4 @@
 using System;
-using DNMClient;
 using UnityEngine;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using System.Collections.Generic;
 using DB = Galnevia.Common;
-using DivinaM.Common;
 
 /// <summary>
 /// Lazily created singleton that runs two phases in order: scene data for the stage after the

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using WorldDefine;
 using DnmAI;
 using DivinaMProtocol;
 using DivinaMProtocol.Battle;

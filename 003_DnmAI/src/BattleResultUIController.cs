@@ -712,7 +712,7 @@ public class BattleResultUIController : UIView
                     //全轉半
                     idx = ConstDataUtil.FullToHalf(idx);
 
-					IIIUSTRATIONS tempFragmentIllustrateRow = ConstDataReader.Instance.GetRow<IIIUSTRATIONS>((int)ConstType.IIIUSTRATIONS, idx);  //怪物源表取配方源id
+					IIIUSTRATIONS tempFragmentIllustrateRow = ConstDataReader.Instance.GetRow<IIIUSTRATIONS>((int)ConstDataTables.IIIUSTRATIONS, idx);  //怪物源表取配方源id
 					// A fragment whose source row is missing adds nothing for that unit.
 					if(tempFragmentIllustrateRow == null){ continue; }
 					
@@ -1213,7 +1213,7 @@ public class BattleResultUIController : UIView
 	{
 		if( data.iconType == DNMIcon.IconType.CARD )
 		{
-			CARD_DATA card_data = ConstDataReader.Instance.GetRow<CARD_DATA>((int)ConstType.CARD, data.rewardItemID);
+			CARD_DATA card_data = ConstDataReader.Instance.GetRow<CARD_DATA>((int)ConstDataTables.CARD_DATA, data.rewardItemID);
 			if( card_data == null ) { return 1; }
 			
 			if( card_data.n_INTENSITY <= ConstDataUtil.GetIVariable("RAID_TREASURE_RANGER2", 2) )
@@ -1226,7 +1226,7 @@ public class BattleResultUIController : UIView
 		}
 		else
 		{
-			ITEM_DATA item_data = ConstDataReader.Instance.GetRow<ITEM_DATA>((int)ConstType.ITEM, data.rewardItemID);
+			ITEM_DATA item_data = ConstDataReader.Instance.GetRow<ITEM_DATA>((int)ConstDataTables.ITEM_DATA, data.rewardItemID);
 			if( item_data == null ) { return 1; }
 			
 			if( item_data.n_INTENSITY <= ConstDataUtil.GetIVariable("RAID_TREASURE_RANGER2", 2) )

@@ -99,7 +99,7 @@ public class BattleSpoilsItem : MonoBehaviour
                 if (item != null)
                 {
                     // Equipment and other items use different detail screens.
-                    Singleton<UIManager>.Instance.Popup(item.IsEquipment() ? UIName.ITEMDETAIL : UIName.ITEMDETAIL2, item, false, false, false);
+                    Singleton<UIManager>.Instance.Popup(item.IsEquipment() ? UIName.EquipmentDetail : UIName.ItemDetail, item, false, false, false);
                 }
                 break;
             case DNMIcon.IconType.CARD:
@@ -128,7 +128,7 @@ public class BattleSpoilsItem : MonoBehaviour
 
                 if (card != null)
                 {
-                    Singleton<UIManager>.Instance.Popup(bPuzzle ? UIName.CARDPUZZLEPIECE : UIName.CARDDETAIL2, card, false, false, false);
+                    Singleton<UIManager>.Instance.Popup(bPuzzle ? UIName.MyFragmentDetail : UIName.SimpleCardDetail, card, false, false, false);
                 }
                 break;
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ComponentResource;
 using DivinaMProtocol;
 using Galnevia.Common;
 

@@ -1,8 +1,6 @@
 using UnityEngine;
-using ComponentResource;
 using DivinaMProtocol;
 using Galnevia.Common;
-using Game;
 
 public class BranchStageItemRenderer : AbstractSelectorItemRenderer
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using DivinaMProtocol;
 using UnityEngine;
-using ComponentResource;
-using Game;
 using Galnevia.Common;
 
 public class BranchStagePanelController : UIViewContainer

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Module.Log;
 
 /// <summary>
 /// Boss variant of a mob that keeps staged escape conditions keyed by stage number, plus effect-set

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Galnevia.Common;
-using Galnevia.Common.Inspectors.Editor;
 using UnityEngine;
 
 /// <summary>
@@ -154,7 +153,7 @@ public class CBuffModule
                         if (TarAI != null && TarAI.m_Behaviour != null)
                         {
                             Color color = new Color(0.5f, 0, 0, 0.5f);
-                            TarAI.m_Behaviour.m_Behaviour.ShowHPText("0", color, 2);                            
+                            TarAI.m_Behaviour.m_Behaviour.ShowHPText("0", color, 2, true, 1, false);                            
                         }
                         // A miss shows a "0" popup and consumes no sequence ID, and the target
                         // gets no buff.

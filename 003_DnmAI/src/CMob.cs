@@ -1,4 +1,3 @@
-using Module.Log;
 
 /// <summary>
 /// Enemy monster whose table-driven values come from m_ConstData. Each accessor falls back to 0 or

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using EGO.SPGame.Data;
 using Galnevia.Common;
 //卡片详细信息界面 包括卡片的技能，属性等
 public class CardInfoController : UIComponent

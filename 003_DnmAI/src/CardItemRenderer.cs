@@ -1,4 +1,3 @@
-using EGO.SPGame.Data;
 using Galnevia.Common;
 using UnityEngine;
 //卡片滑动列表中的卡片渲染

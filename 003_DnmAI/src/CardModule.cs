@@ -6,7 +6,6 @@ using DivinaMProtocol.Common;
 using DivinaMProtocol.Gacha;
 using DivinaMProtocol.Item;
 using Galnevia.Common;
-using Galnevia.Net;
 using UnityEngine;
 
 public class CardModule : ModuleBase<CardModule>

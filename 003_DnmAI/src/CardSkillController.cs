@@ -58,7 +58,7 @@ public class CardSkillController : AbstractItemRenderer
         if (currentSkillItem != null)
         {
             // Skill text row from the table with ID 501, keyed by SkillID; may be null.
-            Galnevia.Common.SKILL_TIPS skillTip = Galnevia.Common.ConstDataReader.Instance.GetRow<Galnevia.Common.SKILL_TIPS>(501, currentSkillItem.SkillID);
+            SKILL_TIPS skillTip = Galnevia.Common.ConstDataReader.Instance.GetRow<SKILL_TIPS>(501, currentSkillItem.SkillID);
 
             if (skillTip != null)
             {

@@ -1,4 +1,3 @@
-using CSProtocol;
 using DivinaMProtocol;
 using DivinaMProtocol.WorldTree;
 using Galnevia.Common;

@@ -110,6 +110,24 @@ public enum ConstDataTables
 	DROP_RECOMMEND = 95,
 	BRANCH = 96,
 	SUPPORT_SKILL = 93,
+	// The same tables under the names some callers use.
+	DROPITEM = DropItemTable,
+	GALLERY = IIIUSTRATIONS,
+	TIP_VARIABLES = TIP_VARIABLE,
+	/// <summary>Text of the pocket (medicine) items: n_ID, s_itemInfo.</summary>
+	POCKET_CONTEXT = 538,
+	// Not tables: the ACHIEVEMENT n_CONDITION_TYPE values of the activity-quest programs, which
+	// ConstDataUtil.GetActivityQuestActivityIconName maps to icons.
+	VIPPROGRAM = 101,
+	ADVENTUREPROGRAM = 102,
+	MONEYPROGRAM = 103,
+	CONSENTRATIONPROGRAM = 104,
+	POLICIESPROGRAM = 105,
+	FlICKLEPROGRAM = 106,
+	ARENAPROGRAM = 107,
+	PVPPROGRAM = 108,
+	ADVENTUREEVENTPROGRAM = 109,
+	MONEYEVENTPROGRAM = 110,
 }
 
 public enum DisplayType

@@ -11,6 +11,22 @@ using UnityEngine;
 
 public class ConstDataUtil
 {
+    /// <summary>VARIABLE_INTEGER row ids of the battle's power and skill-move settings.</summary>
+    public enum ConstDataType
+    {
+        CD_SKILL_MOVE = 9001,
+        POWER_MAX = 9002,
+        POWER_COST = 9003,
+        POWER_REDUCE = 9004,
+        POWER_TIME = 9005,
+    }
+
+    /// <summary>SKILL_DATA id of the skill a weakened enemy gets.</summary>
+    public enum ConstWeakSKill
+    {
+        WEAK_SKILL = 9001,
+    }
+
     public const int MAX_ELEMENT_NUM = 6;
 
     private const string        CARD_ICON_PREFIX    = "MAIN_";

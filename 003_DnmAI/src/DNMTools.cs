@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Dictionary = DivinaMProtocol.ClassicDictionary<string, object>;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
 
@@ -245,12 +244,12 @@ public class DNMTools
 		{
 			return;
 		}
-		Singleton<AudioManager>.Instance.Play(AudioType.Voice, AssetHelper.GetVoicePath(name));
+		Singleton<AudioManager>.Instance.Play(AudioManager.AudioType.Voice, AssetHelper.GetVoicePath(name));
 	}
 
 	public static void PlayVoice(AudioClip clip)
 	{
-		Singleton<AudioManager>.Instance.Play(AudioType.Voice, clip);
+		Singleton<AudioManager>.Instance.Play(AudioManager.AudioType.Voice, clip);
 	}
 
 	public static void PlaySound(string name)
@@ -259,12 +258,12 @@ public class DNMTools
 		{
 			return;
 		}
-		Singleton<AudioManager>.Instance.Play(AudioType.Sound, AssetHelper.GetSoundPath(name));
+		Singleton<AudioManager>.Instance.Play(AudioManager.AudioType.Sound, AssetHelper.GetSoundPath(name));
 	}
 
 	public static void PlaySound(AudioClip clip)
 	{
-		Singleton<AudioManager>.Instance.Play(AudioType.Sound, clip);
+		Singleton<AudioManager>.Instance.Play(AudioManager.AudioType.Sound, clip);
 	}
 
 	public static void PlayBGM(string name)
@@ -273,12 +272,12 @@ public class DNMTools
 		{
 			return;
 		}
-		Singleton<AudioManager>.Instance.Play(AudioType.BackgroundMusic, AssetHelper.GetBGMPath(name));
+		Singleton<AudioManager>.Instance.Play(AudioManager.AudioType.BackgroundMusic, AssetHelper.GetBGMPath(name));
 	}
 
 	public static void StopBGM()
 	{
-		Singleton<AudioManager>.Instance.Stop(AudioType.BackgroundMusic);
+		Singleton<AudioManager>.Instance.Stop(AudioManager.AudioType.BackgroundMusic);
 	}
 	#endregion
 
@@ -704,7 +703,7 @@ public class DNMTools
 
 	public static void StopVoice()
 	{
-		Singleton<AudioManager>.Instance.Stop(AudioType.Voice);
+		Singleton<AudioManager>.Instance.Stop(AudioManager.AudioType.Voice);
 	}
 	
 	/// <summary>

@@ -86,7 +86,16 @@ public enum SkillType
 	ePassive,
 	eTrigger,
 	eActorTalent,
-	ePlayerTalent
+	ePlayerTalent,
+	/// <summary>
+	/// The names the battle code compares SKILL_DATA.n_SKILL_TYPE with: 2 is a slot (action)
+	/// skill, 3 the special cut-in skill, 5 a skill fired automatically by a trigger. BloodSuck,
+	/// a heal shown as drained life, has its own type after the others.
+	/// </summary>
+	ActionSkill = eLeader,
+	SpecialSkill = eCutIn,
+	Auto = eTrigger,
+	BloodSuck = 8
 }
 public enum StageState
 {

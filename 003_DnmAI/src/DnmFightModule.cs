@@ -584,7 +584,7 @@ public class DnmFightModule : Singleton<DnmFightModule>
             return;
         }
 
-        TarCre.m_BuffSet.Add(nTarID, Data, ActorCommandType.Buff);
+        TarCre.m_BuffSet.Add(nTarID, Data, ActorCommandType.Buff, null, 0);
     }
 
     //-- 显示角色的效果演出，动作播放，声音播放等
@@ -821,7 +821,7 @@ public class DnmFightModule : Singleton<DnmFightModule>
                 if (TarSm.m_Behaviour != null)
                 {
                     Color UnRivaledColor = new Color(0.5f, 0, 0, 0.5f);
-                    TarSm.m_Behaviour.m_Behaviour.ShowHPText("-" + 0, UnRivaledColor);
+                    TarSm.m_Behaviour.m_Behaviour.ShowHPText("-" + 0, UnRivaledColor, (int)HPShowType.Normal, true, 1, false);
                 }
 
                 return 0;

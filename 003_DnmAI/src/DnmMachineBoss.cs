@@ -1,6 +1,4 @@
-using DivineMedia;
 using DnmAI;
-using Module;
 using Module_Syntax;
 using System;
 using System.Collections.Generic;

@@ -59,7 +59,7 @@ public class DnmMachinePVP : DnmAIStateMachine
                     CurState.ToNextState( "AIStateFight" );
                     break;
                 }
-            case DnmAISTATE.e_STATE_BEAT_BACK:
+            case DnmAISTATE.e_STATE_BEATBACK:
                 {
                     CurState.ToNextState( "AIStateBeatBack" );
                     break;

@@ -93,7 +93,7 @@ public class DnmMachinePlayer : DnmAI.DnmAIStateMachine
                     CurState.ToNextState( "AIStateLeave" );
                     break;
                 }
-            case DnmAISTATE.e_STATE_BEAT_BACK:
+            case DnmAISTATE.e_STATE_BEATBACK:
                 {
                     CurState.ToNextState( "AIStateBeatBack" );
                     break;
@@ -157,7 +157,7 @@ public class DnmMachinePlayer : DnmAI.DnmAIStateMachine
         {
             // While off screen and idle, the unit is sent on toward 3 units past the support X at
             // its current Z, so it keeps walking into view.
-            if ( IsMoving == false && CurStateID != DnmAISTATE.e_STATE_DEAD )
+            if ( IsMoving == false && CurStateID != (int)DnmAISTATE.e_STATE_DEAD )
             {
                 // 沒有正在移動則繼續去爬
                 Vector2 vPos = new Vector2( Singleton<DnmFightModule>.Instance.m_fSupportX + 3.0f, CurPosZ );

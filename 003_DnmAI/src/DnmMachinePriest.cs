@@ -73,7 +73,7 @@ public class DnmMachinePriest : DnmMachinePlayer
                     CurState.ToNextState( "AIStateLeave" );
                     break;
                 }
-            case DnmAISTATE.e_STATE_BEAT_BACK:
+            case DnmAISTATE.e_STATE_BEATBACK:
                 {
                     CurState.ToNextState( "AIStateBeatBack" );
                     break;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CSProtocol;
 
 /// <summary>
 /// 同步率控制脚悿

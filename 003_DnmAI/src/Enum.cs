@@ -163,6 +163,8 @@ public enum AudioChannelType
 	BGM,
 	SoundFX,
 	Voice,
+	Music = BGM,
+	Fx = SoundFX,
 }
 
 public enum AutoCmd
@@ -264,7 +266,14 @@ public enum BuffType
 	eNone = 0,
 	eEffectDirect,
 	eEffectOverTime,
-	eEffectKeep = 4
+	eEffectKeep = 4,
+	/// <summary>
+	/// The flag names the buff code tests with: direct (瞬間), over time (持續) and state (狀態),
+	/// the same bits as the three kinds above.
+	/// </summary>
+	BuffTypeDirct = eEffectDirect,
+	BuffTypeOverTime = eEffectOverTime,
+	BuffTypeBuff = eEffectKeep
 }
 
 public enum CacheRes
@@ -384,7 +393,19 @@ public enum DnmAISTATE
 	e_STATE_BEATBACK = 7,
 	e_STATE_END = 8,
 	e_STATE_WIN = 9,
-	e_STATE_SUPP_START = 10
+	e_STATE_SUPP_START = 10,
+	/// <summary>
+	/// Each machine registers one find state under its own name; they share e_STATE_FIND, so a
+	/// switch to e_STATE_FIND reaches whichever find state the machine has.
+	/// </summary>
+	e_STATE_FIND_TARGET = e_STATE_FIND,
+	e_STATE_FIND_NEAR_ENEMY = e_STATE_FIND,
+	e_STATE_FIND_NEAR_ENEMY_AUTO = e_STATE_FIND,
+	e_STATE_FIND_NEAR_CURE = e_STATE_FIND,
+	/// <summary>
+	/// The end state is the state of a dead unit (EAI_STATE.e_Dead).
+	/// </summary>
+	e_STATE_DEAD = e_STATE_END
 }
 
 public enum DramaShowType
@@ -549,7 +570,22 @@ public enum EventTrigger
 	eHitAndCri = 1 << 4,
 	eBeHitAndCri = 1 << 5,
 	eTargetDead = 1 << 6,
-	eTarDeadFromAtk = 1 << 7
+	eTarDeadFromAtk = 1 << 7,
+	/// <summary>
+	/// Effect-attribute codes read with GetEffIntValue/GetEffFloatValue; they follow the BaseAttr
+	/// keys (EffectKeep numbering), not the trigger bits above.
+	/// </summary>
+	eAttackPower = 2,		// 攻擊力 n_ATK
+	eSAMTriggerCri = 7,		// 會心一擊率 n_CRI
+	eAttackCri = 8,			// 會心一擊傷害比例 n_CRI_PROPORTION
+	eTargetAvoidCri = 9,	// 會心一擊抵消 n_ANTICRTHIT
+	eAttackOdds = 10,		// 命中率 n_HITRATE
+	eAvoidOdds = 11,		// 閃躲 n_DODGE
+	eSAMAtkBoost = 12,		// 依職業攻擊比例
+	eDamageDown = 13,		// 依職業減傷
+	eSAMDefBoost = 14,		// 依職業防禦修正
+	eAtkDamageFix = 16,		// 傷害修正
+	eGIVEN_HP_VALUE = 25	// 保留HP n_HoldHP
 }
 
 /// <summary>
@@ -653,6 +689,10 @@ public enum LocationType
 /// </summary>
 public enum MAGIC_AREA
 {
+	/// <summary>
+	/// No attribute; 0 shares no bit with any area, so mask loops skip it.
+	/// </summary>
+	eNormal = 0,
 	eFire = 1,
 	eWater = 2,
 	eTree = 4,

@@ -1,4 +1,3 @@
-using GameBase;
 using System;
 using UnityEngine;
 using System.Collections;

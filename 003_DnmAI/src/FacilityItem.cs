@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using DNM;
 using System.Collections.Generic;
 using DivinaMProtocol;
 

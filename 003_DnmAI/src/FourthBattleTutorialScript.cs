@@ -1,7 +1,6 @@
 using DivinaMProtocol;
 using DivinaMProtocol.Battle;
 using DnmAI;
-using DNMAtlas;
 using Galnevia.Tutorial;
 using System.Collections;
 using UnityEngine;

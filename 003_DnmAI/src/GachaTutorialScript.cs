@@ -1,6 +1,5 @@
 using DivinaMProtocol;
 using DivinaMProtocol.Gacha;
-using DNMAtlas;
 using Galnevia.Tutorial;
 using System.Collections;
 using System.Collections.Generic;

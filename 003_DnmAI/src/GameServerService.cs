@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
 using JsonFx.Json;
-using Galnevia.Security;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
 using DivinaMProtocol.Player;
@@ -56,7 +55,7 @@ public class GameServerService : ServerService<GameServerService> {
         base.Awake();
 
         // Selects the game cryptor type for this serializer before any request is sent.
-        serializer.SetCrytorType((byte)CRYPTOR_TYPE.ENUM_GAME, false);
+        serializer.SetCrytorType((Galnevia.Common.DefaultSerializer<ICommand>.CryptorType)CRYPTOR_TYPE.ENUM_GAME, false);
     }
 
 	

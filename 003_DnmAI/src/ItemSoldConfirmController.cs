@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using DivinaMProtocol;
 using DivinaMProtocol.Multiuse;
-using Galnevia.MelviBex.Utility;
 
 /// <summary>
 /// Confirmation popup for a batch sale, showing the items and their total price.

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using DivinaMProtocol;
 using DivinaMProtocol.Multiuse;
-using Galnevia.MelviBex.Utility;
 
 /// <summary>
 /// Sell page: multi-select items and show the running total price.

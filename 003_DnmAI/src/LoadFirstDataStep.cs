@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DivinaMProtocol;
 using DivinaMProtocol.Player;
-using KingEngine.Town;
 
 /// <summary>
 /// Runs the first-login server requests one at a time; each step must end by calling Next (directly

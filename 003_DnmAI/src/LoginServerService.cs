@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
 using JsonFx.Json;
-using Galnevia.Security;
 using DivinaMProtocol;
 using DivinaMProtocol.Login;
 using DivinaMProtocol.Common;
@@ -62,7 +61,7 @@ public class LoginServerService : ServerService<LoginServerService>{
     {
         base.Awake();
 
-        serializer.SetCrytorType((byte)CRYPTOR_TYPE.ENUM_LOGIN, false);
+        serializer.SetCrytorType((Galnevia.Common.DefaultSerializer<ICommand>.CryptorType)CRYPTOR_TYPE.ENUM_LOGIN, false);
     }
 
     // 由於目前沒有儲存Username, 取得GUID當帳號

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DivinaMProtocol.Common;
-using PB;
 
 public class MailController : UIViewContainer
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DivinaMProtocol;
-using GamePlanningDefineForUnity;
 using DivinaMProtocol.Common;
 
 /// <summary>

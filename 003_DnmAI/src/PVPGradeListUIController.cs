@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using DivinaMProtocol;
-using GamePlanningDefineForUnity;
 
 /// <summary>
 /// Shows the player's grade, progress toward the next grade and the list of grade rewards.

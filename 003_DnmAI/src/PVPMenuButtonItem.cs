@@ -1,6 +1,5 @@
 using UnityEngine;
 using DivinaMProtocol;
-using GamePlanningDefineForUnity;
 
 /// <summary>
 /// Shared PvP menu bar. Each PvP screen creates its own copy, and Awake wires the buttons and fills

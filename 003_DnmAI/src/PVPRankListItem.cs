@@ -1,7 +1,6 @@
 using UnityEngine;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
-using GamePlanningDefineForUnity;
 
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
-using GamePlanningDefineForUnity;
 
 /// <summary>
 /// Leaderboard screen. The screen counts as created only after both the full list and the player's

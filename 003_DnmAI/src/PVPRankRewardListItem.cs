@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
-using GamePlanningDefineForUnity;
 using Galnevia.Common;
 
 /// <summary>

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using Com.Elratec.PatchClient;
-using Com.Elratec.PatchClient.Log;
 using UnityEngine;
 using Galnevia.Common;
 using LitJson;

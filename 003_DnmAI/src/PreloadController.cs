@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Protocol;
 using System.Xml;
 using DivinaMProtocol.Common;
 using System.Text;

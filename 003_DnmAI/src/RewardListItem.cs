@@ -1,7 +1,6 @@
 using UnityEngine;
 using DivinaMProtocol.Common;
 using DivinaMProtocol;
-using GamePlanningDefineForUnity;
 
 /// <summary>
 /// Base row for a reward: it shows the icon, the claim mark and a press tooltip, and sends claims

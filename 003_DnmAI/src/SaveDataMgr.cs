@@ -1,12 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Creature;
-using DNMTools;
-using RetroAnimation;
 using DnmAI;
 using Galnevia.Common;
 using DivinaMProtocol.Common;
-using BuffProcess;
 using System;
 
 /// <summary>

@@ -12,7 +12,7 @@ public class SceneLoadingController : UIView
     protected override void OnShow(object info)
     {
         tipField.text = string.Empty;
-        Galnevia.Common.DataTable tipTable = ConstDataReader.Instance.GetTable((int)ConstTable.LOADING_TIP);
+        Galnevia.Common.DataTable tipTable = ConstDataReader.Instance.GetTable((int)ConstDataTables.LOADING_TIP);
         if (tipTable != null)
         {
             List<LOADING_TIP> tipList = tipTable.ListRows<LOADING_TIP>();
@@ -27,7 +27,7 @@ public class SceneLoadingController : UIView
             }
         }
 
-        Galnevia.Common.DataTable imageTable = ConstDataReader.Instance.GetTable((int)ConstTable.Loading);
+        Galnevia.Common.DataTable imageTable = ConstDataReader.Instance.GetTable((int)ConstDataTables.LOADING);
         Texture2D imageForeground = null;
         Texture2D imageBackground = null;
         if (imageTable != null)

@@ -34,7 +34,7 @@ public class SelectPocketController : UIComponent
         {
             // Without a POCKET_CONTEXT row the text and hint are cleared rather than left from a
             // previous item.
-            Galnevia.Common.DataRow dataRow = Galnevia.Common.ConstDataReader.Instance.GetRow((int)ConstTable.POCKET_CONTEXT, selectedItem.n_ID);
+            Galnevia.Common.DataRow dataRow = Galnevia.Common.ConstDataReader.Instance.GetRow((int)ConstDataTables.POCKET_CONTEXT, selectedItem.n_ID);
             if (dataRow != null)
             {
                 ContextField.text = dataRow.Field<string>("s_itemInfo");

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Galnevia.EncrouchedM;
 using DivinaMProtocol;
 using Galnevia.Common;
 

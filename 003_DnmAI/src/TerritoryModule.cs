@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using DNM;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
 using DivinaMProtocol.Territory;

@@ -2,6 +2,11 @@ using UnityEngine;
 
 public class TickManager : Singleton<TickManager> {
 	
+	/// <summary>Priorities of update handlers (higher runs first).</summary>
+	public enum TickType {
+		UI,
+	}
+	
 	private Signal<float> 	fixedUpdateSignal;
 	private Signal<float> 	updateSignal;
 	

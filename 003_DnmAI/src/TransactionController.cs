@@ -174,7 +174,7 @@ public class TransactionController : UIViewContainer
 			BackpackItem item = new BackpackItem(iteminfo, tableitem);
 			if(item != null)
 			{
-				Singleton<UIManager>.Instance.Popup(item.IsEquipment()?UIName.EquipmentDetailInfo:UIName.ItemDetailInfo, item, false, false, false);
+				Singleton<UIManager>.Instance.Popup(item.IsEquipment()?UIName.EquipmentDetail:UIName.ItemDetail, item, false, false, false);
 			}
 		}
 		else if(conditionObj.m_ExchangeType == (short)iTransactionType.Type_BindMoney) // bind money

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DNM;
 using DivinaMProtocol;
 
 /// <summary>

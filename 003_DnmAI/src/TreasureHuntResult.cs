@@ -136,7 +136,7 @@ public class TreasureHuntResult : UITextureLoader
             || m_eType == ExchangeType.EXCHANGE_DEPOT_ITEM)
         {
             BackpackItem item = BackpackItem.CreateNewItem(ID, (short)Num);
-            Singleton<UIManager>.Instance.Popup(item.IsEquipment() ? UIName.EquipShowDetail : UIName.ItemShowDetail, item);
+            Singleton<UIManager>.Instance.Popup(item.IsEquipment() ? UIName.EquipmentDetail : UIName.ItemDetail, item);
         }
         else if (m_eType == ExchangeType.EXCHANGE_PLAYER_CARD)
         {

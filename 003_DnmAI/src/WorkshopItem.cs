@@ -1,5 +1,4 @@
 using UnityEngine;
-using DNM;
 using System.Collections.Generic;
 using DivinaMProtocol;
 

@@ -9,9 +9,9 @@ using Galnevia.Common;
 /// </summary>
 public class WorldItem : LocationContainer<AreaItem>
 {
-    private Galnevia.Common.MAP dataRef;
+    private MAP dataRef;
 
-    public WorldItem(Galnevia.Common.MAP data)
+    public WorldItem(MAP data)
     {
         dataRef = data;
     }
@@ -21,12 +21,12 @@ public class WorldItem : LocationContainer<AreaItem>
         get { return dataRef.n_ID; }
     }
 
-    public Galnevia.Common.MAP DataRef
+    public MAP DataRef
     {
         get { return dataRef; }
     }
 
-    public static WorldItem Create(Galnevia.Common.MAP data)
+    public static WorldItem Create(MAP data)
     {
         string[] areaIdStr = data.s_AREA_ID.Split(';');
 

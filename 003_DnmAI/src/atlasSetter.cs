@@ -28,7 +28,7 @@ public class AtlasSetter : MonoBehaviour {
                 }
                 // Looks up the local atlas prefab by the atlas name. When it is not found, the
                 // atlas keeps its own content.
-                GameObject obj = Galnevia.Common.Singleton<AssetManager>.Instance.GetAssetFromLocal<GameObject>(AssetHelper.GetAtlasPath(atlas.name), true, false);
+                GameObject obj = Singleton<AssetManager>.Instance.GetAssetFromLocal<GameObject>(AssetHelper.GetAtlasPath(atlas.name), true, false);
                 if (obj != null)
                 {
                     UIAtlas targetAtlas = obj.GetComponent<UIAtlas>();
@@ -58,7 +58,7 @@ public class AtlasSetter : MonoBehaviour {
                 }
                 // Unloads by name for every non-null entry, including those skipped in Awake, and
                 // then clears the replacement.
-                Galnevia.Common.Singleton<AssetManager>.Instance.UnloadAsset(AssetHelper.GetAtlasPath(atlas.name), true);
+                Singleton<AssetManager>.Instance.UnloadAsset(AssetHelper.GetAtlasPath(atlas.name), true);
                 atlas.replacement = null;
             }
         }

@@ -1,7 +1,5 @@
 using System;
-using DataTable;
 using System.Collections.Generic;
-using Module.Log;
 using UnityEngine;
 
 namespace Creature

@@ -4,9 +4,7 @@ using System;
 using Creature;
 
 using Module_Syntax;
-using StateRule;
 using StateCreator;
-using SkillSystem;
 
 /// <summary>
 /// Heal-seeking variant of the find-target state: the chosen target is always the unit itself, and

@@ -4,9 +4,7 @@ using System;
 using Creature;
 
 using Module_Syntax;
-using StateRule;
 using StateCreator;
-using SkillSystem;
 
 /// <summary>
 /// Enemy-seeking state: it tries a focus target first, then a skill-dependent nearest or

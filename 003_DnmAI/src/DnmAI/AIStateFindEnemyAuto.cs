@@ -4,9 +4,7 @@ using System;
 using Creature;
 
 using Module_Syntax;
-using StateRule;
 using StateCreator;
-using SkillSystem;
 
 /// <summary>
 /// Automatic enemy-seeking state; it also steps aside when another unit overlaps it, and uses a

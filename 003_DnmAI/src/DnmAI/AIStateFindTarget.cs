@@ -3,11 +3,6 @@ using System;
 using StateCreator;
 using Module_Syntax;
 using Creature;
-using DnmFight.Factory.Creature;
-using DnmFight.Factory.Character;
-using DnmFight.Factory.Enemy;
-using Protect;
-using Protocol;
 
 namespace DnmAI
 {

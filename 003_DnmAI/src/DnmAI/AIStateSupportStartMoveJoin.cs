@@ -23,7 +23,7 @@ namespace DnmAI
             {
                 // The getter always reports the support-enter state; the setter's value is never
                 // read back through it.
-                return (int)DnmAISTATE.e_STATE_SUPPORTINTER;
+                return (int)DnmAISTATE.e_STATE_SUPP_START;
             }
             set
             {

@@ -323,10 +323,10 @@ namespace DnmAI
             if (ModuleBase<BattleModule>.Instance.GetBattleType() == BattleType.PVP)
             {
                 Debug.Log("===== PVP =====");
-                GameObject objPanelEvent = GameObject.Find("Panel - Event");
-                if (objPanelEvent != null)
+                GameObject objPvPPanelEvent = GameObject.Find("Panel - Event");
+                if (objPvPPanelEvent != null)
                 {
-                    NGUITools.SetActive(objPanelEvent, false);
+                    NGUITools.SetActive(objPvPPanelEvent, false);
                 }
                 LoadPVPRivalParty();
 

@@ -1,10 +1,4 @@
-using DIVE2;
-using DIVE2Channel;
-using DivineCreator;
-using DivineCreator.MSG_ANALYZER;
-using DivineMedia;
 using DnmAI;
-using Module;
 using Module_Syntax;
 using StateMachine;
 using System;
@@ -25,6 +19,22 @@ namespace DnmAI
         public static int m_ConstSpPoint = 255; //檢查目標 為開啟的半血戰場的模式數
         public static int m_ConstSpNum = 5;     //特別狀態的座標數目
         public static float m_fConstAISec = 5f;
+
+        /// <summary>
+        /// Timer keys under the names the states use; the same timers as AIDefine.eTIMER.
+        /// </summary>
+        public enum EAITimer
+        {
+            e_COMBAT_CHECK = AIDefine.eTIMER.eAITIME,   // AI 換命令的時間
+        }
+
+        /// <summary>
+        /// Timer keys by the state they hold the unit in.
+        /// </summary>
+        public enum StateID
+        {
+            BEING_WEAK = AIDefine.eTIMER.eIDLE_TIMER,   // 剛被打倒, 靜立
+        }
 
         public ActorBehaviourAdapter m_Behaviour;    //角色的本尊
         protected Creature.CCreature m_MyCreature = null;

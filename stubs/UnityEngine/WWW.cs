@@ -1,0 +1,176 @@
+// Stands in for the engine's (UnityEngine) web loader WWW, doing real HTTP (System.Net.Http) in
+// the background, and reading file:// URLs from disk; also AssetBundle (the stand-in holds the
+// bundle's bytes but no assets: every asset load gives null).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public enum AudioType
+	{
+		UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24
+	}
+
+	public sealed class WWW : IDisposable
+	{
+		private static readonly HttpClient s_Client = new HttpClient();
+		private readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
+		private volatile bool m_Done;
+		private byte[] m_Bytes;
+		private string m_Error;
+		private Dictionary<string, string> m_Headers;
+		private AssetBundle m_AssetBundle;
+
+		public WWW(string url) : this(url, null, null) { }
+		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			this.url = url;
+			if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+			{
+				try { m_Bytes = File.ReadAllBytes(new Uri(url).LocalPath); }
+				catch (Exception e) { m_Error = "Couldn't open file " + url + ": " + e.Message; }
+				m_Done = true;
+				return;
+			}
+			Task.Run(() => Load(url, postData, headers));
+		}
+
+		private async Task Load(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			try
+			{
+				using (HttpRequestMessage req = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url))
+				{
+					if (postData != null)
+					{
+						req.Content = new ByteArrayContent(postData);
+						req.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+					}
+					if (headers != null)
+					{
+						foreach (KeyValuePair<string, string> h in headers)
+						{
+							if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value) && req.Content != null)
+							{
+								req.Content.Headers.Remove(h.Key);
+								req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+							}
+						}
+					}
+					using (HttpResponseMessage res = await s_Client.SendAsync(req, m_Cancel.Token).ConfigureAwait(false))
+					{
+						Dictionary<string, string> hs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+						hs["STATUS"] = string.Format("HTTP/{0} {1} {2}", res.Version, (int)res.StatusCode, res.ReasonPhrase);
+						foreach (KeyValuePair<string, IEnumerable<string>> h in res.Headers) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+						foreach (KeyValuePair<string, IEnumerable<string>> h in res.Content.Headers) hs[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
+						m_Headers = hs;
+						m_Bytes = await res.Content.ReadAsByteArrayAsync(m_Cancel.Token).ConfigureAwait(false);
+						if (!res.IsSuccessStatusCode) m_Error = string.Format("{0} {1}", (int)res.StatusCode, res.ReasonPhrase);
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				m_Error = m_Cancel.IsCancellationRequested ? "Aborted" : e.GetBaseException().Message;
+			}
+			m_Done = true;
+		}
+
+		public string url { get; private set; }
+		public bool isDone { get { return m_Done; } }
+		public float progress { get { return m_Done ? 1f : 0f; } }
+		public float uploadProgress { get { return m_Done ? 1f : 0f; } }
+		public ThreadPriority threadPriority { get; set; }
+		/// <summary>Null while loading or when it went well; the message when it failed or the server answered other than 2xx.</summary>
+		public string error { get { return m_Done ? m_Error : null; } }
+		public byte[] bytes { get { return m_Done && m_Bytes != null ? m_Bytes : new byte[0]; } }
+		public int bytesDownloaded { get { return bytes.Length; } }
+		public Dictionary<string, string> responseHeaders { get { return m_Headers ?? new Dictionary<string, string>(); } }
+
+		public string text
+		{
+			get
+			{
+				byte[] b = bytes;
+				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
+				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
+			}
+		}
+
+		public Texture2D texture
+		{
+			get
+			{
+				Texture2D tex = new Texture2D(2, 2);
+				tex.LoadImage(bytes);
+				return tex;
+			}
+		}
+		public Texture2D textureNonReadable { get { return texture; } }
+
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				if (m_AssetBundle == null && m_Done && m_Bytes != null) m_AssetBundle = AssetBundle.CreateFromMemoryImmediate(m_Bytes);
+				return m_AssetBundle;
+			}
+		}
+
+		public AudioClip audioClip { get { return GetAudioClip(false, false, AudioType.UNKNOWN); } }
+		public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(threeD, false, AudioType.UNKNOWN); }
+		public AudioClip GetAudioClip(bool threeD, bool stream) { return GetAudioClip(threeD, stream, AudioType.UNKNOWN); }
+		public AudioClip GetAudioClip(bool threeD, bool stream, AudioType audioType)
+		{
+			string path = url;
+			int q = path.IndexOf('?');
+			if (q >= 0) path = path.Substring(0, q);
+			return new AudioClip { name = Path.GetFileNameWithoutExtension(path) };
+		}
+
+		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
+
+		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
+		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url); }
+
+		public static string EscapeURL(string s) { return Uri.EscapeDataString(s ?? "").Replace("%20", "+"); }
+		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace('+', ' ')); }
+
+		/// <summary>Stops a download still running.</summary>
+		public void Dispose()
+		{
+			if (!m_Done) m_Cancel.Cancel();
+		}
+	}
+
+	/// <summary>A bundle of assets. The stand-in has no assets: it holds the bytes, and every load gives null.</summary>
+	public sealed class AssetBundle : Object
+	{
+		private byte[] m_Data;
+
+		public Object mainAsset { get { return null; } }
+		public bool Contains(string name) { return false; }
+		public Object Load(string name) { return null; }
+		public Object Load(string name, Type type) { return null; }
+		public T Load<T>(string name) where T : Object { return null; }
+		public Object LoadAsset(string name) { return null; }
+		public Object LoadAsset(string name, Type type) { return null; }
+		public T LoadAsset<T>(string name) where T : Object { return null; }
+		public Object[] LoadAll() { return new Object[0]; }
+		public Object[] LoadAll(Type type) { return new Object[0]; }
+		public string[] GetAllAssetNames() { return new string[0]; }
+		public void Unload(bool unloadAllLoadedObjects) { m_Data = null; Destroy(this); }
+
+		public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return new AssetBundle { m_Data = binary }; }
+		public static AssetBundle LoadFromMemory(byte[] binary) { return CreateFromMemoryImmediate(binary); }
+		public static AssetBundle CreateFromFile(string path) { return File.Exists(path) ? CreateFromMemoryImmediate(File.ReadAllBytes(path)) : null; }
+		public static AssetBundle LoadFromFile(string path) { return CreateFromFile(path); }
+	}
+}
