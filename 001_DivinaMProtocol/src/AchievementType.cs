@@ -45,6 +45,17 @@ namespace DivinaMProtocol
          //協力者撃敗
          CoordinationKilled = 17,
 
+         /// <summary> 委託 (claimed with AchievementClaimActivityReq) </summary>
+         COMMISSION = 18,
+         COMMISSION2 = 19,
+
+         /// <summary> 解鎖: counted by the achievement's count group </summary>
+         UnLockBook_20 = 20,
+         UnLockMagicCircle_21 = 21,
+         UnLockSkill_22 = 22,
+         UnLockSuccessSkill_23 = 23,
+         UnLockSkillEffect_24 = 24,
+
         #endregion
 
         /// <summary> 每日活動排名 </summary>

@@ -367,6 +367,7 @@ namespace DivinaMProtocol
         err_ActivityQuestNotExist = 4150,  //無此體驗活動關卡資料
         success_TransferInviteCode = 4200,  //轉移遊戲帳號成功
         Request_AssistBattleList = 5000,  //請求助戰清單
+        CheatCode_Giv_Card_And_Item_Success = 5100,  //作弊碼: 給予卡片與道具成功
     }
 
     /// <summary>
@@ -499,6 +500,8 @@ namespace DivinaMProtocol
         /// (1)%d:指揮官技能轉換變高倍數
         /// </summary>
         LeaderSkillTransRate = 11,
+        /// <summary>PVP score multiplier, stored x10000.</summary>
+        PlayerPVPReScoreMagnification = 12,
         /// <summary>
         /// (1)%d:魔將提升魔力倍數
         /// </summary>
@@ -544,10 +547,15 @@ namespace DivinaMProtocol
         /// </summary>
         RebornPurchaseCount = 23,
         /// <summary>
-        /// Count is one above the highest member, 23. An array of Count entries indexed by value
-        /// therefore fits every perk, leaving slots 0 and 12 without a member.
+        /// Boss score multipliers, stored x10000.
         /// </summary>
-        Count = 24,
+        BossReScoreMagnification = 24,
+        BossDarkScoreMagnification = 25,
+        /// <summary>
+        /// Count is one above the highest member, 25. An array of Count entries indexed by value
+        /// therefore fits every perk, leaving slot 0 without a member.
+        /// </summary>
+        Count = 26,
     }
 
     /// <summary>

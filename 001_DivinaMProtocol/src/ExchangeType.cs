@@ -5,6 +5,8 @@ namespace DivinaMProtocol
 	/// </summary>
 	public enum ExchangeType : byte
 	{
+        /// <summary> 無 </summary>
+		None = 0,
         /// <summary> 掉落物 </summary>	
 		Item = 1,
         /// <summary> 金錢 </summary>

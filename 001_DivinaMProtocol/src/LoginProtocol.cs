@@ -35,6 +35,8 @@ namespace DivinaMProtocol
                 login_Bilibili_UO = 7,
                 login_Tencent_QQ = 8,
                 login_Tencent_Weixin = 9,
+                /// <summary>No login way chosen yet.</summary>
+                LT_OTHER = -1,
             }
 
             // 使用指定渠道的帐号和密码登录

@@ -92,6 +92,31 @@ namespace DivinaMProtocol
 
 		[DefaultValue(null), JsonName("_g")]
 		public MutipleNotifyInfo<NotifyGalleryInfo, int> GalleryNotifyInfo;
+
+		[DefaultValue(null), JsonName("_h")]
+		public MutipleNotifyInfo<Achievement.NotifyAchievementInfo, int> AchievementNotifyInfo;
+
+		[DefaultValue(null), JsonName("_k")]
+		public MutipleNotifyInfo<Achievement.NotifyAchievementCounter, int> AchievementCounterNotifyInfo;
+	}
+
+	/// <summary>
+	/// Whether the player has looked at a card obtained (REC: received, not yet seen; GET: seen).
+	/// </summary>
+	public enum CardGetStatusType : short
+	{
+		REC = 0,
+		GET = 1,
+	}
+
+	/// <summary>
+	/// Kinds of diamond-store product (DiamondGoodsData.productType and addedProductType).
+	/// </summary>
+	public enum ShopProductType : byte
+	{
+		Diamond = 0,
+		/// <summary>A VIP service (month card); the product type is also the AddedServiceData type.</summary>
+		VIP_VALIDATE = 1,
 	}
 }
 

@@ -178,6 +178,17 @@ public abstract class AbstractSelectorItemRenderer : AbstractItemRenderer
         }
     }
 
+    /// <summary>
+    /// Redraws now if the properties just set changed anything; unchanged rows are left alone.
+    /// </summary>
+    public void UpdateProperties()
+    {
+        if (isInvalid)
+        {
+            Invalidate(true);
+        }
+    }
+
     //用于派遣点击消息
     public virtual void OnClick()
     {

@@ -100,9 +100,9 @@ public class AchievementController : UIViewContainer
         if (data == null) return false;
         if (data.n_DISPLAY >= 4) return false;
         // Invite achievements are hidden entirely while the server reports version 0 for Exchange.
-        if (data.n_CONDITION_TYPE == (short)AchievementType.Invite || data.n_CONDITION_TYPE == (short)AchievementType.Inviter)
+        if (data.n_CONDITION_TYPE == (short)AchievementType.Invite_Number || data.n_CONDITION_TYPE == (short)AchievementType.Invite_Highest)
         {
-            if (Singleton<GameServerService>.Instance.GetVersion(VersionType.Exchange) == 0) return false;
+            if (Singleton<GameServerService>.Instance.GetVersion(VersionType.Version_Exchange_Serial) == 0) return false;
         }
 
         // A follow-up achievement stays hidden until its prerequisite is at least past Unfit. A
@@ -127,22 +127,22 @@ public class AchievementController : UIViewContainer
         {
             switch ((AchievementType)data.n_CONDITION_TYPE)
             {
-                case AchievementType.AccumulateLogin:
+                case AchievementType.Login_Day:
                     if (ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.AccumulateLogin > 0) return true;
                     break;
-                case AchievementType.AccumulatePay:
+                case AchievementType.TopUp:
                     if (ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Consumption > 0) return true;
                     break;
-                case AchievementType.LevelUp:
+                case AchievementType.Level:
                     if (ModuleBase<PlayerDataModule>.Instance.Level > 0) return true;
                     break;
-                case AchievementType.Invite:
+                case AchievementType.Invite_Number:
                     if (ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.InvitedNumber > 0) return true;
                     break;
-                case AchievementType.Inviter:
+                case AchievementType.Invite_Highest:
                     if (ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.HighestInviter > 0) return true;
                     break;
-                case AchievementType.SurvivalWins:
+                case AchievementType.Survival_TotalWins:
                     if (ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.SurvivalWins > 0) return true;
                     break;
                 case AchievementType.CoordinationLevel:
@@ -238,7 +238,7 @@ public class AchievementController : UIViewContainer
     /// </summary>
     private void RetrieveRewardHandler(ACHIEVEMENT data, Response_Result iResult)
     {
-        if (data == null || iResult != Response_Result.RR_SUCCESS) return;
+        if (data == null || iResult != Response_Result.success_AchievementClaim) return;
 
         foreach (ACHIEVEMENT achieve in listDisplayerAchievement)
         {

@@ -69,29 +69,29 @@ public class AchievementListViewItem : AbstractItemRenderer
             int condition=0;
             switch ((AchievementType)achievement.n_CONDITION_TYPE)
             {
-                case AchievementType.AccumulateLogin:
+                case AchievementType.Login_Day:
                     current = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.AccumulateLogin;
                     condition = achievement.n_VALUE_1;
                     break;
-                case AchievementType.AccumulatePay:
+                case AchievementType.TopUp:
                     // Pay progress reads the VIP level while the visibility check uses
                     // Consumption, so n_VALUE_1 is compared against a VIP level here.
                     current = ModuleBase<PlayerDataModule>.Instance.VIPLevel;
                     condition = achievement.n_VALUE_1;
                     break;
-                case AchievementType.LevelUp:
+                case AchievementType.Level:
                     current = ModuleBase<PlayerDataModule>.Instance.Level;
                     condition = achievement.n_VALUE_1;
                     break;
-                case AchievementType.Invite:
+                case AchievementType.Invite_Number:
                     current = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.InvitedNumber;
                     condition = achievement.n_VALUE_1;
                     break;
-                case AchievementType.Inviter:
+                case AchievementType.Invite_Highest:
                     current = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.HighestInviter;
                     condition = achievement.n_VALUE_1;
                     break;
-                case AchievementType.SurvivalWins:
+                case AchievementType.Survival_TotalWins:
                     current = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.SurvivalWins;
                     condition = achievement.n_VALUE_1;
                     break;

@@ -5,6 +5,7 @@ using DivinaMProtocol;
 using DivinaMProtocol.Common;
 using DivinaMProtocol.Achievement;
 using Galnevia.Common;
+using UnityEngine;
 /// <summary>
 /// Holds static achievement definitions, the player's achievement and counter state from the
 /// server, and the list of achievements finished but not yet seen; the notify count is the number
@@ -141,7 +142,7 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
     private void AchievementClaimHandler(object obj)
     {
         AchievementClaimRes res = (AchievementClaimRes)obj;
-        if (res.iResultValue != Response_Result.SUCCESS)
+        if (res.iResultValue != Response_Result.success_AchievementClaim)
         {
             PopupError(res.iResultValue);
         }
@@ -149,7 +150,7 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
     private void AchievementClaimActivityHandler(object obj)
     {
         AchievementClaimActivityRes res = (AchievementClaimActivityRes)obj;
-        if (res.iResultValue != Response_Result.SUCCESS)
+        if (res.iResultValue != Response_Result.success_AchievementClaim)
         {
             PopupError(res.iResultValue);
         }
@@ -172,7 +173,7 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
         foreach (KeyValuePair<string, AchievementInfo> pair in dicPlayerAchievement)
         {
             AchievementResetType resetType = GetAchieveResetType(pair.Value.m_iAchievementID);
-            if (resetType == AchievementResetType.DAILY)
+            if (resetType == AchievementResetType.DailyReset)
             {
                 listRemoveKey.Add(pair.Key);
             }
@@ -297,7 +298,7 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
                                 {
                                     info.m_iStatus = (short)pair.Value;
                                     //if complete to claim, send adjust event
-                                    if (info.m_iStatus == (short)AchievementUtility.AchievementStatus.COLLECT)
+                                    if (info.m_iStatus == (short)AchievementUtility.AchievementStatus.Ready)
                                     {
                                         // Reports the achievement ID to Adjust each time an update
                                         // sets the claimable status, so a repeated update sends it
@@ -429,7 +430,7 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
         if (data == null)
         {
             // Unknown IDs are treated as never resetting, so PassDay keeps them.
-            return AchievementResetType.NEVER;
+            return AchievementResetType.NoReset;
         }
         return (AchievementResetType)(short)data.n_RESET;
     }
@@ -446,7 +447,7 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
             foreach (ACHIEVEMENT achieve in listAchieve)
             {
                 AchievementUtility.AchievementStatus status = Instance.GetAchievementStatus(achieve);
-                if (status == AchievementUtility.AchievementStatus.COLLECT)
+                if (status == AchievementUtility.AchievementStatus.Ready)
                 {
                     return true;
                 }
@@ -462,7 +463,7 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
         AchievementCacheData cacheData = dicCacheAchievement[data.n_ID];
         if (cacheData == null)
         {
-            return AchievementUtility.AchievementStatus.UNFINISHED;
+            return AchievementUtility.AchievementStatus.Unfit;
         }
         AchievementChecker checker = staticChecker;
         checker.playerInfo = PlayerDataModule.Instance.PlayerInfoData;
@@ -594,7 +595,7 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
         DataTable table = ConstDataReader.Instance.GetTable(19);
         foreach (ACHIEVEMENT achievement in table)
         {
-            if (achievement.n_CONDITION_TYPE == (short)AchievementType.VIP_LEVEL && achievement.n_VALUE_1 == vipLevel)
+            if (achievement.n_CONDITION_TYPE == (short)AchievementType.TopUp && achievement.n_VALUE_1 == vipLevel)
             {
                 AchievementCacheData cacheData = Instance.GetAchievementCache(achievement.n_ID);
                 if (cacheData != null)
@@ -632,9 +633,9 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
             {
                 continue;
             }
-            if (achievement.n_DISPLAY == (int)DisplayType.DISPLAY_5_ACTIVITY ||
-                achievement.n_DISPLAY == (int)DisplayType.DISPLAY_6_BATTLE ||
-                achievement.n_DISPLAY == (int)DisplayType.DISPLAY_7_NEW_RETURN)
+            if (achievement.n_DISPLAY == (int)DisplayType.ActivityItem ||
+                achievement.n_DISPLAY == (int)DisplayType.ActivityReward ||
+                achievement.n_DISPLAY == (int)DisplayType.NewComeReward)
             {
                 continue;
             }
@@ -642,12 +643,12 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
             {
                 continue;
             }
-            if (eliminateHideItem && achievement.n_DISPLAY >= (int)DisplayType.DISPLAY_4_COMMISSION)
+            if (eliminateHideItem && achievement.n_DISPLAY >= (int)DisplayType.Hidden)
             {
                 continue;
             }
             AchievementUtility.AchievementStatus state = GetAchievementStatus(achievement);
-            if (state == AchievementUtility.AchievementStatus.COLLECT)
+            if (state == AchievementUtility.AchievementStatus.Ready)
             {
                 count++;
             }
@@ -659,7 +660,7 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
         int activityPoint = 0;
         foreach (KeyValuePair<int, AchievementCacheData> pair in dicCacheAchievement)
         {
-            if (pair.Value.m_Display != (short)DisplayType.DISPLAY_5_ACTIVITY)
+            if (pair.Value.m_Display != (short)DisplayType.ActivityItem)
             {
                 continue;
             }
@@ -750,7 +751,7 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
                 continue;
             }
             AchievementUtility.AchievementStatus state = GetAchievementStatus(achievement);
-            if (state == AchievementUtility.AchievementStatus.COLLECT)//Reach for claim
+            if (state == AchievementUtility.AchievementStatus.Ready)//Reach for claim
             {
                 returnList.Add(achievement.n_ID);
             }

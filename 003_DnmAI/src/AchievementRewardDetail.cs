@@ -37,13 +37,13 @@ public class AchievementRewardDetail : UIView
         // the count. For other types, n_QUANTITY is the amount itself.
         switch (exType)
         {
-            case ExchangeType.ITEM:
+            case ExchangeType.Item:
                 desc = ConstDataUtil.GetUIText(700, new object[] { ConstDataUtil.GetItemName(achievement.n_QUANTITY), achievement.n_QUANTITY2 });
                 break;
-            case ExchangeType.CARD:
+            case ExchangeType.Card:
                 desc = ConstDataUtil.GetUIText(700, new object[] { ConstDataUtil.GetCardName(achievement.n_QUANTITY), achievement.n_QUANTITY2 });
                 break;
-            case ExchangeType.ILLIUSTRATION:
+            case ExchangeType.Fragment:
                 desc = ConstDataUtil.GetUIText(700, new object[] { ConstDataUtil.GetIIIustrationsName(achievement.n_QUANTITY), achievement.n_QUANTITY2 });
                 break;
             default:

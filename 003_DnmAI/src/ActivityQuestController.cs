@@ -174,7 +174,7 @@ public class ActivityQuestController : UIViewContainer
         // Reward backgrounds are ordered by ascending milestone value and only the first four are
         // filled. UpdateActivityRewardButton uses the list in the order the module returns it, so
         // the two only line up if that list is already sorted.
-        List<ACHIEVEMENT> activityAchievementList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.ActivityReward);
+        List<ACHIEVEMENT> activityAchievementList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.Activity);
         activityAchievementList.Sort((ACHIEVEMENT x, ACHIEVEMENT y) =>
         {
             return x.n_VALUE_1.CompareTo(y.n_VALUE_1);
@@ -250,9 +250,9 @@ public class ActivityQuestController : UIViewContainer
 
         switch (data[0].ActivityType)
         {
-            case ActivityQuestData.ActivityQuestType.Normal:
-            case ActivityQuestData.ActivityQuestType.Calendar:
-            case ActivityQuestData.ActivityQuestType.Accumulate:
+            case ActivityQuestData.ActivityQuestType.ACHIEVEMENT:
+            case ActivityQuestData.ActivityQuestType.SALE_ACHIEVEMENT:
+            case ActivityQuestData.ActivityQuestType.PURCHASE:
                 ItemListQuestContent.DataProvider = null;
                 // Achievements in one activity group are bucketed by n_COUNT, and each bucket
                 // becomes one row. For example, three achievements with n_COUNT 10, 10 and 20 make
@@ -302,7 +302,7 @@ public class ActivityQuestController : UIViewContainer
                 }
 
                 // Calendar entries are laid out as a fixed grid and cannot be dragged.
-                if (data[0].ActivityType == ActivityQuestData.ActivityQuestType.Calendar)
+                if (data[0].ActivityType == ActivityQuestData.ActivityQuestType.SALE_ACHIEVEMENT)
                 {
                     ItemListQuestContent.IsDragable = false;
                 }
@@ -314,7 +314,7 @@ public class ActivityQuestController : UIViewContainer
                 ItemListQuestContent.Invalidate(true);
                 ItemListQuestContent.MoveToTop(false);
                 break;
-            case ActivityQuestData.ActivityQuestType.Newbie:
+            case ActivityQuestData.ActivityQuestType.ONCE:
                 ItemListQuestContent.DataProvider = null;
 
                 NGUITools.SetActive(GroupOtherActivity, true);
@@ -341,7 +341,7 @@ public class ActivityQuestController : UIViewContainer
                 ItemListQuestContent.Invalidate(true);
                 ItemListQuestContent.MoveToTop(false);
                 break;
-            case ActivityQuestData.ActivityQuestType.Daily:
+            case ActivityQuestData.ActivityQuestType.DAILY:
                 NGUITools.SetActive(GroupDailyQuest, true);
 
                 List<ACHIEVEMENT> activityAchievementList = ModuleBase<AchievementModule>.Instance.GetAchievemetByDisplayType(DisplayType.ActivityItem);
@@ -354,7 +354,7 @@ public class ActivityQuestController : UIViewContainer
 
                 UpdateActivityRewardButton();
                 break;
-            case ActivityQuestData.ActivityQuestType.Level:
+            case ActivityQuestData.ActivityQuestType.PROCESS:
                 ItemListQuestContent.DataProvider = null;
 
                 List<ACHIEVEMENT> levelAchievementList = ModuleBase<AchievementModule>.Instance.GetAchievemetByDisplayType(DisplayType.ActivityLevel);
@@ -402,7 +402,7 @@ public class ActivityQuestController : UIViewContainer
                     ItemListQuestContent.DataProvider = null;
                 }
 
-                if (data[0].ActivityType == ActivityQuestData.ActivityQuestType.Calendar)
+                if (data[0].ActivityType == ActivityQuestData.ActivityQuestType.SALE_ACHIEVEMENT)
                 {
                     ItemListQuestContent.IsDragable = false;
                 }
@@ -434,7 +434,7 @@ public class ActivityQuestController : UIViewContainer
         {
             switch (data.ActivityType)
             {
-                case ActivityQuestData.ActivityQuestType.Normal:
+                case ActivityQuestData.ActivityQuestType.ACHIEVEMENT:
                     {
                         titleBar.SetTitle(ConstDataUtil.GetUIText(1096));
 
@@ -454,7 +454,7 @@ public class ActivityQuestController : UIViewContainer
                         LabelTitle3.text = ConstDataUtil.GetUIText(1099, achievedCount);
                     }
                     break;
-                case ActivityQuestData.ActivityQuestType.Calendar:
+                case ActivityQuestData.ActivityQuestType.SALE_ACHIEVEMENT:
                     {
                         titleBar.SetTitle(ConstDataUtil.GetUIText(1102));
 
@@ -465,7 +465,7 @@ public class ActivityQuestController : UIViewContainer
                         LabelTitle3.text = string.Empty;
                     }
                     break;
-                case ActivityQuestData.ActivityQuestType.Newbie:
+                case ActivityQuestData.ActivityQuestType.ONCE:
                     {
                         titleBar.SetTitle(ConstDataUtil.GetUIText(1107));
 
@@ -474,12 +474,12 @@ public class ActivityQuestController : UIViewContainer
                         LabelTitle3.text = string.Empty;
                     }
                     break;
-                case ActivityQuestData.ActivityQuestType.Daily:
+                case ActivityQuestData.ActivityQuestType.DAILY:
                     {
                         titleBar.SetTitle(ConstDataUtil.GetUIText(1092));
                     }
                     break;
-                case ActivityQuestData.ActivityQuestType.Accumulate:
+                case ActivityQuestData.ActivityQuestType.PURCHASE:
                     {
                         titleBar.SetTitle(ConstDataUtil.GetUIText(1142));
                         LabelTitle1.text = ConstDataUtil.GetUIText(1143);
@@ -488,7 +488,7 @@ public class ActivityQuestController : UIViewContainer
                         LabelTitle3.text = ConstDataUtil.GetUIText(1144, achievedCount);
                     }
                     break;
-                case ActivityQuestData.ActivityQuestType.Level:
+                case ActivityQuestData.ActivityQuestType.PROCESS:
                     {
                         titleBar.SetTitle(ConstDataUtil.GetUIText(1177));
                         LabelTitle1.text = ConstDataUtil.GetUIText(1178);
@@ -509,7 +509,7 @@ public class ActivityQuestController : UIViewContainer
     private void UpdateActivityRewardButton()
     {
         int activityPoint = ModuleBase<AchievementModule>.Instance.GetActivityPoint();
-        List<ACHIEVEMENT> achievementList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.ActivityReward);
+        List<ACHIEVEMENT> achievementList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.Activity);
         if (achievementList.Count != 4)
         {
             Debug.Log("活躍度的成就數量異常");
@@ -521,7 +521,7 @@ public class ActivityQuestController : UIViewContainer
         {
             AchievementUtility.AchievementStatus status = ModuleBase<AchievementModule>.Instance.GetAchievementStatus(ach);
             ActivityRewardLabelList[i].text = ModuleBase<AchievementModule>.Instance.GetAchievementText(ach.n_ID);
-            if (status == AchievementUtility.AchievementStatus.Achieved)
+            if (status == AchievementUtility.AchievementStatus.Got)
             {
                 ActivityRewardColliderList[i].enabled = false;
                 UITexture tex = ActivityRewardBackgroundList[i].GetComponent<UITexture>();
@@ -533,7 +533,7 @@ public class ActivityQuestController : UIViewContainer
                 NGUITools.SetActive(ActivityRewardLabelList[i].gameObject, false);
                 NGUITools.SetActive(ActivityRewardNumLabelList[i].gameObject, false);
             }
-            else if (status == AchievementUtility.AchievementStatus.Complish)
+            else if (status == AchievementUtility.AchievementStatus.Ready)
             {
                 ActivityRewardColliderList[i].enabled = true;
                 UITexture tex = ActivityRewardBackgroundList[i].GetComponent<UITexture>();
@@ -570,7 +570,7 @@ public class ActivityQuestController : UIViewContainer
     /// </summary>
     private void OnActivityRewardClick(GameObject go)
     {
-        ActivityQuestData data = ModuleBase<ActivityQuestModule>.Instance.GetActivityQuestData(ActivityQuestData.ActivityQuestType.Daily);
+        ActivityQuestData data = ModuleBase<ActivityQuestModule>.Instance.GetActivityQuestData(ActivityQuestData.ActivityQuestType.DAILY);
         if (data == null)
         {
             Debug.Log("活躍度的活動不存在");
@@ -587,7 +587,7 @@ public class ActivityQuestController : UIViewContainer
             ++i;
         }
 
-        List<ACHIEVEMENT> achievementList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.ActivityReward);
+        List<ACHIEVEMENT> achievementList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.Activity);
         if (i >= achievementList.Count) return;
 
         List<int> achievementIDList = new List<int>();

@@ -16,7 +16,7 @@ public class ActivityQuestModule : ModuleBase<ActivityQuestModule>, INotifyCount
     public event Action NotifyCountChangedEvent;
     #endregion
     #region Properties
-    public ActivityQuestData.ActivityQuestType CurrentFocus = ActivityQuestData.ActivityQuestType.Normal;
+    public ActivityQuestData.ActivityQuestType CurrentFocus = ActivityQuestData.ActivityQuestType.ACHIEVEMENT;
 
     /// <summary>
     /// This stays null until the first response arrives. Callers other than GetActivityQuestData
@@ -193,9 +193,9 @@ public class ActivityQuestModule : ModuleBase<ActivityQuestModule>, INotifyCount
             return false;
         }
 
-        if (eType == ActivityQuestData.ActivityQuestType.Daily)
+        if (eType == ActivityQuestData.ActivityQuestType.DAILY)
         {
-            List<ACHIEVEMENT> activityAchievementList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.ActivityReward);
+            List<ACHIEVEMENT> activityAchievementList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.Activity);
             // The daily check uses the same four-milestone rule as the screen. A different count
             // reports nothing to claim.
             if (activityAchievementList.Count == 4)
@@ -203,7 +203,7 @@ public class ActivityQuestModule : ModuleBase<ActivityQuestModule>, INotifyCount
                 foreach (ACHIEVEMENT ach in activityAchievementList)
 				{
 					AchievementUtility.AchievementStatus status = ModuleBase<AchievementModule>.Instance.GetAchievementStatus(ach);
-					if (status == AchievementUtility.AchievementStatus.Complish)
+					if (status == AchievementUtility.AchievementStatus.Ready)
 					{
 						return true;
 					}
@@ -222,7 +222,7 @@ public class ActivityQuestModule : ModuleBase<ActivityQuestModule>, INotifyCount
                 List<ACHIEVEMENT> achievementList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(activity.AchievementGroup);
                 if (achievementList != null && achievementList.Count > 0)
                 {
-                    if (activity.ActivityType == ActivityQuestData.ActivityQuestType.Monthly)
+                    if (activity.ActivityType == ActivityQuestData.ActivityQuestType.SALE_ACHIEVEMENT)
                     {
                         var timeNow = ServerTime.Date;
                         int nowMonth = timeNow.Month;
@@ -235,7 +235,7 @@ public class ActivityQuestModule : ModuleBase<ActivityQuestModule>, INotifyCount
                             return x.n_VALUE_1 == nowMonth && x.n_VALUE_2 == attendanceCount;
                         });
                     }
-                    else if (activity.ActivityType == ActivityQuestData.ActivityQuestType.VIPReward)
+                    else if (activity.ActivityType == ActivityQuestData.ActivityQuestType.SALE_ACHIEVEMENT)
                     {
                         int vipLv = ModuleBase<PlayerDataModule>.Instance.VIPLevel;
                         // VIP levels 0 and 1 never count as claimable here. Higher levels must
@@ -254,7 +254,7 @@ public class ActivityQuestModule : ModuleBase<ActivityQuestModule>, INotifyCount
                             return x.n_VALUE_1 == nowMonth && x.n_VALUE_2 == vipAttendanceCount && vipLv >= x.n_VALUE_3 && vipLv <= x.n_VALUE_4;
                         });
                     }
-                    else if (activity.ActivityType == ActivityQuestData.ActivityQuestType.Newbie)
+                    else if (activity.ActivityType == ActivityQuestData.ActivityQuestType.ONCE)
                     {
                         // Newbie rewards count only inside the daily window, from the start hour
                         // up to but not including the end hour, in server time.
@@ -267,7 +267,7 @@ public class ActivityQuestModule : ModuleBase<ActivityQuestModule>, INotifyCount
                     foreach (ACHIEVEMENT ach in achievementList)
                     {
                         AchievementUtility.AchievementStatus status = ModuleBase<AchievementModule>.Instance.GetAchievementStatus(ach);
-                        if (status == AchievementUtility.AchievementStatus.Complish)
+                        if (status == AchievementUtility.AchievementStatus.Ready)
                         {
                             return true;
                         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DivinaMProtocol.Common;
 
 using DivinaMProtocol;
+using DivinaMProtocol.ActivityQuest;
 
 
 /// <summary>
@@ -201,7 +202,7 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
             // For currency-like rewards, param is the amount itself. For other types, param is an
             // ID and num is the count. For example, COIN with param 500 shows "500", while ITEM
             // with param 1203 and num 3 shows "3".
-            if (type == ExchangeType.HONOR || type == ExchangeType.GEM || type == ExchangeType.COIN || type == ExchangeType.EXP)
+            if (type == ExchangeType.Friend_Point || type == ExchangeType.Diamond || type == ExchangeType.Gold || type == ExchangeType.Action_Point)
             {
                 LabelCount_1.text = param.ToString();
             }
@@ -230,7 +231,7 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
 
             NGUITools.SetActive(LabelCount_2.gameObject, true);
 
-            if (type == ExchangeType.HONOR || type == ExchangeType.GEM || type == ExchangeType.COIN || type == ExchangeType.EXP)
+            if (type == ExchangeType.Friend_Point || type == ExchangeType.Diamond || type == ExchangeType.Gold || type == ExchangeType.Action_Point)
             {
                 LabelCount_2.text = param.ToString();
             }
@@ -259,7 +260,7 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
             spriteNormalReward_3.MakePixelPerfect();
 
             NGUITools.SetActive(LabelCount_3.gameObject , true);
-            if (type == ExchangeType.HONOR || type == ExchangeType.GEM || type == ExchangeType.COIN || type == ExchangeType.EXP)
+            if (type == ExchangeType.Friend_Point || type == ExchangeType.Diamond || type == ExchangeType.Gold || type == ExchangeType.Action_Point)
             {
                 LabelCount_3.text = param.ToString();
             }
@@ -301,7 +302,7 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
 
             // The capacity check only looks at IsFull. A claim that would push the inventory past
             // its limit is not stopped here.
-            if(achievement.n_ITEMTYPE == (byte)ExchangeType.ITEM)
+            if(achievement.n_ITEMTYPE == (byte)ExchangeType.Item)
             {
                 if(ModuleBase<ItemModule>.Instance.IsFull)
                 {
@@ -309,7 +310,7 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
                     return ;
                 }
             }
-            else if(achievement.n_ITEMTYPE == (byte)ExchangeType.CARD)
+            else if(achievement.n_ITEMTYPE == (byte)ExchangeType.Card)
             {
                 if (ModuleBase<CardModule>.Instance.IsFull)
                 {
@@ -336,7 +337,7 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
 
     private void OnReceiveRewardRes(Response_Result result , int activityID , List<int> achievementList)
     {
-        if(result == Response_Result.ACHIEVEMENT_RECEIVE_SUCCESSFUL)//领取成功
+        if(result == Response_Result.success_ActivityQuestReward)//领取成功
         {
             Redraw();
         }
@@ -345,7 +346,7 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
             DNMTools.ShowMessage((int)result);
             // A terminated achievement removes the whole activity from the module. The row is then
             // redrawn from its current data, which still holds the old lists.
-            if(result == Response_Result.ACHIEVEMENT_ALREADY_TERMINATE)//成就无效
+            if(result == Response_Result.err_ActivityQuestNotExist)//成就无效
             {
                 ModuleBase<ActivityQuestModule>.Instance.RemoveActivityQuest(activityID);
                 Redraw();
@@ -391,12 +392,12 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
                 {
 
                     AchievementUtility.AchievementStatus status = ModuleBase<AchievementModule>.Instance.GetAchievementStatus(uiData.AchievementList[0]);
-                    if (status == AchievementUtility.AchievementStatus.FINISH)
+                    if (status == AchievementUtility.AchievementStatus.Got)
                     {
                         isFinishReceive = true;
                         break;
                     }
-                    else if(status == AchievementUtility.AchievementStatus.PROCESSING)
+                    else if(status == AchievementUtility.AchievementStatus.Unfit)
                     {
                         isNonReceive = true;
                         break;
@@ -419,12 +420,12 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
             foreach(var achievement in uiData.AchievementList)
             {
                 AchievementUtility.AchievementStatus status = ModuleBase<AchievementModule>.Instance.GetAchievementStatus(uiData.AchievementList[0]);
-                if (status == AchievementUtility.AchievementStatus.FINISH)
+                if (status == AchievementUtility.AchievementStatus.Got)
                 {
                     isFinishReceive = true;
                     break;
                 }
-                else if (status == AchievementUtility.AchievementStatus.PROCESSING)
+                else if (status == AchievementUtility.AchievementStatus.Unfit)
                 {
                     isNonReceive = true;
                     break;
@@ -503,7 +504,7 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
 
         switch(achievement.n_ITEMTYPE)
         {
-            case (byte)ExchangeType.CARD:
+            case (byte)ExchangeType.Card:
                 {
                     int galleryID = ConstDataUtil.GetGalleryIDFromCard((int)achievement.n_QUANTITY);
                     if (galleryID > 0)
@@ -512,7 +513,7 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
                     }
                     break;
                 }
-            case (byte)ExchangeType.ITEM:
+            case (byte)ExchangeType.Item:
                 {
                     ItemInfo itemInfo = new ItemInfo();
                     // The table lookup needs the half-width form of the ID, and the same
@@ -528,7 +529,7 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
                     }
                     break;
                 }
-            case (byte)ExchangeType.CARDPIECE:
+            case (byte)ExchangeType.Fragment:
                 {
                     IIIUSTRATIONS ilus = ConstDataUtil.GetRowData<IIIUSTRATIONS>(ConstDataTables.IIIUSTRATIONS, ConstDataUtil.FullToHalf((int)achievement.n_QUANTITY));
                     if (ilus != null)

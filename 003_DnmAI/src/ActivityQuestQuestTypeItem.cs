@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using DivinaMProtocol.Common;
 
 using DivinaMProtocol;
+using DivinaMProtocol.ActivityQuest;
 /// <summary>
 /// Event type tab. data is the list of activities of one type, and entry 0 decides the icon, the
 /// focus tint and the notify mark.

@@ -193,7 +193,7 @@ public class Actor3DBehaviour : BaseActorBehaviour
         {
             m_EffectPoint = null;
         }
-        DNMTools.ClearGameObjectList(m_ListCastingFx);
+        RemoveCastingFx();
     }
 
     public void AddMoveEffect(string effectName)
@@ -229,7 +229,7 @@ public class Actor3DBehaviour : BaseActorBehaviour
         // attack-weapon rarity.
         if (full_ID < 100000)
         {
-            full_ID = ConstDataUtil.HalfToFull(refCard.WeaponID, (int)CommonParam.RARE_WEAPON.eATK_WEAPON);
+            full_ID = ConstDataUtil.HalfToFull(refCard.WeaponID, (int)ConstDataTables.ITEM_DATA);
         }
 
         InitAvatar(refCard.Rare, refCard.Data.s_MODEL, refCard.Data.n_GENDER, full_ID);
@@ -482,7 +482,7 @@ public class Actor3DBehaviour : BaseActorBehaviour
         }
 
         // 非宜醫
-        if (aiStateMachine.MyCreature.RoleType != (int)CommonParam.ROLLTYPE.HEAL)
+        if (aiStateMachine.MyCreature.RoleType != (int)DivinaMProtocol.RoleType.HEAL)
         {
             return;
         }
@@ -621,7 +621,7 @@ public class Actor3DBehaviour : BaseActorBehaviour
                     {
                         if (this.GetMyCreature != null && this.GetMyCreature.m_BuffSet != null)
                         {
-                            this.GetMyCreature.m_BuffSet.DelStackBuff((int)BuffAvoidTarget.eBAT_BEBIND_SNB);
+                            this.GetMyCreature.m_BuffSet.DelStackBuff((int)STACK_TYPE.eWeak);
                         }
                         RemoveFX(fxShow);
                         BlackGoddessController.Instance.StartBlackGoddess(this);
@@ -642,7 +642,7 @@ public class Actor3DBehaviour : BaseActorBehaviour
     {
         // Healers lose only enemy colliders while dragging. Other roles keep player colliders and
         // lose enemy colliders.
-        if (ActorRoleType == (int)CommonParam.ROLLTYPE.HEAL)
+        if (ActorRoleType == (int)DivinaMProtocol.RoleType.HEAL)
         {
             DnmAIModule.EnableCollider(false, (int)ColliderRole.ENEMY);
         }
@@ -777,7 +777,7 @@ public class Actor3DBehaviour : BaseActorBehaviour
             return;
 
         // 若輔助角色不會去攻擊敵方角色
-        if (this.ActorRoleType == (int)CommonParam.ROLLTYPE.HEAL)
+        if (this.ActorRoleType == (int)DivinaMProtocol.RoleType.HEAL)
         {
             return;
         }

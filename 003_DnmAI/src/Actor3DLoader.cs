@@ -189,7 +189,7 @@ public class Actor3DLoader : MonoBehaviour
             if (loadingObj == null && loadingPrefab != null)
             {
                 // 產生顯示讀圖用小雞
-                loadingObj = loadingPrefab.ClonePrefabToParent(this.gameObject);
+                loadingObj = DNMTools.ClonePrefabToParent(loadingPrefab, this.gameObject);
             }
 
             foreach (string path in pathList)

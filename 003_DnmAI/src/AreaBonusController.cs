@@ -86,15 +86,15 @@ public class AreaBonusController : MonoBehaviour {
 				spname = "U_MAIN_FUN_04";
 				break;
 
-			case BonusMapType.StaminaConsume:
+			case BonusMapType.AP:
 				spname = "U_MAIN_FUN_05";
 				break;
 
-			case BonusMapType.WarExp:
+			case BonusMapType.EXP:
 				spname = "U_MAIN_FUN_02";
 				break;
 
-			case BonusMapType.WarJobExp:
+			case BonusMapType.Drop:
 				spname = "U_MAIN_FUN_03";
 				break;
 		}

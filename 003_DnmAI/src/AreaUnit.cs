@@ -102,23 +102,23 @@ public class AreaUnit : AbstractItemRenderer {
 	/// </summary>
 	private string GetVIPBonusText(BonusMapType type) {
 
-		VIPFunction vf = VIPFunction.Max;
+		VIPFunction vf = VIPFunction.Count;
 		
 		switch (type) {
 			case BonusMapType.Gold:
-				vf = VIPFunction.GoldOri;
+				vf = VIPFunction.GoldIncrease;
 				break;
 		
-			case BonusMapType.StaminaConsume:
-				vf = VIPFunction.StaminaEfficient;
+			case BonusMapType.AP:
+				vf = VIPFunction.APDecrease;
 				break;
 			
-			case BonusMapType.WarExp:
-				vf = VIPFunction.ExpOri;
+			case BonusMapType.EXP:
+				vf = VIPFunction.EXPIncrease;
 				break;
 			
-			case BonusMapType.WarJobExp:
-				vf = VIPFunction.JobOri;
+			case BonusMapType.Drop:
+				vf = VIPFunction.DropIncrease;
 				break;
 
 			default:

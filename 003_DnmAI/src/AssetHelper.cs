@@ -195,7 +195,7 @@ public static class AssetHelper
         return assets;
     }
 
-    public static List<string> GetActorPaths(string model, int textureID)
+    public static List<string> GetActorPaths(string model, int textureID = 0)
     {
         // Negative texture ids are clamped to texture 0.
         textureID = Mathf.Max(textureID, 0);

@@ -597,7 +597,7 @@ public class AssetManager :  Singleton<AssetManager>
     /// <param name="unityAssetType">如果讀取 UnityEngine.Object, 要載入的型態為何</param>
     /// <param name="priority">多執行緒讀檔的優先權</param>
     /// <returns></returns>
-    public IAssetToken LoadAsset(string path, AssetType type, bool useCache, Type unityAssetType, ThreadPriority priority)
+    public IAssetToken LoadAsset(string path, AssetType type, bool useCache, Type unityAssetType, ThreadPriority priority = ThreadPriority.Normal)
     {
         if (!isInitialized)   // It need to be init
         {

@@ -189,7 +189,7 @@ public class AssistBattleSelectSpirit : UIViewContainer
         if (ModuleBase<AssistModule>.Instance.AssistSpirit < 1)
         {
             //如果没有此纪念品，弹窗提示
-            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.CoinType_Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
+            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
         }
         else
         {
@@ -201,7 +201,7 @@ public class AssistBattleSelectSpirit : UIViewContainer
         if (ModuleBase<AssistModule>.Instance.AssistSpirit < 2)
         {
             //如果没有此纪念品，弹窗提示
-            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.CoinType_Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
+            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
         }
         else
         {
@@ -213,7 +213,7 @@ public class AssistBattleSelectSpirit : UIViewContainer
         if (ModuleBase<AssistModule>.Instance.AssistSpirit < 3)
         {
             //如果没有此纪念品，弹窗提示
-            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.CoinType_Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
+            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
         }
         else
         {
@@ -225,7 +225,7 @@ public class AssistBattleSelectSpirit : UIViewContainer
         if (ModuleBase<AssistModule>.Instance.AssistSpirit < 4)
         {
             //如果没有此纪念品，弹窗提示
-            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.CoinType_Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
+            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
         }
         else
         {
@@ -237,7 +237,7 @@ public class AssistBattleSelectSpirit : UIViewContainer
         if (ModuleBase<AssistModule>.Instance.AssistSpirit < 5)
         {
             //如果没有此纪念品，弹窗提示
-            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.CoinType_Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
+            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
         }
         else
         {
@@ -262,7 +262,7 @@ public class AssistBattleSelectSpirit : UIViewContainer
         if (ModuleBase<AssistModule>.Instance.AssistSpirit < spirit)
         {
             //如果纪念品不足，弹窗提示
-            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.CoinType_Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
+            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, DivinaMProtocol.CoinType.Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
         }
         else
         {

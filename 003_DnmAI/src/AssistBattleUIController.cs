@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
-using DivinaMProtocol.Buy;
 using DivinaMProtocol.Consume;
 
 /// <summary>
@@ -310,7 +309,7 @@ public class AssistBattleUIController : UIViewContainer
         }
         else
         {
-            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, CoinType.diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
+            DNMTools.ShowStoreMessage("title", ConstDataUtil.GetUIText(855), ModuleBase<AssistModule>.Instance.PurchaseSpiritUIMessage, CoinType.Diamond, ModuleBase<AssistModule>.Instance.PriceForRecoverySpirit, CoordinationSpiritMessageHandler);
         }
     }
 
@@ -321,7 +320,7 @@ public class AssistBattleUIController : UIViewContainer
             // Sent only if the player confirmed. The reply arrives through the server service, not
             // through this handler.
             ConsumeReq req = new ConsumeReq();
-            req.type = ExchangeType.COORDINATION_SPIRIT;
+            req.type = (byte)ConsumeReq.ConsumptionType.REFILL_COORDINATION_SPIRIT;
 
             Singleton<GameServerService>.Instance.SendCommand(req);            
         }

@@ -367,7 +367,7 @@ public class AssistModule : ModuleBase<AssistModule>, INotifyCounter
             Singleton<GameServerService>.Instance.SendCommand(req, delegate(ServerServiceEvent evt) {
                 if (evt.data != null && evt.data is AssistBattleHelpRes) {
                     AssistBattleHelpRes res = evt.data as AssistBattleHelpRes;
-                    if(res.iResultValue == (int)ErrorCodes.Session_case_3204) {
+                    if(res.iResultValue == Response_Result.success_HelpSent) {
                         foreach (var item in listAssistBattle) {
                             if (item.m_IamOwner) {
                                 item.m_RequiredHelp = true;
@@ -396,7 +396,7 @@ public class AssistModule : ModuleBase<AssistModule>, INotifyCounter
         Singleton<GameServerService>.Instance.SendCommand(req, delegate(ServerServiceEvent evt) {
             if (evt.data != null && evt.data is AssistBattleFinderRetrieveRes) {
                 AssistBattleFinderRetrieveRes res = evt.data as AssistBattleFinderRetrieveRes;
-                if (res.iResultValue == (int)ErrorCodes.Session_Case_3203) {
+                if (res.iResultValue == Response_Result.success_FinderRetrieve) {
                     foreach (var item in listAssistBattle) {
                         if (item.m_IamOwner) {
                             listAssistBattle.Remove(item);
@@ -423,7 +423,7 @@ public class AssistModule : ModuleBase<AssistModule>, INotifyCounter
     public void ReceiveAssistBattleGiveUpRes(ServerServiceEvent evt) {
         if (evt.data != null && evt.data is AssistBattleGiveupRes) {
             AssistBattleGiveupRes res = evt.data as AssistBattleGiveupRes;
-            if(res.iResultValue == (int)ErrorCodes.Session_Case_3205) {
+            if(res.iResultValue == Response_Result.success_Giveup) {
                 var battle = FindMyAssistBattle();
                 if (battle != null) {
                     listAssistBattle.Remove(battle);
@@ -484,7 +484,7 @@ public class AssistModule : ModuleBase<AssistModule>, INotifyCounter
             AssistBattleStartRes res = evt.data as AssistBattleStartRes;
             // Success: builds the boss stats for the chosen raid from its level, saves them for
             // the battle scene, and loads the battle scene.
-            if (res.iResultValue == (int)ErrorCodes.Session_Case_3201) {
+            if (res.iResultValue == Response_Result.success_AssistBattleStart) {
                 foreach (var item in listAssistBattle) {
                     if (item.m_Owner == res.m_AssistOwner) {
                         int remainHp = item.m_RemainHP;
@@ -544,7 +544,7 @@ public class AssistModule : ModuleBase<AssistModule>, INotifyCounter
                     }
                 }
             }
-            else if (res.iResultValue == (int)ErrorCodes.Session_Case_3257) {
+            else if (res.iResultValue == Response_Result.err_AssistRetrieve_BossDead) {
                 AssistBattle battle = FindAssistBattle(ModuleBase<BattleModule>.Instance.CurrentBattleInfo.AssistOwnerID);
                 if (battle != null) {
                     if (battle.m_IamOwner) {
@@ -556,10 +556,10 @@ public class AssistModule : ModuleBase<AssistModule>, INotifyCounter
                         }
                     }
                 }
-                DNMTools.ShowMessage((int)ErrorCodes.Session_Case_3254);
+                DNMTools.ShowMessage((int)Response_Result.err_AssistBattle_BattleNotExist);
                 Singleton<UIManager>.Instance.OpenNewPage(UIName.Main, null, true);
             }
-            else if (res.iResultValue == (int)ErrorCodes.Session_Case_3254) {
+            else if (res.iResultValue == Response_Result.err_AssistBattle_BattleNotExist) {
                 AssistBattle battle = FindAssistBattle(ModuleBase<BattleModule>.Instance.CurrentBattleInfo.AssistOwnerID);
                 if (battle != null) {
                     if (battle.m_IamOwner) {
@@ -595,7 +595,7 @@ public class AssistModule : ModuleBase<AssistModule>, INotifyCounter
     {
         if (evt.data != null && evt.data is AssistBattleEndRes) {
             AssistBattleEndRes res = (AssistBattleEndRes)evt.data;
-            if (res.iResultValue == (int)ErrorCodes.Session_Case_3202) {
+            if (res.iResultValue == Response_Result.success_AssistBattleEnd) {
                 if (res.ItemNotifyInfo != null)
                 {
                     ModuleBase<SaveDataMgr>.Instance.DropItem = res.ItemNotifyInfo.dicMultipleNotifyInfo;

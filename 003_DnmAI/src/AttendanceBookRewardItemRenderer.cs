@@ -57,19 +57,19 @@ public class AttendanceBookRewardItemRenderer : AbstractItemRenderer
             this.status = ModuleBase<AchievementModule>.Instance.GetAchievementStatus(this.achievementData);
             // A reward that has already been claimed hides the mark. Otherwise the mark is shown
             // only while the reward can be claimed.
-            if (this.status == AchievementUtility.AchievementStatus.ACHIEVED)
+            if (this.status == AchievementUtility.AchievementStatus.Got)
             {
                 NGUITools.SetActive(this.achievedMark.gameObject, false);
             }
             else
             {
-                this.achievedMark.SetActive(this.status == AchievementUtility.AchievementStatus.ACHIEVABLE);
+                this.achievedMark.SetActive(this.status == AchievementUtility.AchievementStatus.Ready);
             }
         }
         else
         {
             // An empty tile reports CLOSED so that callers reading Status never see a stale value.
-            this.status = AchievementUtility.AchievementStatus.CLOSED;
+            this.status = AchievementUtility.AchievementStatus.Unknown;
             if(this.rewardIcon != null)
                 this.rewardIcon.Unload();
             this.dailyField.Clean();

@@ -282,7 +282,7 @@ public class BackpackItemRenderer : AbstractSelectorItemRenderer
                         Name = name,
                         Price = (StrengthenAttrGold > 0) ? StrengthenAttrGold : refBackpackItem.Price,
                         Max = refBackpackItem.StackNum,
-                        Type = (StrengthenAttrGold > 0) ? MsgType.Enhance : MsgType.Normal
+                        Type = (StrengthenAttrGold > 0) ? MsgType.Enhance : MsgType.Sell
                     };
                     Singleton<UIManager>.Instance.Popup(UIName.CheckPopController, param, false, false, false);
                 }

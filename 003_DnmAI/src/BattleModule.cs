@@ -201,7 +201,7 @@ public class BattleModule : ModuleBase<BattleModule>
             // compared, so a stage costing more than the remaining points still passes this check.
             if (ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.ActionPoint <= 0)
             {
-                Error(Response_Result.COMMON_ACTIONPOINT_NOT_ENOUGH);
+                Error(Response_Result.err_AP_Inadequate);
                 return false;
             }
         }
@@ -209,7 +209,7 @@ public class BattleModule : ModuleBase<BattleModule>
         {
             if (ModuleBase<PlayerDataModule>.Instance.PlayerPVPInfoData.challengePoint <= 0)
             {
-                Error(Response_Result.PVP_NOT_ENOUGH_CHALLENGEPOINT);
+                Error(Response_Result.err_ChallengePointNotEnough);
                 return false;
             }
         }
@@ -218,7 +218,7 @@ public class BattleModule : ModuleBase<BattleModule>
             if (ModuleBase<AssistModule>.Instance.AssistSpirit <= 0)
             {
                 // Assist spirit shortage reports the same action-point message as normal stages.
-                Error(Response_Result.COMMON_ACTIONPOINT_NOT_ENOUGH);
+                Error(Response_Result.err_AP_Inadequate);
                 return false;
             }
         }
@@ -229,7 +229,7 @@ public class BattleModule : ModuleBase<BattleModule>
         int lvplayer = ConstDataUtil.GetPlayerLevel(ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Exp, 1);
         if (lvplayer < nLvLimit)
         {
-            Error(Response_Result.COMMON_LEVEL_NOT_ENOUGH);
+            Error(Response_Result.err_LV_Invalid);
             return false;
         }
 
@@ -238,14 +238,14 @@ public class BattleModule : ModuleBase<BattleModule>
         // Strictly greater than the maximum fails, so a bag that is exactly full may still enter.
         if (nCurrentItemNum > nMaxItemNum)
         {
-            Error(Response_Result.COMMON_ITEM_TOO_MANY_CAN_NOT_PICK_UP);
+            Error(Response_Result.err_Battle_ItemCapacityFull);
             return false;
         }
         int nMaxCardNum = ModuleBase<CardModule>.Instance.MaxCardNum;
         int nCurrentCardNum = ModuleBase<CardModule>.Instance.CardNum;
         if (nCurrentCardNum > nMaxCardNum)
         {
-            Error(Response_Result.COMMON_CARD_TOO_MANY_CAN_NOT_PICK_UP);
+            Error(Response_Result.err_Battle_CardCapacityFull);
             return false;
         }
         return true;
@@ -313,7 +313,7 @@ public class BattleModule : ModuleBase<BattleModule>
                     {
                         // A missing assist battle shows the PVP-not-exist message and returns to
                         // the main page instead of sending a request.
-                        DNMTools.ShowMessage((int)(Response_Result.PVP_PVPNOTEXIST));
+                        DNMTools.ShowMessage((int)(Response_Result.err_InvalidRival));
                         UIManager.Instance.OpenNewPage(UIName.Main);
                     }
                     break;
@@ -341,7 +341,7 @@ public class BattleModule : ModuleBase<BattleModule>
         {
             BattleStartRes result = evt.data as BattleStartRes;
             // Any non-success result is shown to the player and the battle scene is not loaded.
-            if (result.iResultValue != (int)Response_Result.SUCCESS)
+            if ((int)result.iResultValue != (int)Response_Result.success_EnterBattleScene)
             {
                 Error(result.iResultValue);
                 return;
@@ -430,7 +430,7 @@ public class BattleModule : ModuleBase<BattleModule>
             Debug.Log("===== Sudden Event Error!!! SuddenEventResetBattleRes is null =====");
             return;
         }
-        if (mResponse.iResultValue != (int)(Response_Result.SUDDENEVENT_EXECUTE_SUCCESS))
+        if ((int)mResponse.iResultValue != (int)(Response_Result.success_SuddenEvent))
         {
             if (SuddenEventCallBack != null)
             {
@@ -518,7 +518,7 @@ public class BattleModule : ModuleBase<BattleModule>
     public void SendBattleRebornToServer(Action<bool> callback)
     {
         ConsumeReq request = new ConsumeReq();
-        request.type = (int)ConsumeType.REVIVE;
+        request.type = (int)ConsumeReq.ConsumptionType.REBORN;
 
         // Callback gets false for a null event, a wrong response type, or any result other than
         // CONSUME_REVIVE_SUCCESS; only success revives actors and closes the result page.
@@ -536,7 +536,7 @@ public class BattleModule : ModuleBase<BattleModule>
                 return;
             }
             //判断结果成功
-            if (response.iResultValue != (int)Response_Result.CONSUME_REVIVE_SUCCESS)
+            if ((int)response.iResultValue != (int)Response_Result.success_deduct)
             {
                 callback(false);
                 return;

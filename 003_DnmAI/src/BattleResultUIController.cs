@@ -615,7 +615,7 @@ public class BattleResultUIController : UIView
 	{
 		int actBefore = levelTable.GetRow<LEVEL_DATA>(playerTempLv).n_MAX_ACT;
 		int costBefore = levelTable.GetRow<LEVEL_DATA>(playerTempLv).n_MAX_COST;
-		costBefore += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.MAX_COST);
+		costBefore += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.PartyCost);
 		
 		beforeLvLabel.text = playerTempLv.ToString();
 		beforeAPLabel.text = actBefore.ToString();
@@ -626,7 +626,7 @@ public class BattleResultUIController : UIView
 		
 		int actAfter = levelTable.Rows[lv].Field<int>("n_MAX_ACT");
 		int costAfter = levelTable.Rows[lv].Field<int>("n_MAX_COST");
-		costAfter += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.MAX_COST);	
+		costAfter += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.PartyCost);	
 		
 		if(playerTempLv != lv)
 		{

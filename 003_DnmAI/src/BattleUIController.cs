@@ -436,7 +436,7 @@ public class BattleUIController : Singleton<BattleUIController>
     {
         // The VIP table gives the highest speed level this player may use. A value of zero or less
         // still allows level 1.
-        int nMaxMultiple = ModuleBase<PlayerDataModule>.Instance.VIPFuncValue(VIPFunction.VIPFunction_SpeedUp);
+        int nMaxMultiple = ModuleBase<PlayerDataModule>.Instance.VIPFuncValue(VIPFunction.BattleAccelerate);
         if (nMaxMultiple <= 0)
         {
             nMaxMultiple = 1;

@@ -40,15 +40,15 @@ public class BugReport : UIViewContainer
 
         QuestionTypeSelector.OnSelectionChanged += QuestionTypeSelectorChangedHandler;
         List<MenuData> listTypeData = new List<MenuData>();
-        listTypeData.Add(new MenuData(ConstDataUtil.GetUIText(1189), QuestionType.PLAY));
-        listTypeData.Add(new MenuData(ConstDataUtil.GetUIText(1190), QuestionType.GAME));
-        listTypeData.Add(new MenuData(ConstDataUtil.GetUIText(1191), QuestionType.PAYMENT));
-        listTypeData.Add(new MenuData(ConstDataUtil.GetUIText(1192), QuestionType.OTHER));
+        listTypeData.Add(new MenuData(ConstDataUtil.GetUIText(1189), QuestionType.GAMEPLAY));
+        listTypeData.Add(new MenuData(ConstDataUtil.GetUIText(1190), QuestionType.GAMESYSTEM));
+        listTypeData.Add(new MenuData(ConstDataUtil.GetUIText(1191), QuestionType.ACCOUNT_CHARGE));
+        listTypeData.Add(new MenuData(ConstDataUtil.GetUIText(1192), QuestionType.ACTIVITY));
 
         QuestionTypeSelector.DataProvider = listTypeData;
         // Matches the first entry in the list, so the default holds until the selector raises a
         // change.
-        selectedType = QuestionType.PLAY;
+        selectedType = QuestionType.GAMEPLAY;
     }
     protected override void OnShow(object info)
     {

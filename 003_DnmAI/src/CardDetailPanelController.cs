@@ -148,14 +148,14 @@ public class CardDetailPanelController : CardDetail<CardItem>
         leaderSkill2.SkillID = refCard.LeadSkill2ID;
 
         // Slot indexes 0..7 must match the order of the equipment array in the scene.
-        SetupEquipment(0, ItemType.HEAD, refCard.Head);
-        SetupEquipment(1, ItemType.HAND, refCard.Hand);
-        SetupEquipment(2, ItemType.BODY, refCard.Body);
-        SetupEquipment(3, ItemType.FOOT, refCard.Feet);
-        SetupEquipment(4, ItemType.WEAPON, refCard.Weapon);
-        SetupEquipment(5, ItemType.RING, refCard.Ring);
-        SetupEquipment(6, ItemType.MAINSKILL, refCard.MainSkill);
-        SetupEquipment(7, ItemType.SUBSKILL, refCard.SubSkill);
+        SetupEquipment(0, ItemType.HEAD_SLOT, refCard.Head);
+        SetupEquipment(1, ItemType.HAND_SLOT, refCard.Hand);
+        SetupEquipment(2, ItemType.BODY_SLOT, refCard.Body);
+        SetupEquipment(3, ItemType.FEET_SLOT, refCard.Feet);
+        SetupEquipment(4, ItemType.WEAPON_SLOT, refCard.Weapon);
+        SetupEquipment(5, ItemType.RING_SLOT, refCard.Ring);
+        SetupEquipment(6, ItemType.MAIN_SKILL_SLOT, refCard.MainSkill);
+        SetupEquipment(7, ItemType.SUB_SKILL_SLOT, refCard.SubSkill);
 
         leaderSkill1.Invalidate();
         leaderSkill2.Invalidate();
@@ -281,7 +281,7 @@ public class CardDetailPanelController : CardDetail<CardItem>
 
     void CardModuleSyncDataUpdate(Response_Result iResult)
     {
-        if (iResult != Response_Result.SUCCESS)
+        if (iResult != Response_Result.success_Equip)
         {
             DNMTools.ShowMessage((int)iResult);
         }
@@ -328,7 +328,7 @@ public class CardDetailPanelController : CardDetail<CardItem>
 
     void AutoMountCallBack(Response_Result response)
     {
-        if (response != Response_Result.AUTO_MOUNT_EQUIPMENT_SUCCESS)
+        if (response != Response_Result.success_AutoEquipItems)
         {
             DNMTools.ShowMessage((int)response);
         }
@@ -370,42 +370,42 @@ public class CardDetailPanelController : CardDetail<CardItem>
         shower.RoleCondition = (int)refCard.Role;
         shower.ClickItemID = 0;
         shower.ClickItemType = type;
-        if (type == ItemType.HEAD)
+        if (type == ItemType.HEAD_SLOT)
         {
             shower.sortType = ItemModule.ItemSortType.HP_HIGHTOLOW;
             shower.ClickItemID = refCard.Head;
         }
-        else if (type == ItemType.HAND)
+        else if (type == ItemType.HAND_SLOT)
         {
             shower.sortType = ItemModule.ItemSortType.DEFENCE_HIGHTOLOW;
             shower.ClickItemID = refCard.Hand;
         }
-        else if (type == ItemType.BODY)
+        else if (type == ItemType.BODY_SLOT)
         {
             shower.sortType = ItemModule.ItemSortType.DEFENCE_HIGHTOLOW;
             shower.ClickItemID = refCard.Body;
         }
-        else if (type == ItemType.FOOT)
+        else if (type == ItemType.FEET_SLOT)
         {
             shower.sortType = ItemModule.ItemSortType.DEFENCE_HIGHTOLOW;
             shower.ClickItemID = refCard.Feet;
         }
-        else if (type == ItemType.WEAPON)
+        else if (type == ItemType.WEAPON_SLOT)
         {
             shower.sortType = ItemModule.ItemSortType.ATTACK_HIGHTOLOW;
             shower.ClickItemID = refCard.Weapon;
         }
-        else if (type == ItemType.RING)
+        else if (type == ItemType.RING_SLOT)
         {
             shower.sortType = ItemModule.ItemSortType.HP_HIGHTOLOW;
             shower.ClickItemID = refCard.Ring;
         }
-        else if (type == ItemType.MAINSKILL)
+        else if (type == ItemType.MAIN_SKILL_SLOT)
         {
             // Skill slots keep the sort type that ItemPanelShower starts with.
             shower.ClickItemID = refCard.MainSkill;
         }
-        else if (type == ItemType.SUBSKILL)
+        else if (type == ItemType.SUB_SKILL_SLOT)
         {
             shower.ClickItemID = refCard.SubSkill;
         }

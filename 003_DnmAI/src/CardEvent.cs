@@ -1,7 +1,6 @@
 using Galnevia.Common;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
-using DivinaMProtocol.Skill;
 
 /// <summary>
 /// Contains the event and constant string of CardModule

@@ -586,7 +586,7 @@ public class CardEvolvePanelController : UIViewContainer
                 for (int i = 0; i < tempCardList1.Count; i++)
                 {
                     if ((!tempCardList1[i].CardProtected) &&
-                        (tempCardList1[i].State == CardItem.CardState.Normal) &&
+                        (tempCardList1[i].State == CardState.IDLE) &&
                         (!tempCardList.Contains(tempCardList1[i])))
                     {
                         tempCardList.Add(tempCardList1[i]);
@@ -608,7 +608,7 @@ public class CardEvolvePanelController : UIViewContainer
                 for (int i = 0; i < tempCardList2.Count; i++)
                 {
                     if ((!tempCardList2[i].CardProtected) &&
-                        (tempCardList2[i].State == CardItem.CardState.Normal) &&
+                        (tempCardList2[i].State == CardState.IDLE) &&
                         (!tempCardList.Contains(tempCardList2[i])))
                     {
                         tempCardList.Add(tempCardList2[i]);
@@ -629,7 +629,7 @@ public class CardEvolvePanelController : UIViewContainer
                 for (int i = 0; i < tempCardList3.Count; i++)
                 {
                     if ((!tempCardList3[i].CardProtected) &&
-                        (tempCardList3[i].State == CardItem.CardState.Normal) &&
+                        (tempCardList3[i].State == CardState.IDLE) &&
                         (!tempCardList.Contains(tempCardList3[i])))
                     {
                         tempCardList.Add(tempCardList3[i]);
@@ -650,7 +650,7 @@ public class CardEvolvePanelController : UIViewContainer
                 for (int i = 0; i < tempCardList4.Count; i++)
                 {
                     if ((!tempCardList4[i].CardProtected) &&
-                        (tempCardList4[i].State == CardItem.CardState.Normal) &&
+                        (tempCardList4[i].State == CardState.IDLE) &&
                         (!tempCardList.Contains(tempCardList4[i])))
                     {
                         tempCardList.Add(tempCardList4[i]);
@@ -672,7 +672,7 @@ public class CardEvolvePanelController : UIViewContainer
                 {
                     if (tempCardList5[i] == refCard) continue;
                     if ((!tempCardList5[i].CardProtected) &&
-                        (tempCardList5[i].State == CardItem.CardState.Normal) &&
+                        (tempCardList5[i].State == CardState.IDLE) &&
                         (!tempCardList.Contains(tempCardList5[i])))
                     {
                         tempCardList.Add(tempCardList5[i]);
@@ -693,7 +693,7 @@ public class CardEvolvePanelController : UIViewContainer
                 for (int i = 0; i < tempCardList5.Count; i++)
                 {
                     if ((!tempCardList5[i].CardProtected) &&
-                        (tempCardList5[i].State == CardItem.CardState.Normal) &&
+                        (tempCardList5[i].State == CardState.IDLE) &&
                         (!tempCardList.Contains(tempCardList5[i])))
                     {
                         tempCardList.Add(tempCardList5[i]);

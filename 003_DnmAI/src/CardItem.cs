@@ -275,8 +275,8 @@ public class CardItem : BaseCard
         {
             // A weapon ID of 0 counts as empty and falls back to the card's default weapon. The
             // base class uses n_GALLERY_WEAPON instead.
-            if ((equipments.ContainsKey(ItemType.Weapon)) && (equipments[ItemType.Weapon] != 0))
-                return equipments[ItemType.Weapon];
+            if ((equipments.ContainsKey(ItemType.WEAPON_SLOT)) && (equipments[ItemType.WEAPON_SLOT] != 0))
+                return equipments[ItemType.WEAPON_SLOT];
 
             return Data.n_DF_WEAPON;
         }
@@ -412,11 +412,11 @@ public class CardItem : BaseCard
         // Skill slots also rebuild their slot skill. A null item (empty or unknown ID) clears the
         // slot skill.
         BaseItem itemItem = BaseItem.CreateBaseItem(itemID);
-        if (partType == ItemType.MainSkill)
+        if (partType == ItemType.MAIN_SKILL_SLOT)
         {
             UpdateMainSlotSkill(itemItem);
         }
-        else if (partType == ItemType.SubSkill)
+        else if (partType == ItemType.SUB_SKILL_SLOT)
         {
             UpdateSubSlotSkill(itemItem);
         }
@@ -431,14 +431,14 @@ public class CardItem : BaseCard
     public virtual void RestructureEquipments()
     {
         this.equipments.Clear();
-        this.equipments.Add(DivinaMProtocol.ItemType.Weapon, this.cardSyncInfo.m_iSlotWeapon);
-        this.equipments.Add(DivinaMProtocol.ItemType.Head, this.cardSyncInfo.m_iSlotHead);
-        this.equipments.Add(DivinaMProtocol.ItemType.Hand, this.cardSyncInfo.m_iSlotArm);
-        this.equipments.Add(DivinaMProtocol.ItemType.Body, this.cardSyncInfo.m_iSlotBody);
-        this.equipments.Add(DivinaMProtocol.ItemType.Feet, this.cardSyncInfo.m_iSlotFeet);
-        this.equipments.Add(DivinaMProtocol.ItemType.Ring, this.cardSyncInfo.m_iSlotRing);
-        this.equipments.Add(DivinaMProtocol.ItemType.MainSkill, this.cardSyncInfo.m_iSlotAbility1);
-        this.equipments.Add(DivinaMProtocol.ItemType.SubSkill, this.cardSyncInfo.m_iSlotAbility2);
+        this.equipments.Add(DivinaMProtocol.ItemType.WEAPON_SLOT, this.cardSyncInfo.m_iSlotWeapon);
+        this.equipments.Add(DivinaMProtocol.ItemType.HEAD_SLOT, this.cardSyncInfo.m_iSlotHead);
+        this.equipments.Add(DivinaMProtocol.ItemType.HAND_SLOT, this.cardSyncInfo.m_iSlotArm);
+        this.equipments.Add(DivinaMProtocol.ItemType.BODY_SLOT, this.cardSyncInfo.m_iSlotBody);
+        this.equipments.Add(DivinaMProtocol.ItemType.FEET_SLOT, this.cardSyncInfo.m_iSlotFeet);
+        this.equipments.Add(DivinaMProtocol.ItemType.RING_SLOT, this.cardSyncInfo.m_iSlotRing);
+        this.equipments.Add(DivinaMProtocol.ItemType.MAIN_SKILL_SLOT, this.cardSyncInfo.m_iSlotAbility1);
+        this.equipments.Add(DivinaMProtocol.ItemType.SUB_SKILL_SLOT, this.cardSyncInfo.m_iSlotAbility2);
     }
 
     //锁定卡片
@@ -593,15 +593,15 @@ public class CardItem : BaseCard
     private STRENGTHEN_INFO currentEnhanceDefInfo;
     public void UpdateEnhanceExp(NotifyCardInfo.NotifyType type, int exp)
     {
-        if( type == NotifyCardInfo.NotifyType.CostEnhanceExp )
+        if( type == NotifyCardInfo.NotifyType.HPEnhanceExp )
         {
             cardSyncInfo.m_iHPEnhanceExp = exp;
         }
-        else if( type == NotifyCardInfo.NotifyType.CostAtkExp )
+        else if( type == NotifyCardInfo.NotifyType.AtkEnhanceExp )
         {
             cardSyncInfo.m_iAtkEnhanceExp = exp;
         }
-        else if (type == NotifyCardInfo.NotifyType.CostDefExp)
+        else if (type == NotifyCardInfo.NotifyType.DefEnhanceExp)
         {
             cardSyncInfo.m_iDefEnhanceExp = exp;
         }

@@ -113,7 +113,7 @@ public class CardModule : ModuleBase<CardModule>
     void CardListHandler(object data)
     {
         CardListRes response = (CardListRes)data;
-        if (response.iResultValue == Response_Result.Success)
+        if (response.iResultValue == Response_Result.success_Card)
         {
             // The whole list is replaced, and OnCardListUpdated is not raised here. Listeners only
             // hear about single adds and removes made through sync data.
@@ -257,7 +257,7 @@ public class CardModule : ModuleBase<CardModule>
             if (!Convert.ToBoolean(item.Type & (ItemType)255))
             {
                 if (equipResponse != null)
-                    equipResponse(Response_Result.Card_Equipment_Mismatched);
+                    equipResponse(Response_Result.err_InvalidEquipmentType);
                 return;
             }
 
@@ -266,7 +266,7 @@ public class CardModule : ModuleBase<CardModule>
             if (item.ConditionLv > cardItem.Level)
             {
                 if (equipResponse != null)
-                    equipResponse(Response_Result.Item_Equip_Limit_Condition_Lv);
+                    equipResponse(Response_Result.err_LevelNotEnought);
                 return;
             }
 
@@ -274,7 +274,7 @@ public class CardModule : ModuleBase<CardModule>
             if (!Convert.ToBoolean(item.Role & cardItem.Data.n_ROLE_TYPE))
             {
                 if (equipResponse != null)
-                    equipResponse(Response_Result.Item_Equip_Limit_CardType);
+                    equipResponse(Response_Result.err_InvalidRoleType);
                 return;
             }
 
@@ -300,6 +300,49 @@ public class CardModule : ModuleBase<CardModule>
     }
 
     /// <summary>
+    /// 一鍵裝備: for each gear slot, the best bag item the card may wear (by attack for the
+    /// weapon, HP for the ring, defence for the rest) replaces the worn one only when strictly
+    /// better. With nothing better the callback gets success at once.
+    /// </summary>
+    public void AutoMountEquipment(CardItem cardItem, Action<Response_Result> callback)
+    {
+        if (cardItem == null)
+            return;
+        var slots = new[] {
+            new { type = ItemType.WEAPON_SLOT, prior = ItemModule.ItemPrior.ATTACKPOINT, worn = cardItem.Weapon },
+            new { type = ItemType.HEAD_SLOT, prior = ItemModule.ItemPrior.DEFENCEPOINT, worn = cardItem.Head },
+            new { type = ItemType.BODY_SLOT, prior = ItemModule.ItemPrior.DEFENCEPOINT, worn = cardItem.Body },
+            new { type = ItemType.HAND_SLOT, prior = ItemModule.ItemPrior.DEFENCEPOINT, worn = cardItem.Hand },
+            new { type = ItemType.FEET_SLOT, prior = ItemModule.ItemPrior.DEFENCEPOINT, worn = cardItem.Feet },
+            new { type = ItemType.RING_SLOT, prior = ItemModule.ItemPrior.HEALTHPOINT, worn = cardItem.Ring },
+        };
+        var itemUIDs = new List<long>();
+        foreach (var slot in slots)
+        {
+            BackpackItem worn = BackpackItem.CreateNewItem(slot.worn, 1);
+            BackpackItem best = ModuleBase<ItemModule>.Instance.GetBackpackItemByPrior(
+                slot.type, slot.prior, 0, cardItem.Level, cardItem.Role, worn);
+            if (best != null && best != worn)
+                itemUIDs.Add(best.UniqueID);
+        }
+        if (itemUIDs.Count == 0)
+        {
+            if (callback != null)
+                callback(Response_Result.success_AutoEquipItems);
+            return;
+        }
+        AutoItemEquipReq command = new AutoItemEquipReq();
+        command.m_iCardUniqueID = cardItem.UniqueID;
+        command.m_listItemUniqueID = itemUIDs;
+        Singleton<GameServerService>.Instance.SendCommand(command, evt =>
+        {
+            AutoItemEquipRes response = evt.data as AutoItemEquipRes;
+            if (response != null && callback != null)
+                callback(response.iResultValue);
+        });
+    }
+
+    /// <summary>
     /// 抽卡
     /// </summary>
     public void CommandGacha(GachaReq gachaInfo, Action<List<CardItem>> callback = null)
@@ -309,7 +352,7 @@ public class CardModule : ModuleBase<CardModule>
                     evt =>
                     {
                         GachaRes response = (GachaRes)evt.data;
-                        if (response.iResultValue == Response_Result.Gacha_Success)
+                        if (response.iResultValue == Response_Result.success_Gacha)
                         {
                             var gachaCards = new List<CardItem>();
                             if (response.CardNotifyInfo != null)
@@ -332,7 +375,7 @@ public class CardModule : ModuleBase<CardModule>
 
                                         switch (notifyType)
                                         {
-                                            case NotifyCardInfo.NotifyType.CardID:
+                                            case NotifyCardInfo.NotifyType.Add:
                                                 // This only looks the card up, it does not add it.
                                                 // The card has to be in cardList already through
                                                 // UpdateSyncData, or it is skipped with a warning.
@@ -637,7 +680,7 @@ public class CardModule : ModuleBase<CardModule>
         UpgradeCardRes response = evt.data as UpgradeCardRes;
         if (response != null)
         {
-            if (response.iResultValue != Response_Result.Card_UpgradeSuccess)
+            if (response.iResultValue != Response_Result.success_Upgrade)
             {
                 PopupError(response.iResultValue);
                 if (OnCardFusionComplete != null)
@@ -694,7 +737,7 @@ public class CardModule : ModuleBase<CardModule>
         Singleton<GameServerService>.Instance.SendCommand(command, (ServerServiceEvent evt) =>
         {
             EvolveCardRes response = evt.data as EvolveCardRes;
-            if (response != null && response.iResultValue == Response_Result.Card_EvolveSuccess)
+            if (response != null && response.iResultValue == Response_Result.success_Card)
             {
                 if (callback != null)
                     callback(true);
@@ -733,22 +776,22 @@ public class CardModule : ModuleBase<CardModule>
         {
             // Three result codes count as success. Each maps to a grade: plain to GOOD, Exc to
             // EXCELLENT, Super to SUPER. Any other code reports NONE.
-            if (response.iResultValue != Response_Result.Enhance_Success
-                && response.iResultValue != Response_Result.Enhance_Success_Exc
-                && response.iResultValue != Response_Result.Enhance_Success_Super)
+            if (response.iResultValue != Response_Result.success_Enhance
+                && response.iResultValue != Response_Result.success_Big_Enhance
+                && response.iResultValue != Response_Result.success_Super_Enhance)
             {
                 PopupError(response.iResultValue);
                 if (OnCardEnhanceComplete != null)
-                    OnCardEnhanceComplete((byte)EnhanceSuccessType.NONE);
+                    OnCardEnhanceComplete((byte)EnhanceSuccessType.FAIL);
             }
             else
             {
                 var successType = EnhanceSuccessType.GOOD;
-                if (response.iResultValue == Response_Result.Enhance_Success_Exc)
+                if (response.iResultValue == Response_Result.success_Big_Enhance)
                 {
                     successType = EnhanceSuccessType.EXCELLENT;
                 }
-                else if (response.iResultValue == Response_Result.Enhance_Success_Super)
+                else if (response.iResultValue == Response_Result.success_Super_Enhance)
                 {
                     successType = EnhanceSuccessType.SUPER;
                 }
@@ -827,7 +870,7 @@ public class CardModule : ModuleBase<CardModule>
     void SellResultHandler(ServerServiceEvent evt)
     {
         GameServerRes response = (GameServerRes)evt.data;
-        if (response.iResultValue == Response_Result.Card_UpgradeSuccess)
+        if (response.iResultValue == Response_Result.success_Upgrade)
         {
         }
         else
@@ -864,15 +907,15 @@ public class CardModule : ModuleBase<CardModule>
 
                 switch (notifyType)
                 {
-                    case NotifyCardInfo.NotifyType.CardID:
+                    case NotifyCardInfo.NotifyType.Add:
                         // The value comes as Int64 and Convert.ToInt32 throws if it does not fit
                         // in an int. The casts used below truncate instead.
                         AddCard(uniqueID, Convert.ToInt32(kvpNotifyInfo.Value));
                         break;
-                    case NotifyCardInfo.NotifyType.RemovedCard:
+                    case NotifyCardInfo.NotifyType.Delete:
                         RemoveCard(uniqueID);
                         break;
-                    case NotifyCardInfo.NotifyType.Exp:
+                    case NotifyCardInfo.NotifyType.EXP:
                         var cardItem = FindCardByUID(uniqueID);
                         if (cardItem != null)
                         {
@@ -894,79 +937,79 @@ public class CardModule : ModuleBase<CardModule>
                             Debug.LogWarning("Can't update card grade, card not found, uid=" + uniqueID);
                         }
                         break;
-                    case NotifyCardInfo.NotifyType.LeaderSkill:
+                    case NotifyCardInfo.NotifyType.LeaderAbility1:
                         var card = FindCardByUID(uniqueID);
                         if (card != null)
                         {
                             card.UpdateLeaderSkill((Int32)kvpNotifyInfo.Value);
                         }
                         break;
-                    case NotifyCardInfo.NotifyType.LeaderSkill2:
+                    case NotifyCardInfo.NotifyType.LeaderAbility2:
                         var card1 = FindCardByUID(uniqueID);
                         if (card1 != null)
                         {
                             card1.UpdateLeaderSkil2((Int32)kvpNotifyInfo.Value);
                         }
                         break;
-                    case NotifyCardInfo.NotifyType.EnhanceExp_Star:
-                    case NotifyCardInfo.NotifyType.EnhanceExp_Level:
-                    case NotifyCardInfo.NotifyType.EnhanceExp_Breed:
+                    case NotifyCardInfo.NotifyType.HPEnhanceExp:
+                    case NotifyCardInfo.NotifyType.AtkEnhanceExp:
+                    case NotifyCardInfo.NotifyType.DefEnhanceExp:
                         var cardItem1 = FindCardByUID(uniqueID);
                         if (cardItem1 != null)
                         {
                             cardItem1.UpdateEnhanceExp(notifyType, (Int32)kvpNotifyInfo.Value);
                         }
                         break;
-                    case NotifyCardInfo.NotifyType.WeaponEquipment:
-                    case NotifyCardInfo.NotifyType.ArmorEquipment:
-                    case NotifyCardInfo.NotifyType.ShieldEquipment:
-                    case NotifyCardInfo.NotifyType.HelmetEquipment:
-                    case NotifyCardInfo.NotifyType.PudendalEquipment:
-                    case NotifyCardInfo.NotifyType.SpecialEquipment:
-                    case NotifyCardInfo.NotifyType.AccessoryEquipment:
-                    case NotifyCardInfo.NotifyType.FashionEquipment:
+                    case NotifyCardInfo.NotifyType.SlotWeapon:
+                    case NotifyCardInfo.NotifyType.SlotBody:
+                    case NotifyCardInfo.NotifyType.SlotArm:
+                    case NotifyCardInfo.NotifyType.SlotHead:
+                    case NotifyCardInfo.NotifyType.SlotFeet:
+                    case NotifyCardInfo.NotifyType.SlotAbility1:
+                    case NotifyCardInfo.NotifyType.SlotRing:
+                    case NotifyCardInfo.NotifyType.SlotAbility2:
                         var cardItemQ = FindCardByUID(uniqueID);
                         if (cardItemQ != null)
                         {
-                            ItemType type = ItemType.None;
-                            if (notifyType == NotifyCardInfo.NotifyType.AccessoryEquipment)
+                            ItemType type = ItemType.NONE;
+                            if (notifyType == NotifyCardInfo.NotifyType.SlotRing)
                             {
-                                type = ItemType.Accessory;
+                                type = ItemType.RING_SLOT;
                             }
-                            else if (notifyType == NotifyCardInfo.NotifyType.WeaponEquipment)
+                            else if (notifyType == NotifyCardInfo.NotifyType.SlotWeapon)
                             {
-                                type = ItemType.Weapon;
+                                type = ItemType.WEAPON_SLOT;
                             }
-                            else if (notifyType == NotifyCardInfo.NotifyType.ArmorEquipment)
+                            else if (notifyType == NotifyCardInfo.NotifyType.SlotBody)
                             {
-                                type = ItemType.Armor;
+                                type = ItemType.BODY_SLOT;
                             }
-                            else if (notifyType == NotifyCardInfo.NotifyType.ShieldEquipment)
+                            else if (notifyType == NotifyCardInfo.NotifyType.SlotArm)
                             {
-                                type = ItemType.Shield;
+                                type = ItemType.HAND_SLOT;
                             }
-                            else if (notifyType == NotifyCardInfo.NotifyType.HelmetEquipment)
+                            else if (notifyType == NotifyCardInfo.NotifyType.SlotHead)
                             {
-                                type = ItemType.Helmet;
+                                type = ItemType.HEAD_SLOT;
                             }
-                            else if (notifyType == NotifyCardInfo.NotifyType.PudendalEquipment)
+                            else if (notifyType == NotifyCardInfo.NotifyType.SlotFeet)
                             {
-                                type = ItemType.Pudendal;
+                                type = ItemType.FEET_SLOT;
                             }
-                            else if (notifyType == NotifyCardInfo.NotifyType.SpecialEquipment)
+                            else if (notifyType == NotifyCardInfo.NotifyType.SlotAbility1)
                             {
-                                type = ItemType.Special;
+                                type = ItemType.MAIN_SKILL_SLOT;
                             }
-                            else if (notifyType == NotifyCardInfo.NotifyType.FashionEquipment)
+                            else if (notifyType == NotifyCardInfo.NotifyType.SlotAbility2)
                             {
-                                type = ItemType.Fashion;
+                                type = ItemType.SUB_SKILL_SLOT;
                             }
                             else
                             {
                                 Debug.LogWarning("Can't update card equipment, card not found, uid=" + uniqueID);
                             }
                             // The equipment value is applied even when no ItemType was matched. In
-                            // that case it goes in as ItemType.None.
+                            // that case it goes in as ItemType.NONE.
                             cardItemQ.UpdateEquipment(Convert.ToInt32(kvpNotifyInfo.Value), type);
                         }
                         else
@@ -1090,12 +1133,12 @@ public class CardModule : ModuleBase<CardModule>
         int sortType = (int)cardSortType;
         // Both values must lie in [0, MaxType). Out-of-range input is ignored and nothing is
         // stored. Keys are the panel enum value as a decimal string.
-        if (type < 0 || type >= (int)CardListType.MaxType)
+        if (type < 0 || type >= (int)CardListType.MAX)
         {
             return;
         }
 
-        if (sortType < 0 || sortType >= (int)CardSortType.MaxType)
+        if (sortType < 0 || sortType >= (int)CardSortType.Count)
         {
             return;
         }
@@ -1116,7 +1159,7 @@ public class CardModule : ModuleBase<CardModule>
     public int GetPanelSortType(CardListType panelType)
     {
         int type = (int)panelType;
-        if (type < 0 || type >= (int)CardListType.MaxType)
+        if (type < 0 || type >= (int)CardListType.MAX)
         {
             // Invalid panels and players with no saved sort data fall back to LEVEL.
             return (int)CardSortType.LEVEL;

@@ -934,7 +934,7 @@ public class CardStrengthenController : UIViewContainer
 
     public void CardEnhance(UIView view)
     {
-        CardEnhanceType type = CardEnhanceType.ENHANCE_ATK;
+        CardEnhanceType type = CardEnhanceType.ATK;
 
         if (nowFocusAttrType != EnhanceType.ATTR_ATK &&
             nowFocusAttrType != EnhanceType.ATTR_DEF &&
@@ -944,15 +944,15 @@ public class CardStrengthenController : UIViewContainer
 
         if (nowFocusAttrType == EnhanceType.ATTR_ATK)
         {
-            type = CardEnhanceType.ENHANCE_ATK;
+            type = CardEnhanceType.ATK;
         }
         else if (nowFocusAttrType == EnhanceType.ATTR_DEF)
         {
-            type = CardEnhanceType.ENHANCE_DEF;
+            type = CardEnhanceType.DEF;
         }
         else if (nowFocusAttrType == EnhanceType.ATTR_HP)
         {
-            type = CardEnhanceType.ENHANCE_HP;
+            type = CardEnhanceType.HP;
         }
         List<TradeItemInfo> tempInfo = new List<TradeItemInfo>();
 
@@ -1201,9 +1201,9 @@ public class CardStrengthenController : UIViewContainer
         ResetMaterial();
         int nIndex = 0;
         ItemType[] nItemClassArray = new ItemType[] { 
-                                            (ItemType.Equipment | ItemType.Ring | ItemType.Necklace),
-                                            (ItemType.Fashion),
-                                            (ItemType.Artifact) };
+                                            (ItemType.EQUIPMENT | ItemType.RING_SLOT | ItemType.RING_SLOT),
+                                            (ItemType.SUB_SKILL_SLOT),
+                                            (ItemType.ENHANCE_STONE) };
 
         // Picks materials from the lowest intensity upward so that weaker items are used first.
         // Each pass also tries type 512 items one intensity higher; on the last pass that is
@@ -1251,7 +1251,7 @@ public class CardStrengthenController : UIViewContainer
             }
 
             if (backpackitem.Data.n_INTENSITY == nIntensity &&
-                (backpackitem.Type & nItemType) != ItemType.None)
+                (backpackitem.Type & nItemType) != ItemType.NONE)
             {
                 TradeItemInfo temp = new TradeItemInfo();
                 temp.m_iItemUniqueID = backpackitem.UniqueID;

@@ -37,7 +37,7 @@ public class CardTypeController : UIComponent {
     protected override void Redraw() {
         switch (type)
         {
-            case DivinaMProtocol.RoleType.DPS:
+            case DivinaMProtocol.RoleType.MELEE:
                 Icon.spriteName = TypeIconName1;
                 Icon.enabled = true;
                 break;
@@ -48,8 +48,8 @@ public class CardTypeController : UIComponent {
                 break;
 
             // CURE and STATUS share the third sprite name.
-            case DivinaMProtocol.RoleType.CURE:
-            case DivinaMProtocol.RoleType.STATUS:
+            case DivinaMProtocol.RoleType.HEAL:
+            case DivinaMProtocol.RoleType.TANK:
                 Icon.spriteName = TypeIconName3;
                 Icon.enabled = true;
                 break;

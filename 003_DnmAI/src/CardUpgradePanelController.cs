@@ -78,14 +78,14 @@ public class CardUpgradePanelController : UIViewContainer
 			this.cardItem2 = new CardUpgradePanelController.CardItem2(new CardInfo(), cardData.Data);
 			this.cardItem2.cardlevel = cardData.Level;
 			this.cardItem2.UpdateRare(cardData.Rare);
-			this.cardItem2.UpdateEquipment(cardData.Weapon, ItemType.ITEM_TYPE_WEAPON);
-			this.cardItem2.UpdateEquipment(cardData.Head, ItemType.ITEM_TYPE_HEAD);
-			this.cardItem2.UpdateEquipment(cardData.Body, ItemType.ITEM_TYPE_BODY);
-			this.cardItem2.UpdateEquipment(cardData.Hand, ItemType.ITEM_TYPE_HAND);
-			this.cardItem2.UpdateEquipment(cardData.Feet, ItemType.ITEM_TYPE_FOOT);
-			this.cardItem2.UpdateEquipment(cardData.Ring, ItemType.ITEM_TYPE_RING);
-			this.cardItem2.UpdateEquipment(cardData.MainSkill, ItemType.ITEM_TYPE_SKILL1);
-			this.cardItem2.UpdateEquipment(cardData.SubSkill, ItemType.ITEM_TYPE_SKILL2);
+			this.cardItem2.UpdateEquipment(cardData.Weapon, ItemType.WEAPON_SLOT);
+			this.cardItem2.UpdateEquipment(cardData.Head, ItemType.HEAD_SLOT);
+			this.cardItem2.UpdateEquipment(cardData.Body, ItemType.BODY_SLOT);
+			this.cardItem2.UpdateEquipment(cardData.Hand, ItemType.HAND_SLOT);
+			this.cardItem2.UpdateEquipment(cardData.Feet, ItemType.FEET_SLOT);
+			this.cardItem2.UpdateEquipment(cardData.Ring, ItemType.RING_SLOT);
+			this.cardItem2.UpdateEquipment(cardData.MainSkill, ItemType.MAIN_SKILL_SLOT);
+			this.cardItem2.UpdateEquipment(cardData.SubSkill, ItemType.SUB_SKILL_SLOT);
 			this.cardItem2.UpdateExp(cardData.Exp);
 			this.cardLevel = cardData.Level;
 			// At max level there is no next threshold, so the bar is shown full and nothing

@@ -84,8 +84,8 @@ public class ChangeSkillController : UIViewContainer
 
         // Both slots share one option object and one sort order, so the two pickers show cards the
         // same way.
-        sourceCardSelector.SortType = SortWorldTreeType.cpp;
-        targetCardSelector.SortType = SortWorldTreeType.cpp;
+        sourceCardSelector.SortType = (int)CardSortType.LEVEL;
+        targetCardSelector.SortType = (int)CardSortType.LEVEL;
 
         base.Awake();
     }
@@ -168,9 +168,9 @@ public class ChangeSkillController : UIViewContainer
         // percent units. For example, 4500 gives 45.00%, plus a VIP value of 10 gives 55.00%. The
         // sum is capped at 100, and it is 0 until both cards are set.
         float percentage = cardFlag ? WorldTreeModule.GetTransferRate(sourceCard.Rare, targetCard.Rare) / 100f : 0f;// 传承率
-        if (ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.WorldTreeOneKeyMax) != 0)
+        if (ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.LeaderSkillTransRate) != 0)
         {
-            percentage += VIPUtility.GetFunctionFixedValue(VIPFunction.WorldTreeOneKeyMax, ModuleBase<PlayerDataModule>.Instance.VIPLevel, true);
+            percentage += VIPUtility.GetFunctionFixedValue(VIPFunction.LeaderSkillTransRate, ModuleBase<PlayerDataModule>.Instance.VIPLevel, true);
         }
         if (percentage > 100f) percentage = 100f;
         percetangeField.text = percentage.ToString("N2") + "%";
@@ -379,7 +379,7 @@ public class ChangeSkillController : UIViewContainer
             return;
         }
         TransferLeaderSkillRes res = (TransferLeaderSkillRes)evt.data;
-        if (res.iResultValue == 2800)
+        if ((int)res.iResultValue == 2800)
         {
             if (res.IsSuccess)
             {
@@ -401,7 +401,7 @@ public class ChangeSkillController : UIViewContainer
         }
         else
         {
-            DNMTools.ShowMessage(res.iResultValue);
+            DNMTools.ShowMessage((int)res.iResultValue);
         }
     }
 

@@ -13,7 +13,7 @@ public class CheatCodeCtrl : UIView {
     protected override void Start() {
 
         UIEventListener.Get(sendCommandButton).onClick += OnSendCommand;
-        UIEventListener.Get(closeButton).onClick += Close;
+        UIEventListener.Get(closeButton).onClick += go => Close(go);
 
         // The listeners are attached before base.Start so they exist once the base view starts.
         base.Start();

@@ -131,7 +131,7 @@ public class CheckPopController : UIView
         }
 
         // If info is null, this uses the message type left over from the previous show.
-        if (CheckUIMsgType == MsgType.Normal)
+        if (CheckUIMsgType == MsgType.Sell)
         {
             Title.text = ConstDataUtil.GetUIText(515);
             MsgText.text = ConstDataUtil.GetUIText(203);

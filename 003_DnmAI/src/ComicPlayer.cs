@@ -278,7 +278,7 @@ public class ComicPlayer : UIView
                 block.UpdateAP(stageItem.CalculateCost(), stageItem.Type == StageType.Elite);
                 // Played count, daily limit and VIP bonus combine into the remaining-attempts
                 // badge.
-                block.UpdateTimes(stageItem.PlayedCount, stageItem.Data.n_DAY_TIME, ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.CHALLENGE_COUNT));
+                block.UpdateTimes(stageItem.PlayedCount, stageItem.Data.n_DAY_TIME, ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.EliteStageCount));
             }
         }
         else

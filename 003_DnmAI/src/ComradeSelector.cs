@@ -26,7 +26,7 @@ public class ComradeSelector : SelectorBase<AdventurerInfo, SelectorOption>
         }
     }
 
-    private RoleType roleFilter = RoleType.ROLE_ALL;
+    private RoleType roleFilter = RoleType.ALL;
 
     public RoleType RoleFilter
     {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CardPoolAvatarInfo = DivinaMProtocol.DM_COMMON.CardPoolAvatarInfo;
 using DataRow = Galnevia.Common.DataRow;
 using DataTable = Galnevia.Common.DataTable;
 using Math = System.Math;
@@ -666,22 +665,22 @@ public class ConstDataUtil
     public static string GetClassIconName(DivinaMProtocol.RoleType role, int field)
     {
         int r                       = 0;
-        if (role == DivinaMProtocol.RoleType.KNIGHT)
+        if (role == DivinaMProtocol.RoleType.TANK)
         {
             r = 0;
         }
         else
-        if (role == DivinaMProtocol.RoleType.WARRIOR)
+        if (role == DivinaMProtocol.RoleType.MELEE)
         {
             r = 1;
         }
         else
-        if (role == DivinaMProtocol.RoleType.WIZARD)
+        if (role == DivinaMProtocol.RoleType.MAGIC)
         {
             r = 2;
         }
         else
-        if (role == DivinaMProtocol.RoleType.KAHUNA)
+        if (role == DivinaMProtocol.RoleType.HEAL)
         {
             r = 3;
         }
@@ -816,7 +815,7 @@ public class ConstDataUtil
 
         if (actorModelName.StartsWith("PH"))
         {
-            if (weaponType == WeaponTypeEnum.EMPTY)
+            if (weaponType == WeaponTypeEnum.None)
             {
                 weaponType          = WeaponTypeEnum.TWO;
             }

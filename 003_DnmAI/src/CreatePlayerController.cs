@@ -63,7 +63,7 @@ public class CreatePlayerController : UIViewContainer {
         if (res != null) {
             // Only result 300 continues. Any other code is shown as a message, and a response that
             // is not CreatePlayerRes returns to login.
-            if (res.iResultValue == 300) {
+            if ((int)res.iResultValue == 300) {
 				Action StartGameAct = () => {
 						// Pending patch files go to the patch scene first. Otherwise Main opens,
 						// or Map while the party tutorial is running.
@@ -83,7 +83,7 @@ public class CreatePlayerController : UIViewContainer {
 				LoadFirstDataStep initStep = new LoadFirstDataStep(null, StartGameAct);
 				initStep.Start();
             } else {
-                DNMTools.ShowMessage(res.iResultValue);
+                DNMTools.ShowMessage((int)res.iResultValue);
             }
         } else {
             Debug.LogWarning("創角失敗，回傳資料不正確");

@@ -295,16 +295,16 @@ public class CutInController : Singleton<CutInController> {
 		string fxName = string.Empty;
 		switch(state.MyCreature.RoleType)
 		{
-			case(int)EnumRoleType.Knight:
+			case(int)DivinaMProtocol.RoleType.TANK:
 				fxName = ModuleBase<BattleModule>.Instance.SpecialSkill_KnightFxName;
 				break;
-			case(int)EnumRoleType.Fighter:
+			case(int)DivinaMProtocol.RoleType.MELEE:
 				fxName = ModuleBase<BattleModule>.Instance.SpecialSkill_FighterFxName;
 				break;
-			case(int)EnumRoleType.Master:
+			case(int)DivinaMProtocol.RoleType.MAGIC:
 				fxName = ModuleBase<BattleModule>.Instance.SpecialSkill_MasterFxName;
 				break;
-			case(int)EnumRoleType.Priest:
+			case(int)DivinaMProtocol.RoleType.HEAL:
 				fxName = ModuleBase<BattleModule>.Instance.SpecialSkill_PriestFxName;
 				break;
 		}

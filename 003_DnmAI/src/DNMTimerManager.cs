@@ -68,7 +68,7 @@ public sealed class DNMTimerManager : TimerManager
 
         float sencondSeconds = (float)new TimeSpan(0, time.Hour, time.Minute, time.Second, time.Millisecond).TotalSeconds;
         ResetAllTimer(sencondSeconds);
-        Singleton<GameServerService>.Instance.AddTemparoryCommand(new Common.ServerTimeSyncReq(), null, isSilent: true);
+        Singleton<GameServerService>.Instance.AddTemparoryCommand(new DivinaMProtocol.Common.ServerTimeSyncReq(), null, isSilent: true);
     }
 
     void SyncServerTime()
@@ -90,7 +90,7 @@ public sealed class DNMTimerManager : TimerManager
 
         if (this.previousServerTime.Day != time.Day)
         {
-            Singleton<GameServerService>.Instance.SendCommand(new Common.UpdateMyLastLoginTimeReq(), null);
+            Singleton<GameServerService>.Instance.SendCommand(new DivinaMProtocol.Common.UpdateMyLastLoginTimeReq(), null);
 
             ModuleManager.Instance.PassDay();
         }
@@ -105,15 +105,15 @@ public sealed class DNMTimerManager : TimerManager
         // Periodic sync requests are only sent while the scene named 4Main is loaded.
         if (Application.loadedLevelName == "4Main")
         {
-            Singleton<GameServerService>.Instance.AddTemparoryCommand(new Common.ServerTimeSyncReq(), null, isSilent: true);
-            Singleton<GameServerService>.Instance.AddTemparoryCommand(new Battle.ActivityListReq(), ModuleBase<ActivityModule>.Instance.ActivityListResponse, isSilent: true);
-            Singleton<GameServerService>.Instance.AddTemparoryCommand(new Battle.BonusAreaListReq(), ModuleBase<BonusModule>.Instance.BonusAreaListResponse, isSilent: true);
+            Singleton<GameServerService>.Instance.AddTemparoryCommand(new DivinaMProtocol.Common.ServerTimeSyncReq(), null, isSilent: true);
+            Singleton<GameServerService>.Instance.AddTemparoryCommand(new DivinaMProtocol.Battle.ActivityListReq(), ModuleBase<ActivityModule>.Instance.ActivityListResponse, isSilent: true);
+            Singleton<GameServerService>.Instance.AddTemparoryCommand(new DivinaMProtocol.Battle.BonusAreaListReq(), ModuleBase<BonusModule>.Instance.BonusAreaListResponse, isSilent: true);
         }
     }
 
     void OneHourTimerHandler(ITimer timer)
     {
-        Singleton<GameServerService>.Instance.AddTemparoryCommand(new Common.UpdateMyLastLoginTimeReq(), null, isSilent: true);
+        Singleton<GameServerService>.Instance.AddTemparoryCommand(new DivinaMProtocol.Common.UpdateMyLastLoginTimeReq(), null, isSilent: true);
     }
 
 	/// <summary>

@@ -115,7 +115,7 @@ public class DNMTools
 				if (isSubmit)
 				{
 					DivinaMProtocol.Consume.ConsumeReq request = new DivinaMProtocol.Consume.ConsumeReq();
-					request.type = (int)DivinaMProtocol.ConsumeType.Tube;
+					request.type = (int)DivinaMProtocol.Consume.ConsumeReq.ConsumptionType.EXPAND_ITEM_SPACE;
 					// On confirm the callback goes to the server request instead, so it fires with
 					// the response event.
 					Singleton<GameServerService>.Instance.SendCommand(request, callback);
@@ -166,7 +166,7 @@ public class DNMTools
 				if (isSubmit)
 				{
 					DivinaMProtocol.Consume.ConsumeReq request = new DivinaMProtocol.Consume.ConsumeReq();
-					request.type = (int)DivinaMProtocol.ConsumeType.Role;
+					request.type = (int)DivinaMProtocol.Consume.ConsumeReq.ConsumptionType.EXPAND_CARD_SPACE;
 					Singleton<GameServerService>.Instance.SendCommand(request, callback);
 				} else
 				{
@@ -358,7 +358,7 @@ public class DNMTools
 		if (isSubmit) 
 		{
 			DivinaMProtocol.Consume.ConsumeReq request = new DivinaMProtocol.Consume.ConsumeReq();
-			request.type = (Int32)DivinaMProtocol.ConsumeType.ActPoint;
+			request.type = (Int32)DivinaMProtocol.Consume.ConsumeReq.ConsumptionType.REFILL_ACTION_POINT;
 			Singleton<GameServerService>.Instance.SendCommand(request, null);
 		}
 	}
@@ -398,7 +398,7 @@ public class DNMTools
 		if (isSubmit) 
 		{
 			DivinaMProtocol.Consume.ConsumeReq request = new DivinaMProtocol.Consume.ConsumeReq();
-			request.type = (Int32)DivinaMProtocol.ConsumeType.AuraPoint;
+			request.type = (Int32)DivinaMProtocol.Consume.ConsumeReq.ConsumptionType.REFILL_CHALLENGE_POINT;
 			Singleton<GameServerService>.Instance.SendCommand(request, null);
 		}
 	}
@@ -409,11 +409,11 @@ public class DNMTools
 		{
 		case DivinaMProtocol.ExchangeType.Item: { return REWARD_ICON_TYPE.Item; }
 		case DivinaMProtocol.ExchangeType.Gold: { return REWARD_ICON_TYPE.Gold; }
-		case DivinaMProtocol.ExchangeType.FriendPoint: { return REWARD_ICON_TYPE.Friend_Point; }
-		case DivinaMProtocol.ExchangeType.ActPoint: { return REWARD_ICON_TYPE.Action_Point; }
+		case DivinaMProtocol.ExchangeType.Friend_Point: { return REWARD_ICON_TYPE.Friend_Point; }
+		case DivinaMProtocol.ExchangeType.Action_Point: { return REWARD_ICON_TYPE.Action_Point; }
 		case DivinaMProtocol.ExchangeType.Diamond: { return REWARD_ICON_TYPE.Diamond; }
 		case DivinaMProtocol.ExchangeType.Card: { return REWARD_ICON_TYPE.Card; }
-		case DivinaMProtocol.ExchangeType.GalleryFragment: { return REWARD_ICON_TYPE.GalleryFragment; }
+		case DivinaMProtocol.ExchangeType.Fragment: { return REWARD_ICON_TYPE.GalleryFragment; }
 		default: { return REWARD_ICON_TYPE.None; }
 		}
 	}
@@ -468,7 +468,7 @@ public class DNMTools
 		return null;
 	}
 
-	public static void AddFXEffectAutoDestroy(GameObject fxObj, Action<IOperation> onFinishedCallback)
+	public static void AddFXEffectAutoDestroy(GameObject fxObj, Action<IOperation> onFinishedCallback = null)
 	{
         var autoDestroy = fxObj.AddComponent<FXPlayEndDetector>();
         autoDestroy.onFinishCallback = onFinishedCallback;
@@ -485,7 +485,7 @@ public class DNMTools
 	{
 		switch (gachaType)
 		{
-		case DivinaMProtocol.GachaType.Character:
+		case DivinaMProtocol.GachaType.Card:
 		{
 			return REWARD_ICON_TYPE.Card;
 		}
@@ -510,7 +510,7 @@ public class DNMTools
 		{
 			return REWARD_ICON_TYPE.Friend_Point;
 		}
-		case DivinaMProtocol.GachaBonusType.AssistPoint:
+		case DivinaMProtocol.GachaBonusType.CoordinationPoint:
 		{
 			return REWARD_ICON_TYPE.Assist_Point;
 		}
@@ -518,7 +518,7 @@ public class DNMTools
 		{
 			return REWARD_ICON_TYPE.Gold;
 		}
-		case DivinaMProtocol.GachaBonusType.Character:
+		case DivinaMProtocol.GachaBonusType.Card:
 		{
 			return REWARD_ICON_TYPE.Card;
 		}
@@ -526,7 +526,7 @@ public class DNMTools
 		{
 			return REWARD_ICON_TYPE.Item;
 		}
-		case DivinaMProtocol.GachaBonusType.Fragment:
+		case DivinaMProtocol.GachaBonusType.GalleryFragment:
 		{
 			return REWARD_ICON_TYPE.GalleryFragment;
 		}
@@ -589,13 +589,13 @@ public class DNMTools
 			rs.rewardDescribe = ConstDataUtil.GetUIText(276) + " X " + param.ToString();
 			break;
 		}
-		case DivinaMProtocol.ExchangeType.FriendPoint:
+		case DivinaMProtocol.ExchangeType.Friend_Point:
 		{
 			rs.normalRewardIconName = "U_MAIN_025_FUN_03";
 			rs.rewardDescribe = ConstDataUtil.GetUIText(277) + " X " + param.ToString();
 			break;
 		}
-		case DivinaMProtocol.ExchangeType.ActPoint:
+		case DivinaMProtocol.ExchangeType.Action_Point:
 		{
 			rs.normalRewardIconName = "U_MAIN_001_FUN_43";
 			// An action point amount of -1 shows text 963 in place of a number.
@@ -615,7 +615,7 @@ public class DNMTools
 			rs.rewardDescribe = ConstDataUtil.GetCardName(param) + " X " + num.ToString();
 			break;
 		}
-		case DivinaMProtocol.ExchangeType.GalleryFragment:
+		case DivinaMProtocol.ExchangeType.Fragment:
 		{
 			rs.IsItem = true;
 			rs.IsFragment = true;
@@ -639,7 +639,7 @@ public class DNMTools
 		{
 			return ConstDataUtil.CheckGoldAvaiable(ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold, attachNum);
 		}
-		case DivinaMProtocol.ExchangeType.FriendPoint:
+		case DivinaMProtocol.ExchangeType.Friend_Point:
 		{
 			return ConstDataUtil.CheckFriendPointAvaiable(ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.FriendPoint, attachNum);
 		}
@@ -647,7 +647,7 @@ public class DNMTools
 		{
 			return ConstDataUtil.CheckDiamondAvaiable(ModuleBase<PlayerDataModule>.Instance.TotalDiamond, attachNum);
 		}
-		case DivinaMProtocol.ExchangeType.ActPoint:
+		case DivinaMProtocol.ExchangeType.Action_Point:
 		{
 			return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.ActionPoint < ModuleBase<PlayerDataModule>.Instance.LevelData.n_MAX_ACT;
 		}

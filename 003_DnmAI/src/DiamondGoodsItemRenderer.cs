@@ -34,7 +34,7 @@ public class DiamondGoodsItemRenderer : AbstractItemRenderer
 		if (dsb != null)
 		{
 			// A VIP product shows ConsumeNum as its amount, while other products show CurrentNum.
-			if(dsb.ProductType == (int)ShopProductType.VIP_VALIDATE)
+			if(dsb.ProductType == (int)DivinaMProtocol.ShopProductType.VIP_VALIDATE)
 			{
 				gemAmount = dsb.ConsumeNum;
 			} else
@@ -53,7 +53,7 @@ public class DiamondGoodsItemRenderer : AbstractItemRenderer
 
         if (dsb == null) return;
 
-		if(dsb.ProductType == (int)ShopProductType.VIP_VALIDATE)
+		if(dsb.ProductType == (int)DivinaMProtocol.ShopProductType.VIP_VALIDATE)
 		{
 			AddedServiceData addedservice = ModuleBase<PlayerDataModule>.Instance.AddedServices.GetServiceByType(dsb.ProductType);
 			int amount = 1;
@@ -86,7 +86,7 @@ public class DiamondGoodsItemRenderer : AbstractItemRenderer
 		else 
 		{ 
 			bool showDoubleSprite=false;
-			if( dsb.AddedProductType == (int)ShopProductType.Diamond && dsb.AddedProductLimitOnce==1)
+			if( dsb.AddedProductType == (int)DivinaMProtocol.ShopProductType.Diamond && dsb.AddedProductLimitOnce==1)
 			{
 				// The "double" badge appears only for a one-time diamond bonus the player has not
 				// bought yet.

@@ -87,7 +87,7 @@ public class DramaController : UIViewContainer
         }
         else
         {
-            Debug.LogWarning("無可顯示的劇情, data=" + data);
+            UnityEngine.Debug.LogWarning("無可顯示的劇情, data=" + data);
             LoadAssetCompleteHandler();
         }
     }
@@ -198,7 +198,7 @@ public class DramaController : UIViewContainer
 
     private void LoadAssetErrorHandler(string message)
     {
-        Debug.LogWarning("劇情載入錯誤, msg=" + message);
+        UnityEngine.Debug.LogWarning("劇情載入錯誤, msg=" + message);
 
         DNMPatchManager.Instance.LoadCompleteEvent -= LoadAssetCompleteHandler;
         DNMPatchManager.Instance.ErrorEvent -= LoadAssetErrorHandler;

@@ -294,7 +294,7 @@ public class EnterSelectBattleScene : Singleton<EnterSelectBattleScene>
             Debug.Log("OnBattleStartRes()...............Error");
             BattleStartRes err = evt.data as BattleStartRes;
             // For result 653 the daily stage record is requested again.
-            if (err != null && err.iResultValue == 653)
+            if (err != null && (int)err.iResultValue == 653)
             ModuleBase<WorldModule>.Instance.SendCommand(new DailyStageRecordReq(), null);
         }
 

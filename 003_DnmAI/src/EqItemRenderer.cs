@@ -95,14 +95,14 @@ public class EqItemRenderer : MountEquipmentRenderer
         string sBgName = string.Empty;
         switch(eItemType)
         {
-            case ItemType.ITEM_WAP_YARI:    sBgName = "ICON_EQUIP_1";    break;
-            case ItemType.ITEM_WAP_KATAN:    sBgName = "ICON_EQUIP_2";    break;
-            case ItemType.ITEM_WAP_NOUGI:   sBgName = "ICON_EQUIP_3";    break;
-            case ItemType.ITEM_WAP_YUMI:    sBgName = "ICON_EQUIP_4";    break;
-            case ItemType.ITEM_WAP_JUTU:    sBgName = "ICON_EQUIP_5";    break;
-            case ItemType.ITEM_WAP_OUGI:    sBgName = "ICON_EQUIP_6";    break;
-            case ItemType.ITEM_WAP_TANABATA:    sBgName = "ICON_EQUIP_7";    break;
-            case ItemType.ITEM_WAP_NIMATSUGI:    sBgName = "ICON_EQUIP_8";    break;
+            case ItemType.HEAD_SLOT:    sBgName = "ICON_EQUIP_1";    break;
+            case ItemType.BODY_SLOT:    sBgName = "ICON_EQUIP_2";    break;
+            case ItemType.HAND_SLOT:   sBgName = "ICON_EQUIP_3";    break;
+            case ItemType.FEET_SLOT:    sBgName = "ICON_EQUIP_4";    break;
+            case ItemType.RING_SLOT:    sBgName = "ICON_EQUIP_5";    break;
+            case ItemType.WEAPON_SLOT:    sBgName = "ICON_EQUIP_6";    break;
+            case ItemType.MAIN_SKILL_SLOT:    sBgName = "ICON_EQUIP_7";    break;
+            case ItemType.SUB_SKILL_SLOT:    sBgName = "ICON_EQUIP_8";    break;
 
         }
         m_SpriteItemBackground.spriteName = sBgName;

@@ -116,7 +116,7 @@ public class EquipTutorialScript : TutorialScript
 		}
 		yield return new WaitForClickWithTip(equipCheckPanel.m_BtnOK.gameObject, ConstDataUtil.GetTutorialTip(0x454), null, true);
 		// Only a successful equip response moves the tutorial on to the detail panel.
-		yield return new WaitForResponse(typeof(DivinaMProtocol.Item.ItemEquipReq), DivinaMProtocol.Response_Result.Success);
+		yield return new WaitForResponse(typeof(DivinaMProtocol.Item.ItemEquipReq), DivinaMProtocol.Response_Result.success_Equip);
 		yield return new WaitForUI(UIName.MyCardDetail);
 		// The detail panel is looked up again after it reopens rather than reusing the earlier
 		// reference.

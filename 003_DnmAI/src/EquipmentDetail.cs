@@ -57,7 +57,7 @@ public abstract class EquipmentDetail<T> : UIView where T : BaseItem
         labelAntiCriHit.text = refItem.ResistCritical.ToString();
 
         // These two weapon types add the level-1 skill of their effect group to the description.
-        if (refItem.Type == DivinaMProtocol.ItemType.ITEM_WAP_TANABATA || refItem.Type == DivinaMProtocol.ItemType.ITEM_WAP_NIMATSUGI)
+        if (refItem.Type == DivinaMProtocol.ItemType.MAIN_SKILL_SLOT || refItem.Type == DivinaMProtocol.ItemType.SUB_SKILL_SLOT)
         {
             // The skill is looked up at level 1.
             int nSkillID = ConstDataUtil.GetSkillIDBySkillGroupAndLv(refItem.Data.n_USE_EFFECT, 1);

@@ -211,9 +211,9 @@ public class FacilityUpgradeController : UIViewContainer
                 }
 
                 //判斷是否增加了新的配方
-                if (currentItem.Type == FacilityType.Bamboo_Building 
-                    || currentItem.Type == FacilityType.Blacksmith
-                    || currentItem.Type == FacilityType.Textile_Factory)
+                if (currentItem.Type == FacilityType.Craft1 
+                    || currentItem.Type == FacilityType.Craft2
+                    || currentItem.Type == FacilityType.Craft3)
                 {
                     List<WorkshopItem> hasDataItem = ModuleBase<TerritoryModule>.Instance.ListWorkShopItemByTypeInNowLv(currentItem.Type);
                     foreach (var item in hasDataItem)
@@ -320,10 +320,10 @@ public class FacilityUpgradeController : UIViewContainer
         this.colliderObject.SetActive(false);
 
         //升級
-        if (currentItem.Type == FacilityType.Bamboo_Building
-            || currentItem.Type == FacilityType.Blacksmith
-            || currentItem.Type == FacilityType.Textile_Factory
-            || currentItem.Type == FacilityType.Pabulum)
+        if (currentItem.Type == FacilityType.Craft1
+            || currentItem.Type == FacilityType.Craft2
+            || currentItem.Type == FacilityType.Craft3
+            || currentItem.Type == FacilityType.Medicinal)
         {
             Singleton<UIManager>.Instance.Popup(UIName.FacilityUpgradeList, currentItem);
         }

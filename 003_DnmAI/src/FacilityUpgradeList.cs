@@ -61,15 +61,15 @@ public class FacilityUpgradeList : UIViewContainer
         // Removed first so refreshing the list with SelectedIndex -1 cannot fire the handler, and
         // repeated calls cannot stack it.
         FacilityList.OnSelectionChanged -= SelectFacilityHandler;
-        if (currentItem.Type == FacilityType.Bamboo_Building
-            || currentItem.Type == FacilityType.Blacksmith
-            || currentItem.Type == FacilityType.Textile_Factory)
+        if (currentItem.Type == FacilityType.Craft1
+            || currentItem.Type == FacilityType.Craft2
+            || currentItem.Type == FacilityType.Craft3)
         {
             FacilityList.DataProvider = ModuleBase<TerritoryModule>.Instance.ListWorkShopItemByTypeInNowLv(currentItem.Type);
             NGUITools.SetActive(textureCraft, true);
         }
         //藥品類型
-        else if (currentItem.Type == FacilityType.Pabulum)
+        else if (currentItem.Type == FacilityType.Medicinal)
         {
             FacilityList.DataProvider = ModuleBase<TerritoryModule>.Instance.ListMedicinalItemByTypeInNowLv();
             NGUITools.SetActive(textureMedicinal, true);
@@ -80,9 +80,9 @@ public class FacilityUpgradeList : UIViewContainer
         FacilityList.Refresh(true);
 
         //未開放不能選中
-        if (currentItem.Type == FacilityType.Bamboo_Building
-           || currentItem.Type == FacilityType.Blacksmith
-           || currentItem.Type == FacilityType.Textile_Factory)
+        if (currentItem.Type == FacilityType.Craft1
+           || currentItem.Type == FacilityType.Craft2
+           || currentItem.Type == FacilityType.Craft3)
         {
             FacilityList.OnSelectionChanged += SelectFacilityHandler;
         }

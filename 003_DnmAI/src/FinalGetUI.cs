@@ -402,7 +402,7 @@ public class FinalGetUI : MonoBehaviour
 		int NowTongYuLan = levelDt.Rows[playerTempLv].Field<int>("n_MAX_COST");
 		// The VIP MAX_COST bonus is added to both columns, so it never by itself turns a cost
 		// label yellow.
-		NowTongYuLan += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.MAX_COST);//加上vip的加成
+		NowTongYuLan += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.PartyCost);//加上vip的加成
 		
 		CurLvLabel.text = ConstDataUtil.GetPlayerLevel(NowLevel,1).ToString();
 		CurApLabel.text = NowMaxAP.ToString();
@@ -415,7 +415,7 @@ public class FinalGetUI : MonoBehaviour
 		int NextMaxAP =  levelDt.Rows[nextLv].Field<int>("n_MAX_ACT");
 		int NextMaxSp = levelDt.Rows[nextLv].Field<int>("n_MAX_BATTLE");
 		int NextTongYuLan = levelDt.Rows[nextLv].Field<int>("n_MAX_COST");
-		NextTongYuLan += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.MAX_COST); //加上vip的加成
+		NextTongYuLan += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.PartyCost); //加上vip的加成
 		
 		NewLvLabel.text = ConstDataUtil.GetPlayerLevel(NextLevel,1).ToString();
 		NewApLabel.text = NextMaxAP.ToString();

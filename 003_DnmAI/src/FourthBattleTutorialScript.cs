@@ -231,7 +231,7 @@ public class FourthBattleTutorialScript : TutorialScript
 
         yield return new WaitForClickWithTip(preparePanel.startBtn.gameObject, ConstDataUtil.GetTutorialTip(506));
 
-        yield return new WaitForResponse(typeof(BattleStartReq), Response_Result.BATTLE_START_SUCCESS);
+        yield return new WaitForResponse(typeof(BattleStartReq), Response_Result.success_EnterBattleScene);
 
         mainPanel = null;
         scenePanel = null;
@@ -377,7 +377,7 @@ public class FourthBattleTutorialScript : TutorialScript
         Singleton<BattleUIController>.Instance.LockAllActorUI(false);
 
         // Completion is recorded only after the server confirms a win.
-        yield return new WaitForResponse(typeof(BattleEndReq), Response_Result.BATTLE_WIN);
+        yield return new WaitForResponse(typeof(BattleEndReq), Response_Result.success_RemoveReward);
 
         if (item != null)
         {

@@ -1,4 +1,3 @@
-using DivinaMProtocol.Avatar;
 using DivinaMProtocol.Common;
 using UnityEngine;
 

@@ -212,7 +212,7 @@ public class GachaCardResultListController : UIViewContainer
     {
         REWARD_ICON_TYPE rewardType = DNMTools.GachaTypeToRewardIconType(aResult.type);
 
-        if (rewardType == REWARD_ICON_TYPE.NONE)
+        if (rewardType == REWARD_ICON_TYPE.None)
 		{
             return null;
 		}
@@ -231,7 +231,7 @@ public class GachaCardResultListController : UIViewContainer
     private CardItem ParseGachaBonusTypeAndCreateItemData(GachaResult aResult)
     {
         REWARD_ICON_TYPE rewardType = DNMTools.GachaBonusTypeToRewardIconType(aResult.bonusType);
-        if (rewardType == REWARD_ICON_TYPE.NONE)
+        if (rewardType == REWARD_ICON_TYPE.None)
 		{
             return null;
 		}

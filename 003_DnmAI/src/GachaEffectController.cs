@@ -327,14 +327,14 @@ public class GachaEffectController : UIView
 		{
 			switch(result.type)
 			{
-			case DivinaMProtocol.GachaType.CARD:
+			case DivinaMProtocol.GachaType.Card:
 				BaseCard baseCard = BaseCard.CreateBaseItem(result.id);
 				if (baseCard != null)
 				{
 					CurrentCardGachaResultList.Add(baseCard);
 				}
 				break;
-			case DivinaMProtocol.GachaType.ITEM:
+			case DivinaMProtocol.GachaType.Item:
 				BaseItem baseItem = BaseItem.CreateBaseItem(result.id);
 				if (baseItem != null)
 				{

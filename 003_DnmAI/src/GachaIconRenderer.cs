@@ -57,7 +57,7 @@ public class GachaIconRenderer:AbstractItemRenderer {
     private void UpdateInfoCount() {
         // Only friend-point and coordination-point campaigns get a badge; diamond campaigns never
         // show one.
-        if (info.CoinType == GachaCoinType.GCT_FRIEND_POINT || info.CoinType==GachaCoinType.GCT_COORDINATION_POINT) {
+        if (info.CoinType == GachaCoinType.FriendPoint || info.CoinType==GachaCoinType.CoordinationPoint) {
             int counter = 0;
             int money=ModuleBase<GachaModule>.Instance.GetPlayerCoin(info.CoinType);
             // Integer division rounds down: 250 points at a price of 100 gives a badge of 2. A

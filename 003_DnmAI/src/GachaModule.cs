@@ -133,11 +133,11 @@ public class GachaModule : ModuleBase<GachaModule>, INotifyCounter
 		int tempID = -1;
 		switch ((GachaCoinType)currentNotifyGacha.n_COINTYPE)
 		{
-		case GachaCoinType.COORDINATE:
+		case GachaCoinType.CoordinationPoint:
 			tempID = 21;
 			break;
 
-		case GachaCoinType.FRIEND_POINT:
+		case GachaCoinType.FriendPoint:
 			tempID = 4;
 			break;
 		}
@@ -153,7 +153,7 @@ public class GachaModule : ModuleBase<GachaModule>, INotifyCounter
         GetGachaRecordsRes res = (GetGachaRecordsRes)data;
         // Only this result code counts as success; any other code shows an error and keeps the old
         // list.
-        if (res.iResultValue == 2100)
+        if ((int)res.iResultValue == 2100)
         {
 			gachaRecordList = res.records;
         }
@@ -166,7 +166,7 @@ public class GachaModule : ModuleBase<GachaModule>, INotifyCounter
     private void GachaHandler(object data)
 	{
 		GachaRes res = (GachaRes)data;
-		if (res.iResultValue != 2100)
+		if ((int)res.iResultValue != 2100)
 		{
 			PopupError(res.iResultValue);
 			return;
@@ -181,7 +181,7 @@ public class GachaModule : ModuleBase<GachaModule>, INotifyCounter
 	{
 		GetGachaInfoRes res = (GetGachaInfoRes)data;
 
-		if (res.iResultValue == 2100)
+		if ((int)res.iResultValue == 2100)
 		{
 			gachaInfoList = new List<GachaActivityItem>();
 			tutorialInfoList = new List<GachaActivityItem>();
@@ -255,7 +255,7 @@ public class GachaModule : ModuleBase<GachaModule>, INotifyCounter
 					continue;
 				}
 
-				if (item.CoinType == GachaCoinType.FRIEND_POINT)
+				if (item.CoinType == GachaCoinType.FriendPoint)
 				{
 					currentNotifyGacha = item.DataRef;
 					break;
@@ -320,13 +320,13 @@ public class GachaModule : ModuleBase<GachaModule>, INotifyCounter
 	{
 		switch (type)
 		{
-		case GachaCoinType.COORDINATE:
+		case GachaCoinType.CoordinationPoint:
             return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.CoordinationPoint;
 
-		case GachaCoinType.DIAMOND:
+		case GachaCoinType.Diamond:
             return ModuleBase<PlayerDataModule>.Instance.TotalDiamond;
 
-		case GachaCoinType.FRIEND_POINT:
+		case GachaCoinType.FriendPoint:
             return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.FriendPoint;
 
         default:

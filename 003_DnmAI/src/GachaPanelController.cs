@@ -267,21 +267,21 @@ public class GachaPanelController:UIViewContainer {
 		string multiButtonIconPath = null;
 
 		switch (currentInfo.CoinType) {
-		case GachaCoinType.GCT_DIAMOND:
+		case GachaCoinType.Diamond:
             NGUITools.SetActive(feverPointView, true, false);
 			playerCoin = ModuleBase<PlayerDataModule>.Instance.TotalDiamond;
 			priceIconPath = ICON_DIAMOND;
 			oneButtonIconPath = ONE_BUTTON_DIAMOND;
 			multiButtonIconPath = MULTI_BUTTON_DIAMOND;
 			break;
-        case GachaCoinType.GCT_FRIEND_POINT:
+        case GachaCoinType.FriendPoint:
             NGUITools.SetActive(feverPointView, false, false);
             playerCoin = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.FriendPoint;
 			priceIconPath = ICON_FP;
 			oneButtonIconPath = ONE_BUTTON_FP;
 			multiButtonIconPath = MULTI_BUTTON_FP;
             break;
-        case GachaCoinType.GCT_COORDINATION_POINT:
+        case GachaCoinType.CoordinationPoint:
             NGUITools.SetActive(feverPointView, false, false);
             playerCoin = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.CoordinationPoint;
 			priceIconPath = ICON_CP;
@@ -298,7 +298,7 @@ public class GachaPanelController:UIViewContainer {
 		// Friend and coordination points are checked here, so their buttons are disabled when
 		// funds are short. Diamond buttons stay enabled, and the click handlers show the
 		// not-enough-diamonds message instead.
-		if (currentInfo.CoinType != GachaCoinType.GCT_DIAMOND) {
+		if (currentInfo.CoinType != GachaCoinType.Diamond) {
 			buyOneBtn.isEnabled = playerCoin >= currentInfo.DataRef.n_COIN;
             buyMultiBtn.isEnabled = currentInfo.AllowMulti?playerCoin >= currentInfo.DataRef.n_CONTINUOUS_COIN:false;
 		} else {
@@ -415,25 +415,25 @@ public class GachaPanelController:UIViewContainer {
         // The inventory check comes before the currency check, so a full inventory stops the
         // purchase even when the player can pay.
         if (DNMTools.CheckCapacityFull(true)) return;
-        if (currentInfo.CoinType == GachaCoinType.GCT_DIAMOND && ModuleBase<PlayerDataModule>.Instance.TotalDiamond < currentInfo.DataRef.n_COIN) {
+        if (currentInfo.CoinType == GachaCoinType.Diamond && ModuleBase<PlayerDataModule>.Instance.TotalDiamond < currentInfo.DataRef.n_COIN) {
             DNMTools.ShowDiamondNotEnoughMessage();
             return;
         }
         string title=string.Empty;
         string message = string.Empty;
         string desc=string.Empty;
-        CoinType coinType=CoinType.CT_DIAMOND;
+        CoinType coinType=CoinType.Diamond;
         switch(currentInfo.CoinType) {
-            case GachaCoinType.GCT_DIAMOND:
-            coinType=CoinType.CT_DIAMOND;
+            case GachaCoinType.Diamond:
+            coinType=CoinType.Diamond;
             message=ConstDataUtil.GetUIText(681,new object[]{currentInfo.DataRef.n_COIN,1});
             break;
-            case GachaCoinType.GCT_FRIEND_POINT:
-            coinType=CoinType.CT_FRIEND_POINT;
+            case GachaCoinType.FriendPoint:
+            coinType=CoinType.FriendPoint;
             message = ConstDataUtil.GetUIText(682, new object[] { currentInfo.DataRef.n_COIN, 1 });
             break;
-            case GachaCoinType.GCT_COORDINATION_POINT:
-            coinType=CoinType.CT_COORDINATION_POINT;
+            case GachaCoinType.CoordinationPoint:
+            coinType=CoinType.CoordinationPoint;
             message = ConstDataUtil.GetUIText(683, new object[] { currentInfo.DataRef.n_COIN, 1 });
             break;
         }
@@ -442,25 +442,25 @@ public class GachaPanelController:UIViewContainer {
 
 	private void BuyMultiBtnHandler() {
         if (DNMTools.CheckCapacityFull(true)) return;
-		if (currentInfo.CoinType == GachaCoinType.GCT_DIAMOND && ModuleBase<PlayerDataModule>.Instance.TotalDiamond < currentInfo.DataRef.n_CONTINUOUS_COIN) {
+		if (currentInfo.CoinType == GachaCoinType.Diamond && ModuleBase<PlayerDataModule>.Instance.TotalDiamond < currentInfo.DataRef.n_CONTINUOUS_COIN) {
 			DNMTools.ShowDiamondNotEnoughMessage();
 			return;
 		}
 		string title=string.Empty;
 		string message = string.Empty;
 		string desc=string.Empty;
-		CoinType coinType=CoinType.CT_DIAMOND;
+		CoinType coinType=CoinType.Diamond;
 		switch(currentInfo.CoinType) {
-			case GachaCoinType.GCT_DIAMOND:
-			coinType=CoinType.CT_DIAMOND;
+			case GachaCoinType.Diamond:
+			coinType=CoinType.Diamond;
 			message=ConstDataUtil.GetUIText(681,new object[]{currentInfo.DataRef.n_CONTINUOUS_COIN,ConstDataUtil.GetIVariable("GACHA_CONTINUOUS")});
 			break;
-			case GachaCoinType.GCT_FRIEND_POINT:
-			coinType=CoinType.CT_FRIEND_POINT;
+			case GachaCoinType.FriendPoint:
+			coinType=CoinType.FriendPoint;
             message = ConstDataUtil.GetUIText(682, new object[] { currentInfo.DataRef.n_CONTINUOUS_COIN, ConstDataUtil.GetIVariable("GACHA_CONTINUOUS") });
 			break;
-			case GachaCoinType.GCT_COORDINATION_POINT:
-			coinType=CoinType.CT_COORDINATION_POINT;
+			case GachaCoinType.CoordinationPoint:
+			coinType=CoinType.CoordinationPoint;
             message = ConstDataUtil.GetUIText(683, new object[] { currentInfo.DataRef.n_CONTINUOUS_COIN, ConstDataUtil.GetIVariable("GACHA_CONTINUOUS") });
 			break;
 		}
@@ -533,11 +533,11 @@ public class GachaPanelController:UIViewContainer {
         // card variant is chosen by CheckGachaResultType.
         if (res.gachaResultList.Count == 1) {
             if (gachaResultListOneItem == null) return;
-            if(type==GachaType.TYPE_CARD) Singleton<UIManager>.Instance.Popup(gachaCardResultListOneItem, res);
+            if(type==GachaType.Card) Singleton<UIManager>.Instance.Popup(gachaCardResultListOneItem, res);
             else Singleton<UIManager>.Instance.Popup(gachaResultListOneItem,res);
         } else {
             if (gachaResultList == null) return;
-            if(type==GachaType.TYPE_CARD) Singleton<UIManager>.Instance.Popup(gachaCardResultList, res);
+            if(type==GachaType.Card) Singleton<UIManager>.Instance.Popup(gachaCardResultList, res);
             else Singleton<UIManager>.Instance.Popup(gachaResultList, res);
         }
     }
@@ -562,10 +562,10 @@ public class GachaPanelController:UIViewContainer {
     /// </summary>
     private GachaType CheckGachaResultType(GachaRes res) {
         foreach (GachaResult result in res.gachaResultList) {
-            if (result.bonusType != GachaBonusType.GBT_NONE) continue;
+            if (result.bonusType != GachaBonusType.None) continue;
             return result.type;
         }
-        return GachaType.TYPE_CARD;
+        return GachaType.Card;
     }
 
 }

@@ -202,7 +202,7 @@ public class GachaResultListController : UIViewContainer
     private BackpackItem ParseGachaTypeAndCreateItemData(DivinaMProtocol.Common.GachaResult aResult)
     {
         var type = DNMTools.GachaTypeToRewardIconType(aResult.type);
-        if (type == REWARD_ICON_TYPE.NONE)
+        if (type == REWARD_ICON_TYPE.None)
             return null;
 
         var data = new ItemInfo();
@@ -219,7 +219,7 @@ public class GachaResultListController : UIViewContainer
     private BackpackItem ParseGachaBonusTypeAndCreateItemData(DivinaMProtocol.Common.GachaResult aResult)
     {
         var type = DNMTools.GachaBonusTypeToRewardIconType(aResult.bonusType);
-        if (type == REWARD_ICON_TYPE.NONE)
+        if (type == REWARD_ICON_TYPE.None)
             return null;
 
         var data = new ItemInfo();

@@ -141,7 +141,7 @@ public class GachaTutorialScript : TutorialScript
         
         yield return new WaitForClickWithTip(storePanel.confirmBtn.gameObject, ConstDataUtil.GetTutorialTip(705));
 
-        yield return new WaitForResponse(typeof(GachaReq), Response_Result.GACHA_SUCCESS);
+        yield return new WaitForResponse(typeof(GachaReq), Response_Result.success_Gacha);
 
         // Marked complete as soon as the draw succeeds, before the effect ends, so it cannot
         // repeat after a crash during the animation.

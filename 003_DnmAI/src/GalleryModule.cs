@@ -160,7 +160,7 @@ public sealed class GalleryModule : ModuleBase<GalleryModule>,INotifyCounter {
 				GalleryMaterializeRes res = evt.data as GalleryMaterializeRes;
 				// Only the materialize-success code counts as success. Any other code reports
 				// false, then shows the server message for that code.
-				if (res != null && (ResultCode)res.iResultValue == ResultCode.LHRESULT_GALLERY_MATERIALIZE_SUCCESS) {
+				if (res != null && res.iResultValue == Response_Result.success_Materialize) {
 					if (MaterializeResopnseEvent != null) {
 						// Listeners are notified before the remaining scrap is stored, so during
 						// this call the counts still hold the values from before materializing.

@@ -219,7 +219,7 @@ public class GameServerService : ServerService<GameServerService> {
     }
 
     public void AddTemparoryCommand(Request req, Action<ServerServiceEvent> responseCallback
-                                    , bool bReplaceTheSameType = false) {
+                                    , bool bReplaceTheSameType = false, bool isSilent = false) {
         req.Token = token;
 
         // 如果需要以更新形式, 處理重複類型
@@ -239,6 +239,7 @@ public class GameServerService : ServerService<GameServerService> {
         RequestCommand c = new RequestCommand();
         c.callBackFunction = responseCallback;
         c.serverRequest = req;
+        c.isSilent = isSilent;
         listTemparoryRequest.Add(c);
     }
 

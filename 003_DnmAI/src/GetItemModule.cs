@@ -5,19 +5,14 @@ using Galnevia.Common;
 
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
-using DivinaMProtocol.Shop;
 using System.Linq;
 using DivinaMProtocol.Friend;
 using DivinaMProtocol.Battle;
-using DivinaMProtocol.Explore;
 using DivinaMProtocol.Achievement;
-using DivinaMProtocol.Auction;
 using DivinaMProtocol.Mail;
 using DivinaMProtocol.Card;
 using DivinaMProtocol.Territory;
 using DivinaMProtocol.ActivityQuest;
-using DivinaMProtocol.HeroicMission;
-using DivinaMProtocol.Skin;
 using DivinaMProtocol.Consume;
 
 /// <summary>
@@ -97,8 +92,8 @@ public class GetItemModule : ModuleBase<GetItemModule> {
                 // Enum.Parse throws on a key that is not a NotifyType name.
                 NotifyPlayInfo.NotifyType notifyType = (NotifyPlayInfo.NotifyType)Enum.Parse(typeof(NotifyPlayInfo.NotifyType), item.Key);
                 switch (notifyType) {
-                    case NotifyPlayInfo.NotifyType.StoreDiamond:
-                    case NotifyPlayInfo.NotifyType.FreeStoreDiamond:
+                    case NotifyPlayInfo.NotifyType.DiamondIOS:
+                    case NotifyPlayInfo.NotifyType.DiamondAndroid:
                         // Both diamond kinds are compared with the StoreDiamond value held before
                         // this reply is applied. Revenue is reported once at most, for the first
                         // entry that increased.
@@ -136,7 +131,7 @@ public class GetItemModule : ModuleBase<GetItemModule> {
                     }
                 break;
 
-                case NotifyPlayInfo.NotifyType.Exp:// 經驗
+                case NotifyPlayInfo.NotifyType.EXP:// 經驗
                     int oldExp = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Exp;
                     int newExp = int.Parse(pair.Value);
                     if (newExp > oldExp) {
@@ -147,7 +142,7 @@ public class GetItemModule : ModuleBase<GetItemModule> {
                     }
                 break;
 
-                case NotifyPlayInfo.NotifyType.Friendship:// 友情
+                case NotifyPlayInfo.NotifyType.FriendPoint:// 友情
                     int oldFriendship = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.FriendPoint;
                     int newFriendship = int.Parse(pair.Value);
                     if (newFriendship > oldFriendship) {
@@ -158,7 +153,7 @@ public class GetItemModule : ModuleBase<GetItemModule> {
                     }
                 break;
 
-                case NotifyPlayInfo.NotifyType.Diamond:// 寶石
+                case NotifyPlayInfo.NotifyType.FreeDiamond:// 寶石
                     int oldTotalDiamond = ModuleBase<PlayerDataModule>.Instance.TotalDiamond;
                     int newTotalDiamond = int.Parse(pair.Value);
                     if (newTotalDiamond > oldTotalDiamond) {
@@ -171,8 +166,8 @@ public class GetItemModule : ModuleBase<GetItemModule> {
 
                 // Store diamonds add no tip. A rise is only reported to Adjust, so a receipt reply
                 // that is also handled here could report twice.
-                case NotifyPlayInfo.NotifyType.StoreDiamond:
-                case NotifyPlayInfo.NotifyType.FreeStoreDiamond:{
+                case NotifyPlayInfo.NotifyType.DiamondIOS:
+                case NotifyPlayInfo.NotifyType.DiamondAndroid:{
                     int oldStoreDiamond = ModuleBase<PlayerDataModule>.Instance.StoreDiamond;
                     int newStoreDiamond = int.Parse(pair.Value);
                     if (newStoreDiamond > oldStoreDiamond) {
@@ -202,7 +197,7 @@ public class GetItemModule : ModuleBase<GetItemModule> {
     /// </summary>
     private GetItemTipData AddPlayerPVPInfoReward(NotifyPlayPVPInfo playerPVPInfo) {
         if (playerPVPInfo == null) return null;
-        string key = NotifyPlayPVPInfo.NotifyType.PVPPoint.ToString();
+        string key = NotifyPlayPVPInfo.NotifyType.Score.ToString();
         if (playerPVPInfo.dicNotifyInfo.ContainsKey(key)) {
             GetItemTipData data = new GetItemTipData();
             data.iconType = REWARD_ICON_TYPE.PVP_Point;
@@ -250,7 +245,7 @@ public class GetItemModule : ModuleBase<GetItemModule> {
                         }
                     break;
 
-                    case NotifyItemInfo.NotifyType.ItemID:
+                    case NotifyItemInfo.NotifyType.Add:
                         isNewItem = true;
                         itemData.itemID = (int)item.Value;
                     break;
@@ -275,7 +270,7 @@ public class GetItemModule : ModuleBase<GetItemModule> {
                 Debug.LogWarning("Sync card data fail, can't convert uniqueID to Int64");
                 continue;
             }
-            string key = NotifyCardInfo.NotifyType.CardID.ToString();
+            string key = NotifyCardInfo.NotifyType.Add.ToString();
             // Each card shows as a single card identified by CardID. Entries without a CardID are
             // skipped.
             if (pair.Value.dicNotifyInfo.ContainsKey(key)) {
@@ -301,7 +296,7 @@ public class GetItemModule : ModuleBase<GetItemModule> {
             data.iconType = REWARD_ICON_TYPE.GalleryFragment;
             // int.Parse throws if the key is not numeric.
             data.itemID = int.Parse(pair.Key);
-            string key = NotifyGalleryInfo.NotifyType.Fragment.ToString();
+            string key = NotifyGalleryInfo.NotifyType.Stack.ToString();
             if (pair.Value.dicNotifyInfo.ContainsKey(key)) {
                 int fragment;
                 pair.Value.dicNotifyInfo.TryGetValue(key, out fragment);

@@ -126,7 +126,7 @@ public class GoldmineTutorialScript : TutorialScript
         territoryPanel.GoldMineView.StartCheck();
 
         // Waits for the tutorial-specific harvest request, not the normal one.
-        yield return new WaitForResponse(typeof(TutorialHarvestGoldMineReq), Response_Result.HARVEST_GOLDMINE_SUCCESS);
+        yield return new WaitForResponse(typeof(TutorialHarvestGoldMineReq), Response_Result.success_Territory);
         #endregion
 
         TutorialManager.Instance.IsBlockUI = false;

@@ -49,13 +49,13 @@ public class ItemModule : ModuleBase<ItemModule>
                 value = atk;
                 break;
             case ItemSortType.UPDATETIME_OLDTONEW:
-                if(itemType == DivinaMProtocol.ItemType.ITEM_TYPE_WEAPON){
+                if(itemType == DivinaMProtocol.ItemType.WEAPON_SLOT){
                     parseStr = ConstDataUtil.GetUIText(498);
                     value = atk;
-                }else if(itemType == DivinaMProtocol.ItemType.ITEM_TYPE_RING || itemType == DivinaMProtocol.ItemType.ITEM_TYPE_NECKLICE){
+                }else if(itemType == DivinaMProtocol.ItemType.RING_SLOT || itemType == DivinaMProtocol.ItemType.RING_SLOT){
                     parseStr = ConstDataUtil.GetUIText(501);
                     value = hp;
-                }else if(itemType == DivinaMProtocol.ItemType.ITEM_TYPE_ARMOR || itemType == DivinaMProtocol.ItemType.ITEM_TYPE_HELMET || itemType == DivinaMProtocol.ItemType.ITEM_TYPE_PANTS){
+                }else if(itemType == DivinaMProtocol.ItemType.BODY_SLOT || itemType == DivinaMProtocol.ItemType.HEAD_SLOT || itemType == DivinaMProtocol.ItemType.FEET_SLOT){
                     parseStr = ConstDataUtil.GetUIText(499);
                     value = def;
                 }
@@ -129,7 +129,7 @@ public class ItemModule : ModuleBase<ItemModule>
                 var notifyType = (DivinaMProtocol.Common.NotifyItemInfo.NotifyType)System.Enum.Parse(typeof(DivinaMProtocol.Common.NotifyItemInfo.NotifyType), pair1.Key);
                 switch(notifyType)
                 {
-                    case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.UPDATE_STACK:
+                    case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.Stack:
                         var updStackItem = FindItemByUID(itemUniqueID);
                         if(updStackItem != null) {
                             // Convert.ToInt16 throws if the stack count is outside the short
@@ -141,15 +141,15 @@ public class ItemModule : ModuleBase<ItemModule>
                             UnityEngine.Debug.LogWarning("Update stack fail, item not found, uid="+itemUniqueID);
                         }
                         break;
-                    case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.ADD_ITEM:
+                    case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.Add:
                         // Passes false so listeners are told once after the whole batch, below,
                         // rather than once per item.
                         AddItem(itemUniqueID, (int)pair1.Value, false);
                         break;
-                    case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.REMOVE_ITEM:
+                    case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.Delete:
                         RemoveItem(itemUniqueID, false);
                         break;
-                    case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.UPDATE_UPDATE_TIME:
+                    case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.UpdateTime:
                         var bItem = FindItemByUID(itemUniqueID);
                         if (bItem != null) bItem.UpdateUpdateTime((int)pair1.Value);
                         break;
@@ -169,7 +169,7 @@ public class ItemModule : ModuleBase<ItemModule>
     private void UpdateItemBagHandler(object data)
     {
         var res = (DivinaMProtocol.Item.ItemListRes)data;
-        if( res.iResultValue == DivinaMProtocol.DBResult.LOAD_ITEM_SUCCESS){
+        if( res.iResultValue == DivinaMProtocol.Response_Result.success_ItemList){
             // Replaces the whole list. Lock flags are reapplied from local data during the
             // rebuild, but new-item flags are left untouched.
             _itemList = CreateBackpackItemList(res.m_ItemBag);
@@ -278,7 +278,7 @@ public class ItemModule : ModuleBase<ItemModule>
 
     void EquipItemHandler(ServerServiceEvent evt){
         var data = (DivinaMProtocol.Item.ItemEquipRes)evt.data;
-        if(data.iResultValue != DivinaMProtocol.DBResult.EQUIP_ITEM_SUCCESS)                           
+        if(data.iResultValue != DivinaMProtocol.Response_Result.success_Equip)                           
             PopupError(data.iResultValue);
     }
 
@@ -288,7 +288,7 @@ public class ItemModule : ModuleBase<ItemModule>
 
     void PocketListHandler(object data){
         var res = (DivinaMProtocol.Item.PocketItemListRes)data;
-        if(res.iResultValue == DivinaMProtocol.DBResult.LOAD_POCKETITEM_SUCCESS){
+        if(res.iResultValue == DivinaMProtocol.Response_Result.success_PocketItemList){
             if(res.m_dicPocketItem != null){
                 UpdatePocket(res.m_dicPocketItem);
             }
@@ -299,7 +299,7 @@ public class ItemModule : ModuleBase<ItemModule>
 
     void PocketSettingHandler(object data){
         var res = (DivinaMProtocol.Item.PocketItemSettingRes)data;
-        if(res.iResultValue == DivinaMProtocol.DBResult.ITEM_POCKET_SETTING_SUCCESS) {
+        if(res.iResultValue == DivinaMProtocol.Response_Result.success_PocketSettingChanged) {
             // The pocket is updated from the server's echo of item and slot, not from the request.
             _currentPocket.PutAt( res.m_iItemID, (int)res.m_iLocation);
             if(OnPocketUpdated != null) OnPocketUpdated();
@@ -480,14 +480,14 @@ public class ItemModule : ModuleBase<ItemModule>
     void CraftItemHandler(ServerServiceEvent evt){
 
         var data = (DivinaMProtocol.Territory.CraftRes)evt.data;
-        if(data.iResultValue != DivinaMProtocol.DBResult.COMPOSE_SUCCESS ){
+        if(data.iResultValue != DivinaMProtocol.Response_Result.success_CraftItem ){
 
             Debug.Log("fail : " + data.iResultValue.ToString());
-            if( data.iResultValue == DivinaMProtocol.DBResult.ERROR_INVALID_CRAFT_LV ){               
+            if( data.iResultValue == DivinaMProtocol.Response_Result.err_InvalidCraftLv ){               
                 Debug.Log("InvalidCraftLv");
-            }else if( data.iResultValue == DivinaMProtocol.DBResult.ERROR_CRAFT_NOT_ENOUGH_GOLD) {              
+            }else if( data.iResultValue == DivinaMProtocol.Response_Result.err_NotEnoughCraftGold) {              
                 Debug.Log("err_NotEnoughCraftGold");
-            }else if( data.iResultValue == DivinaMProtocol.DBResult.ERROR_CRAFT_NOT_ENOUGH_ITEM ) {
+            }else if( data.iResultValue == DivinaMProtocol.Response_Result.err_NotEnoughCraftItem ) {
                 Debug.Log("err_NotEnoughCraftItem");
             }
 
@@ -520,7 +520,7 @@ public class ItemModule : ModuleBase<ItemModule>
     void SettingPocketHandler(ServerServiceEvent evt){
 
         var data = (DivinaMProtocol.Item.PocketItemSettingRes)evt.data;
-        if(data.iResultValue == DivinaMProtocol.DBResult.ITEM_POCKET_SETTING_SUCCESS){        
+        if(data.iResultValue == DivinaMProtocol.Response_Result.success_PocketSettingChanged){        
             _currentPocket.PutAt( data.m_iItemID, (int)data.m_iLocation);
         }else{
             PopupError(data.iResultValue);
@@ -600,10 +600,10 @@ public class ItemModule : ModuleBase<ItemModule>
     public List<SKILL_DATA> ListAvaiableMedicinals()
     {
         var result = new List<SKILL_DATA>();
-        var backpack = ModuleBase<TerritoryModule>.Instance.FindFacility(DivinaMProtocol.FacilityType.ITEM_BACK);
+        var backpack = ModuleBase<TerritoryModule>.Instance.FindFacility(DivinaMProtocol.FacilityType.Medicinal);
 
         //找item_back的类型需求
-        var medicinals = ConstDataUtil.DataReader.GetRows<MEDICINAL>((int)ConstDataTables.MEDICINAL, "n_DEVTYPE_NEED", (int)DivinaMProtocol.FacilityType.ITEM_BACK);
+        var medicinals = ConstDataUtil.DataReader.GetRows<MEDICINAL>((int)ConstDataTables.MEDICINAL, "n_DEVTYPE_NEED", (int)DivinaMProtocol.FacilityType.Medicinal);
         if( medicinals != null ){
             foreach( var medicinal in medicinals ){
                 if ( medicinal.n_DEVLV_NEED > backpack.Level) continue;
@@ -637,10 +637,10 @@ public class ItemModule : ModuleBase<ItemModule>
     /// <param name="skillID">Skill C.</param>
     public MEDICINAL GetMedicinalData(int skillID){
         skillID = ConstDataUtil.HalfToFull(skillID, 3);
-        var backpack = ModuleBase<TerritoryModule>.Instance.FindFacility(DivinaMProtocol.FacilityType.ITEM_BACK);
+        var backpack = ModuleBase<TerritoryModule>.Instance.FindFacility(DivinaMProtocol.FacilityType.Medicinal);
         var row = ConstDataUtil.DataReader.GetRow<MEDICINAL>((int)ConstDataTables.MEDICINAL, "n_SKILL_ID", skillID);
         if( row != null ){
-            if ( row.n_DEVTYPE_NEED != (int)DivinaMProtocol.FacilityType.ITEM_BACK ) return null;
+            if ( row.n_DEVTYPE_NEED != (int)DivinaMProtocol.FacilityType.Medicinal ) return null;
             if ( row.n_DEVLV_NEED > backpack.Level ) return null;
         }
         return row;
@@ -652,7 +652,7 @@ public class ItemModule : ModuleBase<ItemModule>
 
     private void SellItemHandler(ServerServiceEvent evt){
         var rData = (DivinaMProtocol.Item.ItemSellRes)evt.data;
-		if( rData.iResultValue == DivinaMProtocol.DBResult.ITEM_SELL_SUCCESS ){
+		if( rData.iResultValue == DivinaMProtocol.Response_Result.success_Sell ){
 			Singleton<UIManager>.Instance.Close(UIName.CheckBox, false);
 			// Resets every item's sell quantity after a success, since the server sync handles the
 			// actual stack changes.
@@ -676,7 +676,7 @@ public class ItemModule : ModuleBase<ItemModule>
     /// <param name="role">Role.</param>
     /// <param name="CurEqItem">Current eq item.</param>
     public BackpackItem GetBackpackItemByPrior(DivinaMProtocol.ItemType type, ItemPrior prior, long excludeEquipedItem, int limitLevel = 0,
-        DivinaMProtocol.RoleType role = DivinaMProtocol.RoleType.All, BackpackItem CurEqItem = null)
+        DivinaMProtocol.RoleType role = DivinaMProtocol.RoleType.ALL, BackpackItem CurEqItem = null)
     {                                       
         // Starts from the currently equipped item so that only a strictly better item replaces it.
         // Ties on the stat go to higher n_INTENSITY, and full ties keep the earlier candidate.

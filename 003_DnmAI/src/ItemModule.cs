@@ -3,7 +3,6 @@ using UnityEngine;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
 using DivinaMProtocol.Item;
-using DivinaMProtocol.Shop;
 
 using Galnevia.Common;
 using System;
@@ -127,7 +126,7 @@ public class BaseItem {
     public bool IsEquipment()
         {
             // Nonzero when the type shares any bit with EQUIPMENT_MASK.
-            return Convert.ToBoolean(Type & ItemType.EQUIPMENT_MASK);
+            return Convert.ToBoolean(Type & ItemType.EQUIPMENT);
         }
 
 		/// <summary>

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DivinaMProtocol;
-using DivinaMProtocol.Multiuse;
 
 /// <summary>
 /// Backpack list page whose behaviour depends on the ItemPanelMode passed in through an
@@ -468,9 +467,9 @@ public class ItemSelector : SelectorBase<BackpackItem, SelectorOption>
                     continue;
                 }
                 
-                // RoleType.Popular shows every item; otherwise the class bit must overlap the
+                // RoleType.ALL shows every item; otherwise the class bit must overlap the
                 // item's role mask, e.g. a class of 4 with a role of 6 passes.
-                if (bClassFilter && classFilter != RoleType.Popular && ((int)classFilter & item.Role) <= 0)
+                if (bClassFilter && classFilter != RoleType.ALL && ((int)classFilter & item.Role) <= 0)
                 {
                     continue;
                 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DivinaMProtocol;
-using DivinaMProtocol.Multiuse;
 
 /// <summary>
 /// Confirmation popup for a batch sale, showing the items and their total price.

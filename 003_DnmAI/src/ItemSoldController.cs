@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using DivinaMProtocol;
-using DivinaMProtocol.Multiuse;
 
 /// <summary>
 /// Sell page: multi-select items and show the running total price.

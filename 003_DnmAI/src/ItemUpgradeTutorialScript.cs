@@ -192,7 +192,7 @@ public class ItemUpgradeTutorialScript : TutorialScript
             ConstDataUtil.GetTutorialTip(408));
 
         // @22. 강화 응답
-        yield return new WaitForResponse(typeof(Card.EnhanceCardReq));
+        yield return new WaitForResponse(typeof(DivinaMProtocol.Card.EnhanceCardReq));
         // Leaves two seconds for the upgrade result to show before input is unblocked.
         yield return new WaitForSeconds(2);
 

@@ -220,7 +220,7 @@ public class PayStoreModule : ModuleBase<PayStoreModule>
 		ConsumeFromReceiptReq req = new ConsumeFromReceiptReq();
         req.price = data.price;
         req.currency = data.priceLocale;
-        req.type = ConsumeFromReceiptReq.StoreType.GOOGLE_STORE;
+        req.type = ConsumeFromReceiptReq.StoreType.ANDROID;
         req.Receipt = transaction.originalJson;
         req.Signture = transaction.transactionReceipt;
         SendCommand(req, callback);

@@ -117,7 +117,7 @@ public class LeaderSkillTutorialScript : TutorialScript
         yield return new WaitForClickWithTip(worldTreePanel.leaderSkillView.confirmBtn.gameObject, ConstDataUtil.GetTutorialTip(906));
 
         // @16. 리더스킬 변경 응답기다리기
-        yield return new WaitForResponse(typeof(WorldTree.ReplaceLeaderSkillReq), Response_Result.HMRESULT_NO_CHANGED_WORLD_TREE_LEADER_SKILL);
+        yield return new WaitForResponse(typeof(DivinaMProtocol.WorldTree.ReplaceLeaderSkillReq), Response_Result.succes_WorldTree);
 
         // @17. 리더스킬 변경 응답성공 대기
         yield return new WaitForUI(UIName.MyCardDetail, true, 180);

@@ -1,3 +1,4 @@
+using UnityEngine;
 using System;
 using System.Collections.Generic;
 using DivinaMProtocol;
@@ -135,13 +136,13 @@ public class LoadFirstDataStep
     private void GetGachaData()
     {
         ShowStatus("取得轉蛋資料");
-        ModuleBase<PlayerDataModule>.Instance.SendCommand(new Gacha.GetGachaInfoReq(), ServerResponseHandler);
+        ModuleBase<PlayerDataModule>.Instance.SendCommand(new DivinaMProtocol.Gacha.GetGachaInfoReq(), ServerResponseHandler);
     }
 
     private void GetWorldTreeInfo()
     {
         ShowStatus("取得世界樹資料");
-        ModuleBase<PlayerDataModule>.Instance.SendCommand(new WorldTree.GetWorldTreeInfoReq(), ServerResponseHandler);
+        ModuleBase<PlayerDataModule>.Instance.SendCommand(new DivinaMProtocol.WorldTree.GetWorldTreeInfoReq(), ServerResponseHandler);
     }
 
     private void GetSystemSeries()
@@ -219,7 +220,7 @@ public class LoadFirstDataStep
         {
             var request = new DivinaMProtocol.Push.RegisterDeviceTokenReq();
             request.deviceToken = Config.DeviceToken;
-            request.platform = DivinaMProtocol.Common.DevicePlatform.IPhone;
+            request.platform = DivinaMProtocol.Common.DevicePlatform.IOS;
 
             // Sent without a response handler, so this step never waits for the server.
             Singleton<GameServerService>.Instance.SendCommand( request, null );

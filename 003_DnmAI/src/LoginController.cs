@@ -297,12 +297,12 @@ public class LoginController : UIView
         string userName = PlayerPrefs.GetString("USER_NAME", string.Empty);
         if (!string.IsNullOrEmpty(userName))
         {
-            Config.LoginType = DivinaMProtocol.Login.ConnectToLoginServerReq.Login_Type.MitemexNormal;
+            Config.LoginType = DivinaMProtocol.Login.ConnectToLoginServerReq.Login_Type.login_AccountPassword;
             userName = ConstDataUtil.GetUIText(286) + userName;
         }
         else
         {
-            Config.LoginType = DivinaMProtocol.Login.ConnectToLoginServerReq.Login_Type.Guest;
+            Config.LoginType = DivinaMProtocol.Login.ConnectToLoginServerReq.Login_Type.login_UnityID;
             userName = ConstDataUtil.GetUIText(287);
         }
 
@@ -338,11 +338,11 @@ public class LoginController : UIView
     {
         switch (loginResult)
         {
-            case Response_Result.GAME_SERVER_CHARACTER:
+            case Response_Result.success_NewPlayer:
                 CreatePlayer();
                 break;
 
-            case Response_Result.GAME_SERVER_PLAYER:
+            case Response_Result.success_LoginToGameServer:
                 StartLoadFirstData();
                 break;
         }
@@ -374,7 +374,7 @@ public class LoginController : UIView
 
         Debug.Log("Check client version response, result=" + res.iResultValue);
 
-        if (res.iResultValue == Response_Result.VERSION_TOO_OLD)
+        if (res.iResultValue == Response_Result.err_InvalidVersion)
         {
             var okButton = new ButtonParam();
             okButton.buttonText = ConstDataUtil.GetUIText(146);
@@ -555,15 +555,15 @@ public class LoginController : UIView
 
         switch (Config.LoginType)
         {
-            case ConnectToLoginServerReq.Login_Type.Guest:
-                LoginServerService.Instance.Login(ConnectToLoginServerReq.Login_Type.Guest, deviceId, deviceId, OnConnectToLoginServerRes);
+            case ConnectToLoginServerReq.Login_Type.login_UnityID:
+                LoginServerService.Instance.Login(ConnectToLoginServerReq.Login_Type.login_UnityID, deviceId, deviceId, OnConnectToLoginServerRes);
                 break;
 
-            case ConnectToLoginServerReq.Login_Type.MitemexNormal:
+            case ConnectToLoginServerReq.Login_Type.login_AccountPassword:
                 string name = PlayerPrefs.GetString("USER_NAME", deviceId);
                 string password = PlayerPrefs.GetString("PASSWORD", deviceId);
 
-                LoginServerService.Instance.Login(ConnectToLoginServerReq.Login_Type.MitemexNormal, name, password, OnConnectToLoginServerRes);
+                LoginServerService.Instance.Login(ConnectToLoginServerReq.Login_Type.login_AccountPassword, name, password, OnConnectToLoginServerRes);
                 break;
 
             default:
@@ -583,18 +583,18 @@ public class LoginController : UIView
             Debug.Log(response.iResultValue.ToString());
             switch (response.iResultValue)
             {
-                case Response_Result.ACCOUNT_NEW:
+                case Response_Result.success_CreateNewAccount:
                     Login();
                     break;
 
-                case Response_Result.ACCOUNT_EXIST:
+                case Response_Result.success_LoginToLoginServer:
                     GameServerService.Instance.ServerUrl = response.m_strUri;
                     Debug.Log("GameServer Url=" + GameServerService.Instance.ServerUrl);
                     EnterGameServer();
                     break;
 
-                case Response_Result.ACCOUNT_NOT_FOUND:
-                case Response_Result.ACCOUNT_RELOGIN:
+                case Response_Result.err_Password_Invalid:
+                case Response_Result.err_ServerInMaintenance:
                     ShowReloginDialog(ConstDataUtil.GetMessage((int)response.iResultValue));
                     break;
             }
@@ -633,7 +633,7 @@ public class LoginController : UIView
 
         if (response != null)
         {
-            if (response.iResultValue == Response_Result.GAME_SERVER_CHARACTER || response.iResultValue == Response_Result.GAME_SERVER_PLAYER)
+            if (response.iResultValue == Response_Result.success_NewPlayer || response.iResultValue == Response_Result.success_LoginToGameServer)
             {
                 loginResult = response.iResultValue;
                 Next();

@@ -8,8 +8,6 @@ using JsonFx.Json;
 using DivinaMProtocol;
 using DivinaMProtocol.Login;
 using DivinaMProtocol.Common;
-using DivinaMProtocol.SyncData;
-using DivinaMProtocol.NotifyPackage;
 
 /// <summary>
 /// Describes one login-listed region. A region is selectable only when Ver equals the app version

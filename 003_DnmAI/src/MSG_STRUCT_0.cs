@@ -1,8 +1,3 @@
-public struct TextParam
-{
-	public string title;
-	public string content;
-}
 /// <summary>
 /// Describes the outcome of one normal attack against the target with this id.
 /// </summary>

@@ -17,7 +17,7 @@ public class MailListViewItem : RewardListItem
         parentData = mail;
         SetRewardItem((ExchangeType)mail.m_AttachType, mail.m_AttachID, mail.m_AttachNum);
         // Every row shows the already-received state.
-        SetRetrieveItem(AchievementUtility.AchievementStatus.ACHIEVEMENT_ALREADYGOT);
+        SetRetrieveItem(AchievementUtility.AchievementStatus.Got);
         NGUITools.SetActive(spriteNewMark.gameObject, IsNew);
         ChangeMailState(IsNew);
         DateTime deliveryTime = ServerTime.UnixTimeStampToDateTime(mail.m_DeliveryTime);

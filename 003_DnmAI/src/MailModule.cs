@@ -82,7 +82,7 @@ public class MailModule : ModuleBase<MailModule>, INotifyCounter
         MailListRes backRes = obj as MailListRes;
         if (backRes == null) return;
 
-        if (backRes.iResultValue == (int)ServerResultCode.RC_MAIL_SUCCESS)
+        if (backRes.iResultValue == Response_Result.success_GetMailList)
         {
             // The server list replaces the cached one wholesale; read marks for mails no longer in
             // it are then pruned so the stored list does not grow without bound.
@@ -157,7 +157,7 @@ public class MailModule : ModuleBase<MailModule>, INotifyCounter
             if (evt != null && evt.data is RetrieveMailRes)
             {
                 var backRes = evt.data as RetrieveMailRes;
-                if (backRes.iResultValue == (int)ServerResultCode.RC_MAIL_RETRIEVE_SUCCESS)
+                if (backRes.iResultValue == Response_Result.success_RetrieveMail)
                 {
                     if (mMailList != null)
                     {
@@ -211,7 +211,7 @@ public class MailModule : ModuleBase<MailModule>, INotifyCounter
             if (evt != null && evt.data is DeleteMailRes)
             {
                 var backRes = evt.data as DeleteMailRes;
-                if (backRes.iResultValue == (int)ServerResultCode.RC_MAIL_DELETE_SUCCESS)
+                if (backRes.iResultValue == Response_Result.Success_DeleteMail)
                 {
                     // The read mark is dropped together with the mail so a deleted ID cannot leave
                     // a stale mark behind.
@@ -239,7 +239,7 @@ public class MailModule : ModuleBase<MailModule>, INotifyCounter
                 }
                 else
                 {
-                    DNMTools.ShowMessage(backRes.iResultValue);
+                    DNMTools.ShowMessage((int)backRes.iResultValue);
                 }
             }
         });

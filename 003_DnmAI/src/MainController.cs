@@ -336,7 +336,7 @@ public class MainController : UIViewContainer
     {
         // 確認是否有任何一本新手登入獎勵成就達成
         bool needPop = false;
-        if (ModuleBase<AchievementModule>.Instance.HasAchievedReward(DivinaMProtocol.AchievementType.NEWCOMER_LOGIN_DAY7, DivinaMProtocol.AchievementType.NEWCOMER_LOGIN_DAY30))
+        if (ModuleBase<AchievementModule>.Instance.HasAchievedReward(DivinaMProtocol.AchievementType.AttendanceBook, DivinaMProtocol.AchievementType.VIP_Attendance))
         {
             needPop = true;
         }
@@ -346,7 +346,7 @@ public class MainController : UIViewContainer
         achievementDataList = ModuleBase<AchievementModule>.Instance.GetAchievemetByDisplayType(DisplayType.NewComeReward);
         foreach (ACHIEVEMENT achievementData in achievementDataList)
         {
-            if (ModuleBase<AchievementModule>.Instance.GetAchievementStatus(achievementData) == DivinaMProtocol.Common.AchievementUtility.AchievementStatus.Achieved)
+            if (ModuleBase<AchievementModule>.Instance.GetAchievementStatus(achievementData) == DivinaMProtocol.Common.AchievementUtility.AchievementStatus.Ready)
             {
                 ModuleBase<PlayerDataModule>.Instance.LocalData.nowNewComerAttendBook = needPop = true;
                 break;

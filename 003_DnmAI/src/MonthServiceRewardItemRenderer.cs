@@ -47,7 +47,7 @@ public class MonthServiceRewardItemRenderer : MonoBehaviour
         LabelTitle.text = ConstDataUtil.GetUIText(1217);
         LabelButton.text = ConstDataUtil.GetUIText(1181);
 
-        SetRewardItem(ExchangeType.DIAMOND, diamondNum, 0);
+        SetRewardItem(ExchangeType.Diamond, diamondNum, 0);
 
         // A claimed reward disables the collider and swaps the button label for the finished
         // sprite.

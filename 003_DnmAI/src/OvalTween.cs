@@ -15,7 +15,7 @@ public class OvalTween : MonoBehaviour {
   public bool InverseRotation = false;
   public float RotationScale = 1f;
 
-  public OvalTweenState Type = OvalTweenState.CLOCKWISE;
+  public OvalTweenState Type = OvalTweenState.CW;
   public float angle;
   private float timeOffset = 0f;
   private Transform selfTransform;
@@ -70,7 +70,7 @@ public class OvalTween : MonoBehaviour {
 
     // Duration 5 with RotationScale 1 gives 72 degrees per second. Clockwise negates the step.
     var dA = (360f / this.Duration) * RotationScale * Time.deltaTime;
-    if (this.Type == OvalTweenState.CLOCKWISE) 
+    if (this.Type == OvalTweenState.CW) 
       dA = -dA;
     // C# % keeps the sign, so a clockwise angle stays in (-360, 0].
     angle = (angle + dA) % 360;

@@ -15,7 +15,7 @@ public class PVPDailyRewardListItem : RewardListItem {
 	public void SetData(ACHIEVEMENT data) {
 		parentData = data;
 		
-		PVP pvpData = ConstDataUtil.GetRowData<PVP>(ConstDataUtil.HalfToFull(data.n_VALUE_1));
+		PVP pvpData = ConstDataUtil.GetRowData<PVP>(ConstDataUtil.HalfToFull(data.n_VALUE_1, 20));
 		if (pvpData == null) {
 			return;
 		}
@@ -25,13 +25,13 @@ public class PVPDailyRewardListItem : RewardListItem {
 		labelRewardNum.text = data.n_QUANTITY2.ToString();
 		
 		switch ((ExchangeType)(byte)data.n_ITEMTYPE) {
-			case ExchangeType.ExchangeTypeExplorePoint:
-			case ExchangeType.ExchangeTypeCrystalStone:
-			case ExchangeType.ExchangeTypeDivinaExp:
+			case ExchangeType.Friend_Point:
+			case ExchangeType.Diamond:
+			case ExchangeType.Gold:
 				labelRewardNum.text = data.n_QUANTITY.ToString();
 				break;
 				
-			case ExchangeType.ExchangeTypeStaminaPoint:
+			case ExchangeType.Action_Point:
 				// A stamina quantity of -1 shows a UI text instead of a number.
 				labelRewardNum.text = (data.n_QUANTITY == -1) ? ConstDataUtil.GetUIText(963) : data.n_QUANTITY.ToString();
 				break;

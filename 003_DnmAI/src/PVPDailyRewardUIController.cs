@@ -51,7 +51,7 @@ public class PVPDailyRewardUIController : UIViewContainer
         {
             return;
         }
-        List<ACHIEVEMENT> resultList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.pvp_daily_reward);
+        List<ACHIEVEMENT> resultList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.PVP_DailyWins);
 
         // On a null or empty list the old rows stay in the grid, because the early return comes
         // before they are cleared.
@@ -113,7 +113,7 @@ public class PVPDailyRewardUIController : UIViewContainer
     {
         // Only a successful claim rebuilds the list and menu, so the claimed row and the menu
         // badge counts refresh.
-        if (iResult == Response_Result.SUCCESS)
+        if (iResult == Response_Result.success_AchievementClaim)
         {
             CreateDailyRewardList();
             CreateMenuButton();

@@ -34,8 +34,7 @@ public class PVPGradeListItem : RewardListItem
         switch ((ExchangeType)(byte)data.n_ITEMTYPE)
         {
             case ExchangeType.Item:
-            case ExchangeType.Sub_Item:
-            case ExchangeType.Package:
+            case ExchangeType.DropTable:
                 labelRewardNum.text = data.n_QUANTITY.ToString();
                 break;
             case ExchangeType.Gold:

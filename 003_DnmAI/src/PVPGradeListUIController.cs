@@ -92,7 +92,7 @@ public class PVPGradeListUIController : UIViewContainer
         {
             return;
         }
-        List<ACHIEVEMENT> resultList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.PvpRankReward);
+        List<ACHIEVEMENT> resultList = ModuleBase<AchievementModule>.Instance.GetSpecifyAchievement(AchievementType.PVP_Rank);
 
         if (resultList == null || resultList.Count <= 0)
             return;
@@ -153,7 +153,7 @@ public class PVPGradeListUIController : UIViewContainer
 
     private void RetrieveReponse(ACHIEVEMENT data, DivinaMProtocol.Response_Result iResult)
     {
-        if (iResult == Response_Result.SUCCESS)
+        if (iResult == Response_Result.success_AchievementClaim)
         {
             CreateGradeRewardList();
             CreateMenuButton();

@@ -107,7 +107,7 @@ public class PVPMenuButtonItem : UIComponent
     {
         // Each badge shows the number of claimable rewards of its type and is hidden when that
         // number is zero.
-        int iRankingRewardCount = ModuleBase<AchievementModule>.Instance.GetAbletoRetrieveAchievement(false, (short)AchievementType.PvpRankReward);
+        int iRankingRewardCount = ModuleBase<AchievementModule>.Instance.GetAbletoRetrieveAchievement(false, (short)AchievementType.PVP_Rank);
         if (iRankingRewardCount > 0)
         {
             NGUITools.SetActive(notifyMarkRankingReward.gameObject, true);
@@ -118,7 +118,7 @@ public class PVPMenuButtonItem : UIComponent
             notifyMarkRankingReward.Stop();
             NGUITools.SetActive(notifyMarkRankingReward.gameObject, false);
         }
-        int iDailyRewardCount = ModuleBase<AchievementModule>.Instance.GetAbletoRetrieveAchievement(false, (short)AchievementType.pvp_daily_reward);
+        int iDailyRewardCount = ModuleBase<AchievementModule>.Instance.GetAbletoRetrieveAchievement(false, (short)AchievementType.PVP_DailyWins);
         if (iDailyRewardCount > 0)
         {
             NGUITools.SetActive(notifyMarkDailyReward.gameObject, true);

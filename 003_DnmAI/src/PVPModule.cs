@@ -390,15 +390,15 @@ public class PVPModule : ModuleBase<PVPModule>
                 }
             }
 
-            if (backRes.iResultValue == (int)ServerResultCode.RC_BATTLE_START_ALREADY_BATTLING)
+            if (backRes.iResultValue == DivinaMProtocol.Response_Result.err_PreviousProcessing)
             {
-                DNMTools.ShowMessage(backRes.iResultValue);
+                DNMTools.ShowMessage((int)backRes.iResultValue);
                 return;
             }
 
-            if (backRes.iResultValue != (int)ServerResultCode.RC_BATTLE_START_SUCCESS)
+            if (backRes.iResultValue != DivinaMProtocol.Response_Result.success_PermitPVPStart)
             {
-                DNMTools.ShowMessage(backRes.iResultValue);
+                DNMTools.ShowMessage((int)backRes.iResultValue);
                 return;
             }
 

@@ -46,7 +46,7 @@ public class PVPRankRewardListItem : RewardListItem
             labelRankingRange.text = tb.s_TIP;
         }
         //设置领奖
-        SetRetrieveItem(AchievementUtility.AchievementStatus.INVALID);
+        SetRetrieveItem(AchievementUtility.AchievementStatus.Unknown);
         NGUITools.SetActive(objRewardIcon, false);
         NGUITools.SetActive(objRewardIcon2, false);
         NGUITools.SetActive(objRewardIcon3, false);
@@ -67,7 +67,7 @@ public class PVPRankRewardListItem : RewardListItem
             labelRankingRange.text = text2.Replace("$V2", up.ToString());
         }
         //设置领奖
-        SetRetrieveItem(AchievementUtility.AchievementStatus.INVALID);
+        SetRetrieveItem(AchievementUtility.AchievementStatus.Unknown);
         NGUITools.SetActive(objRewardIcon, false);
         NGUITools.SetActive(objRewardIcon2, false);
         NGUITools.SetActive(objRewardIcon3, false);
@@ -109,8 +109,7 @@ public class PVPRankRewardListItem : RewardListItem
         switch ((ExchangeType)(byte)rewardType)
         {
             case ExchangeType.Item:
-            case ExchangeType.Sub_Item:
-            case ExchangeType.Package:
+            case ExchangeType.DropTable:
                 labelRewardNum.text = param.ToString();
                 break;
             case ExchangeType.Gold:
@@ -159,8 +158,7 @@ public class PVPRankRewardListItem : RewardListItem
         switch (type)
         {
             case ExchangeType.Item:
-            case ExchangeType.Sub_Item:
-            case ExchangeType.Package:
+            case ExchangeType.DropTable:
                 labelRewardNum2.text = param.ToString();
                 break;
             case ExchangeType.Gold:
@@ -188,8 +186,7 @@ public class PVPRankRewardListItem : RewardListItem
         switch (type)
         {
             case ExchangeType.Item:
-            case ExchangeType.Sub_Item:
-            case ExchangeType.Package:
+            case ExchangeType.DropTable:
                 labelRewardNum3.text = param.ToString();
                 break;
             case ExchangeType.Gold:

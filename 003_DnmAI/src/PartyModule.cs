@@ -382,7 +382,7 @@ public class PartyModule : ModuleBase<PartyModule>
     private void PartyListHandler(object data)
     {
         PartyListRes response = (PartyListRes)data;
-        if (response.iResultValue == (int)ResultValue.Success)
+        if (response.iResultValue == DivinaMProtocol.Response_Result.success_House)
         {
             partyList = CreatePartyList(response.PartyList);
             selectedPVPIndex = response.PVPPartyIndex;
@@ -402,7 +402,7 @@ public class PartyModule : ModuleBase<PartyModule>
     private void UpdatePartyHandler(object data)
     {
         UpdatePartyRes response = (UpdatePartyRes)data;
-        if (response.iResultValue == (int)ResultValue.Success)
+        if (response.iResultValue == DivinaMProtocol.Response_Result.success_House)
         {
             // Success can still carry FailGroups. For each failed group, the members saved by
             // BackupParty are copied back into the live party, so the view returns to the state
@@ -554,7 +554,7 @@ public class PartyModule : ModuleBase<PartyModule>
     private void ChangePVPPartyHandler(object data)
     {
         ChangePVPPartyRes response = (ChangePVPPartyRes)data;
-        if (response.iResultValue == (int)ResultValue.Success)
+        if (response.iResultValue == DivinaMProtocol.Response_Result.success_House)
         {
             selectedPVPIndex = response.GroupIndex;
 

@@ -191,7 +191,7 @@ public class PartyTutorialScript : TutorialScript
         yield return new WaitForClickWithTip(homeBar.HomeBtn.gameObject, ConstDataUtil.GetTutorialTip(1));
 
         // @21. 변경된 파티정보 수신
-        yield return new WaitForResponse(typeof(House.UpdatePartyReq), Response_Result.HMRESULT_NO_CHANGED_PARTY);
+        yield return new WaitForResponse(typeof(DivinaMProtocol.House.UpdatePartyReq), Response_Result.success_House);
 
         LongPressDetector.GlobalEnabled = true;
 

@@ -197,7 +197,7 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
             int result = levelData.n_MAX_COST;
             // Max cost is the level's base cost plus the VIP bonus. This reads levelData directly,
             // so it is only valid after a level has been resolved from Exp.
-            result += CurrentVIPInfo.GetFunctionValue(VIPFunction.AddedCostAmplitude);
+            result += CurrentVIPInfo.GetFunctionValue(VIPFunction.PartyCost);
 
             return result;
         }
@@ -241,7 +241,7 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
             EnterGameServerRes res = (EnterGameServerRes)data;
             // State is applied only on a successful login or creation result. Failed responses
             // leave the previous data untouched.
-            if (res.iResultValue == DivinaMProtocol.Response_Result.ReserveGameLogin_Success)
+            if (res.iResultValue == DivinaMProtocol.Response_Result.success_LoginToGameServer)
             {
                 UpdatePlayerInfo(res.Info);
                 this.mPlayerPVPInfo = res.mPVPInfo;
@@ -250,7 +250,7 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
         else if (data is CreatePlayerRes)
         {
             CreatePlayerRes res = (CreatePlayerRes)data;
-            if (res.iResultValue == DivinaMProtocol.Response_Result.CreatePlayer_Success)
+            if (res.iResultValue == DivinaMProtocol.Response_Result.success_PlayerCreated)
             {
                 UpdatePlayerInfo(res.Info);
                 this.mPlayerPVPInfo = res.mPVPInfo;
@@ -503,7 +503,7 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
                     case NotifyPlayInfo.NotifyType.ActionUpdateTime:
                         PlayerInfoData.ActionUpdateTime = System.Convert.ToInt32(data.Value);
                         break;
-                    case NotifyPlayInfo.NotifyType.Exp:
+                    case NotifyPlayInfo.NotifyType.EXP:
                         PlayerInfoData.Exp = System.Convert.ToInt32(data.Value);
                         // An Exp change can cross a level boundary, so the level is re-resolved
                         // immediately.
@@ -561,7 +561,7 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
                     case NotifyPlayInfo.NotifyType.SurvivalWins:
                         PlayerInfoData.SurvivalWins = System.Convert.ToInt32(data.Value);
                         break;
-                    case NotifyPlayInfo.NotifyType.AgentUID:
+                    case NotifyPlayInfo.NotifyType.AgentIdentify:
                         PlayerInfoData.AgentUID = System.Convert.ToInt64(data.Value);
                         break;
                     case NotifyPlayInfo.NotifyType.CoordinationPoint:
@@ -601,7 +601,7 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
                     case NotifyPlayInfo.NotifyType.TreasurePoint:
                         PlayerInfoData.TreasurePoint = System.Convert.ToInt32(data.Value);
                         break;
-                    case NotifyPlayInfo.NotifyType.TreasureUpdateTime:
+                    case NotifyPlayInfo.NotifyType.TreasurePointUpdateTime:
                         PlayerInfoData.TreasureUpdateTime = System.Convert.ToInt32(data.Value);
                         break;
                     case NotifyPlayInfo.NotifyType.FreeDiamond:
@@ -634,12 +634,12 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
                 switch (key)
                 {
 
-                    case NotifyPlayPVPInfo.NotifyType.challengePoint:
+                    case NotifyPlayPVPInfo.NotifyType.ChallengePoint:
                         // Writes go through PlayerPVPInfoData, so regeneration may run before each
                         // assignment, and fields set later in the batch overwrite it.
                         PlayerPVPInfoData.challengePoint = System.Convert.ToInt16(data.Value);
                         break;
-                    case NotifyPlayPVPInfo.NotifyType.challengeUpdateTime:
+                    case NotifyPlayPVPInfo.NotifyType.ChallengeUpdateTime:
                         PlayerPVPInfoData.challengeUpdateTime = data.Value;
                         break;
                     case NotifyPlayPVPInfo.NotifyType.Buff:
@@ -649,7 +649,7 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
                         PlayerPVPInfoData.BuffFinishTime = data.Value;
                         break;
 
-                    case NotifyPlayPVPInfo.NotifyType.score:
+                    case NotifyPlayPVPInfo.NotifyType.Score:
                         PlayerPVPInfoData.score = data.Value;
                         break;
 
@@ -659,7 +659,7 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
                     case NotifyPlayPVPInfo.NotifyType.DailyWin:
                         PlayerPVPInfoData.DailyWin = data.Value;
                         break;
-                    case NotifyPlayPVPInfo.NotifyType.lastMatchTime:
+                    case NotifyPlayPVPInfo.NotifyType.LastMatchTime:
                         PlayerPVPInfoData.lastMatchTime = data.Value;
                         break;
                 }
@@ -790,12 +790,12 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
                                                                   {
                                                                       m_BeConfirmedFriendlist = res.m_BeConfirmedFriendlist,
                                                                       m_BeDeletedFriendIDlist = res.m_BeDeletedFriendIDlist,
-                                                                      iResultValue = DivinaMProtocol.Response_Result.GetMyFriendNotify_Success
+                                                                      iResultValue = DivinaMProtocol.Response_Result.success_SocialFriendStatus
                                                                   });
             ModuleBase<MailModule>.Instance.MailListHanlder(new DivinaMProtocol.Mail.MailListRes()
                                                             {
                                                                 mListMail = res.m_MailList,
-                                                                iResultValue = DivinaMProtocol.Response_Result.MailList_Success
+                                                                iResultValue = DivinaMProtocol.Response_Result.success_GetMailList
                                                             });
         }
     }
@@ -823,7 +823,7 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
                 ModuleBase<Galnevia.Tutorial.TutorialModule>.Instance.GetTutorialInfoHandler(new DivinaMProtocol.Tutorial.GetTutorialInfoRes()
                                                                                             {
                                                                                                 info = res.m_Tutorialinfo,
-                                                                                                iResultValue = DivinaMProtocol.Response_Result.GetTutorialInfo_Success
+                                                                                                iResultValue = DivinaMProtocol.Response_Result.success_Tutorial
                                                                                             });
             }
             

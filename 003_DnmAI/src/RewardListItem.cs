@@ -49,10 +49,10 @@ public class RewardListItem : UIComponent
         }
         // A claimable reward shows a clickable mark. A claimed reward shows a mark that cannot be
         // clicked. Any other status hides the mark.
-        if (Status == AchievementUtility.AchievementStatus.CANRETRIEVE || Status == AchievementUtility.AchievementStatus.RETRIEVED)
+        if (Status == AchievementUtility.AchievementStatus.Ready || Status == AchievementUtility.AchievementStatus.Got)
         {
             NGUITools.SetActive(spriteRetrieveMark.gameObject, true);
-            if (Status == AchievementUtility.AchievementStatus.RETRIEVED)
+            if (Status == AchievementUtility.AchievementStatus.Got)
             {
                 spriteRetrieveMark.spriteName = "U_SHARE_102";
                 collider.enabled = false;

@@ -633,7 +633,7 @@ public class SaveDataMgr : ModuleBase<SaveDataMgr>
 					break;
 					#endregion
 					#region case NotifyType.UniqueID
-					case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.UniqueID:
+					case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.Add:
 					{
 						long itemUID;
 						if(!long.TryParse(pair1.Key,out itemUID))
@@ -680,7 +680,7 @@ public class SaveDataMgr : ModuleBase<SaveDataMgr>
 					break;
 					#endregion
 					#region case NotifyType.UniqueID
-					case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.UniqueID:
+					case DivinaMProtocol.Common.NotifyItemInfo.NotifyType.Add:
 					{
 						long itemUID;
 						if(!long.TryParse(pair1.Key,out itemUID))
@@ -726,7 +726,7 @@ public class SaveDataMgr : ModuleBase<SaveDataMgr>
 					break;
 					#endregion
 					#region case NotifyType.UniqueID
-					case DivinaMProtocol.Common.NotifyCardInfo.NotifyType.UniqueID:
+					case DivinaMProtocol.Common.NotifyCardInfo.NotifyType.Add:
 					{
 						cardidList.Add((int)pair2.Value);
 						break;

@@ -271,7 +271,7 @@ public class SceneListController : UIViewContainer
 			StageItem stage = scene.LocationList[blockID -1];
 			// Limit is the table's daily count plus the VIP bonus, e.g. 3 + 2 allows 5 plays;
 			// n_DAY_TIME of 0 skips the check.
-			if (stage.Data.n_DAY_TIME > 0 && stage.PlayedCount >= stage.Data.n_DAY_TIME + PlayerDataModule.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.ADDITIONAL_BATTLE))
+			if (stage.Data.n_DAY_TIME > 0 && stage.PlayedCount >= stage.Data.n_DAY_TIME + PlayerDataModule.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.EliteStageCount))
 			{
 				DNMTools.ShowMessage(653); // 今天的戰鬥次數已達上限
 				return;

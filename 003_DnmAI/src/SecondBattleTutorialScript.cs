@@ -230,7 +230,7 @@ public class SecondBattleTutorialScript : TutorialScript
         yield return new WaitForClickWithTip(preparePanel.startBtn.gameObject, ConstDataUtil.GetTutorialTip(12));
         // Waits for the server to confirm the battle start, so a failed request keeps the tutorial
         // waiting here.
-        yield return new WaitForResponse(typeof(BattleStartReq), Response_Result.BATTLE_START_SUCCESS, -1);
+        yield return new WaitForResponse(typeof(BattleStartReq), Response_Result.success_EnterBattleScene, -1);
 
         // Menu panels are gone after the scene change; clearing them keeps OnTerminate from
         // restoring destroyed objects.
@@ -338,7 +338,7 @@ public class SecondBattleTutorialScript : TutorialScript
         Singleton<BattleUIController>.Instance.LockAllActorUI(false);
         // Control is fully handed back; the tutorial completes only when the server confirms the
         // battle end.
-        yield return new WaitForResponse(typeof(BattleEndReq), Response_Result.BATTLE_END_SUCCESS, -1);
+        yield return new WaitForResponse(typeof(BattleEndReq), Response_Result.success_RemoveReward, -1);
 
         // 結束
         if (item != null)

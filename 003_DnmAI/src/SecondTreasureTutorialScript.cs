@@ -141,7 +141,7 @@ public class SecondTreasureTutorialScript : TutorialScript
         NGUITools.Destroy(fingerController.gameObject);
 
         TutorialManager.Instance.HideMask();
-        yield return new WaitForResponse(getRewardType, Response_Result.TREASURE_GET_ITEM_SUCCESS, -1);
+        yield return new WaitForResponse(getRewardType, Response_Result.success_GetItem, -1);
 
         // 結束
         TutorialManager.Instance.IsBlockUI = false;

@@ -194,8 +194,11 @@ public abstract class ServerService<T> : Singleton<T> where T : MonoBehaviour
 	protected virtual IEnumerator BeginSendCommand(RequestCommand cmd)
 	{
 		lastCommand = cmd;
-		Singleton<UIManager>.Instance.Open(UIName.Loading, null);
-		UIHelper.UseClick = false;
+		if (!cmd.isSilent)
+		{
+			Singleton<UIManager>.Instance.Open(UIName.Loading, null);
+			UIHelper.UseClick = false;
+		}
 
 		var nowTime = DateTime.Now;
 		double cdTimeSpec = this.mMinimumRequestDuration;
@@ -240,8 +243,11 @@ public abstract class ServerService<T> : Singleton<T> where T : MonoBehaviour
 			// Stamped on every outcome, success, error or timeout, so the spacing for the next
 			// send counts from here.
 			lastResponseTime = DateTime.Now;
-			Singleton<UIManager>.Instance.Close(UIName.Loading, false);
-			UIHelper.UseClick = true;
+			if (!cmd.isSilent)
+			{
+				Singleton<UIManager>.Instance.Close(UIName.Loading, false);
+				UIHelper.UseClick = true;
+			}
 
 			if (!isTimeout && string.IsNullOrEmpty(www.error))
 			{
@@ -363,4 +369,6 @@ public sealed class RequestCommand
 {
 	public Action<ServerServiceEvent> callBackFunction;
 	public Request serverRequest;
+	/// <summary>Sent without the loading screen and click block (background syncs).</summary>
+	public bool isSilent;
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
-using DivinaMProtocol.Trade;
 using DivinaMProtocol.Friend;
 using UnityEngine;
 
@@ -366,11 +365,11 @@ public class SocialModule : ModuleBase<SocialModule>,INotifyCounter
     {
         List<MenuData> list = new List<MenuData>()
         {
-            new MenuData(ConstDataUtil.GetUIText(517),  RoleType.None),
-            new MenuData(ConstDataUtil.GetVariableText(1, 1), RoleType.VIT),
-            new MenuData(ConstDataUtil.GetVariableText(1, 2), RoleType.STR),
-            new MenuData(ConstDataUtil.GetVariableText(1, 4), RoleType.INT),
-            new MenuData(ConstDataUtil.GetVariableText(1, 8), RoleType.DEX),
+            new MenuData(ConstDataUtil.GetUIText(517),  RoleType.ALL),
+            new MenuData(ConstDataUtil.GetVariableText(1, 1), RoleType.TANK),
+            new MenuData(ConstDataUtil.GetVariableText(1, 2), RoleType.MELEE),
+            new MenuData(ConstDataUtil.GetVariableText(1, 4), RoleType.MAGIC),
+            new MenuData(ConstDataUtil.GetVariableText(1, 8), RoleType.HEAL),
         };
         return list;
     }
@@ -455,7 +454,7 @@ public class SocialModule : ModuleBase<SocialModule>,INotifyCounter
                 DeleteFriendRes res = evt.data as DeleteFriendRes;
                 // The local list changes only after the server confirms, so a failed delete keeps
                 // the friend listed.
-                if (res.iResultValue == Response_Result.DeleteFriendResult_Success)
+                if (res.iResultValue == Response_Result.success_SocialDeleteFriend)
                 {
                     foreach (var item in listFriend)
                     {
@@ -499,7 +498,7 @@ public class SocialModule : ModuleBase<SocialModule>,INotifyCounter
         {
             if (applyResponse != null)
             {
-                applyResponse((Response_Result)DivinaRes.ADD_FRIEND_NOT_YOURSELF);
+                applyResponse(Response_Result.err_SocialSelf);
             }
             return;
         }
@@ -510,7 +509,7 @@ public class SocialModule : ModuleBase<SocialModule>,INotifyCounter
         {
             if (applyResponse != null)
             {
-                applyResponse((Response_Result)DivinaRes.ADD_FRIEND_NUM_FULL);
+                applyResponse(Response_Result.err_SocialMyFriendListFull);
             }
             return;
         }
@@ -519,7 +518,7 @@ public class SocialModule : ModuleBase<SocialModule>,INotifyCounter
         {
             if (applyResponse != null)
             {
-                applyResponse((Response_Result)DivinaRes.ADD_FRIEND_OTHERS_NUM_FULL);
+                applyResponse(Response_Result.err_SocialPlayerFriendListFull);
             }
             return;
         }
@@ -590,7 +589,7 @@ public class SocialModule : ModuleBase<SocialModule>,INotifyCounter
         {
             if (applyResponse != null)
             {
-                applyResponse((Response_Result)DivinaRes.ADD_FRIEND_NUM_FULL);
+                applyResponse(Response_Result.err_SocialMyFriendListFull);
             }
             return;
         }
@@ -599,7 +598,7 @@ public class SocialModule : ModuleBase<SocialModule>,INotifyCounter
         {
             if (applyResponse != null)
             {
-                applyResponse((Response_Result)DivinaRes.ADD_FRIEND_OTHERS_NUM_FULL);
+                applyResponse(Response_Result.err_SocialPlayerFriendListFull);
             }
             return;
         }
@@ -614,7 +613,7 @@ public class SocialModule : ModuleBase<SocialModule>,INotifyCounter
                 Debug.Log("Confirm" + res.iResultValue);
                 // A Full result still takes the applicant off the lists, since that application
                 // cannot be accepted any more; only Success adds the friend.
-                if (res.iResultValue == Response_Result.ConfirmFriendApply_Full || res.iResultValue == Response_Result.ConfirmFriendApply_Success)
+                if (res.iResultValue == Response_Result.err_SocialPlayerFriendListFull || res.iResultValue == Response_Result.success_SocialConfirmFriendApply)
                 {
                     foreach (var item in listApply)
                     {
@@ -636,7 +635,7 @@ public class SocialModule : ModuleBase<SocialModule>,INotifyCounter
                         }
                     }
 
-                    if (res.iResultValue == Response_Result.ConfirmFriendApply_Success)
+                    if (res.iResultValue == Response_Result.success_SocialConfirmFriendApply)
                     {
                         Debug.Log("Add to Friend list");
                         // Adds the same info object the caller passed in, not a copy sent back by
@@ -667,7 +666,7 @@ public class SocialModule : ModuleBase<SocialModule>,INotifyCounter
             {
                 RejectFriendApplyRes res = evt.data as RejectFriendApplyRes;
                 // The callback runs even when rejection fails, and it carries no result.
-                if (res.iResultValue == Response_Result.RejectFriendApply_Success)
+                if (res.iResultValue == Response_Result.success_SocialRejectFriendApply)
                 {
                     foreach (var item in listApply)
                     {
@@ -741,7 +740,7 @@ public class SocialModule : ModuleBase<SocialModule>,INotifyCounter
         {
             if (applyResponse != null)
             {
-                applyResponse((Response_Result)DivinaRes.ADD_FRIEND_NOT_YOURSELF);
+                applyResponse(Response_Result.err_SocialSelf);
             }
 
             return;

@@ -46,7 +46,7 @@ public class SocialUIController : FuncListPanel<SocialUIController.SocialFuncID>
 		});
 
         // The invite-code entry only appears when the server reports that feature version as 1.
-        if (Singleton<GameServerService>.Instance.GetVersion(VersionType.INVITE_CODE) == 1)
+        if (Singleton<GameServerService>.Instance.GetVersion(VersionType.Version_Invite_Code) == 1)
         {
             result.Add(new ButtonListParam()
             {

@@ -203,7 +203,7 @@ public class StageDropTipControl : UIViewContainer
 
         foreach (var item in ItemList)
         {
-            if (item.type == ExchangeType.ITEM)
+            if (item.type == ExchangeType.Item)
             {
                 currItem.Add(item);
             }
@@ -228,7 +228,7 @@ public class StageDropTipControl : UIViewContainer
 
         foreach (var item in ItemList)
         {
-            if (item.type == ExchangeType.POINT)
+            if (item.type == ExchangeType.Gold)
             {
                 destItem.Add(item);
             }
@@ -236,7 +236,7 @@ public class StageDropTipControl : UIViewContainer
 
         foreach (var item in ItemList)
         {
-            if (item.type == ExchangeType.VG)
+            if (item.type == ExchangeType.Diamond)
             {
                 destItem.Add(item);
             }
@@ -244,7 +244,7 @@ public class StageDropTipControl : UIViewContainer
 
         foreach (var item in ItemList)
         {
-            if (item.type == ExchangeType.FI)
+            if (item.type == ExchangeType.Friend_Point)
             {
                 destItem.Add(item);
             }
@@ -252,7 +252,7 @@ public class StageDropTipControl : UIViewContainer
 
         foreach (var item in ItemList)
         {
-            if (item.type == ExchangeType.ACTION_POINT)
+            if (item.type == ExchangeType.Action_Point)
             {
                 destItem.Add(item);
             }
@@ -261,7 +261,7 @@ public class StageDropTipControl : UIViewContainer
 
         foreach (var item in ItemList)
         {
-            if (item.type == ExchangeType.CARD)
+            if (item.type == ExchangeType.Card)
             {
                 currItem.Add(item);
             }
@@ -285,7 +285,7 @@ public class StageDropTipControl : UIViewContainer
 
         foreach (var item in ItemList)
         {
-            if (item.type == ExchangeType.ILLUST)
+            if (item.type == ExchangeType.Fragment)
             {
                 currItem.Add(item);
             }

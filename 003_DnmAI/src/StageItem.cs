@@ -137,7 +137,7 @@ public class StageItem : ILocationData
             return Cost;
         }
 
-        discount += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.ActionCost);
+        discount += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.APDecrease);
 
         int cost = UnityEngine.Mathf.FloorToInt(Cost * (100f - discount) / 100f);
         // A discount of 100 or more would make the cost zero or negative; it is clamped so every

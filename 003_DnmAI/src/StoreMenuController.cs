@@ -91,7 +91,7 @@ public class StoreMenuController : FuncListPanel<StoreMenuController.FuncID>
         int maxAP = curAP + playerModule.LevelData.n_MAX_ACT;
         string body = ConstDataUtil.GetUIText(664, curAP, maxAP);
 
-        DNMTools.ShowStoreMessage(ConstDataUtil.GetUIText(661), ConstDataUtil.GetUIText(663), body, CoinType.DIAMOND, cost, APMessageHandler);
+        DNMTools.ShowStoreMessage(ConstDataUtil.GetUIText(661), ConstDataUtil.GetUIText(663), body, CoinType.Diamond, cost, APMessageHandler);
     }
 
     private void FriendSpaceBtnClickHandler()
@@ -111,7 +111,7 @@ public class StoreMenuController : FuncListPanel<StoreMenuController.FuncID>
         }
 
         string body = ConstDataUtil.GetUIText(730, curSpace, maxSpace);
-        DNMTools.ShowStoreMessage(ConstDataUtil.GetUIText(728), ConstDataUtil.GetUIText(663), body, CoinType.DIAMOND, cost, FriendSpaceMessageHandler);
+        DNMTools.ShowStoreMessage(ConstDataUtil.GetUIText(728), ConstDataUtil.GetUIText(663), body, CoinType.Diamond, cost, FriendSpaceMessageHandler);
     }
 
     private void ChellengePointBtnClickHandler()
@@ -129,25 +129,25 @@ public class StoreMenuController : FuncListPanel<StoreMenuController.FuncID>
         }
 
         string body = ConstDataUtil.GetUIText(665, challengePoint, challengePointMax);
-        DNMTools.ShowStoreMessage(ConstDataUtil.GetUIText(662), ConstDataUtil.GetUIText(663), body, CoinType.DIAMOND, cost, CPMessageHandler);
+        DNMTools.ShowStoreMessage(ConstDataUtil.GetUIText(662), ConstDataUtil.GetUIText(663), body, CoinType.Diamond, cost, CPMessageHandler);
     }
 
     private void FriendSpaceMessageHandler(bool isSubmit)
     {
         if (isSubmit)
-            SendConsumeCommand(ConsumeReq.ConsumptionType.FRISNBASPACE);
+            SendConsumeCommand(ConsumeReq.ConsumptionType.EXPAND_FRIEND_SPACE);
     }
 
     private void APMessageHandler(bool isSubmit)
     {
         if(isSubmit)
-            SendConsumeCommand(ConsumeReq.ConsumptionType.ENHANCETODY);
+            SendConsumeCommand(ConsumeReq.ConsumptionType.REFILL_ACTION_POINT);
     }
 
     private void CPMessageHandler(bool isSubmit)
     {
         if(isSubmit)
-            SendConsumeCommand(ConsumeReq.ConsumptionType.CHALLENGETODY);
+            SendConsumeCommand(ConsumeReq.ConsumptionType.REFILL_CHALLENGE_POINT);
     }
 
     private bool CheckDiamond(int cost)

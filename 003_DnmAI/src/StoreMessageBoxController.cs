@@ -46,20 +46,20 @@ public class StoreMessageBoxController : UIView
         var coin = 0;
         switch (option.coinType)
         {
-            case CoinType.GOLD:
+            case CoinType.Gold:
                 spriteName = GOLD_SPRITE_NAME;
                 coin = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold;
                 break;
-            case CoinType.DIAMOND:
+            case CoinType.Diamond:
                 spriteName = DIAMOND_SPRITE_NAME;
                 coin = ModuleBase<PlayerDataModule>.Instance.TotalDiamond;
                 confirmBtnNormalSprite = DIAMOND_BUTTON_NAME;
                 break;
-            case CoinType.FP:
+            case CoinType.FriendPoint:
                 spriteName = FRIEND_POINT_SPRITE_NAME;
                 coin = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.FriendPoint;
                 break;
-            case CoinType.SP:
+            case CoinType.CoordinationPoint:
                 spriteName = COORDINATION_POINT_SPRITE_NAME;
                 coin = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.CoordinationPoint;
                 break;
@@ -109,7 +109,7 @@ public class StoreMessageBoxController : UIView
         var callback = option.callback;
         // The diamond balance is checked again at confirm time, as it may have changed since the
         // box opened. A shortage reports false and leaves the box open.
-        if (option.coinType == CoinType.DIAMOND)
+        if (option.coinType == CoinType.Diamond)
         {
             if (ModuleBase<PlayerDataModule>.Instance.TotalDiamond < option.cost)
             {

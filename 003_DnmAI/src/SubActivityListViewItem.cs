@@ -133,7 +133,7 @@ public class SubActivityListViewItem : AbstractItemRenderer
                 return;
 
             //하루 클리어 갯수 체크
-            if (stage.Data.n_DAY_TIME > 0 && stage.PlayedCount >= stage.Data.n_DAY_TIME + ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.DAILY_ACTIVITY))
+            if (stage.Data.n_DAY_TIME > 0 && stage.PlayedCount >= stage.Data.n_DAY_TIME + ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.ActivityCount))
             {
                 DNMTools.ShowMessage(653);
                 return;

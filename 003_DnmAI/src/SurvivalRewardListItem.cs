@@ -23,7 +23,7 @@ public class SurvivalRewardListItem : RewardListItem
         }
         // The retrieve state is hidden because this list only shows rewards and does not claim
         // them.
-        SetRetrieveItem(AchievementUtility.AchievementStatus.Hided);
+        SetRetrieveItem(AchievementUtility.AchievementStatus.Unknown);
         NGUITools.SetActive(spriteReachMark.gameObject, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.SurvivalPoint >= data.n_TOTAL_NUMBER);
         NGUITools.SetActive(objRewardIcon, true);
     }

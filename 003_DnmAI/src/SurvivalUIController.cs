@@ -88,7 +88,7 @@ public class SurvivalUIController : UIViewContainer
             remainChallengeTimes = recoard.Data.n_DAY_TIME - recoard.PlayedCount;
             if (ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo != null)
             {
-                remainChallengeTimes += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.SurvivalTime);
+                remainChallengeTimes += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.SurvivalDailyCount);
             }
             labelNum.Text = ConstDataUtil.GetUIText(844, remainChallengeTimes);
         }

@@ -29,8 +29,8 @@ public class SystemOptionController : FuncListPanel<SystemOptionController.Syste
         // first enum member.
         listParam.Add(new ButtonListParam { buttonText = ConstDataUtil.GetUIText(365), });
         // The serial-number entry appears only when the server reports version 1 for
-        // VersionType.Serial.
-        if(Singleton<GameServerService>.Instance.GetVersion(VersionType.Serial) == 1)
+        // VersionType.Version_Exchange_Serial.
+        if(Singleton<GameServerService>.Instance.GetVersion(VersionType.Version_Exchange_Serial) == 1)
         {
             listParam.Add(new ButtonListParam { iCommandID = (int)SystemFuncID.SERIALNUMBER, buttonText = ConstDataUtil.GetUIText(367), });
         }

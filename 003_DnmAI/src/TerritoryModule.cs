@@ -4,7 +4,6 @@ using System;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
 using DivinaMProtocol.Territory;
-using Common;
 
 /// <summary>
 /// 領地設施模組
@@ -106,9 +105,9 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
         // Results are concatenated in the fixed order F, G, H, and each type keeps its own table
         // row order.
         List<WorkshopItem> items = new List<WorkshopItem>();
-        items.AddRange(ListWorkShopItemByType(FacilityType.F));
-        items.AddRange(ListWorkShopItemByType(FacilityType.G));
-        items.AddRange(ListWorkShopItemByType(FacilityType.H));
+        items.AddRange(ListWorkShopItemByType(FacilityType.Craft1));
+        items.AddRange(ListWorkShopItemByType(FacilityType.Craft2));
+        items.AddRange(ListWorkShopItemByType(FacilityType.Craft3));
         return items;
     }
 
@@ -198,8 +197,8 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
     /// <returns></returns>
     public List<MEDICINAL> ListMedicinalItemByTypeInNowLv()
     {
-        FacilityItem facilityItem = FindFacility(FacilityType.I);
-        MEDICINAL[] data = ConstDataUtil.DataReader.GetRows<MEDICINAL>(71, "n_DEVTYPE_NEED", (int)FacilityType.I);
+        FacilityItem facilityItem = FindFacility(FacilityType.Medicinal);
+        MEDICINAL[] data = ConstDataUtil.DataReader.GetRows<MEDICINAL>(71, "n_DEVTYPE_NEED", (int)FacilityType.Medicinal);
         List<MEDICINAL> items = new List<MEDICINAL>(data.Length);
         foreach (MEDICINAL d in data)
         {
@@ -227,13 +226,13 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
     {
         try
         {
-            int limitLv = FindFacility(FacilityType.B).Level;
+            int limitLv = FindFacility(FacilityType.GoldMineLimit).Level;
             MINE_LIMIT goldLimitData = ConstDataUtil.DataReader.GetRow<MINE_LIMIT>(
-                73, new string[] {"n_DEVTYPE_NEED", "n_DEVLV_NEED"}, new object[]{ (int)FacilityType.B, limitLv}
+                73, new string[] {"n_DEVTYPE_NEED", "n_DEVLV_NEED"}, new object[]{ (int)FacilityType.GoldMineLimit, limitLv}
             );
-            int goldLv = FindFacility(FacilityType.A).Level;
+            int goldLv = FindFacility(FacilityType.GoldMine).Level;
             GOLD_MINE goldData = ConstDataUtil.DataReader.GetRow<GOLD_MINE>(
-                69, new string[] { "n_DEVTYPE_NEED", "n_DEVLV_NEED" }, new object[] { (int)FacilityType.A, goldLv }
+                69, new string[] { "n_DEVTYPE_NEED", "n_DEVLV_NEED" }, new object[] { (int)FacilityType.GoldMine, goldLv }
             );
             int unitSec = ConstDataUtil.GetIVariable("GOLD_GAP");
             float sec =  (float)goldLimitData.n_GOLD_LIMIT / (float)goldData.n_GOLD_EACH * unitSec;
@@ -261,10 +260,10 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
     {
         try
         {
-            int lv = FindFacility(FacilityType.D).Level;
+            int lv = FindFacility(FacilityType.FountainLimit).Level;
             int sec = 0; //表格有資料再給值
             FOUNTAIN_LIMIT fountainData = ConstDataUtil.DataReader.GetRow<FOUNTAIN_LIMIT>(
-                74, new string[] { "n_DEVTYPE_NEED", "n_DEVLV_NEED" }, new object[] { (int)FacilityType.D, lv }
+                74, new string[] { "n_DEVTYPE_NEED", "n_DEVLV_NEED" }, new object[] { (int)FacilityType.FountainLimit, lv }
             );
             if (fountainData != null)
             {
@@ -290,7 +289,7 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
             return;
 
         // 正式實作Response處理方式
-        if (response.iResultValue == (int)DivinaMProtocol.ResultType.SUCCEEDED)
+        if (response.iResultValue == DivinaMProtocol.Response_Result.success_Territory)
         {
             // On failure the old info is kept, but listeners are still notified below.
             info = response.Info;            
@@ -368,7 +367,7 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
             return;
 
         // 正式實作Response處理方式
-        if (response.iResultValue == (int)DivinaMProtocol.ResultType.SUCCEEDED)
+        if (response.iResultValue == DivinaMProtocol.Response_Result.success_Territory)
         {
             // Only the last-harvest timestamp changes. The end time is recalculated from it on
             // each query.
@@ -393,9 +392,9 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
 
         // These three results get no popup here, and neither does anything else handled by
         // PopupError. Every other code, including success, is passed to PopupError.
-        if (response.iResultValue != (int)DivinaMProtocol.ResultType.INSUFFICIENT_GOLD 
-            && response.iResultValue != (int)DivinaMProtocol.ResultType.INSUFFICIENT_ITEM
-            && response.iResultValue != (int)DivinaMProtocol.ResultType.INVEN_ITEM_IS_FULL)
+        if (response.iResultValue != DivinaMProtocol.Response_Result.err_NotEnoughCraftGold 
+            && response.iResultValue != DivinaMProtocol.Response_Result.err_NotEnoughCraftItem
+            && response.iResultValue != DivinaMProtocol.Response_Result.err_Territory_ItemCapacityFull)
         {
             // 處理不同狀態
             PopupError(response.iResultValue);
@@ -409,7 +408,7 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
             return;
 
         // 正式實作Response處理方式
-        if (response.iResultValue == (int)DivinaMProtocol.ResultType.SUCCEEDED)
+        if (response.iResultValue == DivinaMProtocol.Response_Result.success_Territory)
         {
             info.FountainTime = response.FountainTime;
 
@@ -438,7 +437,7 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
         FacilityUpgradeRes response = data as FacilityUpgradeRes;
         if (response != null)
         {
-            if (response.iResultValue == (int)DivinaMProtocol.ResultType.FACILITY_UPGRADE_SUCCEEDED)
+            if (response.iResultValue == DivinaMProtocol.Response_Result.success_Territory)
             {
                 SyncFacilityInfo(response.m_Facility);
             }
@@ -488,7 +487,7 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
         TransactionRes response = data as TransactionRes;
         if (response != null)
         {
-            if (response.iResultValue == (int)DivinaMProtocol.ResultType.TRANSACTION_SUCCEEDED)
+            if (response.iResultValue == DivinaMProtocol.Response_Result.success_Transaction)
             {
                 UpdateTransactinoData(response);
                 if(NotifyCountChangedEvent != null)
@@ -502,7 +501,7 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
 				     NotifyCountChangedEventWithObject(data);
 				}
             }
-            else if(response.iResultValue == (int)DivinaMProtocol.ResultType.TRANSACTION_INSUFFICIENT_ITEM)
+            else if(response.iResultValue == DivinaMProtocol.Response_Result.err_RequirementItemNotEnough)
             {
                  DNMTools.ShowMessage(ConstDataUtil.GetUIText(962));
             }
@@ -612,11 +611,11 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
     public List<MenuData> ListFilterItem()
     {
         return new List<MenuData>() {
-            new MenuData(ConstDataUtil.GetUIText(1045),RoleType.Warrior),
-            new MenuData(ConstDataUtil.GetUIText(1046),RoleType.Warrior),
-            new MenuData(ConstDataUtil.GetUIText(1047),RoleType.Magician),
-            new MenuData(ConstDataUtil.GetUIText(1048),RoleType.Priest),
-            new MenuData(ConstDataUtil.GetUIText(1049),RoleType.Priest) };
+            new MenuData(ConstDataUtil.GetUIText(1045),RoleType.TANK),
+            new MenuData(ConstDataUtil.GetUIText(1046),RoleType.MELEE),
+            new MenuData(ConstDataUtil.GetUIText(1047),RoleType.MAGIC),
+            new MenuData(ConstDataUtil.GetUIText(1048),RoleType.HEAL),
+            new MenuData(ConstDataUtil.GetUIText(1049),RoleType.ALL) };
     }
 
     enum DISPLAY_TYPE

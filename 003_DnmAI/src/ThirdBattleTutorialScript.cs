@@ -235,7 +235,7 @@ public class ThirdBattleTutorialScript : TutorialScript
 		yield return new WaitForClickWithTip(preparePanel.startBtn.gameObject, ConstDataUtil.GetTutorialTip(306), null, true);
 
 		//等待戰鬥場景
-		yield return new WaitForResponse(typeof(BattleStartReq), Response_Result.BATTLE_START_SUCCESS);
+		yield return new WaitForResponse(typeof(BattleStartReq), Response_Result.success_EnterBattleScene);
 		// Menu and scene panels belong to scenes that are left when the battle starts; they are
 		// cleared so OnTerminate does not touch them.
 		this.mainPanel = null;
@@ -403,7 +403,7 @@ public class ThirdBattleTutorialScript : TutorialScript
 		Singleton<BattleUIController>.Instance.LockAllActorUI(false);
 
 		//等待戰鬥結束
-		yield return new WaitForResponse(typeof(BattleEndReq), Response_Result.BATTLE_END_SUCCESS);
+		yield return new WaitForResponse(typeof(BattleEndReq), Response_Result.success_RemoveReward);
 
 		//教學結束
 		if (item != null)

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Galnevia.Common;
 using DivinaMProtocol.Common;
-using DivinaMProtocol.City;
 using DivinaMProtocol.Card;
 using DivinaMProtocol.Territory;
-using DivinaMProtocol.Equipment;
 
 public class TransactionController : UIViewContainer
 {
@@ -146,7 +144,7 @@ public class TransactionController : UIViewContainer
 				// otherwise max 5 with 2 used gives 3 remaining.
 				if(tcdata.ExchangableMaxTimes != -1 && data.m_iExchangedTimes != -1)
 				{
-					tcdata.ExchangableMaxTimes -= data.m_iExchangedTimes;
+					tcdata.ExchangableMaxTimes -= (short)data.m_iExchangedTimes;
 				}
 				// The server's end time replaces the table value, so the sort uses the per-player
 				// time.
@@ -164,7 +162,7 @@ public class TransactionController : UIViewContainer
 		{
 			return;
 		}
-		if(conditionObj.m_ExchangeType == (short)iTransactionType.Type_Item)
+		if(conditionObj.m_ExchangeType == (short)DivinaMProtocol.ExchangeType.Item)
 		{
 			ItemInfo iteminfo = new ItemInfo();
 			// Item IDs go through FullToHalf before the item table lookup; card IDs below do not.
@@ -177,13 +175,13 @@ public class TransactionController : UIViewContainer
 				Singleton<UIManager>.Instance.Popup(item.IsEquipment()?UIName.EquipmentDetail:UIName.ItemDetail, item, false, false, false);
 			}
 		}
-		else if(conditionObj.m_ExchangeType == (short)iTransactionType.Type_BindMoney) // bind money
+		else if(conditionObj.m_ExchangeType == (short)DivinaMProtocol.ExchangeType.Gold) // bind money
 		{
 		}
-		else if(conditionObj.m_ExchangeType == (short)iTransactionType.Type_Money) // money
+		else if(conditionObj.m_ExchangeType == (short)DivinaMProtocol.ExchangeType.Diamond) // money
 		{
 		}
-		else if(conditionObj.m_ExchangeType == (short)iTransactionType.Type_Card)
+		else if(conditionObj.m_ExchangeType == (short)DivinaMProtocol.ExchangeType.Card)
 		{
 			CardInfo cardinfo = new CardInfo();
 			cardinfo.m_iCardID = conditionObj.m_ExchangeItem;
@@ -191,7 +189,7 @@ public class TransactionController : UIViewContainer
 			CardItem item = new CardItem(cardinfo, tablecard);
 			Singleton<UIManager>.Instance.Popup(UIName.SimpleCardDetail, item, false, false, false);
 		}
-		else if(conditionObj.m_ExchangeType == (short)iTransactionType.Type_HappyFragment)
+		else if(conditionObj.m_ExchangeType == (short)DivinaMProtocol.ExchangeType.Fragment)
 		{
 			// Fragments resolve through the illustration table to the card they exchange into, and
 			// that card's detail is shown.

@@ -567,10 +567,10 @@ public class TransactionItemRenderer : AbstractItemRenderer
             case DivinaMProtocol.ExchangeType.Gold:
                 curNum = Math.Min(ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold, num);
                 break;
-            case DivinaMProtocol.ExchangeType.FriendPoint:
+            case DivinaMProtocol.ExchangeType.Friend_Point:
                 curNum = Math.Min((int)ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.FriendPoint, num);
                 break;
-            case DivinaMProtocol.ExchangeType.ActionPoint:
+            case DivinaMProtocol.ExchangeType.Action_Point:
                 curNum = Math.Min((int)ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.ActionPoint, num);
                 break;
             case DivinaMProtocol.ExchangeType.Diamond:
@@ -615,10 +615,10 @@ public class TransactionItemRenderer : AbstractItemRenderer
             case DivinaMProtocol.ExchangeType.Gold:
                 curNum = Math.Min(ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold, num);
                 break;
-            case DivinaMProtocol.ExchangeType.FriendPoint:
+            case DivinaMProtocol.ExchangeType.Friend_Point:
                 curNum = Math.Min((int)ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.FriendPoint, num);
                 break;
-            case DivinaMProtocol.ExchangeType.ActionPoint:
+            case DivinaMProtocol.ExchangeType.Action_Point:
                 curNum = Math.Min((int)ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.ActionPoint, num);
                 break;
             case DivinaMProtocol.ExchangeType.Diamond:
@@ -641,7 +641,7 @@ public class TransactionItemRenderer : AbstractItemRenderer
 
                     // Only cards at home and not protected are offered up; cards in other states
                     // or marked protected are never traded.
-                    if(item.State == CardState.AtHome && !item.CardProtected)
+                    if(item.State == CardState.IDLE && !item.CardProtected)
                     {
                         CardList.Add(item.UniqueID);
                         availableNum++;

@@ -350,7 +350,7 @@ public class TreasureHuntControl : UIViewContainer
     {
         if (isSubmit)
         {
-            Consume.ConsumeReq t = new Consume.ConsumeReq();
+            DivinaMProtocol.Consume.ConsumeReq t = new DivinaMProtocol.Consume.ConsumeReq();
             // No callback is given, so the screen relies on OnPlayerDataChanged to refresh the
             // point count.
             t.type = 7;
@@ -364,12 +364,12 @@ public class TreasureHuntControl : UIViewContainer
         {
             TreasureStatusCheckRes res = evt.data as TreasureStatusCheckRes;
             // A missing reward record or an empty box means no preview is active.
-            if (res.m_rewardItem == null || (ErrorCode)res.iResultValue == ErrorCode.REWARD_BOX_EMPTY)
+            if (res.m_rewardItem == null || res.iResultValue == Response_Result.err_RewardItem_NoReceive)
             {
                 ResetInitial();
                 m_bHaveInvestigate = false;
             }
-            else if ((ErrorCode)res.iResultValue == ErrorCode.TREASURE_COMMAND)
+            else if (res.iResultValue == Response_Result.success_ItemCanGet)
             {
                 // The flag is set before ShowResultItem, so a preview that is already running is
                 // redrawn without the spawn effect.
@@ -379,7 +379,7 @@ public class TreasureHuntControl : UIViewContainer
             }
             else if (res.iResultValue > 0)
             {
-                string content = ConstDataUtil.GetMessage(res.iResultValue);
+                string content = ConstDataUtil.GetMessage((int)res.iResultValue);
                 DNMTools.ShowMessage(new MessageBoxShower(content), false);
             }
             // Set even on error codes, so the point countdown can start.
@@ -395,7 +395,7 @@ public class TreasureHuntControl : UIViewContainer
             // Cleared first, so a failed request leaves the screen unpreviewed.
             m_bHaveInvestigate = false;
             TreasureInvestigateRes res = evt.data as TreasureInvestigateRes;
-            if ((ErrorCode)res.iResultValue == ErrorCode.TREASURE_OVER)
+            if (res.iResultValue == Response_Result.success_Investigate)
             {
                 ShowInvestigateTime();
                 // ShowResultItem runs while the flag is still false, so a new preview plays the
@@ -409,7 +409,7 @@ public class TreasureHuntControl : UIViewContainer
             }
             else
             {
-                string content = ConstDataUtil.GetMessage(res.iResultValue);
+                string content = ConstDataUtil.GetMessage((int)res.iResultValue);
                 DNMTools.ShowMessage(new MessageBoxShower(content), false);
             }
         }
@@ -422,7 +422,7 @@ public class TreasureHuntControl : UIViewContainer
             // Stays false on error, so the doors do not switch to reset-only mode.
             m_bHaveGetItem = false;
             TreasureGetItemRes res = evt.data as TreasureGetItemRes;
-            if ((ErrorCode)res.iResultValue == ErrorCode.TREASURE_GETITEM_OVER)
+            if (res.iResultValue == Response_Result.success_GetItem)
             {
                 m_bHaveGetItem = true;
                 NGUITools.SetActive(InvestigateBtn.gameObject, false);
@@ -433,7 +433,7 @@ public class TreasureHuntControl : UIViewContainer
             }
             else
             {
-                string content = ConstDataUtil.GetMessage(res.iResultValue);
+                string content = ConstDataUtil.GetMessage((int)res.iResultValue);
                 DNMTools.ShowMessage(new MessageBoxShower(content), false);
             }
         }

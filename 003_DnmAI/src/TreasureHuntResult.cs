@@ -35,13 +35,13 @@ public class TreasureHuntResult : UITextureLoader
     public int Num { get; set; }
     public bool IsCard()
     {
-        return m_eType == ExchangeType.EXCHANGE_PLAYER_CARD;
+        return m_eType == ExchangeType.Card;
     }
     public bool IsItem()
     {
-        return m_eType == ExchangeType.EXCHANGE_PLAYER_ITEM 
-            || m_eType == ExchangeType.EXCHANGE_PART_ITEM
-            || m_eType == ExchangeType.EXCHANGE_DEPOT_ITEM;
+        return m_eType == ExchangeType.Item 
+            || m_eType == ExchangeType.Fragment
+            || m_eType == ExchangeType.DropTable;
     }
     public GameObject ResultObj
     {
@@ -88,25 +88,25 @@ public class TreasureHuntResult : UITextureLoader
         // count, and unknown types fall back to a generic sprite with the count.
         switch (m_eType)
         {
-            case ExchangeType.EXCHANGE_GOLD:
+            case ExchangeType.Gold:
                 strGold = GOLD_SPRITE_NAME;
                 break;
-            case ExchangeType.EXCHANGE_DIAMOND:
+            case ExchangeType.Diamond:
                 strGold = DIAMOND_SPRITE_NAME;
                 break;
-            case ExchangeType.EXCHANGE_PLAYER_FRI:
+            case ExchangeType.Friend_Point:
                 strGold = FRIENDPOINT_SPRITE_NAME;
                 break;
-            case ExchangeType.EXCHANGE_PLAYER_ITEM:
+            case ExchangeType.Item:
                 strIcon = ConstDataUtil.GetItemIcon(iID);
                 break;
-            case ExchangeType.EXCHANGE_PLAYER_CARD:
+            case ExchangeType.Card:
                 strIcon = ConstDataUtil.GetCardIcon(iID);
                 break;
-            case ExchangeType.EXCHANGE_PART_ITEM:
+            case ExchangeType.Fragment:
                 strIcon = ConstDataUtil.GetItemIcon(iID);
                 break;
-            case ExchangeType.EXCHANGE_DEPOT_ITEM:
+            case ExchangeType.DropTable:
                 strIcon = ConstDataUtil.GetItemIcon(iID);
                 break;
             default:
@@ -132,13 +132,13 @@ public class TreasureHuntResult : UITextureLoader
     public void OnLongPress()
     {
         // Only these types open a detail popup; part items do nothing on long press.
-        if (m_eType == ExchangeType.EXCHANGE_PLAYER_ITEM 
-            || m_eType == ExchangeType.EXCHANGE_DEPOT_ITEM)
+        if (m_eType == ExchangeType.Item 
+            || m_eType == ExchangeType.DropTable)
         {
             BackpackItem item = BackpackItem.CreateNewItem(ID, (short)Num);
             Singleton<UIManager>.Instance.Popup(item.IsEquipment() ? UIName.EquipmentDetail : UIName.ItemDetail, item);
         }
-        else if (m_eType == ExchangeType.EXCHANGE_PLAYER_CARD)
+        else if (m_eType == ExchangeType.Card)
         {
             CardInfo info = new CardInfo();
             info.m_iCardID = ID;
@@ -146,7 +146,7 @@ public class TreasureHuntResult : UITextureLoader
             CardItem card = new CardItem(info, cardFix);
             Singleton<UIManager>.Instance.Popup(UIName.SimpleCardDetail, card);
         }
-        else if (m_eType == ExchangeType.EXCHANGE_PART_ITEM)
+        else if (m_eType == ExchangeType.Fragment)
         {
 
         }

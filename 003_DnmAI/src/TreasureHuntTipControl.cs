@@ -134,7 +134,7 @@ public class TreasureHuntTipControl : UIViewContainer
             if (data.n_LEVEL_GROUP != iLV) continue;
             // A row that uses the treasure item stands for a whole drop table. It is expanded into
             // one entry per item in that table, not shown as a single reward.
-            if (data.n_ITEMS_EVENT == (int)TreasureHunt.TreasureUseItem)
+            if (data.n_ITEMS_EVENT == (int)ExchangeType.DropTable)
             {
                 GetItemListFromDropTable(data.n_ITEMS_VALUE_X);
             }
@@ -171,7 +171,7 @@ public class TreasureHuntTipControl : UIViewContainer
             if (iItemID > 0)
             {
                 TreasureHuntTipItem item = new TreasureHuntTipItem();
-                item.type = ExchangeType.ExchangeTypeItem;
+                item.type = ExchangeType.Item;
                 item.iValueX = iItemID;
                 item.iValueY = 1;
                 ItemList.Add(item);
@@ -191,7 +191,7 @@ public class TreasureHuntTipControl : UIViewContainer
         List<TreasureHuntTipItem> listSecondHalf = new List<TreasureHuntTipItem>();
         foreach (TreasureHuntTipItem item in ItemList)
         {
-            if (item.type == ExchangeType.ExchangeTypeItem)
+            if (item.type == ExchangeType.Item)
             {
                 listSecondHalf.Add(item);
             }
@@ -220,35 +220,35 @@ public class TreasureHuntTipControl : UIViewContainer
         listSecondHalf.Clear();
         foreach (TreasureHuntTipItem item in ItemList)
         {
-            if (item.type == ExchangeType.ExchangeTypeGold)
+            if (item.type == ExchangeType.Gold)
             {
                 listFirstHalf.Add(item);
             }
         }
         foreach (TreasureHuntTipItem item in ItemList)
         {
-            if (item.type == ExchangeType.ExchangeTypeFriendPoint)
+            if (item.type == ExchangeType.Friend_Point)
             {
                 listFirstHalf.Add(item);
             }
         }
         foreach (TreasureHuntTipItem item in ItemList)
         {
-            if (item.type == ExchangeType.ExchangeTypeAction)
+            if (item.type == ExchangeType.Action_Point)
             {
                 listFirstHalf.Add(item);
             }
         }
         foreach (TreasureHuntTipItem item in ItemList)
         {
-            if (item.type == ExchangeType.ExchangeTypeDiamond)
+            if (item.type == ExchangeType.Diamond)
             {
                 listFirstHalf.Add(item);
             }
         }
         foreach (TreasureHuntTipItem item in ItemList)
         {
-            if (item.type == ExchangeType.ExchangeTypeCard)
+            if (item.type == ExchangeType.Card)
             {
                 listSecondHalf.Add(item);
             }
@@ -273,7 +273,7 @@ public class TreasureHuntTipControl : UIViewContainer
         listSecondHalf.Clear();
         foreach (TreasureHuntTipItem item in ItemList)
         {
-            if (item.type == ExchangeType.ExchangeTypeIllustration)
+            if (item.type == ExchangeType.Fragment)
             {
                 listSecondHalf.Add(item);
             }

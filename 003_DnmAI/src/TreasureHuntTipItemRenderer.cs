@@ -40,7 +40,7 @@ public class TreasureHuntTipItemRenderer : AbstractItemRenderer
 
         switch (TipItem.type)
         {
-            case ExchangeType.ExchangeTypeGold:
+            case ExchangeType.Gold:
 
 
                 GoldSpriteName = GOLD_SPRITE_NAME;
@@ -49,19 +49,19 @@ public class TreasureHuntTipItemRenderer : AbstractItemRenderer
                 // while diamonds show iValueX only.
                 NumLabelString = string.Format("{0}-{1}", TipItem.iValueX, TipItem.iValueY);
                 break;
-            case ExchangeType.ExchangeTypeDiamond:
+            case ExchangeType.Diamond:
                 GoldSpriteName = DIAMOND_SPRITE_NAME;
                 NumLabelString = string.Format("{0}", TipItem.iValueX);
                 break;
-            case ExchangeType.ExchangeTypeFriendPoint:
+            case ExchangeType.Friend_Point:
                 GoldSpriteName = FRIENDPOINT_SPRITE_NAME;
                 NumLabelString = string.Format("{0}-{1}", TipItem.iValueX, TipItem.iValueY);
                 break;
-            case ExchangeType.ExchangeTypeAction:
+            case ExchangeType.Action_Point:
                 GoldSpriteName = ACTIONPOINT_SPRITE_NAME;
                 NumLabelString = string.Format("{0}-{1}", TipItem.iValueX, TipItem.iValueY);
                 break;
-            case ExchangeType.ExchangeTypeItem:
+            case ExchangeType.Item:
                 ItemResourceName = ConstDataUtil.GetItemIcon(TipItem.iValueX);
                 ITEM_DATA itemData = ConstDataReader.Instance.GetRowByFullID<ITEM_DATA>(TipItem.iValueX);
                 if (itemData != null)
@@ -70,7 +70,7 @@ public class TreasureHuntTipItemRenderer : AbstractItemRenderer
                 }
 
                 break;
-            case ExchangeType.ExchangeTypeCard:
+            case ExchangeType.Card:
                 ItemResourceName = ConstDataUtil.GetCardIcon(TipItem.iValueX,-1);
                 CARD_DATA cardData = ConstDataReader.Instance.GetRowByFullID<CARD_DATA>(TipItem.iValueX);
                 if (cardData != null)
@@ -78,7 +78,7 @@ public class TreasureHuntTipItemRenderer : AbstractItemRenderer
                     iCardColor = cardData.n_INTENSITY;
                 }
                 break;
-            case ExchangeType.ExchangeTypeIllustration:
+            case ExchangeType.Fragment:
                 IIIUSTRATIONS iIIustrationsData = ConstDataReader.Instance.GetRowByFullID<IIIUSTRATIONS>(TipItem.iValueX);
                 if (iIIustrationsData != null)
                 {
@@ -151,12 +151,12 @@ public class TreasureHuntTipItemRenderer : AbstractItemRenderer
     /// </summary>
     public void OnLongPress()
     {
-        if (TipItem.type == ExchangeType.ExchangeTypeItem)
+        if (TipItem.type == ExchangeType.Item)
         {
             BackpackItem item = BackpackItem.CreateNewItem(TipItem.iValueX, 1);
             Singleton<UIManager>.Instance.Popup(item.IsEquipment() ? UIName.EquipmentDetail : UIName.ItemDetail,  item, false, false);
         }
-        else if (TipItem.type == ExchangeType.ExchangeTypeCard)
+        else if (TipItem.type == ExchangeType.Card)
         {
             DivinaMProtocol.Common.CardInfo cardInfo = new DivinaMProtocol.Common.CardInfo();
             cardInfo.m_iCardID = TipItem.iValueX;
@@ -164,7 +164,7 @@ public class TreasureHuntTipItemRenderer : AbstractItemRenderer
             CardItem cardItem = new CardItem(cardInfo, cardData);
             Singleton<UIManager>.Instance.Popup(UIName.SimpleCardDetail, cardItem, false, false);
         }
-        else if (TipItem.type == ExchangeType.ExchangeTypeIllustration)
+        else if (TipItem.type == ExchangeType.Fragment)
         {
             IIIUSTRATIONS iIIustrationsData = ConstDataReader.Instance.GetRowByFullID<IIIUSTRATIONS>(TipItem.iValueX);
             

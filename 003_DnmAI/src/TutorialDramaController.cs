@@ -3,7 +3,6 @@ using UnityEngine;
 using Galnevia.Tutorial;
 using DivinaMProtocol.Player;
 using DivinaMProtocol.Common;
-using DivinaMProtocol.ModuleCommand;
 using Galnevia.Common;
 
 /// <summary>
@@ -305,7 +304,7 @@ public class TutorialDramaController : UIViewContainer, ITutorialOperation
 		var rc = evt.data as CreatePlayerRes;
 		if (rc != null)
 		{
-			if (rc.iResultValue == ResponseCode.Success_CreatePlayerReq)
+			if (rc.iResultValue == DivinaMProtocol.Response_Result.success_PlayerCreated)
 			{
 				// Sent only when creation succeeds, so the attribution event fires once per new
 				// account.

@@ -128,7 +128,7 @@ public class UIImageBanner : UIView
 	/// 儲存圖片資訊並開始從網址下載圖片
 	/// </summary>
 	/// <param name='data'></param>
-	public override void Show(object data, System.Action<UIView> callback, bool useTransition)
+	public override void Show(object data = null, System.Action<UIView> callback = null, bool useTransition = true)
 	{
 		// Clean runs first so a second Show discards the previous loader and images before new
 		// URLs are queued.

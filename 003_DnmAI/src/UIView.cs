@@ -320,7 +320,7 @@ public class UIView : MonoBehaviour
 	/// <summary>
 	/// OnHide runs before the hide effect starts, while the view is still visible.
 	/// </summary>
-	public virtual void Hide(bool isImmediately, Action<UIView> callback = null)
+	public virtual void Hide(bool isImmediately = false, Action<UIView> callback = null)
 	{
 		Stop();
 		panel.widgetsAreStatic = false;

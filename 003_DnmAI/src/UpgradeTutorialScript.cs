@@ -168,7 +168,7 @@ public class UpgradeTutorialScript : TutorialScript
 		yield return new WaitForClickWithTip(upgradePanel.confirmButton.gameObject, ConstDataUtil.GetTutorialTip(211), null, true);
 		
 		//等待服務器回應
-		yield return new WaitForResponse(typeof(UpgradeCardReq), Response_Result.UPGRADE_CARD_SUCCESS);
+		yield return new WaitForResponse(typeof(UpgradeCardReq), Response_Result.success_Upgrade);
 		// Leaves 3 seconds for the upgrade result before long press and input are restored.
 		yield return new WaitForSeconds(3f);
 

@@ -95,19 +95,19 @@ public class VIPFuncItemRenderer : AbstractItemRenderer
                         bool itemNameFlag = false;
                         switch (exchangeType)
                         {
-                            case ExchangeType.ExchangeTypeItem:
+                            case ExchangeType.Item:
                                 itemName = ConstDataUtil.GetItemName(achievement.n_QUANTITY);
                                 itemNameFlag = true;
                                 break;
-                            case ExchangeType.ExchangeTypeCard:
+                            case ExchangeType.Card:
                                 itemName = ConstDataUtil.GetCardName(achievement.n_QUANTITY);
                                 itemNameFlag = true;
                                 break;
-                            case ExchangeType.ExchangeTypeDiamond:
+                            case ExchangeType.Diamond:
                                 itemNum = achievement.n_QUANTITY;
                                 itemName = ConstDataUtil.GetUIText((int)DataTables.UI.EXCHANGE_DIAMOND_NAME);
                                 break;
-                            case ExchangeType.ExchangeTypeIllustration:
+                            case ExchangeType.Fragment:
                                 // Illustration IDs are converted with FullToHalf before the lookup
                                 // in the IIIUSTRATIONS table, while the other types look up
                                 // n_QUANTITY directly.
@@ -118,7 +118,7 @@ public class VIPFuncItemRenderer : AbstractItemRenderer
                                 }
                                 itemNameFlag = true;
                                 break;
-                            case ExchangeType.ExchangeTypeGold:
+                            case ExchangeType.Gold:
                                 itemNum = achievement.n_QUANTITY;
                                 itemName = ConstDataUtil.GetUIText((int)DataTables.UI.EXCHANGE_GOLD_NAME, itemNum);
                                 break;

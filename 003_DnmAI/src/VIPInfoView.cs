@@ -37,7 +37,7 @@ public class VIPInfoView : UIView
         vipRenderer.Data = ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo;
 
         // This value is used as the threshold only if no standard VIP info is found for the level.
-        int fixedValue = currentInfo.GetFunctionValue(VIPFunction.VIPFunctionMaxVipAmount);
+        int fixedValue = currentInfo.GetFunctionValue(VIPFunction.DiamondNum);
 
         int cashStandard = fixedValue;
         int cashCost = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Consumption;
@@ -45,7 +45,7 @@ public class VIPInfoView : UIView
         VIPInfo standardVipInfo = VIPUtility.GetVIPInfo(currentInfo.Level);
         if (standardVipInfo != null)
         {
-            cashStandard = standardVipInfo.GetFunctionValue(VIPFunction.VIPFunctionMaxVipAmount);
+            cashStandard = standardVipInfo.GetFunctionValue(VIPFunction.DiamondNum);
         }
 
         // A threshold of 0 or less counts as complete, which avoids a division by zero. For

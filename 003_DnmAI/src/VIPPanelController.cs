@@ -74,7 +74,7 @@ public class VIPPanelController : UIViewContainer
 
         switch ((ExchangeType)vip.n_ITEMTYPE)
         {
-            case ExchangeType.ET_GALLERY:
+            case ExchangeType.Card:
                 // A non-positive gallery ID means no gallery matches the card, so no page is
                 // opened.
                 int galleryID = ConstDataUtil.GetGalleryIDFromCard(vip.n_QUANTITY);
@@ -84,7 +84,7 @@ public class VIPPanelController : UIViewContainer
                 }
 
                 break;
-            case ExchangeType.ET_ITEM:
+            case ExchangeType.Item:
                 ItemInfo item = new ItemInfo();
                 item.m_iItemID = ConstDataUtil.FullToHalf(vip.n_QUANTITY);
                 // The stack count is narrowed to short, so quantities above 32767 would wrap.
@@ -97,7 +97,7 @@ public class VIPPanelController : UIViewContainer
                 }
 
                 break;
-            case ExchangeType.ET_ILLUSTRATION:
+            case ExchangeType.Fragment:
                 IIIUSTRATIONS ill = ConstDataUtil.GetRowData<IIIUSTRATIONS>(ConstDataTables.IIIUSTRATIONS, ConstDataUtil.FullToHalf(vip.n_QUANTITY));
                 if (ill != null)
                 {

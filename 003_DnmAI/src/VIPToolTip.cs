@@ -39,17 +39,17 @@ public class VIPToolTip : TooltipBase<VIPFuncInfo>
                         int count = achieveData.n_QUANTITY2;
                         switch (incomeType)
                         {
-                            case ExchangeType.ET_ITEM:
+                            case ExchangeType.Item:
                                 giftName = ConstDataUtil.GetItemName(achieveData.n_QUANTITY);
                                 break;
-                            case ExchangeType.ET_GALLERY:
+                            case ExchangeType.Card:
                                 giftName = ConstDataUtil.GetCardName(achieveData.n_QUANTITY);
                                 break;
-                            case ExchangeType.ET_COIN:
+                            case ExchangeType.Gold:
                                 count = achieveData.n_QUANTITY;
                                 giftName = ConstDataUtil.GetVariableText(7, 5);
                                 break;
-                            case ExchangeType.ET_DIAMOND:
+                            case ExchangeType.Diamond:
                                 count = achieveData.n_QUANTITY;
                                 giftName = ConstDataUtil.GetUIText(276, count);
                                 break;

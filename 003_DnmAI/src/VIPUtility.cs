@@ -107,10 +107,10 @@ public static class VIPUtility
 
         switch (type)
         {
-            case VIPFunction.ExpertMapCoinMagnification:
-            case VIPFunction.EliteMapCoinMagnification:
-            case VIPFunction.BaseMapCoinMagnification:
-            case VIPFunction.StoneMapCoinMagnification:
+            case VIPFunction.DropIncrease:
+            case VIPFunction.APDecrease:
+            case VIPFunction.GoldIncrease:
+            case VIPFunction.EXPIncrease:
                 // Example: a stored 150 gives 1.5 as a multiplier, or stays 150 as a percentage.
                 if (!isPercetange)
                 {
@@ -118,8 +118,8 @@ public static class VIPUtility
                 }
                 break;
             case VIPFunction.PlayerPVPReScoreMagnification:
-            case VIPFunction.BuyActivePointLimit:
-            case VIPFunction.BossCoinMagnification:
+            case VIPFunction.APPurchaseCount:
+            case VIPFunction.AssistRate:
             case VIPFunction.BossReScoreMagnification:
             case VIPFunction.BossDarkScoreMagnification:
                 // Example: a stored 15000 gives 1.5 as a multiplier, or 150 as a percentage.
@@ -160,7 +160,7 @@ public static class VIPUtility
         for (int i = fromLevel; i <= MAX_VIP_LEVEL; i++)
 		{
             VIPInfo info = infoCache[i];
-            int val = info.GetFunctionValue(VIPFunction.TotalTopUpDiamond);
+            int val = info.GetFunctionValue(VIPFunction.DiamondNum);
 
             // Stops at the first level out of reach; a run of successive levels up to
             // MAX_VIP_LEVEL must be present in the cache, or the indexer throws.
@@ -202,21 +202,21 @@ public static class VIPUtility
     public static float GetVIPBonus(BonusMapType type)
     {
         // Only a placeholder; every branch either reassigns it or returns 0.
-        VIPFunction func = VIPFunction.EnergyBuyBasePrice;
+        VIPFunction func = VIPFunction.APPurchaseCount;
 
         switch (type)
         {
-            case BonusMapType.BonusInfiniteMap:
-                func = VIPFunction.ExpertMapCoinMagnification;
+            case BonusMapType.Drop:
+                func = VIPFunction.DropIncrease;
                 break;
-            case BonusMapType.BonusTeamMap:
-                func = VIPFunction.BaseMapCoinMagnification;
+            case BonusMapType.Gold:
+                func = VIPFunction.GoldIncrease;
                 break;
-            case BonusMapType.BonusPartyMap:
-                func = VIPFunction.EliteMapCoinMagnification;
+            case BonusMapType.AP:
+                func = VIPFunction.APDecrease;
                 break;
-            case BonusMapType.BonusGemMap:
-                func = VIPFunction.StoneMapCoinMagnification;
+            case BonusMapType.EXP:
+                func = VIPFunction.EXPIncrease;
                 break;
             default:
                 return 0;
@@ -249,7 +249,7 @@ public static class VIPUtility
                 },
                 new object[]
                 {
-                    (byte)AchConditionType.VIP,
+                    (byte)DivinaMProtocol.AchievementType.VIP_Attendance,
                     (int)1,
                     (int)1,
                 });

@@ -93,7 +93,7 @@ public class WorkShopController : UIViewContainer
         float successRate = currentItem.dataRef.n_SUCCESS / 100f;
         // The premium bonus is added on the same per-hundred scale as the base rate, e.g. 5000
         // base plus 1000 bonus gives 50 + 10 = 60.
-        int addValue = ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.VF_WORKSHOP_SUCCESS_ADD);
+        int addValue = ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.BlacksmithRate);
         float addTempValue = addValue / 100f;
         successRate += addTempValue;
         // Capped at 100 so the bonus can't show more than certain success.
@@ -126,11 +126,11 @@ public class WorkShopController : UIViewContainer
         this.resultProductID = -1;
         // Both success results give the product; the certain success result picks the second
         // effect set.
-        if ((ResultType)response.iResultValue == ResultType.RT_CRAFT_NORMAL_SUCC || (ResultType)response.iResultValue == ResultType.RT_CRAFT_DEFINITE_SUCC)
+        if (response.iResultValue == Response_Result.success_CraftItem || response.iResultValue == Response_Result.success_CraftItem_Special)
         {
             this.resultProductID = response.m_iProduceItemID;
             short type = 0;
-            if ((ResultType)response.iResultValue == ResultType.RT_CRAFT_DEFINITE_SUCC)
+            if (response.iResultValue == Response_Result.success_CraftItem_Special)
             {
                 type = 1;
             }
@@ -138,7 +138,7 @@ public class WorkShopController : UIViewContainer
             this.PlaySuccessEffect(type);
             Debug.Log(response.m_iProduceItemID);
         }
-        else if ((ResultType)response.iResultValue == ResultType.RT_CRAFT_GOOD_LUCK)
+        else if (response.iResultValue == Response_Result.success_CraftItemFail)
         {
             this.PlayFailEffect();
         }

@@ -78,7 +78,7 @@ public class WorkShopItemSelector : SelectorBase<WorkshopItem, SelectorOption>
 
                 // Role is a bit mask: a recipe passes when it shares at least one role bit, unless
                 // the filter allows all roles.
-                if (roleFilter != RoleType.RT_UNLIMIT && ((byte)(roleFilter & item.Role)) == 0)
+                if (roleFilter != RoleType.ALL && ((byte)(roleFilter & item.Role)) == 0)
                 {
                     continue;
                 }

@@ -127,7 +127,7 @@ public class WorkShopTutorialScript : TutorialScript
 		// =============================================================
 
 		//等待鍛造成功
-		yield return new WaitForResponse(typeof(CraftReq), Response_Result.SUCCESS);
+		yield return new WaitForResponse(typeof(CraftReq), Response_Result.success_CraftItem);
 
 		if (tutorial != null)
 		{

@@ -504,7 +504,7 @@ public class WorldModule : ModuleBase<WorldModule>
 	{
 		DivinaMProtocol.Battle.BattleEndRes responce = data as DivinaMProtocol.Battle.BattleEndRes;
 
-		if (responce == null || responce.iResultValue != (short)DivinaMProtocol.enuCommonErrorCode.ERROR_SUCCESS)
+		if (responce == null || responce.iResultValue != DivinaMProtocol.Response_Result.success_RemoveReward)
 		{
 			return;
 		}

@@ -94,7 +94,7 @@ public sealed class WorldTreeModule : ModuleBase<WorldTreeModule>, INotifyCounte
 	{
 		// The daily free-grow cap is the table value plus the VIP bonus, so it changes when the
 		// VIP level changes.
-		get { return maxFreeNum + ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.FREE_GROW_TREE); }
+		get { return maxFreeNum + ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(VIPFunction.WorldTreeBlessCount); }
 	}
 
 	/// <summary>
@@ -235,7 +235,7 @@ public sealed class WorldTreeModule : ModuleBase<WorldTreeModule>, INotifyCounte
 			return;
 		}
 		
-		if ((ServerMessage)res.iResultValue == ServerMessage.Success)
+		if (res.iResultValue == Response_Result.succes_WorldTree)
 		{
 			// These partial updates write into the current info and assume a full info has already
 			// been received.
@@ -264,7 +264,7 @@ public sealed class WorldTreeModule : ModuleBase<WorldTreeModule>, INotifyCounte
 			return;
 		}
 		
-		if ((ServerMessage)res.iResultValue == ServerMessage.Success)
+		if (res.iResultValue == Response_Result.succes_WorldTree)
 		{
 			info.Energy = res.Energy;
 			
@@ -291,7 +291,7 @@ public sealed class WorldTreeModule : ModuleBase<WorldTreeModule>, INotifyCounte
 			return;
 		}
 		
-		if ((ServerMessage)res.iResultValue == ServerMessage.Success)
+		if (res.iResultValue == Response_Result.succes_WorldTree)
 		{
 			info.TransRate = res.TransRate;
 			
@@ -318,7 +318,7 @@ public sealed class WorldTreeModule : ModuleBase<WorldTreeModule>, INotifyCounte
 			return;
 		}
 		
-		if ((ServerMessage)res.iResultValue == ServerMessage.Success)
+		if (res.iResultValue == Response_Result.succes_WorldTree)
 		{
 			// Replacing a skill clears the level and the skill locally, so the view hides the tree
 			// and nowSkill becomes null.
@@ -344,7 +344,7 @@ public sealed class WorldTreeModule : ModuleBase<WorldTreeModule>, INotifyCounte
 			return;
 		}
 		
-		if ((ServerMessage)res.iResultValue == ServerMessage.Success)
+		if (res.iResultValue == Response_Result.succes_WorldTree)
 		{
 			info = res.Info;
 			UpdateWorldTree();
@@ -367,7 +367,7 @@ public sealed class WorldTreeModule : ModuleBase<WorldTreeModule>, INotifyCounte
 			return;
 		}
 		
-		if ((ServerMessage)res.iResultValue == ServerMessage.Success)
+		if (res.iResultValue == Response_Result.succes_WorldTree)
 		{
 			info = res.Info;
 			UpdateWorldTree();
@@ -390,7 +390,7 @@ public sealed class WorldTreeModule : ModuleBase<WorldTreeModule>, INotifyCounte
 			return;
 		}
 		
-		if ((ServerMessage)res.iResultValue == ServerMessage.Success)
+		if (res.iResultValue == Response_Result.succes_WorldTree)
 		{
 			info = res.Info;
 			UpdateWorldTree();
@@ -413,7 +413,7 @@ public sealed class WorldTreeModule : ModuleBase<WorldTreeModule>, INotifyCounte
 			return;
 		}
 		
-		if ((ServerMessage)res.iResultValue == ServerMessage.Success)
+		if (res.iResultValue == Response_Result.succes_WorldTree)
 		{
 			info = res.Info;
 			UpdateWorldTree();

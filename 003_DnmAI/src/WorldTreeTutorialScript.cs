@@ -138,7 +138,7 @@ public class WorldTreeTutorialScript : TutorialScript
 		yield return new WaitForTweener(worldTreePanel.worldTreeView.harvestBtn.gameObject, 300f);
 		yield return new WaitForClickWithTip(worldTreePanel.worldTreeView.harvestBtn.gameObject, ConstDataUtil.GetTutorialTip(807), null, true);
 		// Waits for the server's reply to the harvest request before the tutorial moves on.
-		yield return new WaitForResponse(typeof(DivinaMProtocol.WorldTree.HarvestSkillReq), DivinaMProtocol.Response_Result.WORLD_TREE_BASE_ERROR_BASE, -1f);
+		yield return new WaitForResponse(typeof(DivinaMProtocol.WorldTree.HarvestSkillReq), DivinaMProtocol.Response_Result.succes_WorldTree, -1f);
 		
 		// Waits up to 30 seconds for the leader skill view to appear after harvesting.
 		yield return new WaitForObjectActived(worldTreePanel.leaderSkillView.gameObject, true, 30);

@@ -293,10 +293,10 @@ public class WorldTreeView : UIViewContainer
 		var icnt = spotPerEnergy > 0 ? Mathf.CeilToInt (addEnergy / spotPerEnergy) : 1;
 		icnt = Mathf.Max (icnt, 1);
 		switch (successType) {
-		case WorldTreeSuccessType.excellent:
+		case WorldTreeSuccessType.Excellent:
 			effectPath = EFFECT_EXCELLENT;
 			break;
-		case WorldTreeSuccessType.super:
+		case WorldTreeSuccessType.Super:
 			effectPath = EFFECT_SUPER;
 			break;
 		default:

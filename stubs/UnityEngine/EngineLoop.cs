@@ -145,9 +145,16 @@ namespace UnityEngine
 
 		#region lifecycle
 
+		internal static void Register(MonoBehaviour mb)
+		{
+			if (mb.m_Registered) return;
+			mb.m_Registered = true;
+			s_Behaviours.Add(mb);
+		}
+
 		internal static void OnComponentAdded(MonoBehaviour mb)
 		{
-			s_Behaviours.Add(mb);
+			Register(mb);
 			GameObject go = mb.gameObject;
 			if (!go.activeInHierarchy) return;
 			mb.m_Awoken = true;
@@ -166,7 +173,7 @@ namespace UnityEngine
 			{
 				MonoBehaviour mb = c as MonoBehaviour;
 				if (mb == null) continue;
-				if (!s_Behaviours.Contains(mb) && !mb.m_Destroyed) s_Behaviours.Add(mb);
+				Register(mb);
 				if (!go.activeInHierarchy) return;
 				if (mb.m_Destroyed) continue;
 				if (!mb.m_Awoken)

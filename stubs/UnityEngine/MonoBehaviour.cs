@@ -47,6 +47,7 @@ namespace UnityEngine
 		internal bool m_Awoken;
 		internal bool m_Started;
 		internal bool m_Live;
+		internal bool m_Registered;
 
 		public bool useGUILayout { get; set; }
 

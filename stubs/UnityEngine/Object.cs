@@ -139,6 +139,7 @@ namespace UnityEngine
 				Behaviour b = c as Behaviour;
 				if (b != null) ((Behaviour)nc).m_Enabled = b.m_Enabled;
 				dst.AttachComponent(nc);
+				if (nc is MonoBehaviour) EngineLoop.Register((MonoBehaviour)nc);
 				map[c] = nc;
 			}
 			foreach (Transform child in st.m_Children.ToArray()) CloneTree(child.gameObject, dt, map);
@@ -165,38 +166,49 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Whether the engine serializes a field of this type (and so copies it into a clone).</summary>
+		private static bool IsSerializableType(Type t, bool allowCollection)
+		{
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.IsArray) return allowCollection && t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType(), false);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return allowCollection && IsSerializableType(t.GetGenericArguments()[0], false);
+			return t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !typeof(IDictionary).IsAssignableFrom(t);
+		}
+
 		/// <summary>Copies a serialized value: engine objects re-pointed into the copy, arrays, lists and [Serializable] classes copied deeply.</summary>
 		private static bool TryCloneValue(object v, Type declared, Dictionary<Object, Object> map, int depth, out object result)
 		{
 			result = v;
+			if (!IsSerializableType(declared, true)) return false;
 			if (v == null) return true;
-			Type vt = v.GetType();
-			if (v is Object)
+			Object o = v as Object;
+			if (o != null)
 			{
 				Object mapped;
-				if (map.TryGetValue((Object)v, out mapped)) result = mapped;
+				if (map.TryGetValue(o, out mapped)) result = mapped;
 				return true;
 			}
-			if (vt.IsPrimitive || vt.IsEnum || v is string || vt.IsValueType) return true;
+			Type vt = v.GetType();
+			if (vt.IsValueType || v is string) return true;
 			if (depth > 7) return false;
 			if (vt.IsArray)
 			{
 				Array a = (Array)v;
-				Array na = Array.CreateInstance(vt.GetElementType(), a.Length);
+				Type et = vt.GetElementType();
+				Array na = Array.CreateInstance(et, a.Length);
 				for (int i = 0; i < a.Length; i++)
 				{
 					object e;
-					if (TryCloneValue(a.GetValue(i), vt.GetElementType(), map, depth + 1, out e)) na.SetValue(e, i);
+					if (TryCloneValue(a.GetValue(i), et, map, depth + 1, out e)) na.SetValue(e, i);
 				}
 				result = na;
 				return true;
 			}
-			if (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>))
+			if (v is IList)
 			{
-				IList l = (IList)v;
 				IList nl = (IList)Activator.CreateInstance(vt);
 				Type et = vt.GetGenericArguments()[0];
-				foreach (object item in l)
+				foreach (object item in (IList)v)
 				{
 					object e;
 					nl.Add(TryCloneValue(item, et, map, depth + 1, out e) ? e : null);
@@ -204,16 +216,12 @@ namespace UnityEngine
 				result = nl;
 				return true;
 			}
-			if (vt.IsDefined(typeof(SerializableAttribute), false) && !(v is IDictionary) && !(v is Delegate))
-			{
-				object copy;
-				try { copy = Activator.CreateInstance(vt, true); }
-				catch (MissingMethodException) { copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(vt); }
-				CopySerializedFields(v, copy, vt, map, depth + 1);
-				result = copy;
-				return true;
-			}
-			return false;
+			object copy;
+			try { copy = Activator.CreateInstance(vt, true); }
+			catch (MissingMethodException) { copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(vt); }
+			CopySerializedFields(v, copy, vt, map, depth + 1);
+			result = copy;
+			return true;
 		}
 
 		#endregion

@@ -150,12 +150,13 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>A bundle of assets. The stand-in has no assets: it holds the bytes, and every load gives null.</summary>
+	/// <summary>A bundle of assets. The stand-in's bundles are the plain files the project ships: the main asset is
+	/// a TextAsset of the bytes, and every load by name gives null.</summary>
 	public sealed class AssetBundle : Object
 	{
 		private byte[] m_Data;
 
-		public Object mainAsset { get { return null; } }
+		public Object mainAsset { get { return m_Data == null ? null : new TextAsset(m_Data); } }
 		public bool Contains(string name) { return false; }
 		public Object Load(string name) { return null; }
 		public Object Load(string name, Type type) { return null; }

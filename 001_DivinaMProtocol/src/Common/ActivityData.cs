@@ -19,6 +19,10 @@ namespace DivinaMProtocol.Common
 		[JsonName("d")]
         [DefaultValue(false)]
 		public bool m_bPush;
+		/// <summary>Unix time at which the activity closes.</summary>
+		[JsonName("e")]
+		[DefaultValue(0)]
+		public int m_iExpireTime;
 
 
 		public ActivityData():base()
@@ -35,6 +39,7 @@ namespace DivinaMProtocol.Common
 			m_iActivityType	= data.m_iActivityType;
 			m_iStageID 		= data.m_iStageID	 ;
 			m_bPush 		= data.m_bPush		 ;
+			m_iExpireTime	= data.m_iExpireTime;
 
 		}
 	}

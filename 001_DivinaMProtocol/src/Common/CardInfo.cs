@@ -28,6 +28,7 @@ namespace DivinaMProtocol.Common
         /// </summary>
         public enum NotifyType : Int16
         {
+            None = 0,
             Add = 1,
             EXP,
             Rare,

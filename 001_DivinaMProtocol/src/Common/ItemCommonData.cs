@@ -19,6 +19,7 @@ namespace DivinaMProtocol.Common
         /// </summary>
         public enum NotifyType : short
         {
+            None = -1,
             Add = 0,
             Stack = 1,
             UpdateTime = 2,

@@ -2159,8 +2159,8 @@ namespace DnmAI
             Creature.CCreature UseCre,
             SKILL_DATA SkillData,
             ActorCommandType ActorCmdType,
-            ActorAtkCommand AtkCmd,
-            long nTrgActorID
+            ActorAtkCommand AtkCmd = null,
+            long nTrgActorID = 0
             )
         {
             if (UseCre == null)
@@ -2272,7 +2272,7 @@ namespace DnmAI
         }
 
         //開關角色的碰撞，nRoleType <= 0 時只處理敵方
-        public static void EnableCollider(bool bON, int nRoleType)
+        public static void EnableCollider(bool bON, int nRoleType = 0)
         {
             foreach (KeyValuePair<long, Creature.CCreature> KV in DnmAIStateMachine.m_CreaturePool)
             {

@@ -153,6 +153,19 @@ namespace Galnevia.Common
 		}
 
 		/// <summary>
+		/// The row's field of that name (boxed as its own type), else the text read for the column,
+		/// else null.
+		/// </summary>
+		public object this[string column]
+		{
+			get
+			{
+				FieldInfo field = column != null ? GetType().GetField(column, BindingFlags.Public | BindingFlags.Instance) : null;
+				return field != null ? field.GetValue(this) : Raw(column);
+			}
+		}
+
+		/// <summary>
 		/// The column's value as T; a column the data lacks gives the row's field of that name,
 		/// else the default.
 		/// </summary>

@@ -15,7 +15,7 @@ public abstract class UIComponent : MonoBehaviour
 	/// <summary>Set once Initialize has run; Redraw never runs before it.</summary>
 	protected bool isInitizlized;
 
-	private bool isInvalid;
+	protected bool isInvalid;
 	private bool isEnabled = true;
 	private Dictionary<string, Action<object>> eventListeners;
 

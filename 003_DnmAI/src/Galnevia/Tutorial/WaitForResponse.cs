@@ -11,7 +11,7 @@ namespace Galnevia.Tutorial {
         private Type type;
         private Response_Result resultValue;
 
-        public WaitForResponse(Type requestType, Response_Result resultValue, float timeout = -1)
+        public WaitForResponse(Type requestType, Response_Result resultValue = 0, float timeout = -1)
             : base(timeout) {
             type = requestType;
             this.resultValue = resultValue; //0 = any result
