@@ -1,0 +1,83 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using DivinaMProtocol;
+using DivinaMProtocol.Login;
+using DivinaMProtocol.Player;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one process-wide world, so the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// One run of the client as Host starts it: a fresh servers' stand-in on 127.0.0.1, the client's
+/// settings pointed at it, and the start-up object with GameSystem; Dispose tears both down.
+/// </summary>
+public sealed class Game : IDisposable
+{
+	public readonly StandInServer Server = new StandInServer();
+
+	public Game()
+	{
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteAll();
+		Server.Start();
+		PlayerPrefs.SetString("IP", Server.Host);
+		Config.PATCH_IP = Server.PatchHost;
+		new GameObject("GameSystem").AddComponent<GameSystem>();
+		EngineLoop.Step(1f / 30f);
+	}
+
+	/// <summary>Runs frames until the condition holds (replies arrive over real HTTP), else fails.</summary>
+	public void Until(Func<bool> condition, double seconds = 15)
+	{
+		var watch = Stopwatch.StartNew();
+		while (!condition())
+		{
+			Assert.True(watch.Elapsed.TotalSeconds < seconds, "timed out waiting for the client");
+			EngineLoop.Step(1f / 30f);
+			Thread.Sleep(2);
+		}
+	}
+
+	/// <summary>Makes the client send (send gets the reply callback) and runs frames until the reply is handled.</summary>
+	public T Send<T>(Action<Action<ServerServiceEvent>> send) where T : class
+	{
+		object reply = null;
+		bool done = false;
+		send(evt => { reply = evt.data; done = true; });
+		Until(() => done);
+		return Assert.IsAssignableFrom<T>(reply);
+	}
+
+	/// <summary>Guest login through LoginServerService, as LoginController does, then entering the game server.</summary>
+	public EnterGameServerRes Login()
+	{
+		string id = SystemInfo.deviceUniqueIdentifier;
+		var login = Send<ConnectToLoginServerRes>(cb => LoginServerService.Instance.Login(
+			ConnectToLoginServerReq.Login_Type.login_UnityID, id, id, cb));
+		if (login.iResultValue == Response_Result.success_CreateNewAccount)
+			login = Send<ConnectToLoginServerRes>(cb => LoginServerService.Instance.Login(
+				ConnectToLoginServerReq.Login_Type.login_UnityID, id, id, cb));
+		Assert.Equal(Response_Result.success_LoginToLoginServer, login.iResultValue);
+		GameServerService.Instance.Token = login.Token;
+		GameServerService.Instance.ServerUrl = login.m_strUri;
+		return Send<EnterGameServerRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new EnterGameServerReq(), cb));
+	}
+
+	/// <summary>Logs in and creates a player with the first starting actor, as CreatePlayerController does.</summary>
+	public CreatePlayerRes NewPlayer(string name = "Tester")
+	{
+		Assert.Equal(Response_Result.success_NewPlayer, Login().iResultValue);
+		return Send<CreatePlayerRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(
+			new CreatePlayerReq { Name = name, ActorIndex = 0, UnityID = SystemInfo.deviceUniqueIdentifier }, cb));
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		Server.Dispose();
+	}
+}

@@ -1,0 +1,56 @@
+using System.Linq;
+using DivinaMProtocol;
+using Galnevia.Common;
+using Galnevia.Tutorial;
+using Xunit;
+
+public class StartTests
+{
+	[Fact]
+	public void GameSystemAwakeRegistersTablesModulesAndTutorials()
+	{
+		using (new Game())
+		{
+			Assert.NotNull(ModuleManager.Instance.FindModule<PlayerDataModule>());
+			Assert.NotNull(ModuleManager.Instance.FindModule<DramaModule>());
+			Assert.NotNull(ModuleManager.Instance.FindModule<MailModule>());
+			Assert.Equal(Config.LoginServerURL, LoginServerService.Instance.ServerUrl);
+			Assert.Contains("127.0.0.1", LoginServerService.Instance.ServerUrl);
+			Assert.Equal(typeof(WorldTreeTutorialScript), TutorialManager.Instance.GetScriptType("SCRIPT_GACHA_LEADERSKILL"));
+		}
+	}
+
+	[Fact]
+	public void PlayerDataModuleEntersTheGameServerAndTakesThePlayerFromTheReply()
+	{
+		using (var game = new Game())
+		{
+			var created = game.NewPlayer("Alice");
+			Assert.Equal(Response_Result.success_PlayerCreated, created.iResultValue);
+			Assert.Equal("Alice", ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Name);
+
+			var again = game.Login();
+			Assert.Equal(Response_Result.success_LoginToGameServer, again.iResultValue);
+			Assert.Equal("Alice", ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Name);
+		}
+	}
+}
+
+public class ConstDataTests
+{
+	[Fact]
+	public void ShippedConstantDataReadsIntoRegisteredRows()
+	{
+		using (var game = new Game())
+		{
+			string path = System.IO.Path.Combine(System.AppContext.BaseDirectory, "StandIn/Patch/pcz/DN_CONSTDATA_JP.unity3d");
+			ConstDataReader.Instance.ReadData(path);
+
+			Assert.True(ConstDataReader.Instance.HaveReadData);
+			CARD_DATA card = ConstDataReader.Instance.GetRow<CARD_DATA>((int)ConstDataTables.CARD_DATA, 1);
+			Assert.Equal(1, card.n_ID);
+			Assert.Same(card, ConstDataReader.Instance.GetRowByFullID<CARD_DATA>(200001));
+			Assert.Equal(200001, ModuleBase<PlayerDataModule>.Instance.ListInitActorIDs()[0]);
+		}
+	}
+}
