@@ -14,7 +14,7 @@ using Newtonsoft.Json;
 
 namespace GameServerStandIn
 {
-	public sealed class GameState
+	public sealed partial class GameState
 	{
 		/// <summary>
 		/// What Data/seed.json holds: a new player's record and belongings, and the starting card
@@ -217,8 +217,22 @@ namespace GameServerStandIn
 				: Default(req, Response_Result.err_CanNotGetPlayerData);
 		}
 
+		// Each job's handlers, in GameState.<Job>.cs beside this file.
+		partial void RegisterCardHandlers();
+		partial void RegisterItemHandlers();
+		partial void RegisterBattleHandlers();
+		partial void RegisterSocialHandlers();
+		partial void RegisterTerritoryHandlers();
+		partial void RegisterAccountHandlers();
+
 		private void RegisterHandlers()
 		{
+			RegisterCardHandlers();
+			RegisterItemHandlers();
+			RegisterBattleHandlers();
+			RegisterSocialHandlers();
+			RegisterTerritoryHandlers();
+			RegisterAccountHandlers();
 			On<EnterGameServerReq>((account, req) =>
 			{
 				var res = new EnterGameServerRes { iResultValue = Response_Result.success_NewPlayer };
