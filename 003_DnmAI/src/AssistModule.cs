@@ -263,12 +263,14 @@ public class AssistModule : ModuleBase<AssistModule>, INotifyCounter
                 }
             }
             // The comparer puts the player's own raid first. The others go by earliest expiry. The
-            // comparer does not check null entries, and it only tests x for ownership, so the
-            // ordering is not symmetric.
+            // comparer does not check null entries.
             listAssistBattle.Sort(
                     (AssistBattle x, AssistBattle y) => {
                         if (x.m_IamOwner) {
                             return -1;
+                        }
+                        if (y.m_IamOwner) {
+                            return 1;
                         }
                         return x.m_ExpireTime - y.m_ExpireTime;
                     }

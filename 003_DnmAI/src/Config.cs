@@ -29,7 +29,7 @@ public static class Config
     /// Allows kana, CJK ideographs, bopomofo and ASCII letters and digits. It matches an empty
     /// string too, and the 6-character nickname limit is separate.
     /// </summary>
-    public const string NAME_REGEX = @"^[〃-々ゝ-ゞ0-9A-Za-zぁ-ゖァ-ヶㄅ-ㄩー-ヾ㐀-䶵一-鿋豈-舘]*$";
+    public const string NAME_REGEX = @"^[〃-々ゝ-ゞ0-9A-Za-zぁ-ゖァ-ヶㄅ-ㄩー-ヾ㐀-䶵一-鿋\uF900-\uFA6D]*$";
 
     #region Store Page
 

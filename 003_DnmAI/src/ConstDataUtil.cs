@@ -579,7 +579,7 @@ public class ConstDataUtil
             return true;
         }
 
-        if (Regex.IsMatch(name, "^[〃-々ゝ-ゞ0-9A-Za-zぁ-ゖァ-ヶㄅ-ㄩー-ヾ㐀-䶵一-鿋豈-舘]*$") == false)
+        if (Regex.IsMatch(name, "^[〃-々ゝ-ゞ0-9A-Za-zぁ-ゖァ-ヶㄅ-ㄩー-ヾ㐀-䶵一-鿋\uF900-\uFA6D]*$") == false)
         {
             return true;
         }

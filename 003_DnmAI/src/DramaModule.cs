@@ -278,8 +278,8 @@ public class DramaModule : ModuleBase<DramaModule>
                         break;
                 }
 
-                // The loop's own increment then moves one past next.
-                i = next;
+                // The loop's own increment then moves on to next.
+                i = next - 1;
             }
         }
         catch (Exception ex)

@@ -651,7 +651,7 @@ public class ItemModule : ModuleBase<ItemModule>
     #region Sell
 
     private void SellItemHandler(ServerServiceEvent evt){
-        var rData = (DivinaMProtocol.Item.ItemSellRes)evt.data;
+        var rData = (DivinaMProtocol.GameServerRes)evt.data;
 		if( rData.iResultValue == DivinaMProtocol.Response_Result.success_Sell ){
 			Singleton<UIManager>.Instance.Close(UIName.CheckBox, false);
 			// Resets every item's sell quantity after a success, since the server sync handles the

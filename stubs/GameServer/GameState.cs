@@ -40,7 +40,7 @@ namespace GameServerStandIn
 			public List<PartyInfo> Parties;
 			public byte PvpParty;
 			public List<MailInfo> Mails;
-			public TutorialInfo Tutorial = new TutorialInfo();
+			public TutorialInfo Tutorial = new TutorialInfo { flags = new int[4] };
 		}
 
 		public class Account
@@ -280,7 +280,8 @@ namespace GameServerStandIn
 				m_Tutorialinfo = player.Tutorial,
 				m_PartyList = player.Parties,
 				m_PVPPartyIndex = player.PvpParty,
-				m_TerritoryInfo = new TerritoryInfo(),
+				m_TerritoryInfo = LandOf(player).Territory,
+				m_Facility = LandOf(player).Facilities,
 				m_dicPocketItem = new Dictionary<string, int>(),
 			});
 			On<ActivitySeriesReq>((account, req) => new ActivitySeriesRes

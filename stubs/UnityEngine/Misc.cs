@@ -339,7 +339,7 @@ namespace UnityEngine
 	public sealed class Font : Object
 	{
 		public Font() { }
-		public Font(string name) { this.name = name; dynamic = true; }
+		public Font(string name) { this.name = name; dynamic = true; fontNames = new[] { System.IO.Path.GetFileNameWithoutExtension(name) }; }
 
 		public static event Action<Font> textureRebuilt;
 

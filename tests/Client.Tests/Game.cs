@@ -22,6 +22,8 @@ public sealed class Game : IDisposable
 	public Game()
 	{
 		EngineLoop.Reset();
+		// The last run's modules save their local data when disposed: clean them before the wipe.
+		ModuleManager.Instance.Clean();
 		PlayerPrefs.DeleteAll();
 		Server.Start();
 		PlayerPrefs.SetString("IP", Server.Host);

@@ -1,0 +1,105 @@
+// Stand-in for the game server: the stage battle, daily stage record, PVP start and assist battle
+// requests, answered from the in-memory state.
+using System.Collections.Generic;
+using System.Linq;
+using DivinaMProtocol;
+using DivinaMProtocol.Assist;
+using DivinaMProtocol.Battle;
+using DivinaMProtocol.Common;
+using DivinaMProtocol.PVP;
+
+namespace GameServerStandIn
+{
+	public sealed partial class GameState
+	{
+		/// <summary>A player's battle record: the stage in play, the day's plays and the assist battles.</summary>
+		private class BattleRecord
+		{
+			public int Stage;
+			public Dictionary<string, short> Played = new Dictionary<string, short>();
+			public List<AssistBattle> Assists = new List<AssistBattle>();
+		}
+
+		private readonly Dictionary<Player, BattleRecord> battles = new Dictionary<Player, BattleRecord>();
+
+		private BattleRecord BattleOf(Player player)
+		{
+			BattleRecord record;
+			if (!battles.TryGetValue(player, out record))
+				battles[player] = record = new BattleRecord();
+			return record;
+		}
+
+		partial void RegisterBattleHandlers()
+		{
+			// A stage past the next one to clear is refused; else the stage is entered and counted.
+			OnPlayer<BattleStartReq>((player, req) =>
+			{
+				int stage = req.m_iStage % 100000;
+				if (stage <= 0 || stage > player.Info.Progress + 1)
+					return new BattleStartRes { iResultValue = Response_Result.err_Progress_Invalid };
+				BattleRecord record = BattleOf(player);
+				record.Stage = stage;
+				short played;
+				record.Played.TryGetValue(stage.ToString(), out played);
+				record.Played[stage.ToString()] = (short)(played + 1);
+				return new BattleStartRes
+				{
+					iResultValue = Response_Result.success_EnterBattleScene,
+					m_Pack = new StageDisplayPack { m_iStageID = stage, m_SelectGroupIndex = req.m_SelectGroupIndex },
+					m_iComradeIdentify = req.m_iComradeIdentify,
+				};
+			});
+			// Sent encrypted: the stage in play counts as won; a first clear moves the progress
+			// and finds the player's assist battle.
+			OnPlayer<BattleEndReq>((player, req) =>
+			{
+				BattleRecord record = BattleOf(player);
+				if (record.Stage == 0)
+					return new BattleEndRes { iResultValue = Response_Result.err_Progress_Invalid };
+				var res = new BattleEndRes { iResultValue = Response_Result.success_RemoveReward, m_iStageID = record.Stage };
+				if (record.Stage > player.Info.Progress)
+				{
+					player.Info.Progress = record.Stage;
+					res.PlayerNotifyInfo = new NotifyPlayInfo();
+					res.PlayerNotifyInfo.Add(NotifyPlayInfo.NotifyType.Progress, record.Stage.ToString());
+					if (!record.Assists.Any(a => a.m_IamOwner))
+					{
+						res.m_AssistBattle = new AssistBattle { m_Owner = player.Info.InviteCode, m_ID = 1, m_Level = 1, m_RemainHP = 1500, m_ExpireTime = Now + 3600, m_IamOwner = true };
+						record.Assists.Add(res.m_AssistBattle);
+					}
+				}
+				record.Stage = 0;
+				return res;
+			});
+			OnPlayer<DailyStageRecordReq>((player, req) => new DailyStageRecordRes
+			{
+				dicStageRecord = new Dictionary<string, short>(BattleOf(player).Played),
+			});
+			// Any positive rival answers with the player's own cards as the rival party, led by the last.
+			OnPlayer<PVPStartReq>((player, req) => req.m_rivalIdentify <= 0
+				? new PVPStartRes { iResultValue = Response_Result.err_InvalidRival, m_rivalIdentify = req.m_rivalIdentify }
+				: new PVPStartRes
+				{
+					iResultValue = Response_Result.success_PermitPVPStart,
+					m_rivalIdentify = req.m_rivalIdentify,
+					m_rivalBag = new CardBag { Cards = player.Cards },
+					m_leaderIdentify = player.Cards[player.Cards.Count - 1].m_iUniqueID,
+				});
+			OnPlayer<AssistBattleListReq>((player, req) => new AssistBattleListRes { listAssistBattle = BattleOf(player).Assists.ToList() });
+			OnPlayer<AssistBattleGiveupReq>((player, req) => new AssistBattleGiveupRes
+			{
+				iResultValue = BattleOf(player).Assists.RemoveAll(a => a.m_IamOwner) > 0 ? Response_Result.success_Giveup : Response_Result.err_AssistBattle_BattleNotExist,
+			});
+			OnPlayer<AssistBattleStartReq>((player, req) =>
+			{
+				AssistBattle battle = BattleOf(player).Assists.FirstOrDefault(a => a.m_Owner == req.m_AssistOwner);
+				var res = new AssistBattleStartRes { m_AssistOwner = req.m_AssistOwner, m_iComradeIdentify = req.m_iComradeIdentify };
+				res.iResultValue = battle == null ? Response_Result.err_AssistBattle_BattleNotExist
+					: battle.m_RemainHP <= 0 ? Response_Result.err_AssistRetrieve_BossDead
+					: Response_Result.success_AssistBattleStart;
+				return res;
+			});
+		}
+	}
+}

@@ -1,0 +1,194 @@
+// Stand-in for the game server: the card requests (upgrade, evolve, strengthen, sell), the PVP party
+// choice and the gallery (fragments, materializing a card), answered from the in-memory state.
+// Changes to cards go back as the notify info the client applies in UpdateSyncData.
+using System.Collections.Generic;
+using System.Linq;
+using DivinaMProtocol;
+using DivinaMProtocol.Card;
+using DivinaMProtocol.Common;
+using DivinaMProtocol.House;
+
+namespace GameServerStandIn
+{
+	public sealed partial class GameState
+	{
+		/// <summary>Experience a material card gives on upgrade; enhance experience per material item.</summary>
+		public const int UpgradeExpPerMaterial = 300;
+		public const int EnhanceExpPerItem = 50;
+
+		/// <summary>The gallery rows of the served data: gallery id -> (card made, fragments it takes).</summary>
+		private static readonly Dictionary<int, KeyValuePair<int, short>> galleryCards = new Dictionary<int, KeyValuePair<int, short>>
+		{
+			{ 1, new KeyValuePair<int, short>(200001, 10) },
+			{ 2, new KeyValuePair<int, short>(200005, 10) },
+			{ 3, new KeyValuePair<int, short>(200003, 10) },
+		};
+
+		/// <summary>A new player's fragments by gallery id.</summary>
+		private static readonly Dictionary<int, short> seedFragments = new Dictionary<int, short> { { 1, 25 }, { 2, 5 } };
+
+		private readonly Dictionary<Player, Dictionary<int, short>> fragments = new Dictionary<Player, Dictionary<int, short>>();
+
+		partial void RegisterCardHandlers()
+		{
+			OnPlayer<UpgradeCardReq>((player, req) =>
+			{
+				CardInfo target = FindCard(player, req.Target);
+				List<CardInfo> materials = Materials(player, req.Target, req.MaterialList);
+				if (target == null || materials == null)
+					return new UpgradeCardRes { iResultValue = target == null ? Response_Result.err_Card_GradeTargetNotFound : Response_Result.err_Card_CardNotFound };
+				var res = new UpgradeCardRes { iResultValue = Response_Result.success_Upgrade, multiply = 1f };
+				target.m_iEXP += UpgradeExpPerMaterial * materials.Count;
+				res.CardNotifyInfo = RemoveCards(player, materials);
+				res.CardNotifyInfo.Add(target.m_iUniqueID, NotifyCardInfo.NotifyType.EXP, (long)target.m_iEXP);
+				return res;
+			});
+			OnPlayer<EvolveCardReq>((player, req) =>
+			{
+				CardInfo target = FindCard(player, req.Target);
+				List<CardInfo> materials = Materials(player, req.Target, req.MaterialList);
+				if (target == null || materials == null)
+					return new EvolveCardRes { iResultValue = Response_Result.err_Card_GradeMaterialNotEnough };
+				target.m_iRare = (byte)(System.Math.Max(target.m_iRare, (byte)1) + 1);
+				var res = new EvolveCardRes { iResultValue = Response_Result.success_Card, CardNotifyInfo = RemoveCards(player, materials) };
+				res.CardNotifyInfo.Add(target.m_iUniqueID, NotifyCardInfo.NotifyType.Rare, (long)target.m_iRare);
+				return res;
+			});
+			OnPlayer<EnhanceCardReq>((player, req) =>
+			{
+				CardInfo target = FindCard(player, req.Target);
+				if (target == null || req.MaterialList == null)
+					return new EnhanceCardRes { iResultValue = Response_Result.err_EnhanceCardNotExist };
+				var res = new EnhanceCardRes { iResultValue = Response_Result.success_Enhance, ItemNotifyInfo = new MutipleNotifyInfo<NotifyItemInfo, long>() };
+				int gained = 0;
+				foreach (TradeItemInfo trade in req.MaterialList)
+				{
+					ItemInfo item = player.Items.FirstOrDefault(i => i.m_iUniqueID == trade.m_iItemUniqueID);
+					if (item == null || item.m_iStack < trade.m_iAmount)
+						return new EnhanceCardRes { iResultValue = Response_Result.err_Card_GradeMaterialNotEnough };
+				}
+				foreach (TradeItemInfo trade in req.MaterialList)
+				{
+					ItemInfo item = player.Items.First(i => i.m_iUniqueID == trade.m_iItemUniqueID);
+					item.m_iStack -= trade.m_iAmount;
+					gained += EnhanceExpPerItem * trade.m_iAmount;
+					if (item.m_iStack > 0)
+						res.ItemNotifyInfo.Add(item.m_iUniqueID, NotifyItemInfo.NotifyType.Stack, (long)item.m_iStack);
+					else
+					{
+						player.Items.Remove(item);
+						res.ItemNotifyInfo.Add(item.m_iUniqueID, NotifyItemInfo.NotifyType.Delete, 0L);
+					}
+				}
+				res.CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>();
+				switch ((CardEnhanceType)req.EnhanceType)
+				{
+					case CardEnhanceType.ATK:
+						target.m_iAtkEnhanceExp += gained;
+						res.CardNotifyInfo.Add(target.m_iUniqueID, NotifyCardInfo.NotifyType.AtkEnhanceExp, (long)target.m_iAtkEnhanceExp);
+						break;
+					case CardEnhanceType.DEF:
+						target.m_iDefEnhanceExp += gained;
+						res.CardNotifyInfo.Add(target.m_iUniqueID, NotifyCardInfo.NotifyType.DefEnhanceExp, (long)target.m_iDefEnhanceExp);
+						break;
+					default:
+						target.m_iHPEnhanceExp += gained;
+						res.CardNotifyInfo.Add(target.m_iUniqueID, NotifyCardInfo.NotifyType.HPEnhanceExp, (long)target.m_iHPEnhanceExp);
+						break;
+				}
+				return res;
+			});
+			// The client reads success_Upgrade as a sale's success (CardModule.SellResultHandler).
+			OnPlayer<SellCardReq>((player, req) => Sell(player, new List<long> { req.Target }, new SellCardRes()));
+			OnPlayer<SellCardListReq>((player, req) => Sell(player, req.listCardSellList, new SellCardListRes()));
+			OnPlayer<ChangePVPPartyReq>((player, req) =>
+			{
+				if (req.GroupIndex >= 5)
+					return new ChangePVPPartyRes { iResultValue = Response_Result.err_House, GroupIndex = player.PvpParty };
+				player.PvpParty = req.GroupIndex;
+				return new ChangePVPPartyRes { iResultValue = Response_Result.success_House, GroupIndex = req.GroupIndex };
+			});
+			OnPlayer<GalleryDataReq>((player, req) => new GalleryDataRes
+			{
+				iResultValue = Response_Result.success_GalleryUpdate,
+				m_GalleryList = FragmentsOf(player).Select(kv => new GalleryData { m_iGalleryID = kv.Key, m_iFragment = kv.Value }).ToList(),
+				m_nUpdateTime = Now,
+			});
+			OnPlayer<GalleryMaterializeReq>((player, req) =>
+			{
+				Dictionary<int, short> owned = FragmentsOf(player);
+				KeyValuePair<int, short> row;
+				if (!galleryCards.TryGetValue(req.m_iGalleryID, out row))
+					return new GalleryMaterializeRes { iResultValue = Response_Result.err_InvalidGalleryID };
+				short have;
+				owned.TryGetValue(req.m_iGalleryID, out have);
+				if (have < row.Value)
+					return new GalleryMaterializeRes { iResultValue = Response_Result.err_FragmentNotEnough, m_iGalleryID = req.m_iGalleryID, m_iRemainScrap = have };
+				owned[req.m_iGalleryID] = (short)(have - row.Value);
+				var card = new CardInfo { m_iUniqueID = nextUid++, m_iCardID = row.Key };
+				player.Cards.Add(card);
+				var res = new GalleryMaterializeRes
+				{
+					iResultValue = Response_Result.success_Materialize,
+					m_iNewCardUniqueID = card.m_iUniqueID,
+					m_iGalleryID = req.m_iGalleryID,
+					m_iRemainScrap = owned[req.m_iGalleryID],
+					CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>(),
+				};
+				res.CardNotifyInfo.Add(card.m_iUniqueID, NotifyCardInfo.NotifyType.Add, (long)card.m_iCardID);
+				return res;
+			});
+		}
+
+		private static CardInfo FindCard(Player player, long uid)
+		{
+			return player.Cards.FirstOrDefault(c => c.m_iUniqueID == uid);
+		}
+
+		/// <summary>The player's cards of the list, other than the target; null if one is missing or none is given.</summary>
+		private static List<CardInfo> Materials(Player player, long target, List<long> uids)
+		{
+			if (uids == null || uids.Count == 0 || uids.Contains(target))
+				return null;
+			List<CardInfo> cards = uids.Select(uid => FindCard(player, uid)).ToList();
+			return cards.Contains(null) ? null : cards;
+		}
+
+		private static MutipleNotifyInfo<NotifyCardInfo, long> RemoveCards(Player player, List<CardInfo> cards)
+		{
+			var notify = new MutipleNotifyInfo<NotifyCardInfo, long>();
+			foreach (CardInfo card in cards)
+			{
+				player.Cards.Remove(card);
+				foreach (PartyInfo party in player.Parties)
+					party.Members.Remove(card.m_iUniqueID);
+				notify.Add(card.m_iUniqueID, NotifyCardInfo.NotifyType.Delete, 0L);
+			}
+			return notify;
+		}
+
+		/// <summary>Cards in a party are not sold.</summary>
+		private static Response Sell(Player player, List<long> uids, GameServerRes res)
+		{
+			List<CardInfo> cards = uids == null ? null : uids.Select(uid => FindCard(player, uid)).ToList();
+			if (cards == null || cards.Count == 0 || cards.Contains(null))
+				res.iResultValue = Response_Result.err_Card_CardNotFound;
+			else if (player.Parties.Any(p => p.Members.Any(uids.Contains)))
+				res.iResultValue = Response_Result.err_Card_CardInParty;
+			else
+			{
+				res.iResultValue = Response_Result.success_Upgrade;
+				res.CardNotifyInfo = RemoveCards(player, cards);
+			}
+			return res;
+		}
+
+		private Dictionary<int, short> FragmentsOf(Player player)
+		{
+			Dictionary<int, short> owned;
+			if (!fragments.TryGetValue(player, out owned))
+				fragments[player] = owned = new Dictionary<int, short>(seedFragments);
+			return owned;
+		}
+	}
+}

@@ -1,0 +1,316 @@
+// Stand-in for the game server: the item (sell, equip, pocket), workshop, gacha and store
+// requests, answered from the in-memory state. Prices, recipes and draw events are read from the
+// constant data the patch host serves, so both sides agree on them. Store receipts cannot be
+// checked here, so no purchase is ever credited.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DivinaMProtocol;
+using DivinaMProtocol.Common;
+using DivinaMProtocol.Consume;
+using DivinaMProtocol.Gacha;
+using DivinaMProtocol.Item;
+using DivinaMProtocol.Territory;
+
+namespace GameServerStandIn
+{
+	public sealed partial class GameState
+	{
+		private readonly Dictionary<Player, Dictionary<string, int>> pockets = new Dictionary<Player, Dictionary<string, int>>();
+		private int gachaDraws;
+
+		partial void RegisterItemHandlers()
+		{
+			OnPlayer<ItemSellReq>((player, req) => Sell(player, new[] { new TradeItemInfo { m_iItemUniqueID = req.m_iItemUniqueID, m_iItemID = req.m_iItemID, m_iAmount = req.m_iAmount } }, new ItemSellRes()));
+			OnPlayer<SellListItemReq>((player, req) => Sell(player, req.listItemSellList, new SellListItemRes()));
+			OnPlayer<ItemEquipReq>(Equip);
+			OnPlayer<PocketItemSettingReq>((player, req) =>
+			{
+				Pocket(player)[req.m_iLocation.ToString()] = req.m_iItemID;
+				return new PocketItemSettingRes { iResultValue = Response_Result.success_PocketSettingChanged, m_iLocation = req.m_iLocation, m_iItemID = req.m_iItemID };
+			});
+			OnPlayer<PocketItemListReq>((player, req) => new PocketItemListRes
+			{
+				iResultValue = Pocket(player).Count > 0 ? Response_Result.success_PocketItemList : Response_Result.success_NoPocketList,
+				m_dicPocketItem = new Dictionary<string, int>(Pocket(player)),
+			});
+			OnPlayer<CraftReq>(Craft);
+			// Every GACHA_LIST row is an event running from yesterday for 30 days, showing the starters.
+			OnPlayer<GetGachaInfoReq>((player, req) => new GetGachaInfoRes
+			{
+				iResultValue = Response_Result.success_Gacha,
+				version = 1,
+				activities = Table(79).Keys.Select(id => new GachaActivityInfo { id = id, startTime = Now - 86400, endTime = Now + 30 * 86400, displayCards = seed.starters.ToList() }).ToList(),
+			});
+			OnPlayer<GachaReq>(Draw);
+			OnPlayer<GetDiamondGoodsReq>((player, req) => new GetDiamondGoodsRes
+			{
+				goodsList = new List<DiamondGoodsData>
+				{
+					new DiamondGoodsData { productSeq = 1, productID = "divinacute.jp.android.diamond60", cunsumeNum = 60, freeNum = 6, price = 120 },
+					new DiamondGoodsData { productSeq = 2, productID = "divinacute.jp.ios.diamond60", cunsumeNum = 60, freeNum = 6, price = 120 },
+				},
+			});
+			OnPlayer<ConsumeReq>(Consume);
+			On<ConsumeFromReceiptReq>((account, req) => new ConsumeFromReceiptRes { iResultValue = Response_Result.err_InvalidReceipt });
+		}
+
+		private Dictionary<string, int> Pocket(Player player)
+		{
+			Dictionary<string, int> pocket;
+			if (!pockets.TryGetValue(player, out pocket))
+				pockets.Add(player, pocket = new Dictionary<string, int>());
+			return pocket;
+		}
+
+		/// <summary>
+		/// Rows (by row id) of a table of the served constant data, cells by column name.
+		/// </summary>
+		private static Dictionary<int, Dictionary<string, string>> Table(int tableId)
+		{
+			string path = Path.Combine(AppContext.BaseDirectory, "StandIn", "Patch", "pcz", "DN_CONSTDATA_JP.unity3d");
+			var rows = new Dictionary<int, Dictionary<string, string>>();
+			string[] columns = null;
+			bool inside = false;
+			foreach (string line in File.ReadAllLines(path))
+			{
+				if (line.StartsWith("#", StringComparison.Ordinal))
+					continue;
+				if (line.StartsWith("@", StringComparison.Ordinal))
+				{
+					inside = line.Trim() == "@" + tableId;
+					columns = null;
+				}
+				else if (inside && line.Trim().Length == 0)
+					inside = false;
+				else if (inside && columns == null)
+					columns = line.TrimEnd('\r').Split('\t');
+				else if (inside)
+				{
+					string[] cells = line.TrimEnd('\r').Split('\t');
+					var row = new Dictionary<string, string>();
+					for (int i = 0; i < columns.Length && i < cells.Length; i++)
+						row[columns[i]] = cells[i];
+					rows[int.Parse(cells[0])] = row;
+				}
+			}
+			return rows;
+		}
+
+		private static int Cell(Dictionary<string, string> row, string column)
+		{
+			string value;
+			return row != null && row.TryGetValue(column, out value) && value.Length > 0 ? int.Parse(value) : 0;
+		}
+
+		private static Dictionary<string, string> Row(int tableId, int fullOrHalfId)
+		{
+			Dictionary<string, string> row;
+			Table(tableId).TryGetValue(fullOrHalfId % 100000, out row);
+			return row;
+		}
+
+		private static int Variable(string name)
+		{
+			return Cell(Table(12).Values.FirstOrDefault(r => r.ContainsKey("s_NAME_VARIABLE") && r["s_NAME_VARIABLE"] == name), "n_VALUE_VARIABLE");
+		}
+
+		/// <summary>
+		/// Player changes go by the kind's number, the form GachaModule looks for.
+		/// </summary>
+		private static void NotifyPlayer(GameServerRes res, NotifyPlayInfo.NotifyType type, int value)
+		{
+			if (res.PlayerNotifyInfo == null)
+				res.PlayerNotifyInfo = new NotifyPlayInfo();
+			res.PlayerNotifyInfo.Add((short)type, value.ToString());
+		}
+
+		private static void NotifyItem(GameServerRes res, long uid, NotifyItemInfo.NotifyType type, long value)
+		{
+			if (res.ItemNotifyInfo == null)
+				res.ItemNotifyInfo = new MutipleNotifyInfo<NotifyItemInfo, long>();
+			res.ItemNotifyInfo.Add(uid, type, value);
+		}
+
+		/// <summary>
+		/// Takes amount off a stack; an emptied stack leaves the bag.
+		/// </summary>
+		private static void TakeItem(Player player, ItemInfo item, int amount, GameServerRes res)
+		{
+			item.m_iStack -= (short)amount;
+			if (item.m_iStack > 0)
+				NotifyItem(res, item.m_iUniqueID, NotifyItemInfo.NotifyType.Stack, item.m_iStack);
+			else
+			{
+				player.Items.Remove(item);
+				NotifyItem(res, item.m_iUniqueID, NotifyItemInfo.NotifyType.Delete, 0);
+			}
+		}
+
+		private void GiveItem(Player player, int itemId, GameServerRes res)
+		{
+			var item = new ItemInfo { m_iUniqueID = nextUid++, m_iItemID = itemId, m_iStack = 1, m_iUpdateTime = Now };
+			player.Items.Add(item);
+			NotifyItem(res, item.m_iUniqueID, NotifyItemInfo.NotifyType.Add, itemId);
+		}
+
+		/// <summary>
+		/// All or nothing: every line must name an owned stack holding the amount; each unit pays its buy price.
+		/// </summary>
+		private Response Sell(Player player, IList<TradeItemInfo> lines, GameServerRes res)
+		{
+			var items = lines.Select(line => player.Items.FirstOrDefault(i => i.m_iUniqueID == line.m_iItemUniqueID)).ToList();
+			for (int i = 0; i < lines.Count; i++)
+			{
+				if (items[i] == null || lines[i].m_iAmount <= 0 || lines[i].m_iAmount > items[i].m_iStack)
+				{
+					res.iResultValue = Response_Result.err_SellItem;
+					return res;
+				}
+			}
+			for (int i = 0; i < lines.Count; i++)
+			{
+				player.Info.Gold += Cell(Row(51, items[i].m_iItemID), "n_PRICE_BUY") * lines[i].m_iAmount;
+				TakeItem(player, items[i], lines[i].m_iAmount, res);
+			}
+			NotifyPlayer(res, NotifyPlayInfo.NotifyType.Gold, player.Info.Gold);
+			res.iResultValue = Response_Result.success_Sell;
+			return res;
+		}
+
+		/// <summary>
+		/// One piece of the bag item goes into the card's slot of its type; what the slot held returns to the bag.
+		/// </summary>
+		private Response Equip(Player player, ItemEquipReq req)
+		{
+			var res = new ItemEquipRes { iResultValue = Response_Result.err_Equip };
+			ItemInfo item = player.Items.FirstOrDefault(i => i.m_iUniqueID == req.m_iItemUniqueID);
+			CardInfo card = player.Cards.FirstOrDefault(c => c.m_iUniqueID == req.m_iCardUniqueID);
+			if (item == null || card == null)
+				return res;
+			int part = Cell(Row(51, item.m_iItemID), "n_TYPE");
+			var slots = new Dictionary<int, NotifyCardInfo.NotifyType>
+			{
+				{ 1, NotifyCardInfo.NotifyType.SlotHead }, { 2, NotifyCardInfo.NotifyType.SlotBody }, { 4, NotifyCardInfo.NotifyType.SlotArm },
+				{ 8, NotifyCardInfo.NotifyType.SlotFeet }, { 16, NotifyCardInfo.NotifyType.SlotRing }, { 32, NotifyCardInfo.NotifyType.SlotWeapon },
+				{ 64, NotifyCardInfo.NotifyType.SlotAbility1 }, { 128, NotifyCardInfo.NotifyType.SlotAbility2 },
+			};
+			if (!slots.ContainsKey(part))
+			{
+				res.iResultValue = Response_Result.err_InvalidEquipmentType;
+				return res;
+			}
+			int worn = card.GetEquipmentByPart(part);
+			TakeItem(player, item, 1, res);
+			if (worn != 0)
+				GiveItem(player, worn, res);
+			card.SetEquipmentByPart(item.m_iItemID, part);
+			res.CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>();
+			res.CardNotifyInfo.Add(card.m_iUniqueID, slots[part], item.m_iItemID);
+			res.iResultValue = Response_Result.success_Equip;
+			return res;
+		}
+
+		/// <summary>
+		/// A WORKSHOP recipe: pays its gold and materials (n_FACTOR_k x n_AMOUNT_k) and gives its first product.
+		/// </summary>
+		private Response Craft(Player player, CraftReq req)
+		{
+			var res = new CraftRes();
+			Dictionary<string, string> recipe = Row(45, req.m_iCraftID);
+			var needs = Enumerable.Range(1, 5).Select(k => new { id = Cell(recipe, "n_FACTOR_" + k), amount = Cell(recipe, "n_AMOUNT_" + k) }).Where(m => m.id > 0).ToList();
+			if (recipe == null)
+				res.iResultValue = Response_Result.err_InvalidCraftLv;
+			else if (player.Info.Gold < Cell(recipe, "n_COSTCOIN"))
+				res.iResultValue = Response_Result.err_NotEnoughCraftGold;
+			else if (needs.Any(m => player.Items.Where(i => i.m_iItemID % 100000 == m.id % 100000).Sum(i => i.m_iStack) < m.amount))
+				res.iResultValue = Response_Result.err_NotEnoughCraftItem;
+			else
+			{
+				foreach (var m in needs)
+				{
+					int left = m.amount;
+					foreach (ItemInfo item in player.Items.Where(i => i.m_iItemID % 100000 == m.id % 100000).ToList())
+					{
+						int take = Math.Min(left, (int)item.m_iStack);
+						TakeItem(player, item, take, res);
+						if ((left -= take) == 0)
+							break;
+					}
+				}
+				player.Info.Gold -= Cell(recipe, "n_COSTCOIN");
+				NotifyPlayer(res, NotifyPlayInfo.NotifyType.Gold, player.Info.Gold);
+				res.m_iProduceItemID = Cell(recipe, "n_ITEMID_1");
+				GiveItem(player, res.m_iProduceItemID, res);
+				res.iResultValue = Response_Result.success_CraftItem;
+			}
+			return res;
+		}
+
+		/// <summary>
+		/// A draw of a GACHA_LIST event (ten for a continuous one): pays its coin and gives the starters in turn.
+		/// </summary>
+		private Response Draw(Player player, GachaReq req)
+		{
+			var res = new GachaRes { iResultValue = Response_Result.err_Gacha };
+			Dictionary<string, string> row = Row(79, req.activityID);
+			if (row == null)
+				return res;
+			int price = Cell(row, req.useMulit ? "n_CONTINUOUS_COIN" : "n_COIN");
+			switch ((GachaCoinType)Cell(row, "n_COINTYPE"))
+			{
+				case GachaCoinType.FriendPoint:
+					if (player.Info.FriendPoint < price)
+						return new GachaRes { iResultValue = Response_Result.err_Gacha_CoinNotEnough };
+					player.Info.FriendPoint -= (short)price;
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FriendPoint, player.Info.FriendPoint);
+					break;
+				case GachaCoinType.Diamond:
+					if (player.Info.FreeDiamond < price)
+						return new GachaRes { iResultValue = Response_Result.err_Gacha_CoinNotEnough };
+					player.Info.FreeDiamond -= price;
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond);
+					break;
+				default:
+					return res;
+			}
+			res.gachaResultList = new List<GachaResult>();
+			res.CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>();
+			for (int n = req.useMulit ? 10 : 1; n > 0; n--)
+			{
+				var card = new CardInfo { m_iUniqueID = nextUid++, m_iCardID = seed.starters[gachaDraws++ % seed.starters.Length] };
+				player.Cards.Add(card);
+				res.CardNotifyInfo.Add(card.m_iUniqueID, NotifyCardInfo.NotifyType.Add, card.m_iCardID);
+				res.gachaResultList.Add(new GachaResult { id = card.m_iCardID });
+			}
+			res.iResultValue = Response_Result.success_Gacha;
+			return res;
+		}
+
+		/// <summary>
+		/// Spending diamonds (free ones first): only the bag's expansion (COST_ITEMBOX for EXPANSION_ITEMBOX slots) is kept here.
+		/// </summary>
+		private Response Consume(Player player, ConsumeReq req)
+		{
+			var res = new ConsumeRes { type = req.type, iResultValue = Response_Result.err_InvalidConsumptionType };
+			if (req.type != (byte)ConsumeReq.ConsumptionType.EXPAND_ITEM_SPACE)
+				return res;
+			int cost = Variable("COST_ITEMBOX");
+			if (player.Info.FreeDiamond + player.Info.DiamondAndroid < cost)
+			{
+				res.iResultValue = Response_Result.err_NotEnoughDiamond;
+				return res;
+			}
+			int free = Math.Min(cost, player.Info.FreeDiamond);
+			player.Info.FreeDiamond -= free;
+			player.Info.DiamondAndroid -= cost - free;
+			player.Info.ExtraItemSpace += (short)Variable("EXPANSION_ITEMBOX");
+			NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond);
+			NotifyPlayer(res, NotifyPlayInfo.NotifyType.DiamondAndroid, player.Info.DiamondAndroid);
+			NotifyPlayer(res, NotifyPlayInfo.NotifyType.ExtraItemSpace, player.Info.ExtraItemSpace);
+			res.iResultValue = Response_Result.success_deduct;
+			return res;
+		}
+	}
+}

@@ -1,0 +1,349 @@
+using System.Collections.Generic;
+using System.Linq;
+using DivinaMProtocol;
+using DivinaMProtocol.Assist;
+using DivinaMProtocol.Battle;
+using DivinaMProtocol.Common;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A new player with the shipped constant data and the first data load done, as the town sees it.</summary>
+static class BattleTown
+{
+	public static void Enter(Game game)
+	{
+		Galnevia.Common.ConstDataReader.Instance.ReadData(System.IO.Path.Combine(System.AppContext.BaseDirectory, "StandIn/Patch/pcz/DN_CONSTDATA_JP.unity3d"));
+		game.NewPlayer();
+		// The modules of this job are started as ModuleManager.Startup does, then the first data
+		// load's replies they need are fetched.
+		ModuleBase<PlayerDataModule>.Instance.Startup();
+		ModuleBase<CardModule>.Instance.Startup();
+		ModuleBase<ItemModule>.Instance.Startup();
+		ModuleBase<PartyModule>.Instance.Startup();
+		ModuleBase<WorldModule>.Instance.Startup();
+		ModuleBase<PVPModule>.Instance.Startup();
+		game.Send<DivinaMProtocol.Player.SystemSeriesRes>(cb => GameServerService.Instance.SendCommand(new DivinaMProtocol.Player.SystemSeriesReq(), cb));
+		game.Send<DivinaMProtocol.Player.InventorySeriesRes>(cb => GameServerService.Instance.SendCommand(new DivinaMProtocol.Player.InventorySeriesReq(), cb));
+		game.Send<DivinaMProtocol.House.PartyListRes>(cb => GameServerService.Instance.SendCommand(new DivinaMProtocol.House.PartyListReq(), cb));
+	}
+
+	public static BattlePrepareInfo Prepare(BattleType type, int stageID)
+	{
+		var info = new BattlePrepareInfo
+		{
+			type = type,
+			party = ModuleBase<PartyModule>.Instance.SelectedParty,
+			stage = ModuleBase<WorldModule>.Instance.FindStageByID(stageID),
+		};
+		ModuleBase<BattleModule>.Instance.CurrentBattleInfo = info;
+		return info;
+	}
+
+	/// <summary>Starts stage 1 as the stage list does and ends it won.</summary>
+	public static void ClearStageOne(Game game)
+	{
+		Prepare(BattleType.Normal, 1);
+		List<int> scenes = ModuleBase<SaveDataMgr>.Instance.StageSceneList;
+		ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
+		game.Until(() => ModuleBase<SaveDataMgr>.Instance.StageSceneList != scenes);
+		bool? received = null;
+		ModuleBase<BattleModule>.Instance.SendBattleEndToServer(true, true, ok => received = ok);
+		game.Until(() => received != null);
+		Assert.True(received);
+	}
+}
+
+public class BattleWorldTests
+{
+	[Fact]
+	public void ClearingAStageMovesTheWorldProgressAndFindsAnAssistBattle()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			WorldModule world = ModuleBase<WorldModule>.Instance;
+			Assert.Equal(StageState.Avaiable, world.FindStageByID(1).State);
+			Assert.Equal(StageState.Lock, world.FindStageByID(2).State);
+			Assert.Equal(1, world.LastWorld.LocationID);
+
+			BattleTown.ClearStageOne(game);
+
+			Assert.Equal(900001, ModuleBase<BattleModule>.Instance.StageID);
+			Assert.Equal(1, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Progress);
+			Assert.Equal(StageState.Clear, world.FindStageByID(1).State);
+			Assert.Equal(StageState.Avaiable, world.FindStageByID(2).State);
+			Assert.NotNull(ModuleBase<AssistModule>.Instance.FindMyAssistBattle());
+		}
+	}
+
+	[Fact]
+	public void ARefusedBattleStartLeavesTheStageUnplayed()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			StageItem locked = ModuleBase<WorldModule>.Instance.FindStageByID(2);
+			BattleTown.Prepare(BattleType.Normal, 2);
+			List<int> scenes = ModuleBase<SaveDataMgr>.Instance.StageSceneList;
+			ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
+			// Requests go one at a time: once the next reply is in, the refusal has been handled.
+			game.Send<DivinaMProtocol.House.PartyListRes>(cb => GameServerService.Instance.SendCommand(new DivinaMProtocol.House.PartyListReq(), cb));
+
+			Assert.Equal(0, locked.PlayedCount);
+			Assert.Same(scenes, ModuleBase<SaveDataMgr>.Instance.StageSceneList);
+		}
+	}
+
+	[Fact]
+	public void DailyPlaysAreCountedResetByTheDayAndRestoredFromTheServer()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			WorldModule world = ModuleBase<WorldModule>.Instance;
+			STAGE stage = world.FindStageByID(1).Data;
+			BattleTown.ClearStageOne(game);
+			Assert.True(world.IsOverBattleTimes(stage));
+
+			world.PassDay();
+			Assert.False(world.IsOverBattleTimes(stage));
+
+			game.Send<DailyStageRecordRes>(cb => world.SendCommand(new DailyStageRecordReq(), cb));
+			Assert.Equal(1, world.FindStageByID(1).PlayedCount);
+			Assert.True(world.IsOverBattleTimes(stage));
+		}
+	}
+}
+
+public class BattlePVPTests
+{
+	[Fact]
+	public void PVPStartBuildsTheRivalPartyLedByTheRivalLeader()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			PVPModule pvp = ModuleBase<PVPModule>.Instance;
+			pvp.RivalList.Add(new RivalInfo { Identify = 7 });
+			BattleTown.Prepare(BattleType.PVP, 1).PVPUniqueID = 7;
+
+			ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
+			game.Until(() => pvp.rivalParty != null);
+
+			// The stand-in's rival is the player's own bag, led by its last (newest) card.
+			List<CardItem> bag = ModuleBase<CardModule>.Instance.CardList;
+			Assert.Equal(bag.Max(card => card.UniqueID), pvp.rivalParty.Leader.UniqueID);
+			Assert.Equal(bag.Count, pvp.rivalParty.MemberList.Count(slot => slot.CurrentItem != null));
+			Assert.Empty(pvp.RivalList);
+			Assert.Equal(180, ModuleBase<BattleModule>.Instance.BattleLimitTime);
+		}
+	}
+
+	[Fact]
+	public void ARefusedPVPStartBuildsNoPartyButStillDropsTheRival()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			PVPModule pvp = ModuleBase<PVPModule>.Instance;
+			pvp.RivalList.Add(new RivalInfo { Identify = 0 });
+			pvp.SendPVPBattleStartToServer(0);
+			game.Until(() => pvp.RivalList.Count == 0);
+
+			Assert.Null(pvp.rivalParty);
+			Assert.Equal(0, ModuleBase<BattleModule>.Instance.BattleLimitTime);
+		}
+	}
+
+	[Fact]
+	public void GradeAndRankScoresFollowThePointThresholds()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			PVPModule pvp = ModuleBase<PVPModule>.Instance;
+			Assert.Equal(1, pvp.GetPVPGradeByPoint(1199));
+			Assert.Equal(2, pvp.GetPVPGradeByPoint(1200));
+			Assert.Equal(3, pvp.GetPVPGradeByPoint(99999));
+			Assert.Equal("PVP_RANK_2", pvp.GetGradeIconName(1300));
+			// The seed player's 1000 points lie between the grades at 0 and 1200.
+			Assert.Equal(1200, pvp.GetPVPNextRankScore());
+			Assert.Equal(0, pvp.GetPVPPreRankScore());
+			Assert.NotEqual(0, pvp.IsPvpRuning());
+		}
+	}
+}
+
+public class BattleAssistTests
+{
+	static AssistActivityData Activity()
+	{
+		return new AssistActivityData { m_iAssistID = 1, m_iStageID = 900001, m_iBossID = 100002, m_iMaxLevel = 10, m_iMaxAtk = 300, m_fAtkCurve = 1, m_iMaxDef = 90, m_fDefCurve = 1, m_iMaxHP = 3000, m_fHPCurve = 1 };
+	}
+
+	[Fact]
+	public void StartingTheFoundAssistBattleSavesTheBossForTheBattle()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			BattleTown.ClearStageOne(game);
+			AssistModule assist = ModuleBase<AssistModule>.Instance;
+			AssistBattle mine = assist.FindMyAssistBattle();
+			assist.FirstUpdateAssistBattleData(new List<AssistActivityData> { Activity() }, assist.AssistBattleList);
+
+			BattleTown.Prepare(BattleType.ASSIST, 1).AssistOwnerID = mine.m_Owner;
+			AssistInfo before = ModuleBase<SaveDataMgr>.Instance.m_AssistInfo;
+			ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
+			game.Until(() => ModuleBase<SaveDataMgr>.Instance.m_AssistInfo != before);
+
+			AssistInfo info = ModuleBase<SaveDataMgr>.Instance.m_AssistInfo;
+			Assert.Equal(mine.m_Owner, info.m_AssistOwner);
+			Assert.Equal(100002, info.m_nBossID);
+			Assert.Equal(mine.m_RemainHP, info.m_nRemainHP);
+			Assert.Equal(100, info.m_nAtk);   // level 1: the boss row's own attack
+			Assert.Equal(1500, info.m_nMaxHP);
+		}
+	}
+
+	[Fact]
+	public void AnAssistBattleGoneFromTheServerIsDroppedFromTheList()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			AssistModule assist = ModuleBase<AssistModule>.Instance;
+			var foreign = new AssistBattle { m_Owner = 555, m_ID = 1, m_Level = 1, m_RemainHP = 100, m_ExpireTime = ServerTime.UnixTimeStamp + 600 };
+			assist.FirstUpdateAssistBattleData(new List<AssistActivityData> { Activity() }, new List<AssistBattle> { foreign });
+
+			BattleTown.Prepare(BattleType.ASSIST, 1).AssistOwnerID = 555;
+			AssistInfo before = ModuleBase<SaveDataMgr>.Instance.m_AssistInfo;
+			ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
+			game.Until(() => assist.FindAssistBattle(555) == null);
+
+			Assert.Same(before, ModuleBase<SaveDataMgr>.Instance.m_AssistInfo);
+		}
+	}
+
+	[Fact]
+	public void TheListPutsTheOwnBattleFirstThenEarliestExpiryAndDropsExpiredOnes()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			AssistModule assist = ModuleBase<AssistModule>.Instance;
+			int now = ServerTime.UnixTimeStamp;
+			var mine = new AssistBattle { m_Owner = 1, m_IamOwner = true, m_ExpireTime = now + 3600 };
+			var late = new AssistBattle { m_Owner = 2, m_ExpireTime = now + 1200 };
+			var soon = new AssistBattle { m_Owner = 3, m_ExpireTime = now + 600 };
+			var expired = new AssistBattle { m_Owner = 4, m_ExpireTime = now - 10 };
+			assist.UpdateAssistBattlehandler(new AssistBattleListRes { listAssistBattle = new List<AssistBattle> { late, mine, soon, expired } });
+			Assert.Equal(new[] { mine, expired, soon, late }, assist.AssistBattleList);
+			Assert.Equal(4, assist.NotifyCount);
+
+			assist.OnOneMinuteTimer();
+			Assert.Equal(new[] { mine, soon, late }, assist.AssistBattleList);
+		}
+	}
+
+	[Fact]
+	public void BossStatsGrowAlongTheLevelCurve()
+	{
+		using (new Game())
+		{
+			AssistModule assist = ModuleBase<AssistModule>.Instance;
+			Assert.Equal(200, assist.CalculateMobData(100, 500, 2f, 6, 11));
+			Assert.Equal(500, assist.CalculateMobData(100, 500, 2f, 11, 11));
+			Assert.Equal(0, assist.CalculateMobData(100, 500, 2f, 1, 1));
+		}
+	}
+}
+
+public class BattleAITests
+{
+	[Fact]
+	public void TheHateListKeepsTheEnemyWithMostHateFirst()
+	{
+		using (new Game())
+		{
+			var hate = new HateList { m_OwnerID = 10 };
+			Assert.False(hate.AddData(10, 50, 0, 0f));           // never itself
+			Assert.True(hate.AddData(-1, 50, 0, 0f));
+			Assert.False(hate.AddData(11, 500, 0, 0f));          // nor its own side
+			Assert.True(hate.AddData(-2, 80, 0, 0f));
+			Assert.Equal(-2, hate.GetTarget().m_nIdentify);
+
+			Assert.True(hate.AddData(-1, 40, 0, 0f));            // 50 + 40 passes 80
+			Assert.Equal(-1, hate.GetTarget().m_nIdentify);
+
+			Assert.True(hate.LockTargetTo1st(-2));
+			Assert.Equal(-2, hate.GetTarget().m_nIdentify);
+			Assert.True(hate.GetTarget().m_b1stLock);
+		}
+	}
+
+	[Fact]
+	public void TemporaryHateFadesWhenItsTimerEnds()
+	{
+		using (new Game())
+		{
+			var hate = new HateList { m_OwnerID = 10 };
+			hate.AddData(-1, 100, 0, 0f);
+			hate.AddData(-2, 10, 200, 1f);
+			Assert.Equal(-2, hate.GetTarget().m_nIdentify);
+			Assert.Equal(210, hate.GetTarget().SumValue);
+
+			EngineLoop.Step(1.5f);
+			hate.Update();
+			hate.Update();
+			Assert.Equal(-1, hate.GetTarget().m_nIdentify);
+			Assert.Equal(10, hate.GetTargetWithID(-2).SumValue);
+		}
+	}
+
+	[Fact]
+	public void TheFullListOnlyTakesANewEnemyWithMoreHateThanTheLast()
+	{
+		using (new Game())
+		{
+			var hate = new HateList { m_OwnerID = 10 };
+			for (int i = 1; i <= 10; i++)
+				hate.AddData(-i, i * 10, 0, 0f);
+			Assert.True(hate.AddData(-11, 5, 0, 0f));
+			Assert.Null(hate.GetTargetWithID(-11));
+			Assert.True(hate.AddData(-12, 15, 0, 0f));
+			Assert.NotNull(hate.GetTargetWithID(-12));
+			Assert.Null(hate.GetTargetWithID(-1));
+			Assert.Equal(10, hate.GetCount());
+		}
+	}
+
+	[Fact]
+	public void AttackFollowsTheMagicAreaCycle()
+	{
+		using (new Game())
+		{
+			Galnevia.Common.ConstDataReader.Instance.ReadData(System.IO.Path.Combine(System.AppContext.BaseDirectory, "StandIn/Patch/pcz/DN_CONSTDATA_JP.unity3d"));
+			DnmFightModule fight = Singleton<DnmFightModule>.Instance;
+			Assert.True(fight.Init());
+			CMob fire = Mob(MagicAreaType.Fire, 99), ice = Mob(MagicAreaType.Ice, 99), ice2 = Mob(MagicAreaType.Ice2, 99), holy = Mob(MagicAreaType.Holy, 99);
+
+			Assert.Equal(123, DnmFightModule.CalATK(fire, ice, 0));        // 99 * 1.25, cut down
+			Assert.Equal(74, DnmFightModule.CalATK(fire, ice2, 0));        // 99 * 0.75
+			Assert.Equal(99, DnmFightModule.CalATK(fire, ice, 0, false));
+			Assert.Equal(148, DnmFightModule.CalATK(holy, ice2, 0));       // 99 * 1.5
+			Assert.Equal(1.25f, fight.CalPowerUpDown((int)MagicAreaType.Ice, (int)MagicAreaType.Wind));
+			Assert.Equal(1.25f, fight.CalPowerUpDown((int)MagicAreaType.Ice2, (int)MagicAreaType.Fire));
+			Assert.Equal(1f, fight.CalPowerUpDown((int)MagicAreaType.Fire, (int)MagicAreaType.Holy));
+			Assert.Equal(1, DnmFightModule.CalATK(null, ice, 0));
+		}
+	}
+
+	static CMob Mob(MagicAreaType area, int atk)
+	{
+		var mob = new CMob();
+		mob.m_BaseData.n_MAGICAREA = (int)area;
+		mob.m_BaseData.n_ATK = atk;
+		return mob;
+	}
+}

@@ -1,0 +1,440 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DivinaMProtocol;
+using DivinaMProtocol.Card;
+using DivinaMProtocol.Common;
+using DivinaMProtocol.House;
+using DivinaMProtocol.Item;
+using Xunit;
+
+/// <summary>
+/// A new player (cards 1 as leader of party 0, then 5 and 2) with the constant data read, the
+/// card, party and gallery modules started and the card and party lists loaded, as the first data load leaves them.
+/// </summary>
+static class CardWorld
+{
+	public static CardModule Cards { get { return ModuleBase<CardModule>.Instance; } }
+	public static PartyModule Parties { get { return ModuleBase<PartyModule>.Instance; } }
+	public static GalleryModule Gallery { get { return ModuleBase<GalleryModule>.Instance; } }
+
+	public static void Ready(Game game)
+	{
+		string dir = System.IO.Path.Combine(AppContext.BaseDirectory, "StandIn/Patch/pcz/");
+		Galnevia.Common.ConstDataReader.Instance.ReadData(dir + "DN_TEXTDATA_JP.unity3d");
+		Galnevia.Common.ConstDataReader.Instance.ReadData(dir + "DN_CONSTDATA_JP.unity3d");
+		game.NewPlayer();
+		Cards.Startup();
+		Parties.Startup();
+		Gallery.Startup();
+		game.Send<CardListRes>(cb => Cards.SendCommand(new CardListReq(), cb));
+		game.Send<PartyListRes>(cb => Parties.SendCommand(new PartyListReq(), cb));
+	}
+
+	public static CardItem Card(int cardId)
+	{
+		return Cards.FindCardByCardID(cardId);
+	}
+
+	/// <summary>Sends a request the stand-in answers at once, so every earlier request has been handled.</summary>
+	public static void Flush(Game game)
+	{
+		game.Send<CardListRes>(cb => Cards.SendCommand(new CardListReq(), cb));
+	}
+
+	public static UpgradeCardRes Notify(long uid, NotifyCardInfo.NotifyType type, long value)
+	{
+		var res = new UpgradeCardRes { CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>() };
+		res.CardNotifyInfo.Add(uid, type, value);
+		return res;
+	}
+}
+
+public class CardListTests
+{
+	[Fact]
+	public void CardListReqBuildsTheCardsOfTheBagWithTheirTableData()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			Assert.Equal(new[] { 1, 5, 2 }, CardWorld.Cards.CardList.Select(c => c.CardID));
+			CardItem knight = CardWorld.Card(1);
+			Assert.Equal("Knight", knight.GetCardName());
+			Assert.Equal(1, knight.Level);
+			Assert.Equal(1, knight.Rare);
+			Assert.Equal(100, knight.Price);
+			Assert.Equal(1, CardWorld.Cards.GetCardOwnNum(200005));
+		}
+	}
+
+	[Fact]
+	public void LocksSurviveTheNextListReply()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			CardWorld.Cards.CommandLockCard(CardWorld.Card(5).UniqueID, true);
+			CardWorld.Cards.CommandSaveCardStatus();
+			CardWorld.Flush(game);
+			Assert.True(CardWorld.Card(5).CardProtected);
+			Assert.False(CardWorld.Card(2).CardProtected);
+		}
+	}
+
+	[Fact]
+	public void NotifiedAddsAndDeletesChangeTheListAndTheGallery()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			int updates = 0;
+			CardWorld.Cards.OnCardListUpdated += list => ++updates;
+
+			CardWorld.Cards.UpdateSyncData(CardWorld.Notify(777, NotifyCardInfo.NotifyType.Add, 200003));
+			CardWorld.Cards.UpdateSyncData(CardWorld.Notify(777, NotifyCardInfo.NotifyType.Add, 200003));
+			Assert.Equal(1, CardWorld.Cards.GetCardOwnNum(3));
+			Assert.True(CardWorld.Cards.IsNewGet(777));
+			Assert.Equal(0, CardWorld.Gallery.GetFragmentByCardID(3));
+
+			CardWorld.Cards.UpdateSyncData(CardWorld.Notify(CardWorld.Card(5).UniqueID, NotifyCardInfo.NotifyType.Delete, 0));
+			Assert.Null(CardWorld.Card(5));
+			Assert.Equal(2, updates);
+			Assert.Equal(3, CardWorld.Cards.CardNum);
+		}
+	}
+}
+
+public class CardUpgradeTests
+{
+	[Fact]
+	public void UpgradeEatsTheMaterialAndTheLevelStopsAtTheCapOfTheRank()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			CardItem knight = CardWorld.Card(1);
+			bool? ok = null;
+			float multiply = 0;
+			CardWorld.Cards.OnCardFusionComplete += (s, m) => { ok = s; multiply = m; };
+
+			CardWorld.Cards.CommandUpgrade(knight, new List<CardItem> { CardWorld.Card(5) });
+			game.Until(() => ok != null);
+
+			Assert.True(ok);
+			Assert.Equal(1f, multiply);
+			Assert.Null(CardWorld.Card(5));
+			Assert.Equal(300, knight.Exp);
+			Assert.Equal(3, knight.Level);
+			Assert.False(knight.CanUpgrade);
+		}
+	}
+
+	[Fact]
+	public void ARefusedUpgradeReportsFailureAndKeepsTheMaterial()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			bool? ok = null;
+			CardWorld.Cards.OnCardFusionComplete += (s, m) => ok = s;
+			CardItem stranger = CardItem.CreateCardItem(new CardInfo { m_iUniqueID = 999999, m_iCardID = 200001 });
+
+			CardWorld.Cards.CommandUpgrade(stranger, new List<CardItem> { CardWorld.Card(5) });
+			game.Until(() => ok != null);
+
+			Assert.False(ok);
+			Assert.NotNull(CardWorld.Card(5));
+		}
+	}
+
+	[Fact]
+	public void TheAgentCardIsNeverSentAsMaterial()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			bool fired = false;
+			CardWorld.Cards.OnCardFusionComplete += (s, m) => fired = true;
+			ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.AgentUID = CardWorld.Card(5).UniqueID;
+
+			CardWorld.Cards.CommandUpgrade(CardWorld.Card(1), new List<CardItem> { CardWorld.Card(2), CardWorld.Card(5) });
+			CardWorld.Flush(game);
+
+			Assert.False(fired);
+			Assert.Equal(3, CardWorld.Cards.CardNum);
+			Assert.Equal(0, CardWorld.Card(1).Exp);
+		}
+	}
+}
+
+public class CardEvolveTests
+{
+	[Fact]
+	public void EvolveRaisesTheRankAndWithItTheLevelCapAndCost()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			CardItem knight = CardWorld.Card(1);
+			bool? fused = null, evolved = null;
+			CardWorld.Cards.OnCardFusionComplete += (s, m) => fused = s;
+			CardWorld.Cards.CommandUpgrade(knight, new List<CardItem> { CardWorld.Card(2) });
+			game.Until(() => fused != null);
+			Assert.Equal(3, knight.Level);
+			Assert.True(knight.CanEvolution);
+
+			CardWorld.Cards.CommandEvolve(knight, new List<CardItem> { CardWorld.Card(5) }, s => evolved = s);
+			game.Until(() => evolved != null);
+
+			Assert.True(evolved);
+			Assert.Null(CardWorld.Card(5));
+			Assert.Equal(2, knight.Rare);
+			Assert.Equal(5, knight.MaxLevel);
+			Assert.Equal(4, knight.Level);
+			Assert.Equal(5 + 2, knight.Cost);
+			Assert.False(knight.CanEvolution);
+		}
+	}
+
+	[Fact]
+	public void EvolveWithoutMaterialsOrWithARefusalReportsFalseAndKeepsTheRank()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			CardItem knight = CardWorld.Card(1);
+			var results = new List<bool>();
+			CardWorld.Cards.CommandEvolve(knight, new List<CardItem>(), results.Add);
+			Assert.Equal(new[] { false }, results);
+
+			CardItem stranger = CardItem.CreateCardItem(new CardInfo { m_iUniqueID = 999999, m_iCardID = 200005 });
+			CardWorld.Cards.CommandEvolve(knight, new List<CardItem> { stranger }, results.Add);
+			game.Until(() => results.Count == 2);
+
+			Assert.False(results[1]);
+			Assert.Equal(1, knight.Rare);
+		}
+	}
+}
+
+public class CardStrengthenTests
+{
+	static TradeItemInfo Potions(Game game, short amount)
+	{
+		var bag = game.Send<ItemListRes>(cb => ModuleBase<ItemModule>.Instance.SendCommand(new ItemListReq(), cb));
+		ItemInfo potion = bag.m_ItemBag.Items.First(i => ConstDataUtil.FullToHalf(i.m_iItemID) == 3);
+		return new TradeItemInfo { m_iItemUniqueID = potion.m_iUniqueID, m_iItemID = potion.m_iItemID, m_iAmount = amount };
+	}
+
+	[Fact]
+	public void StrengthenAddsEnhanceExpWhoseBonusIsCappedByTheCardLevel()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			CardItem knight = CardWorld.Card(1);
+			int plainHp = knight.HealthPoint, plainAtk = knight.Attack;
+			byte? grade = null;
+			CardWorld.Cards.OnCardEnhanceComplete += g => grade = g;
+
+			CardWorld.Cards.CommandEnhance(knight, new List<TradeItemInfo> { Potions(game, 3) }, CardEnhanceType.HP);
+			game.Until(() => grade != null);
+
+			Assert.Equal((byte)EnhanceSuccessType.GOOD, grade);
+			Assert.Equal(150, knight.GetEnhanceHPExp());
+			Assert.Equal(plainHp + 10, knight.HealthPoint);
+			Assert.Equal(plainAtk, knight.Attack);
+
+			// At level 3 the cap row allows the row the 150 exp reach.
+			CardWorld.Cards.UpdateSyncData(CardWorld.Notify(knight.UniqueID, NotifyCardInfo.NotifyType.EXP, 120));
+			Assert.Equal(3, knight.Level);
+			Assert.Equal(30, knight.EnhanceHPInfo.n_STRENGTHE_HP);
+		}
+	}
+
+	[Fact]
+	public void ARefusedStrengthenReportsFail()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			CardItem knight = CardWorld.Card(1);
+			byte? grade = null;
+			CardWorld.Cards.OnCardEnhanceComplete += g => grade = g;
+
+			CardWorld.Cards.CommandEnhance(knight, new List<TradeItemInfo> { Potions(game, 50) }, CardEnhanceType.ATK);
+			game.Until(() => grade != null);
+
+			Assert.Equal((byte)EnhanceSuccessType.FAIL, grade);
+			Assert.Equal(0, knight.GetEnhanceAtkExp());
+		}
+	}
+}
+
+public class CardSellTests
+{
+	[Fact]
+	public void SellingSeveralCardsRemovesThemAll()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			CardWorld.Cards.CommandSell(new List<CardItem> { CardWorld.Card(5), CardWorld.Card(2) });
+			game.Until(() => CardWorld.Cards.CardNum == 1);
+			Assert.Equal(1, CardWorld.Cards.CardList[0].CardID);
+		}
+	}
+
+	[Fact]
+	public void ARefusedSaleKeepsTheCard()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			CardWorld.Cards.CommandSell(new List<CardItem> { CardWorld.Card(1) });
+			CardWorld.Flush(game);
+			Assert.NotNull(CardWorld.Card(1));
+			Assert.Equal(3, CardWorld.Cards.CardNum);
+		}
+	}
+}
+
+public class CardSkillTests
+{
+	[Fact]
+	public void SkillsComeFromTheTableAndLeaderSkillsFromTheCardsOwnData()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			CardItem knight = CardWorld.Card(1);
+			Assert.Equal(2, knight.ActiveSkill.SkillID);
+			Assert.Equal(300001, knight.NormalAttackSkillID);
+			Assert.Null(knight.LeaderSkill1);
+
+			CardWorld.Cards.UpdateSyncData(CardWorld.Notify(knight.UniqueID, NotifyCardInfo.NotifyType.LeaderAbility2, 300001));
+			Assert.Equal(1, knight.LeaderSkillNow(true));
+			Assert.Equal(0, knight.LeaderSkillNow(false));
+
+			PartyItem first = CardWorld.Parties.FindPartyByGroup(0);
+			first.UseSecondLeaderSkill = true;
+			Assert.False(CardWorld.Parties.FindPartyByGroup(1).UseSecondLeaderSkill);
+			Assert.True(CardWorld.Parties.ClonePartyList()[0].UseSecondLeaderSkill);
+		}
+	}
+}
+
+public class CardPartyTests
+{
+	[Fact]
+	public void PartyEditsAreSentAndTheCardsStatesFollow()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			PartyModule parties = CardWorld.Parties;
+			Assert.Equal(PartyModule.MAX_PARTY_NUM, parties.PartyList.Count);
+			Assert.Same(CardWorld.Card(1), parties.SelectedParty.Leader);
+
+			parties.BackupParty();
+			parties.FindPartyByGroup(1).ChangeMember(PartyModule.LEADER_INDEX, CardWorld.Card(5));
+			parties.SendUpdateAllPartyCommand();
+			game.Send<PartyListRes>(cb => parties.SendCommand(new PartyListReq(), cb));
+			CardWorld.Cards.UpdateAllCardState();
+
+			Assert.Same(CardWorld.Card(5), parties.FindPartyByGroup(1).Leader);
+			Assert.Same(CardWorld.Card(1), parties.FindPartyByGroup(0).Leader);
+			Assert.Equal(CardState.MAIN_PARTY, CardWorld.Card(1).State);
+			Assert.Equal(CardState.SUB_PARTY, CardWorld.Card(5).State);
+			Assert.Equal(CardState.IDLE, CardWorld.Card(2).State);
+		}
+	}
+
+	[Fact]
+	public void ACardTakesOneSlotOfAPartyAndChemistriesNeedEveryComrade()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			PartyItem party = CardWorld.Parties.FindPartyByGroup(0);
+			party.ChangeMember(2, CardWorld.Card(1));
+			Assert.Null(party.Leader);
+			Assert.Equal(CardWorld.Card(1).UniqueID, party.ListMemberUID()[2]);
+			Assert.Empty(CardWorld.Parties.GetActiveChemistries(0));
+
+			party.ChangeMember(PartyModule.LEADER_INDEX, CardWorld.Card(5));
+			Dictionary<int, List<int>> active = CardWorld.Parties.GetActiveChemistries(0);
+			Assert.Equal(new[] { 900001 }, active[1]);
+			Assert.Equal(new[] { 900001 }, active[5]);
+			Assert.Equal(5 + 6, party.Cost);
+		}
+	}
+
+	[Fact]
+	public void ThePvpPartyChangesOnlyWhenTheServerAgrees()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			PartyItem told = null;
+			CardWorld.Parties.PVPPartyChangedEvent += p => told = p;
+
+			game.Send<ChangePVPPartyRes>(cb => CardWorld.Parties.SendCommand(new ChangePVPPartyReq { GroupIndex = 2 }, cb));
+			Assert.Equal(2, CardWorld.Parties.SelectedPVPIndex);
+			Assert.Same(CardWorld.Parties.FindPartyByGroup(2), told);
+
+			told = null;
+			game.Send<ChangePVPPartyRes>(cb => CardWorld.Parties.SendCommand(new ChangePVPPartyReq { GroupIndex = 7 }, cb));
+			Assert.Equal(2, CardWorld.Parties.SelectedPVPIndex);
+			Assert.Null(told);
+		}
+	}
+}
+
+public class CardGalleryTests
+{
+	[Fact]
+	public void GalleryDataGivesFragmentsAndTheCardsTheyMake()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			bool done = false;
+			CardWorld.Gallery.GetGalleryDataFromServer(() => done = true);
+			game.Until(() => done);
+
+			Assert.Equal(25, CardWorld.Gallery.GetFragmentByGalleryID(1));
+			Assert.Equal(5, CardWorld.Gallery.GetFragmentByCardID(200005));
+			Assert.Equal(2, CardWorld.Gallery.NotifyCount);
+			Assert.Equal((short)25, ModuleBase<PlayerDataModule>.Instance.LocalData.GalleryFragment["1"]);
+		}
+	}
+
+	[Fact]
+	public void MaterializingSpendsFragmentsForANewCardOrIsRefused()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			bool done = false;
+			CardWorld.Gallery.GetGalleryDataFromServer(() => done = true);
+			game.Until(() => done);
+			var results = new List<Tuple<bool, long>>();
+			CardWorld.Gallery.MaterializeResopnseEvent += (s, uid) => results.Add(Tuple.Create(s, uid));
+
+			CardWorld.Gallery.MaterializeCard(1);
+			game.Until(() => results.Count == 1);
+			Assert.True(results[0].Item1);
+			Assert.Equal(1, CardWorld.Cards.FindCardByUID(results[0].Item2).CardID);
+			Assert.Equal(15, CardWorld.Gallery.GetFragmentByGalleryID(1));
+			Assert.Equal(1, CardWorld.Gallery.NotifyCount);
+
+			CardWorld.Gallery.MaterializeCard(2);
+			game.Until(() => results.Count == 2);
+			Assert.False(results[1].Item1);
+			Assert.Equal(5, CardWorld.Gallery.GetFragmentByGalleryID(2));
+			Assert.Equal(4, CardWorld.Cards.CardNum);
+		}
+	}
+}

@@ -1,0 +1,572 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DivinaMProtocol;
+using DivinaMProtocol.Achievement;
+using DivinaMProtocol.ActivityQuest;
+using DivinaMProtocol.Battle;
+using DivinaMProtocol.Common;
+using DivinaMProtocol.Login;
+using DivinaMProtocol.Mail;
+using DivinaMProtocol.Player;
+using Galnevia.Common;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Steps the social tests share: players of other devices, and the data the first load brings.</summary>
+static class SocialPlay
+{
+	/// <summary>Logs in as another device's account (creating its player once); the client then holds that player.</summary>
+	public static int LoginAs(Game game, string device, string name)
+	{
+		var login = game.Send<ConnectToLoginServerRes>(cb => LoginServerService.Instance.Login(ConnectToLoginServerReq.Login_Type.login_UnityID, device, device, cb));
+		if (login.iResultValue == Response_Result.success_CreateNewAccount)
+			login = game.Send<ConnectToLoginServerRes>(cb => LoginServerService.Instance.Login(ConnectToLoginServerReq.Login_Type.login_UnityID, device, device, cb));
+		GameServerService.Instance.Token = login.Token;
+		GameServerService.Instance.ServerUrl = login.m_strUri;
+		var enter = game.Send<EnterGameServerRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new EnterGameServerReq(), cb));
+		if (enter.iResultValue == Response_Result.success_NewPlayer)
+			game.Send<CreatePlayerRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new CreatePlayerReq { Name = name, UnityID = device }, cb));
+		return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.InviteCode;
+	}
+
+	/// <summary>A new player on this device, with the constant data, the server time and the modules started, as the first load leaves them.</summary>
+	public static int Begin(Game game, string name = "Alice")
+	{
+		string dir = System.IO.Path.Combine(AppContext.BaseDirectory, "StandIn/Patch/pcz/");
+		ConstDataReader.Instance.ReadData(dir + "DN_TEXTDATA_JP.unity3d");
+		ConstDataReader.Instance.ReadData(dir + "DN_CONSTDATA_JP.unity3d");
+		game.NewPlayer(name);
+		game.Send<SystemSeriesRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new SystemSeriesReq(), cb));
+		// The modules of these jobs start as ModuleManager.Startup starts them in the first load.
+		ModuleBase<PlayerDataModule>.Instance.Startup();
+		ModuleBase<MailModule>.Instance.Startup();
+		ModuleBase<AchievementModule>.Instance.Startup();
+		return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.InviteCode;
+	}
+
+	public static T Wait<T>(Game game, Action<Action<T>> send) where T : struct
+	{
+		T? result = null;
+		send(r => result = r);
+		game.Until(() => result != null);
+		return result.Value;
+	}
+
+	public static void Idle(Game game)
+	{
+		game.Until(() => !GameServerService.Instance.IsRunning);
+	}
+}
+
+public class SocialMailTests
+{
+	[Fact]
+	public void MailModuleListsReceivesAndDeletesTheServersMail()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			MailModule mail = ModuleBase<MailModule>.Instance;
+			mail.RequireMailList();
+			game.Until(() => mail.MailList.Count == 2);
+			Assert.Equal(2, mail.NotifyCount);
+			MailInfo potions = mail.MailList.Single(m => m.m_AttachType == (byte)ExchangeType.Item);
+			MailInfo gold = mail.MailList.Single(m => m.m_AttachType == (byte)ExchangeType.Gold);
+
+			MailInfo received = null;
+			Assert.True(mail.ReceiveMail(potions.m_mailID, m => received = m));
+			game.Until(() => received != null);
+			Assert.Equal(3, received.m_AttachNum);
+
+			mail.DeleteMail(gold.m_mailID);
+			SocialPlay.Idle(game);
+			Assert.Null(mail.FindMail(gold.m_mailID));
+		}
+	}
+
+	[Fact]
+	public void MailListPrunesReadMarksOfGoneMailAndCountsTheUnread()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			MailModule mail = ModuleBase<MailModule>.Instance;
+			game.Send<MailListRes>(cb => mail.SendCommand(new MailListReq(), cb));
+			long read = mail.MailList[0].m_mailID;
+			ModuleBase<PlayerDataModule>.Instance.LocalData.MailReadMark = new List<long> { read, 424242 };
+
+			game.Send<MailListRes>(cb => mail.SendCommand(new MailListReq(), cb));
+
+			Assert.Equal(new List<long> { read }, ModuleBase<PlayerDataModule>.Instance.LocalData.MailReadMark);
+			Assert.Equal(1, mail.NotifyCount);
+			Assert.False(mail.IsNewMail(read));
+		}
+	}
+
+	[Fact]
+	public void MailThatCannotBeTakenIsRefusedAndARefusedDeleteKeepsTheMail()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			MailModule mail = ModuleBase<MailModule>.Instance;
+			game.Send<MailListRes>(cb => mail.SendCommand(new MailListReq(), cb));
+			MailInfo potions = mail.MailList.Single(m => m.m_AttachType == (byte)ExchangeType.Item);
+			MailInfo gold = mail.MailList.Single(m => m.m_AttachType == (byte)ExchangeType.Gold);
+
+			Assert.False(mail.ReceiveMail(987654, null));
+			// The gold would pass the purse's cap.
+			ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold = ConstDataUtil.GetIVariable("MONEY_MAX") - gold.m_AttachNum + 1;
+			Assert.False(mail.ReceiveMail(gold.m_mailID, null));
+			Assert.False(GameServerService.Instance.IsRunning);
+
+			// Taken once, the server no longer has the potions mail, so deleting it is refused.
+			mail.ReceiveMail(potions.m_mailID, null);
+			SocialPlay.Idle(game);
+			mail.DeleteMail(potions.m_mailID);
+			SocialPlay.Idle(game);
+			Assert.NotNull(mail.FindMail(potions.m_mailID));
+		}
+	}
+}
+
+public class SocialFriendTests
+{
+	[Fact]
+	public void FriendApplicationIsFoundSentAndConfirmed()
+	{
+		using (var game = new Game())
+		{
+			int bob = SocialPlay.LoginAs(game, "bob-device", "Bob");
+			int alice = SocialPlay.Begin(game, "Alice");
+			SocialModule social = ModuleBase<SocialModule>.Instance;
+
+			AdventurerInfo found = null;
+			social.SearchAdventurer(bob, a => found = a);
+			game.Until(() => found != null);
+			Assert.Equal("Bob", found.m_sPlayerName);
+			Assert.Equal(Response_Result.success_SocialBeFriend, SocialPlay.Wait<Response_Result>(game, cb => social.SendFriendApply(found, cb)));
+
+			SocialPlay.LoginAs(game, "bob-device", "Bob");
+			social.UpdateFriendApplyList();
+			game.Until(() => social.ApplyNumber == 1);
+			Assert.Equal(1, social.NotifyCount);
+			AdventurerInfo applicant = social.ApplyList[0];
+			Assert.Equal(alice, applicant.m_nInviteCode);
+
+			Assert.Equal(Response_Result.success_SocialConfirmFriendApply, SocialPlay.Wait<Response_Result>(game, cb => social.ConfirmApply(applicant, cb)));
+			Assert.Equal(0, social.NotifyCount);
+			Assert.Same(applicant, social.GetFriendData(alice));
+			Assert.Equal(new[] { alice }, game.Server.State.SocialOf(bob).Friends);
+		}
+	}
+
+	[Fact]
+	public void FriendApplyIsRefusedLocallyForSelfAndFullLists()
+	{
+		using (var game = new Game())
+		{
+			int me = SocialPlay.Begin(game);
+			SocialModule social = ModuleBase<SocialModule>.Instance;
+			var results = new List<Response_Result>();
+
+			social.SendFriendApply(new AdventurerInfo { m_nInviteCode = me }, results.Add);
+			social.SendFriendApply(new AdventurerInfo { m_nInviteCode = 5, m_bFriendListFull = true }, results.Add);
+			social.UpdateFriendListFromIntegrateReq(Enumerable.Range(1, social.FriendSpace).Select(i => new AdventurerInfo { m_nPlayerID = i }).ToList());
+			social.SendFriendApply(new AdventurerInfo { m_nInviteCode = 5 }, results.Add);
+			social.ConfirmApply(new AdventurerInfo { m_nInviteCode = 5 }, results.Add);
+
+			Assert.Equal(new[] { Response_Result.err_SocialSelf, Response_Result.err_SocialPlayerFriendListFull,
+				Response_Result.err_SocialMyFriendListFull, Response_Result.err_SocialMyFriendListFull }, results);
+			Assert.False(GameServerService.Instance.IsRunning);
+		}
+	}
+
+	[Fact]
+	public void FriendNotifyAddsConfirmedFriendsAndDropsDeletedOnes()
+	{
+		using (var game = new Game())
+		{
+			int bob = SocialPlay.LoginAs(game, "bob-device", "Bob");
+			int carol = SocialPlay.LoginAs(game, "carol-device", "Carol");
+			int alice = SocialPlay.Begin(game, "Alice");
+			GameState.Social state = game.Server.State.SocialOf(alice);
+			state.Friends.Add(bob);
+			state.Confirmed.Add(carol);
+			state.Deleted.Add(bob);
+			SocialModule social = ModuleBase<SocialModule>.Instance;
+			social.GetFriendList();
+			game.Until(() => social.FriendNumber == 1);
+
+			social.UpdateFriendNotify();
+			game.Until(() => social.GetFriendData(carol) != null);
+
+			Assert.Null(social.GetFriendData(bob));
+			Assert.Equal(1, social.FriendNumber);
+		}
+	}
+
+	[Fact]
+	public void ComradesPutFriendsFirstLeaveOutFriendsAsAdventurersAndRestUsedFriends()
+	{
+		using (var game = new Game())
+		{
+			int bob = SocialPlay.LoginAs(game, "bob-device", "Bob");
+			int carol = SocialPlay.LoginAs(game, "carol-device", "Carol");
+			int alice = SocialPlay.Begin(game, "Alice");
+			game.Server.State.SocialOf(alice).Friends.Add(bob);
+			SocialModule social = ModuleBase<SocialModule>.Instance;
+			social.GetFriendList();
+			game.Until(() => social.FriendNumber == 1);
+			social.UpdateAdventurerList();
+			game.Until(() => social.IsAdventurerUpdated);
+
+			Assert.Equal(new long[] { bob, carol }, social.ComradeList.Select(c => c.m_nPlayerID));
+
+			social.MarkComradeBeUsed(bob);
+			Assert.Equal(new long[] { carol }, social.ComradeList.Select(c => c.m_nPlayerID));
+			social.MarkComradeBeUsed(carol);
+			Assert.Equal(carol, social.CurrentTeammateInfo.m_nPlayerID);
+			Assert.Empty(social.ComradeList);
+		}
+	}
+}
+
+public class SocialAchievementTests
+{
+	static NotifyPlayInfo Notify(NotifyPlayInfo.NotifyType type, object value)
+	{
+		var info = new NotifyPlayInfo();
+		info.Add(type, value.ToString());
+		return info;
+	}
+
+	[Fact]
+	public void ReachedAchievementIsCountedListedAndClaimed()
+	{
+		using (var game = new Game())
+		{
+			int alice = SocialPlay.Begin(game);
+			AchievementModule achievements = ModuleBase<AchievementModule>.Instance;
+			ACHIEVEMENT levelTwo = achievements.GetAchievementData(1);
+			Assert.Equal(AchievementUtility.AchievementStatus.Unfit, achievements.GetAchievementStatus(levelTwo));
+
+			ModuleBase<PlayerDataModule>.Instance.SyncPlayerInfo(Notify(NotifyPlayInfo.NotifyType.EXP, 100));
+			Assert.Equal(AchievementUtility.AchievementStatus.Ready, achievements.GetAchievementStatus(levelTwo));
+			Assert.Equal(1, achievements.NotifyCount);
+
+			game.Server.State.SocialOf(alice).Achievements["1"] = new AchievementInfo { m_iAchievementID = 1, m_iStatus = (short)AchievementUtility.AchievementStatus.Ready };
+			game.Send<AchievementListRes>(cb => achievements.SendCommand(new AchievementListReq(), cb));
+			Assert.Equal(new List<int> { 1 }, achievements.GetAchievementNotify);
+			Assert.Equal(new List<int> { 1 }, ModuleBase<PlayerDataModule>.Instance.LocalData.AchievementList);
+
+			Assert.Equal(Response_Result.success_AchievementClaim, SocialPlay.Wait<Response_Result>(game,
+				cb => achievements.RetrieveAchievementReward(levelTwo, (a, r) => cb(r))));
+			Assert.Equal(AchievementUtility.AchievementStatus.Got, achievements.GetAchievementStatus(levelTwo));
+			Assert.Equal(0, achievements.NotifyCount);
+		}
+	}
+
+	[Fact]
+	public void StatusNeedsThePrerequisiteClaimedAndTheCounterReachedUnlessTheServerSaysReady()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			AchievementModule achievements = ModuleBase<AchievementModule>.Instance;
+			ModuleBase<PlayerDataModule>.Instance.SyncPlayerInfo(Notify(NotifyPlayInfo.NotifyType.EXP, 300));
+			ACHIEVEMENT levelThree = achievements.GetAchievementData(2);   // needs achievement 1 claimed
+			ACHIEVEMENT activity = achievements.GetAchievementData(4);     // needs 20 activity points: counter 50 at 3
+			var claimed = new AchievementInfo { m_iAchievementID = 1, m_iStatus = (short)AchievementUtility.AchievementStatus.Got };
+
+			Assert.Equal(AchievementUtility.AchievementStatus.Unfit, achievements.GetAchievementStatus(levelThree));
+			achievements.UpdateAchievementFromIntegratePlayerExtendInfo(new Dictionary<string, AchievementInfo> { { "1", claimed } });
+			Assert.Equal(AchievementUtility.AchievementStatus.Ready, achievements.GetAchievementStatus(levelThree));
+
+			achievements.UpdateAchievementCounterFromIntegratePlayerExtendInfo(new Dictionary<string, int> { { "50", 2 } });
+			Assert.Equal(0, achievements.GetActivityPoint());
+			Assert.Equal(AchievementUtility.AchievementStatus.Unfit, achievements.GetAchievementStatus(activity));
+			achievements.UpdateAchievementCounterFromIntegratePlayerExtendInfo(new Dictionary<string, int> { { "50", 3 } });
+			Assert.Equal(20, achievements.GetActivityPoint());
+			Assert.Equal(AchievementUtility.AchievementStatus.Ready, achievements.GetAchievementStatus(activity));
+
+			ModuleBase<PlayerDataModule>.Instance.SyncPlayerInfo(Notify(NotifyPlayInfo.NotifyType.EXP, 0));
+			achievements.UpdateAchievementFromIntegratePlayerExtendInfo(new Dictionary<string, AchievementInfo>
+			{
+				{ "2", new AchievementInfo { m_iAchievementID = 2, m_iStatus = (short)AchievementUtility.AchievementStatus.Ready } },
+			});
+			Assert.Equal(AchievementUtility.AchievementStatus.Ready, achievements.GetAchievementStatus(levelThree));
+		}
+	}
+
+	[Fact]
+	public void SyncDataInsertsUpdatesAndDeletesAchievementsAndCounters()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			AchievementModule achievements = ModuleBase<AchievementModule>.Instance;
+			achievements.UpdateAchievementFromIntegratePlayerExtendInfo(new Dictionary<string, AchievementInfo>
+			{
+				{ "3", new AchievementInfo { m_iAchievementID = 3 } },
+			});
+			var res = new AchievementListRes
+			{
+				AchievementNotifyInfo = new MutipleNotifyInfo<NotifyAchievementInfo, int>(),
+				AchievementCounterNotifyInfo = new MutipleNotifyInfo<NotifyAchievementCounter, int>(),
+			};
+			res.AchievementNotifyInfo.Add(1, NotifyAchievementInfo.NotifyType.INSERT, 1);
+			res.AchievementNotifyInfo.Add(1, NotifyAchievementInfo.NotifyType.UPDATE, 2);
+			res.AchievementNotifyInfo.Add(2, NotifyAchievementInfo.NotifyType.INSERT, 9);   // value must be the ID
+			res.AchievementNotifyInfo.Add(3, NotifyAchievementInfo.NotifyType.DELETE, 3);
+			res.AchievementNotifyInfo.Add(4, NotifyAchievementInfo.NotifyType.UPDATE, 2);   // not held: dropped
+			res.AchievementCounterNotifyInfo.Add(50, NotifyAchievementCounter.NotifyType.INSERT, 50);
+			res.AchievementCounterNotifyInfo.Add(50, NotifyAchievementCounter.NotifyType.UPDATE, 7);
+			bool synced = false;
+			achievements.OnSyncDataFinished += () => synced = true;
+
+			achievements.UpdateSyncData(res);
+
+			Assert.True(synced);
+			Assert.Equal(new[] { "1" }, achievements.AchievementData.Keys);
+			Assert.Equal(2, achievements.AchievementData["1"].m_iStatus);
+			Assert.Equal(7, achievements.GetAchievementCountByCounterID(50));
+		}
+	}
+
+	[Fact]
+	public void PassDayDropsDailyAchievementsAndFetchesTheListAgain()
+	{
+		using (var game = new Game())
+		{
+			int alice = SocialPlay.Begin(game);
+			AchievementModule achievements = ModuleBase<AchievementModule>.Instance;
+			achievements.UpdateAchievementFromIntegratePlayerExtendInfo(new Dictionary<string, AchievementInfo>
+			{
+				{ "1", new AchievementInfo { m_iAchievementID = 1, m_iStatus = 3 } },
+				{ "2", new AchievementInfo { m_iAchievementID = 2, m_iStatus = 3 } },   // resets daily
+			});
+			game.Server.State.SocialOf(alice).Achievements["5"] = new AchievementInfo { m_iAchievementID = 5 };
+
+			achievements.PassDay();
+			Assert.Equal(new[] { "1" }, achievements.AchievementData.Keys);
+
+			GameServerService.Instance.SendAllTemparoryRequest();
+			game.Until(() => achievements.AchievementData.ContainsKey("5"));
+		}
+	}
+}
+
+public class SocialActivityTests
+{
+	[Fact]
+	public void ActivityListIsSortedAndGroupedBySchedule()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			foreach (int id in new[] { 3, 2, 99, 1 })
+				game.Server.State.Activities.Add(new ActivityData { m_iActivityID = id });
+			ActivityModule activities = ModuleBase<ActivityModule>.Instance;
+			bool changed = false;
+			activities.OnActivityChanged += () => changed = true;
+
+			game.Send<ActivityListRes>(cb => activities.SendCommand(new ActivityListReq(), evt => { activities.ActivityListResponse(evt); cb(evt); }));
+
+			Assert.True(changed);
+			Assert.Equal(new[] { 1, 3 }, activities.listActivityGroupData.Select(g => g.m_iActivityID));
+			Assert.Equal(new[] { 10, 20 }, activities.listActivityGroupData.Select(g => g.iGroupID));
+			Assert.Equal(new[] { 1, 2 }, activities.ActivityGroupDetailData(10).Select(a => a.m_iActivityID));
+			Assert.Null(activities.ActivityGroupDetailData(0));
+			Assert.True(activities.IsAnyActivityExist());
+		}
+	}
+
+	[Fact]
+	public void ActivityQuestListIsFetchedOncePerIntervalAndRewardsAreClaimed()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			// Quest 7's achievements (group 60) ask for one login, which the new player has.
+			game.Server.State.ActivityQuests.Add(new ActivityQuestData { ActivityID = 7, ActivityType = ActivityQuestData.ActivityQuestType.ONCE, AchievementGroup = 60, DailyStartTime = 0, DailyEndTime = 24 });
+			ActivityQuestModule quests = ModuleBase<ActivityQuestModule>.Instance;
+			int calls = 0;
+
+			quests.UpdateActivityQuestList(() => calls++);
+			game.Until(() => calls == 2);
+			quests.UpdateActivityQuestList(() => calls++);
+			Assert.Equal(3, calls);
+			Assert.False(GameServerService.Instance.IsRunning);
+
+			Assert.True(quests.IsAnyActiveActivity());
+			Assert.True(quests.IsActivityAchieveable(ActivityQuestData.ActivityQuestType.ONCE));
+			Assert.Equal(Response_Result.success_ActivityQuestReward, SocialPlay.Wait<Response_Result>(game,
+				cb => quests.ReceiveReward(7, new List<int> { 5 }, (r, id, list) => cb(r))));
+
+			bool changed = false;
+			quests.OnActivityQuestListChange += () => changed = true;
+			quests.RemoveActivityQuest(7);
+			Assert.True(changed);
+			Assert.Null(quests.GetActivityQuestData(ActivityQuestData.ActivityQuestType.ONCE));
+		}
+	}
+
+	[Fact]
+	public void OnceQuestOutsideItsDailyHoursHasNothingToClaim()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			int hour = ServerTime.Date.Hour;
+			game.Server.State.ActivityQuests.Add(new ActivityQuestData { ActivityID = 7, ActivityType = ActivityQuestData.ActivityQuestType.ONCE, AchievementGroup = 60, DailyStartTime = hour + 1, DailyEndTime = hour + 2 });
+			ActivityQuestModule quests = ModuleBase<ActivityQuestModule>.Instance;
+			quests.UpdateActivityQuestList();
+			game.Until(() => quests.ActivityList != null);
+
+			Assert.False(quests.IsActivityAchieveable(ActivityQuestData.ActivityQuestType.ONCE));
+			Assert.Equal(Response_Result.err_ActivityQuestNotExist, SocialPlay.Wait<Response_Result>(game,
+				cb => quests.ReceiveReward(8, new List<int>(), (r, id, list) => cb(r))));
+		}
+	}
+}
+
+public class SocialPlayerInfoTests
+{
+	[Fact]
+	public void PlayerNotifyAppliesFieldsAndResolvesTheNewLevel()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			PlayerDataModule player = ModuleBase<PlayerDataModule>.Instance;
+			var levels = new List<int>();
+			int changes = 0;
+			player.PlayerLevelChangedEvent += (from, to) => { levels.Add(from); levels.Add(to); };
+			player.OnPlayerDataChanged += () => changes++;
+			var notify = new NotifyPlayInfo();
+			notify.Add(NotifyPlayInfo.NotifyType.EXP, "300");
+			notify.Add(NotifyPlayInfo.NotifyType.Gold, "777");
+			notify.Add(NotifyPlayInfo.NotifyType.Name, "Alicia");
+
+			player.UpdateSyncData(new AchievementListRes { PlayerNotifyInfo = notify });
+
+			Assert.Equal(new[] { 1, 3 }, levels);
+			Assert.Equal(3, player.Level);
+			Assert.Equal(34, player.LevelData.n_MAX_ACT);
+			Assert.Equal(777, player.PlayerInfoData.Gold);
+			Assert.Equal("Alicia", player.PlayerInfoData.Name);
+			Assert.Equal(1, changes);
+		}
+	}
+
+	[Fact]
+	public void ChallengePointsRecoverByWholePeriodsUpToTheCap()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			PlayerPVPInfo pvp = ModuleBase<PlayerDataModule>.Instance.PlayerPVPInfoData;
+			int now = ServerTime.UnixTimeStamp;
+			pvp.challengePoint = 2;
+			pvp.challengeUpdateTime = now - 1500;   // 2 periods of 600 s and 300 s over
+
+			Assert.Equal(4, ModuleBase<PlayerDataModule>.Instance.PlayerPVPInfoData.challengePoint);
+			Assert.Equal(now - 300, pvp.challengeUpdateTime);
+
+			pvp.challengePoint = 2;
+			pvp.challengeUpdateTime = now - 40 * 600;
+			Assert.Equal(5, ModuleBase<PlayerDataModule>.Instance.PlayerPVPInfoData.challengePoint);
+		}
+	}
+
+	[Fact]
+	public void LocalDataIsSavedPerPlayerAndReadBackAtTheNextLogin()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			PlayerDataModule player = ModuleBase<PlayerDataModule>.Instance;
+			PlayerLocalData saved = player.LocalData;
+			saved.MailReadMark = new List<long> { 11, 12 };
+			saved.LastWorldID = 3;
+			saved.CardLockStatus = new Dictionary<string, bool> { { "1001", true } };
+			saved.LastShowMainTime = new DateTime(2015, 3, 4, 5, 6, 7);
+			player.SaveLocalData();
+
+			game.Login();
+			PlayerLocalData loaded = player.LocalData;
+			Assert.NotSame(saved, loaded);
+			Assert.Equal(saved.MailReadMark, loaded.MailReadMark);
+			Assert.Equal(3, loaded.LastWorldID);
+			Assert.True(loaded.CardLockStatus["1001"]);
+			Assert.Equal(saved.LastShowMainTime, loaded.LastShowMainTime);
+			Assert.Equal(player.PlayerInfoData.InviteCode, LocalDataUtil.Load<int>(PlayerLocalData.inviteCode));
+
+			SocialPlay.LoginAs(game, "bob-device", "Bob");
+			Assert.Null(player.LocalData.MailReadMark);
+		}
+	}
+
+	[Fact]
+	public void BattleStageDataTakesTheStagesScenesAndMoney()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			SaveDataMgr save = ModuleBase<SaveDataMgr>.Instance;
+			STAGE stage = ConstDataUtil.GetRowData<STAGE>(ConstDataTables.STAGE, 1);
+
+			save.EnterBattleStage(900001);
+			save.CurrentStageSceneListIndex = 5;
+			save.SetTimeEventBonusMoney(15);
+
+			Assert.Equal(new List<int> { stage.n_SCENE_ID_1 }, save.StageSceneList);
+			Assert.Equal(stage.n_SCENE_ID_1, save.CurrentSceneID);
+			Assert.Equal(stage.n_FINAL_MONEY, save.BonusMoney);
+			Assert.Equal(stage.n_MONEY * 15 / 100, save.TimeBonusMoney);
+		}
+	}
+}
+
+public class SocialNotificationTests
+{
+	static long Millis(DateTime time)
+	{
+		return (time.Ticks - new DateTime(1970, 1, 1).Ticks) / 10000;
+	}
+
+	[Fact]
+	public void PauseSchedulesTheRefillAndActivityNotificationsAndResumeClearsThem()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			var go = new GameObject("Notification");
+			go.AddComponent<NotificationManager>();
+			go.AddComponent<NotificationScheduler>();
+			EngineLoop.Step(1f / 30f);
+			PlayerInfo info = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
+			info.ActionPoint = 20;
+			info.ActionUpdateTime = ServerTime.UnixTimeStamp - 600;   // 2 of 10 points back, 8 * 300 s to go
+			ModuleBase<ActivityModule>.Instance.UpdateActivity(new List<ActivityData>(), new List<ActivityData>
+			{
+				new ActivityData { m_iActivityID = 1, m_bPush = true, m_iBeginTime = 2099010112 },
+				new ActivityData { m_iActivityID = 2, m_bPush = false, m_iBeginTime = 2099010112 },
+			});
+
+			long expected = Millis(DateTime.Now.AddSeconds(8 * 300));
+			EngineLoop.Pause(true);
+
+			NotificationBinding.Alarm ap = NotificationBinding.Alarms.Single(a => a.type == "APFull");
+			Assert.InRange(ap.time, expected - 5000, expected + 5000);
+			NotificationBinding.Alarm activity = NotificationBinding.Alarms.Single(a => a.type == "Activity");
+			Assert.Equal(Millis(new DateTime(2099, 1, 1, 12, 0, 0)), activity.time);
+
+			EngineLoop.Pause(false);
+			Assert.Empty(NotificationBinding.Alarms);
+		}
+	}
+}

@@ -1,0 +1,433 @@
+using System.Collections;
+using System.Collections.Generic;
+using DivinaMProtocol;
+using DivinaMProtocol.Player;
+using DivinaMProtocol.Territory;
+using DivinaMProtocol.Tutorial;
+using DivinaMProtocol.WorldTree;
+using Galnevia.Common;
+using Galnevia.Tutorial;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Shared set-up: a new player, the shipped data read, server time started.</summary>
+internal static class TerritorySetup
+{
+	public static void Start(Game game)
+	{
+		game.NewPlayer();
+		string dir = System.IO.Path.Combine(System.AppContext.BaseDirectory, "StandIn/Patch/pcz/");
+		ConstDataReader.Instance.ReadData(dir + "DN_TEXTDATA_JP.unity3d");
+		ConstDataReader.Instance.ReadData(dir + "DN_CONSTDATA_JP.unity3d");
+		game.Send<SystemSeriesRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new SystemSeriesReq(), cb));
+	}
+}
+
+public class TerritoryWorldTreeTests
+{
+	[Fact]
+	public void WorldTreeModuleTakesTheTreeAndCountsTheFreeGrowsLeft()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
+			tree.Startup();
+			int changes = 0;
+			tree.NotifyCountChangedEvent += () => changes++;
+
+			game.Send<GetWorldTreeInfoRes>(cb => tree.SendCommand(new GetWorldTreeInfoReq(), cb));
+			Assert.NotNull(tree.Info);
+			Assert.Equal(3, tree.NotifyCount);
+
+			game.Send<GrowUpRes>(cb => tree.SendCommand(new GrowUpReq(), cb));
+			Assert.Equal(100, tree.Info.Energy);
+			Assert.Equal(2, tree.NotifyCount);
+			Assert.Equal(2, changes);
+
+			tree.ResetDaily();
+			Assert.Equal(3, tree.NotifyCount);
+		}
+	}
+
+	[Fact]
+	public void RefusedHarvestKeepsTheTree()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
+			tree.Startup();
+			game.Send<GetWorldTreeInfoRes>(cb => tree.SendCommand(new GetWorldTreeInfoReq(), cb));
+			WorldTreeInfo before = tree.Info;
+
+			var res = game.Send<HarvestSkillRes>(cb => tree.SendCommand(new HarvestSkillReq(), cb));
+			Assert.Equal(Response_Result.err_WorldTree_SkillNotFound, res.iResultValue);
+			Assert.Same(before, tree.Info);
+			Assert.Null(tree.NowSkill);
+		}
+	}
+
+	[Fact]
+	public void EnergyGivesLevelsAndPhasesFromTheThresholds()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
+			// Thresholds 100, 300, 500, 700, 900, 1100 of a 1200 maximum.
+			Assert.Equal(0, tree.CalculateLevel(99));
+			Assert.Equal(1, tree.CalculateLevel(100));
+			Assert.Equal(1, tree.CalculateLevel(300));
+			Assert.Equal(2, tree.CalculateLevel(301));
+			Assert.Equal(6, tree.CalculateLevel(1101));
+
+			List<float> phases = tree.ListEnergyPhase(0, 9);
+			Assert.Equal(6, phases.Count);
+			Assert.Equal(100f / 1200f, phases[0], 4);
+			Assert.Equal(1100f / 1200f, phases[5], 4);
+			Assert.Equal(new List<float> { 300f / 1200f, 500f / 1200f }, tree.ListEnergyPhase(2, 3));
+		}
+	}
+}
+
+public class TerritoryFacilityTests
+{
+	private static TerritoryModule StartTerritory(Game game)
+	{
+		TerritorySetup.Start(game);
+		TerritoryModule territory = ModuleBase<TerritoryModule>.Instance;
+		territory.Startup();
+		game.Send<TerritoryInfoRes>(cb => territory.SendCommand(new TerritoryInfoReq(), cb));
+		return territory;
+	}
+
+	[Fact]
+	public void HarvestingTheGoldMineRestartsItsFillTime()
+	{
+		using (var game = new Game())
+		{
+			TerritoryModule territory = StartTerritory(game);
+			// Both were last harvested an hour ago: the mine (1200 s) and the fountain (1800 s) are full.
+			Assert.Equal(2, territory.NotifyCount);
+
+			var res = game.Send<HarvestGoldMineRes>(cb => territory.SendCommand(new HarvestGoldMineReq(), cb));
+			Assert.Equal(Response_Result.success_Territory, res.iResultValue);
+			Assert.Equal(res.GoldMineTime, territory.Info.GoldMineTime);
+			// Limit 100 at 5 gold a unit, one unit each 60 s.
+			Assert.Equal(territory.GetGoldMineLastTime().AddSeconds(1200), territory.GetGoldMineEndTime());
+			Assert.Equal(1, territory.NotifyCount);
+		}
+	}
+
+	[Fact]
+	public void RefusedHarvestKeepsTheLastHarvestTime()
+	{
+		using (var game = new Game())
+		{
+			TerritoryModule territory = StartTerritory(game);
+			game.Send<HarvestGoldMineRes>(cb => territory.SendCommand(new HarvestGoldMineReq(), cb));
+			int last = territory.Info.GoldMineTime;
+
+			var again = game.Send<HarvestGoldMineRes>(cb => territory.SendCommand(new HarvestGoldMineReq(), cb));
+			Assert.Equal(Response_Result.err_Territory_CannotHarvest, again.iResultValue);
+			Assert.Equal(last, territory.Info.GoldMineTime);
+		}
+	}
+
+	[Fact]
+	public void UpgradeNeedsTheRequiredFacilityAndRaisesTheYield()
+	{
+		using (var game = new Game())
+		{
+			TerritoryModule territory = StartTerritory(game);
+			FacilityItem mine = territory.FindFacility(FacilityType.GoldMine);
+			var levels = new List<int>();
+			mine.LevelChangeEvent += levels.Add;
+
+			// Mine level 2 needs mine limit level 2.
+			Assert.False(TerritoryModule.CheckFacilityAvaiable(mine));
+			game.Send<FacilityUpgradeRes>(cb => territory.SendCommand(new FacilityUpgradeReq { m_iUpgradeFacilityType = (short)FacilityType.GoldMineLimit }, cb));
+			Assert.Equal(2, territory.FindFacility(FacilityType.GoldMineLimit).Level);
+			Assert.True(TerritoryModule.CheckFacilityAvaiable(mine));
+
+			game.Send<FacilityUpgradeRes>(cb => territory.SendCommand(new FacilityUpgradeReq { m_iUpgradeFacilityType = (short)FacilityType.GoldMine }, cb));
+			Assert.Equal(new List<int> { 2 }, levels);
+			Assert.True(mine.IsMaxLevel);
+			Assert.False(TerritoryModule.CheckFacilityAvaiable(mine));
+			// Limit 300 at 10 gold a unit.
+			Assert.Equal(territory.GetGoldMineLastTime().AddSeconds(1800), territory.GetGoldMineEndTime());
+		}
+	}
+}
+
+public class TerritoryDramaTests
+{
+	[Fact]
+	public void DramaTextTakesThePlayerAreaAndMobNames()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			Assert.Equal("Tester met Slime in Green Fields.", DramaModule.FormatDramaText("$n met $m100001 in $a1000001."));
+			// Commands right after one another (or after an unknown one) are each read.
+			Assert.Equal("TesterSlime", DramaModule.FormatDramaText("$n$m100001"));
+			Assert.Equal("$xTester!", DramaModule.FormatDramaText("$x$n!"));
+			// A command mark with nothing after it gives the text back as it came.
+			Assert.Equal("$n says $", DramaModule.FormatDramaText("$n says $"));
+		}
+	}
+
+	[Fact]
+	public void DramaScriptsAndStatusAreKeptByHalfId()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			DramaModule drama = ModuleBase<DramaModule>.Instance;
+			ModuleBase<WorldModule>.Instance.Startup();
+			drama.Startup();
+
+			drama.ChangeDramaStatus(1800005, true);
+			drama.ChangeDramaStatus(0, true);
+			Assert.True(drama.CheckDramaIsPlayed(5));
+			Assert.True(drama.CheckDramaIsPlayed(1800005));
+			Assert.False(drama.CheckDramaIsPlayed(0));
+			Assert.True(ModuleBase<PlayerDataModule>.Instance.LocalData.DramaPlayedStatus["5"]);
+
+			// Messages are grouped into scripts by group id, in table order.
+			Assert.Equal(new[] { 1, 3 }, drama.FindDrama(1800005).Messages.ConvertAll(m => m.DramaID).ToArray());
+			Assert.Null(drama.FindDrama(7));
+		}
+	}
+}
+
+public class TerritoryComicTests
+{
+	public class PlainBlock : ComicBlock
+	{
+		protected override IOperation CreateTransition(ComicBlockState toState, ComicBlockState fromState)
+		{
+			return null;
+		}
+	}
+
+	[Fact]
+	public void ReadingABlockShowsItAndTheOnesBeforeIt()
+	{
+		using (new Game())
+		{
+			var pageObject = new GameObject("Page");
+			pageObject.SetActive(false);
+			foreach (string name in new[] { "Block2", "Block0", "Block1" })
+			{
+				var blockObject = new GameObject(name);
+				blockObject.transform.parent = pageObject.transform;
+				PlainBlock block = blockObject.AddComponent<PlainBlock>();
+				block.Content = new GameObject(name + "Content");
+			}
+			ComicPage page = pageObject.AddComponent<ComicPage>();
+			pageObject.SetActive(true);
+
+			bool done = false;
+			page.ReadAt(1, false, () => done = true);
+			Assert.True(done);
+			Assert.Equal(new[] { "Block0", "Block1", "Block2" }, page.BlockList.ConvertAll(b => b.name).ToArray());
+			Assert.Equal(ComicBlockState.Readed, page.BlockList[0].NowState);
+			Assert.Equal(ComicBlockState.Unlock, page.BlockList[1].NowState);
+			Assert.Equal(ComicBlockState.Locked, page.BlockList[2].NowState);
+			Assert.True(page.BlockList[1].Content.activeSelf);
+			Assert.False(page.BlockList[2].Content.activeSelf);
+			Assert.False(page.IsEnd);
+
+			page.ReadNext(false);
+			Assert.True(page.IsEnd);
+			Assert.True(page.BlockList[2].Content.activeSelf);
+		}
+	}
+}
+
+public class TerritoryTutorialTests
+{
+	public class QuickScript : TutorialScript
+	{
+		public static int Runs;
+
+		protected override IEnumerator OnTutorial(object data)
+		{
+			Runs++;
+			yield return null;
+		}
+
+		protected override void OnTerminate()
+		{
+		}
+	}
+
+	public class WaitingScript : TutorialScript
+	{
+		public static int Terminated;
+
+		private class Forever : ITutorialOperation
+		{
+			public bool IsDone { get { return false; } }
+			public bool IsCancel { get; private set; }
+			public void Stop() { IsCancel = true; }
+			public void UpdateState() { }
+		}
+
+		protected override IEnumerator OnTutorial(object data)
+		{
+			yield return new Forever();
+		}
+
+		protected override void OnTerminate()
+		{
+			Terminated++;
+		}
+	}
+
+	/// <summary>The main UI camera under a UI root, which the tutorial's own camera and mask join.</summary>
+	private static void MakeUIRoot()
+	{
+		var root = new GameObject("UIRoot").AddComponent<UIRoot>();
+		var camera = new GameObject("Camera");
+		camera.transform.parent = root.transform;
+		camera.AddComponent<Camera>();
+	}
+
+	[Fact]
+	public void FinishedTutorialsSetTheirFlagAndStartTheNextInTheChain()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			MakeUIRoot();
+			TutorialManager.Instance.RegisterScriptAlias<QuickScript>("SCRIPT_TEST_STEP");
+			QuickScript.Runs = 0;
+			TutorialModule tutorial = ModuleBase<TutorialModule>.Instance;
+
+			// Flag 1 is done: tutorial 2 (after flag 1) runs and sets flag 2; tutorial 3 (after
+			// flag 2) needs more gold than the player has, so it is skipped, which still sets flag 3.
+			tutorial.GetTutorialInfoHandler(new GetTutorialInfoRes
+			{
+				iResultValue = Response_Result.success_Tutorial,
+				info = new TutorialInfo { flags = new[] { 1 } },
+			});
+			game.Until(() => tutorial.CheckTutorialIsComplete(3));
+
+			Assert.Equal(1, QuickScript.Runs);
+			Assert.True(tutorial.CheckTutorialIsComplete(2));
+			Assert.False(tutorial.IsRunning);
+			Assert.False(TutorialManager.Instance.IsRunning);
+		}
+	}
+
+	[Fact]
+	public void SkippedScriptEndsAsDoneStoppedOrUnknownOneFails()
+	{
+		using (var game = new Game())
+		{
+			MakeUIRoot();
+			TutorialManager manager = TutorialManager.Instance;
+			manager.RegisterScriptAlias<WaitingScript>("SCRIPT_TEST_WAIT");
+			var ended = new List<string>();
+			var failed = new List<string>();
+			manager.TutorialEndEvent += ended.Add;
+			manager.TutorialFailEvent += failed.Add;
+			WaitingScript.Terminated = 0;
+
+			Assert.True(manager.StartTutorial("SCRIPT_TEST_WAIT"));
+			game.Until(() => manager.CurrentScript != null);
+			EngineLoop.Step(1f / 30f);
+			Assert.True(manager.IsRunning);
+			manager.SkipTutorial();
+			game.Until(() => !manager.IsRunning);
+			Assert.Single(ended);
+			Assert.Empty(failed);
+
+			manager.StartTutorial("SCRIPT_TEST_WAIT");
+			EngineLoop.Step(1f / 30f);
+			manager.StopTutorial();
+			game.Until(() => !manager.IsRunning);
+			Assert.Single(ended);
+			Assert.Single(failed);
+			Assert.Equal(2, WaitingScript.Terminated);
+
+			Assert.False(manager.StartTutorial("SCRIPT_NOT_THERE"));
+			Assert.Equal("SCRIPT_NOT_THERE", failed[1]);
+		}
+	}
+
+	[Fact]
+	public void FlagArrayReadsAndSetsBitsAcrossWords()
+	{
+		var flags = new FlagArray(new int[3]);
+		Assert.True(flags.UpdateFlag(70, true));
+		Assert.True(flags.UpdateFlag(31, true));
+		Assert.True(flags.CheckFlag(70));
+		Assert.True(flags.CheckFlag(31));
+		Assert.False(flags.CheckFlag(69));
+		Assert.False(flags.UpdateFlag(96, true));
+		Assert.False(flags.CheckFlag(96));
+		Assert.True(flags.UpdateFlag(70, false));
+		Assert.False(flags.CheckFlag(70));
+		Assert.False(flags.isEmpty);
+	}
+}
+
+public class TerritoryAudioTests
+{
+	private static AudioClip Clip(string name)
+	{
+		return new AudioClip { name = name, length = 10f };
+	}
+
+	[Fact]
+	public void SoundsOverlapOnTheirChannelAndMusicKeepsOneTrack()
+	{
+		using (new Game())
+		{
+			AudioManager audio = Singleton<AudioManager>.Instance;
+			DNMTools.PlaySound(Clip("Hit"));
+			DNMTools.PlaySound(Clip("Slash"));
+			AudioSource[] effects = audio.FindChannel((int)AudioChannelDefine.SEChannel).GetComponents<AudioSource>();
+			Assert.Equal(2, effects.Length);
+			Assert.All(effects, s => Assert.True(s.isPlaying));
+			Assert.All(effects, s => Assert.Equal(0.25f, s.volume));
+
+			var bgm = (BGMChannel)audio.FindChannel((int)AudioChannelDefine.BGMChannel);
+			AudioClip town = Clip("Town");
+			audio.Play(AudioManager.AudioType.BGM, town);
+			audio.Play(AudioManager.AudioType.BGM, Clip("Battle"));
+			AudioSource[] music = bgm.GetComponents<AudioSource>();
+			Assert.Single(music);
+			Assert.Equal("Battle", bgm.PlayingAudioName);
+			Assert.True(music[0].loop);
+			Assert.Equal(0.5f, music[0].volume);
+
+			DNMTools.StopBGM();
+			Assert.False(music[0].isPlaying);
+			Assert.Null(bgm.PlayingAudioName);
+		}
+	}
+
+	[Fact]
+	public void ChannelVolumeIsClampedAndWinsOverTheDefaultNextTime()
+	{
+		using (new Game())
+		{
+			AudioManager audio = Singleton<AudioManager>.Instance;
+			AudioChannelBase se = audio.FindChannel((int)AudioChannelDefine.SEChannel);
+			DNMTools.PlaySound(Clip("Hit"));
+			se.Volume = 2f;
+			Assert.Equal(1f, se.GetComponent<AudioSource>().volume);
+			se.Volume = 0.4f;
+			Assert.Equal(0.4f, se.GetComponent<AudioSource>().volume);
+
+			var again = new GameObject("AudioManager2").AddComponent<AudioManager>();
+			Assert.Equal(0.4f, again.CreateChannel<SoundEffectChannel>((int)AudioChannelDefine.SEChannel, 0.25f).Volume);
+			Assert.Equal(0.5f, again.CreateChannel<BGMChannel>((int)AudioChannelDefine.BGMChannel, 0.5f).Volume);
+		}
+	}
+}
