@@ -25,6 +25,7 @@ public sealed class Game : IDisposable
 		// The last run's modules save their local data when disposed: clean them before the wipe.
 		ModuleManager.Instance.Clean();
 		PlayerPrefs.DeleteAll();
+		Galnevia.Common.ConstDataReader.Instance.Clear();
 		Server.Start();
 		PlayerPrefs.SetString("IP", Server.Host);
 		Config.PATCH_IP = Server.PatchHost;

@@ -15,10 +15,10 @@ internal static class TerritorySetup
 {
 	public static void Start(Game game)
 	{
-		game.NewPlayer();
 		string dir = System.IO.Path.Combine(System.AppContext.BaseDirectory, "StandIn/Patch/pcz/");
 		ConstDataReader.Instance.ReadData(dir + "DN_TEXTDATA_JP.unity3d");
 		ConstDataReader.Instance.ReadData(dir + "DN_CONSTDATA_JP.unity3d");
+		game.NewPlayer();
 		game.Send<SystemSeriesRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new SystemSeriesReq(), cb));
 	}
 }
