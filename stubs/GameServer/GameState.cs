@@ -224,6 +224,7 @@ namespace GameServerStandIn
 		partial void RegisterSocialHandlers();
 		partial void RegisterTerritoryHandlers();
 		partial void RegisterAccountHandlers();
+		partial void RegisterTreasureHandlers();
 
 		private void RegisterHandlers()
 		{
@@ -233,6 +234,7 @@ namespace GameServerStandIn
 			RegisterSocialHandlers();
 			RegisterTerritoryHandlers();
 			RegisterAccountHandlers();
+			RegisterTreasureHandlers();
 			On<EnterGameServerReq>((account, req) =>
 			{
 				var res = new EnterGameServerRes { iResultValue = Response_Result.success_NewPlayer };

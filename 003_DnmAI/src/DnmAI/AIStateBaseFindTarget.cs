@@ -120,21 +120,14 @@ namespace DnmAI
 		}
 
 		/// <summary>
-		/// A new target after the current one was lost: the hate list first (skipping nSkipID),
-		/// then a radius scan.
+		/// A new target after the current one was lost: the hate list's first (skipping nSkipID);
+		/// null leaves the radius scan to the caller (DoRadiusScan, which also adds the hate).
 		/// </summary>
 		public static Creature.CCreature ReFindTarget(DnmAIStateMachine AI, long nSkipID)
 		{
 			if (AI == null)
 				return null;
-			Creature.CCreature Cre = AI.GetCreature(GetTarFromList(AI, nSkipID));
-			if (Cre != null)
-				return Cre;
-			AI.TargetCreature = null;
-			AI_Act_RadiusScan Scan = new AI_Act_RadiusScan();
-			if (Scan.Action(IntPtr.Zero, AI.MyCreatureID) > 0)
-				return AI.TargetCreature;
-			return null;
+			return AI.GetCreature(GetTarFromList(AI, nSkipID));
 		}
 
 		/// <summary>
