@@ -10,7 +10,7 @@ static class BattleArena
 {
 	public static DnmAIModule Open()
 	{
-		Galnevia.Common.ConstDataReader.Instance.ReadData(System.IO.Path.Combine(System.AppContext.BaseDirectory, "StandIn/Patch/pcz/DN_CONSTDATA_JP.unity3d"));
+		Game.ReadShipped("DN_CONSTDATA_JP");
 		DnmAIModule ai = Singleton<DnmAIModule>.Instance;
 		ai.Init();
 		ai.m_bLoadStart = true;

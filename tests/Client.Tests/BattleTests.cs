@@ -12,7 +12,7 @@ static class BattleTown
 {
 	public static void Enter(Game game)
 	{
-		Galnevia.Common.ConstDataReader.Instance.ReadData(System.IO.Path.Combine(System.AppContext.BaseDirectory, "StandIn/Patch/pcz/DN_CONSTDATA_JP.unity3d"));
+		Game.ReadShipped("DN_CONSTDATA_JP");
 		game.NewPlayer();
 		// The modules of this job are started as ModuleManager.Startup does, then the first data
 		// load's replies they need are fetched.
@@ -323,7 +323,7 @@ public class BattleAITests
 	{
 		using (new Game())
 		{
-			Galnevia.Common.ConstDataReader.Instance.ReadData(System.IO.Path.Combine(System.AppContext.BaseDirectory, "StandIn/Patch/pcz/DN_CONSTDATA_JP.unity3d"));
+			Game.ReadShipped("DN_CONSTDATA_JP");
 			DnmFightModule fight = Singleton<DnmFightModule>.Instance;
 			Assert.True(fight.Init());
 			CMob fire = Mob(MagicAreaType.Fire, 99), ice = Mob(MagicAreaType.Ice, 99), ice2 = Mob(MagicAreaType.Ice2, 99), holy = Mob(MagicAreaType.Holy, 99);

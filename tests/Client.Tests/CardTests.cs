@@ -20,9 +20,8 @@ static class CardWorld
 
 	public static void Ready(Game game)
 	{
-		string dir = System.IO.Path.Combine(AppContext.BaseDirectory, "StandIn/Patch/pcz/");
-		Galnevia.Common.ConstDataReader.Instance.ReadData(dir + "DN_TEXTDATA_JP.unity3d");
-		Galnevia.Common.ConstDataReader.Instance.ReadData(dir + "DN_CONSTDATA_JP.unity3d");
+		Game.ReadShipped("DN_TEXTDATA_JP");
+		Game.ReadShipped("DN_CONSTDATA_JP");
 		game.NewPlayer();
 		Cards.Startup();
 		Parties.Startup();

@@ -33,6 +33,12 @@ public sealed class Game : IDisposable
 		EngineLoop.Step(1f / 30f);
 	}
 
+	/// <summary>Reads a data file the patch host ships (e.g. "DN_CONSTDATA_JP"), as the client reads it after the download.</summary>
+	public static void ReadShipped(string name)
+	{
+		Galnevia.Common.ConstDataReader.Instance.ReadData(System.IO.Path.Combine(AppContext.BaseDirectory, "StandIn/Patch/pcz", name + ".unity3d"));
+	}
+
 	/// <summary>Runs frames until the condition holds (replies arrive over real HTTP), else fails.</summary>
 	public void Until(Func<bool> condition, double seconds = 15)
 	{

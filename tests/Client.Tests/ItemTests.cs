@@ -22,7 +22,7 @@ static class ItemGame
 	public static Game Start(bool loadBag = true)
 	{
 		var game = new Game();
-		ConstDataReader.Instance.ReadData(System.IO.Path.Combine(AppContext.BaseDirectory, "StandIn/Patch/pcz/DN_CONSTDATA_JP.unity3d"));
+		Game.ReadShipped("DN_CONSTDATA_JP");
 		game.NewPlayer();
 		ModuleManager.Instance.Startup();
 		if (loadBag)

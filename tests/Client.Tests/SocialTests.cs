@@ -34,9 +34,8 @@ static class SocialPlay
 	/// <summary>A new player on this device, with the constant data, the server time and the modules started, as the first load leaves them.</summary>
 	public static int Begin(Game game, string name = "Alice")
 	{
-		string dir = System.IO.Path.Combine(AppContext.BaseDirectory, "StandIn/Patch/pcz/");
-		ConstDataReader.Instance.ReadData(dir + "DN_TEXTDATA_JP.unity3d");
-		ConstDataReader.Instance.ReadData(dir + "DN_CONSTDATA_JP.unity3d");
+		Game.ReadShipped("DN_TEXTDATA_JP");
+		Game.ReadShipped("DN_CONSTDATA_JP");
 		game.NewPlayer(name);
 		game.Send<SystemSeriesRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new SystemSeriesReq(), cb));
 		// The modules of these jobs start as ModuleManager.Startup starts them in the first load.

@@ -15,9 +15,8 @@ internal static class TerritorySetup
 {
 	public static void Start(Game game)
 	{
-		string dir = System.IO.Path.Combine(System.AppContext.BaseDirectory, "StandIn/Patch/pcz/");
-		ConstDataReader.Instance.ReadData(dir + "DN_TEXTDATA_JP.unity3d");
-		ConstDataReader.Instance.ReadData(dir + "DN_CONSTDATA_JP.unity3d");
+		Game.ReadShipped("DN_TEXTDATA_JP");
+		Game.ReadShipped("DN_CONSTDATA_JP");
 		game.NewPlayer();
 		game.Send<SystemSeriesRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new SystemSeriesReq(), cb));
 	}
