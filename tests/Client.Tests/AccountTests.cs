@@ -301,13 +301,7 @@ public class AccountLoginTests
 	private static void OldDeviceWithPassword(Game game, string password)
 	{
 		const string old = "old-device";
-		Action<Action<ServerServiceEvent>> login = cb => LoginServerService.Instance.Login(ConnectToLoginServerReq.Login_Type.login_UnityID, old, old, cb);
-		game.Send<ConnectToLoginServerRes>(login);
-		var res = game.Send<ConnectToLoginServerRes>(login);
-		GameServerService.Instance.Token = res.Token;
-		GameServerService.Instance.ServerUrl = res.m_strUri;
-		game.Send<EnterGameServerRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new EnterGameServerReq(), cb));
-		game.Send<CreatePlayerRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new CreatePlayerReq { Name = "Heir", UnityID = old }, cb));
+		game.NewPlayer("Heir", old);
 		var set = game.Send<SetInheritanceAccountPasswordRes>(cb => LoginServerService.Instance.SendCommand(
 			new SetInheritanceAccountPasswordReq { Account = old, Password = password, Token = GameServerService.Instance.Token }, cb));
 		Assert.Equal(Response_Result.success_SetInheritAccount, set.iResultValue);

@@ -61,10 +61,10 @@ public sealed class Game : IDisposable
 		return Assert.IsAssignableFrom<T>(reply);
 	}
 
-	/// <summary>Guest login through LoginServerService, as LoginController does, then entering the game server.</summary>
-	public EnterGameServerRes Login()
+	/// <summary>Guest login through LoginServerService, as LoginController does, then entering the game server; by default as this device.</summary>
+	public EnterGameServerRes Login(string device = null)
 	{
-		string id = SystemInfo.deviceUniqueIdentifier;
+		string id = device ?? SystemInfo.deviceUniqueIdentifier;
 		var login = Send<ConnectToLoginServerRes>(cb => LoginServerService.Instance.Login(
 			ConnectToLoginServerReq.Login_Type.login_UnityID, id, id, cb));
 		if (login.iResultValue == Response_Result.success_CreateNewAccount)
@@ -77,11 +77,11 @@ public sealed class Game : IDisposable
 	}
 
 	/// <summary>Logs in and creates a player with the first starting actor, as CreatePlayerController does.</summary>
-	public CreatePlayerRes NewPlayer(string name = "Tester")
+	public CreatePlayerRes NewPlayer(string name = "Tester", string device = null)
 	{
-		Assert.Equal(Response_Result.success_NewPlayer, Login().iResultValue);
+		Assert.Equal(Response_Result.success_NewPlayer, Login(device).iResultValue);
 		return Send<CreatePlayerRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(
-			new CreatePlayerReq { Name = name, ActorIndex = 0, UnityID = SystemInfo.deviceUniqueIdentifier }, cb));
+			new CreatePlayerReq { Name = name, ActorIndex = 0, UnityID = device ?? SystemInfo.deviceUniqueIdentifier }, cb));
 	}
 
 	public void Dispose()

@@ -20,13 +20,7 @@ static class SocialPlay
 	/// <summary>Logs in as another device's account (creating its player once); the client then holds that player.</summary>
 	public static int LoginAs(Game game, string device, string name)
 	{
-		var login = game.Send<ConnectToLoginServerRes>(cb => LoginServerService.Instance.Login(ConnectToLoginServerReq.Login_Type.login_UnityID, device, device, cb));
-		if (login.iResultValue == Response_Result.success_CreateNewAccount)
-			login = game.Send<ConnectToLoginServerRes>(cb => LoginServerService.Instance.Login(ConnectToLoginServerReq.Login_Type.login_UnityID, device, device, cb));
-		GameServerService.Instance.Token = login.Token;
-		GameServerService.Instance.ServerUrl = login.m_strUri;
-		var enter = game.Send<EnterGameServerRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new EnterGameServerReq(), cb));
-		if (enter.iResultValue == Response_Result.success_NewPlayer)
+		if (game.Login(device).iResultValue == Response_Result.success_NewPlayer)
 			game.Send<CreatePlayerRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new CreatePlayerReq { Name = name, UnityID = device }, cb));
 		return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.InviteCode;
 	}
