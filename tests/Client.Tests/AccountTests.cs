@@ -26,8 +26,8 @@ static class AccountKit
 	public static void ReadShippedData()
 	{
 		ConstDataReader.Instance.Clear();
-		ConstDataReader.Instance.ReadData(Shipped(TextData));
-		ConstDataReader.Instance.ReadData(Shipped(ConstData));
+		Game.ReadShipped("DN_TEXTDATA_JP");
+		Game.ReadShipped("DN_CONSTDATA_JP");
 	}
 
 	/// <summary>The client's patch check against the stand-in; true when the file list came.</summary>

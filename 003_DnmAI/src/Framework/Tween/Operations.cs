@@ -152,74 +152,10 @@ public class RotationOperation : ValueOperation<Vector3>
 /// Plays an effect: puts a copy of the prefab under the parent and, after the duration, removes it
 /// and completes. A missing prefab completes at once.
 /// </summary>
-public class FXOperation : IOperation
+public class FXOperation : NcEffectOperation
 {
-	private GameObject parent;
-	private GameObject prefab;
-	private float duration;
-	private GameObject instance;
-	private float elapsed;
-	private bool isRunning;
-	private Action<IOperation> callback;
-
 	public FXOperation(GameObject parent, GameObject prefab, float duration)
+		: base(parent, prefab, duration)
 	{
-		this.parent = parent;
-		this.prefab = prefab;
-		this.duration = duration;
-	}
-
-	public bool IsRunning
-	{
-		get { return isRunning; }
-	}
-
-	public void Execute(Action<IOperation> onComplete = null)
-	{
-		Stop();
-		callback = onComplete;
-		if (prefab == null || parent == null)
-		{
-			Finish();
-			return;
-		}
-		instance = NGUITools.AddChild(parent, prefab);
-		elapsed = 0f;
-		isRunning = true;
-		Singleton<TickManager>.Instance.AddUpdateHandler(Tick, (int)TickManager.TickType.UI, false);
-	}
-
-	private void Tick(float delta)
-	{
-		elapsed += delta;
-		if (elapsed >= duration)
-			Finish();
-	}
-
-	public void Stop()
-	{
-		Clean();
-		callback = null;
-	}
-
-	private void Finish()
-	{
-		Action<IOperation> temp = callback;
-		Clean();
-		callback = null;
-		if (temp != null)
-			temp(this);
-	}
-
-	private void Clean()
-	{
-		if (isRunning)
-			Singleton<TickManager>.Instance.RemoveUpdateHandler(Tick);
-		isRunning = false;
-		if (instance != null)
-		{
-			NGUITools.Destroy(instance);
-			instance = null;
-		}
 	}
 }
