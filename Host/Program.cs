@@ -1,6 +1,7 @@
 // The start: does the engine's part and no more. It points the client's settings at the servers'
-// stand-in on 127.0.0.1, starts the stand-in, creates the start-up object with GameSystem as the
-// start-up scene would, and runs the engine stand-in's frame loop for a bounded number of frames.
+// stand-in on 127.0.0.1, starts the stand-in, creates the start-up object with GameSystem (and the
+// tutorial and notification components beside it) as the start-up scene would, and runs the
+// engine stand-in's frame loop for a bounded number of frames.
 // Usage: dotnet run --project Host [frames]
 using System;
 using GameServerStandIn;
@@ -20,7 +21,7 @@ public static class Program
 				PlayerPrefs.SetString("IP", server.Host);
 				Config.PATCH_IP = server.PatchHost;
 
-				new GameObject("GameSystem").AddComponent<GameSystem>();
+				StartUpObject();
 				for (int i = 0; i < frames && !EngineLoop.QuitRequested; i++)
 					EngineLoop.Step(1f / 30f);
 				EngineLoop.Quit();
@@ -33,5 +34,17 @@ public static class Program
 			Console.Error.WriteLine(e);
 			return 1;
 		}
+	}
+
+	/// <summary>The start-up scene's object: GameSystem and the components the code finds there for the whole run.</summary>
+	public static GameObject StartUpObject()
+	{
+		GameObject start = new GameObject("GameSystem");
+		// Added before GameSystem, whose Awake finds the tutorial manager to register its scripts on.
+		start.AddComponent<Galnevia.Tutorial.TutorialManager>();
+		start.AddComponent<NotificationManager>();
+		start.AddComponent<NotificationScheduler>();
+		start.AddComponent<GameSystem>();
+		return start;
 	}
 }

@@ -29,7 +29,7 @@ public sealed class Game : IDisposable
 		Server.Start();
 		PlayerPrefs.SetString("IP", Server.Host);
 		Config.PATCH_IP = Server.PatchHost;
-		new GameObject("GameSystem").AddComponent<GameSystem>();
+		Program.StartUpObject();
 		EngineLoop.Step(1f / 30f);
 	}
 

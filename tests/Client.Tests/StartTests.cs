@@ -21,6 +21,28 @@ public class StartTests
 	}
 
 	[Fact]
+	public void WhatTheStartKeepsLivesAcrossALevelLoadWhichSavesTheLocalData()
+	{
+		using (var game = new Game())
+		{
+			game.NewPlayer();
+			Assert.True(AccountKit.CheckVersion(game));
+			PlayerDataModule player = ModuleBase<PlayerDataModule>.Instance;
+			player.LocalData.LastWorldID = 7;
+
+			DNMTools.LoadLevel("4Main");
+			game.Until(() => UnityEngine.Application.loadedLevelName == "4Main");
+			UnityEngine.EngineLoop.Step(1f / 30f);
+
+			Assert.Equal(1, Singleton<AssetManager>.Instance.NowVersion);
+			Assert.NotNull(Singleton<AudioManager>.Instance.FindChannel((int)AudioChannelDefine.BGMChannel));
+			Assert.Equal(typeof(WorldTreeTutorialScript), TutorialManager.Instance.GetScriptType("SCRIPT_GACHA_LEADERSKILL"));
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<NotificationScheduler>());
+			Assert.Equal(7, LocalDataUtil.Load<PlayerLocalData>(player.PlayerInfoData.InviteCode.ToString()).LastWorldID);
+		}
+	}
+
+	[Fact]
 	public void PlayerDataModuleEntersTheGameServerAndTakesThePlayerFromTheReply()
 	{
 		using (var game = new Game())

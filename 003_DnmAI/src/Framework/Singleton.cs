@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A component of which one instance is used. Instance returns the live one: the cached one, else
-/// one already in the scene, else a new GameObject named after the type with the component added.
+/// one already in the scene, else a new GameObject named after the type with the component added,
+/// kept across scene loads.
 /// </summary>
 public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -18,6 +19,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 				if (_instance == null)
 				{
 					_instance = new GameObject(typeof(T).Name).AddComponent<T>();
+					DontDestroyOnLoad(_instance.gameObject);
 				}
 			}
 			return _instance;
