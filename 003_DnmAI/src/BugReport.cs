@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using DivinaMProtocol;
+using DivinaMProtocol.Common;
 
 public class BugReport : UIViewContainer
 {
@@ -100,5 +101,23 @@ public class BugReport : UIViewContainer
 
     void OnClickSendBtn(GameObject Btn)
     {
+        BugReportReq req = new BugReportReq();
+        req.ClientVersion = string.Format("{0}(Build.{1})", CommonData.AppVersion, DNMTools.GetClientBuild());
+        req.ConnectionType = (short)Application.internetReachability;
+        req.Hardware = SystemInfo.deviceModel;
+        req.OS = SystemInfo.operatingSystem;
+        req.DisplayWidth = (short)Screen.width;
+        req.DisplayHeight = (short)Screen.height;
+        req.Memory = SystemInfo.systemMemorySize;
+        req.QuestionType = (short)selectedType;
+        req.Description = inputQuestionDescription.value;
+        req.ContactMail = inputContactMail.value;
+        Singleton<GameServerService>.Instance.SendCommand(req, (ServerServiceEvent evt) => {
+            if (evt.data is BugReportRes)
+            {
+                NGUITools.SetActive(objMainPanel.gameObject, false);
+                NGUITools.SetActive(objResponsePanel.gameObject, true);
+            }
+        });
     }
 }

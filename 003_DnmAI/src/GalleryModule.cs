@@ -48,7 +48,7 @@ public sealed class GalleryModule : ModuleBase<GalleryModule>,INotifyCounter {
 		var galleryFragments = ModuleBase<PlayerDataModule>.Instance.LocalData.GalleryFragment;
 		if (galleryFragments == null) return;
 		foreach (var key in galleryFragments) {
-			dicGallery.Add(Convert.ToInt32(key.Key),key.Value);
+			dicGallery[Convert.ToInt32(key.Key)] = key.Value;
 		}
 		galleryUpdateTime = ModuleBase<PlayerDataModule>.Instance.LocalData.GalleryUpdateTime;
 	}

@@ -626,6 +626,7 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
     {
         if (playerPVPNotifyInfo != null)
         {
+            PlayerPVPInfo pvpInfo = PlayerPVPInfoData;
             foreach (KeyValuePair<string, int> data in playerPVPNotifyInfo.dicNotifyInfo)
             {
                 // The same parse rule applies to PVP keys: an unknown name throws and no PVP
@@ -635,32 +636,32 @@ public class PlayerDataModule : ModuleBase<PlayerDataModule>
                 {
 
                     case NotifyPlayPVPInfo.NotifyType.ChallengePoint:
-                        // Writes go through PlayerPVPInfoData, so regeneration may run before each
-                        // assignment, and fields set later in the batch overwrite it.
-                        PlayerPVPInfoData.challengePoint = System.Convert.ToInt16(data.Value);
+                        // Written to the record itself: a read of PlayerPVPInfoData between the
+                        // writes would run regeneration with the old update time.
+                        pvpInfo.challengePoint = System.Convert.ToInt16(data.Value);
                         break;
                     case NotifyPlayPVPInfo.NotifyType.ChallengeUpdateTime:
-                        PlayerPVPInfoData.challengeUpdateTime = data.Value;
+                        pvpInfo.challengeUpdateTime = data.Value;
                         break;
                     case NotifyPlayPVPInfo.NotifyType.Buff:
-                        PlayerPVPInfoData.Buff = data.Value;
+                        pvpInfo.Buff = data.Value;
                         break;
                     case NotifyPlayPVPInfo.NotifyType.BuffFinishTime:
-                        PlayerPVPInfoData.BuffFinishTime = data.Value;
+                        pvpInfo.BuffFinishTime = data.Value;
                         break;
 
                     case NotifyPlayPVPInfo.NotifyType.Score:
-                        PlayerPVPInfoData.score = data.Value;
+                        pvpInfo.score = data.Value;
                         break;
 
                     case NotifyPlayPVPInfo.NotifyType.TotalWin:
-                        PlayerPVPInfoData.TotalWin = data.Value;
+                        pvpInfo.TotalWin = data.Value;
                         break;
                     case NotifyPlayPVPInfo.NotifyType.DailyWin:
-                        PlayerPVPInfoData.DailyWin = data.Value;
+                        pvpInfo.DailyWin = data.Value;
                         break;
                     case NotifyPlayPVPInfo.NotifyType.LastMatchTime:
-                        PlayerPVPInfoData.lastMatchTime = data.Value;
+                        pvpInfo.lastMatchTime = data.Value;
                         break;
                 }
             }

@@ -1,4 +1,4 @@
-// Stand-in for the game server: the account requests (name change, serial code exchange), answered
+// Stand-in for the game server: the account requests (name change, serial code exchange, bug report), answered
 // from the in-memory state.
 using System.Collections.Generic;
 using DivinaMProtocol;
@@ -12,8 +12,16 @@ namespace GameServerStandIn
 		private static readonly string[] serialCodes = { "WELCOME2015" };
 		private readonly Dictionary<Player, HashSet<string>> usedSerials = new Dictionary<Player, HashSet<string>>();
 
+		/// <summary>The bug reports the players sent, in the order they came.</summary>
+		public readonly List<BugReportReq> BugReports = new List<BugReportReq>();
+
 		partial void RegisterAccountHandlers()
 		{
+			OnPlayer<BugReportReq>((player, req) =>
+			{
+				BugReports.Add(req);
+				return new BugReportRes();
+			});
 			OnPlayer<ChangeNameReq>((player, req) =>
 			{
 				var res = new ChangeNameRes { iResultValue = Response_Result.success_ChangeName };

@@ -89,7 +89,7 @@ namespace GameServerStandIn
 				short level = (short)(facilities.GetFacilityLevel(req.m_iUpgradeFacilityType) + 1);
 				facilities.Add((int)req.m_iUpgradeFacilityType, level);
 				player.Info.Gold -= FACILITY_COST;
-				var res = new FacilityUpgradeRes { iResultValue = Response_Result.success_Territory };
+				var res = new FacilityUpgradeRes { iResultValue = Response_Result.success_Upgrade };
 				res.AddFacilityInfo((int)req.m_iUpgradeFacilityType, level);
 				return res;
 			});

@@ -477,6 +477,29 @@ public class AccountSettingsTests
 			Assert.Equal("Logging in", topics[0].buttonText);
 		}
 	}
+
+	[Fact]
+	public void BugReportSendsWhatTheScreenHoldsThenShowsTheResponsePanel()
+	{
+		using (var game = new Game())
+		{
+			AccountKit.ReadShippedData();
+			game.NewPlayer();
+			BugReport report = AccountKit.Screen<BugReport>((view, go) => TreasureKit.Fill(view));
+			report.Show();
+			report.inputQuestionDescription.value = "The gate does not open";
+			report.inputContactMail.value = "tester@example.com";
+
+			AccountKit.Click(report.btnSend);
+			game.Until(() => report.objResponsePanel.activeSelf);
+			Assert.False(report.objMainPanel.activeSelf);
+			BugReportReq sent = Assert.Single(game.Server.State.BugReports);
+			Assert.Equal("The gate does not open", sent.Description);
+			Assert.Equal("tester@example.com", sent.ContactMail);
+			Assert.Equal((short)QuestionType.GAMEPLAY, sent.QuestionType);
+			Assert.Equal(SystemInfo.systemMemorySize, sent.Memory);
+		}
+	}
 }
 
 public class AccountPlayerTests

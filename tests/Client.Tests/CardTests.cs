@@ -407,6 +407,10 @@ public class CardGalleryTests
 			Assert.Equal(5, CardWorld.Gallery.GetFragmentByCardID(200005));
 			Assert.Equal(2, CardWorld.Gallery.NotifyCount);
 			Assert.Equal((short)25, ModuleBase<PlayerDataModule>.Instance.LocalData.GalleryFragment["1"]);
+
+			// Each first-data step starts the modules again, over the saved fragments.
+			ModuleManager.Instance.Startup();
+			Assert.Equal(25, CardWorld.Gallery.GetFragmentByGalleryID(1));
 		}
 	}
 

@@ -476,6 +476,25 @@ public class SocialPlayerInfoTests
 	}
 
 	[Fact]
+	public void ASpentChallengePointAtTheCapIsNotRecoveredByTheNotify()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			PlayerDataModule player = ModuleBase<PlayerDataModule>.Instance;
+			player.PlayerPVPInfoData.challengePoint = 5;
+			player.PlayerPVPInfoData.challengeUpdateTime = ServerTime.UnixTimeStamp - 3000;
+			var notify = new NotifyPlayPVPInfo();
+			notify.Add(NotifyPlayPVPInfo.NotifyType.ChallengePoint, 4);
+			notify.Add(NotifyPlayPVPInfo.NotifyType.ChallengeUpdateTime, ServerTime.UnixTimeStamp);
+
+			player.UpdateSyncData(new AchievementListRes { PlayerPVPNotifyInfo = notify });
+
+			Assert.Equal(4, player.PlayerPVPInfoData.challengePoint);
+		}
+	}
+
+	[Fact]
 	public void LocalDataIsSavedPerPlayerAndReadBackAtTheNextLogin()
 	{
 		using (var game = new Game())
@@ -537,10 +556,6 @@ public class SocialNotificationTests
 		using (var game = new Game())
 		{
 			SocialPlay.Begin(game);
-			var go = new GameObject("Notification");
-			go.AddComponent<NotificationManager>();
-			go.AddComponent<NotificationScheduler>();
-			EngineLoop.Step(1f / 30f);
 			PlayerInfo info = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
 			info.ActionPoint = 20;
 			info.ActionUpdateTime = ServerTime.UnixTimeStamp - 600;   // 2 of 10 points back, 8 * 300 s to go
