@@ -216,7 +216,16 @@ namespace GameServerStandIn
 			}
 			if (relative == "UpdateFileList.txt" && File.Exists(file))
 				return Encoding.UTF8.GetBytes(FileList(folder, File.ReadAllLines(file)));
-			return File.Exists(file) ? File.ReadAllBytes(file) : null;
+			if (File.Exists(file))
+				return File.ReadAllBytes(file);
+			string list = Path.Combine(folder, "UpdateFileList.txt");
+			foreach (string line in File.Exists(list) ? File.ReadAllLines(list) : new string[0])
+			{
+				string[] cells = line.Split(',');
+				if (!line.StartsWith("#") && cells.Length > 4 && cells[0].Trim() == relative)
+					return Encoding.ASCII.GetBytes(cells[4].Trim());
+			}
+			return null;
 		}
 
 		/// <summary>
@@ -242,7 +251,9 @@ namespace GameServerStandIn
 
 		/// <summary>
 		/// The file list (path,version,size,isPatchFile lines) with each shipped file's real size,
-		/// so the client's size check holds however the files are edited.
+		/// so the client's size check holds however the files are edited. Art and sound are not
+		/// shipped: a line's fifth cell names the engine type of the blank placeholder served for
+		/// it (see the engine stand-in's AssetBundle); the client gets the line without that cell.
 		/// </summary>
 		private static string FileList(string folder, string[] lines)
 		{
@@ -253,6 +264,11 @@ namespace GameServerStandIn
 				string file = cells.Length >= 3 ? Path.Combine(folder, cells[0].Trim()) : null;
 				if (file != null && !line.StartsWith("#") && File.Exists(file))
 					cells[2] = new FileInfo(file).Length.ToString();
+				else if (cells.Length > 4 && !line.StartsWith("#"))
+				{
+					cells[2] = cells[4].Trim().Length.ToString();
+					Array.Resize(ref cells, 4);
+				}
 				sb.Append(string.Join(",", cells)).Append('\n');
 			}
 			return sb.ToString();

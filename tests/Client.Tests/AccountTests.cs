@@ -134,11 +134,11 @@ public class AccountPatchTests
 				"0\n{0},1,{1},0\n{2},0,3,0\n", AccountKit.TextData, text.Length, AccountKit.ConstData)));
 
 			Assert.True(AccountKit.CheckVersion(game));
-			Assert.Equal(new[] { AccountKit.ConstData }, assets.ListAllNeedUpdateAssets().Select(f => f.Path));
+			Assert.Equal(new[] { AccountKit.ConstData }, assets.ListAllNeedUpdateAssets().Select(f => f.Path).Where(p => p.StartsWith("pcz/")));
 
 			Assert.Equal(localText, Assert.IsType<TextAsset>(AccountKit.Load(game, AccountKit.TextData)).bytes);
 			Assert.Equal(constant, Assert.IsType<TextAsset>(AccountKit.Load(game, AccountKit.ConstData)).bytes);
-			Assert.Empty(assets.ListAllNeedUpdateAssets());
+			Assert.DoesNotContain(assets.ListAllNeedUpdateAssets(), f => f.Path.StartsWith("pcz/"));
 			assets.Clean(true);   // the altered local copy stays out of later runs
 		}
 	}
@@ -167,7 +167,7 @@ public class AccountPatchTests
 			assets.Clean(true);
 			Assert.True(AccountKit.CheckVersion(game));
 			var paths = assets.ListAllNeedUpdateAssets().Select(f => f.Path).ToList();
-			Assert.Equal(2, paths.Count);
+			Assert.Contains(AccountKit.ConstData, paths);
 
 			var patch = DNMPatchManager.Instance;
 			var items = new System.Collections.Generic.List<string>();

@@ -36,6 +36,41 @@ public class StartTests
 	}
 }
 
+public class PatchTests
+{
+	[Fact]
+	public void PatchControllerDownloadsTheListedPatchFilesAndTheMobsToTheEnd()
+	{
+		using (var game = new Game())
+		{
+			var assets = Singleton<AssetManager>.Instance;
+			assets.Clean(true);
+			Assert.True(AccountKit.CheckVersion(game));
+			AccountKit.ReadShippedData();
+			int listed = assets.ListPatchFiles().Length;
+			Assert.True(listed > 0);
+
+			PatchController patch = AccountKit.Screen<PatchController>((view, go) =>
+			{
+				view.infoField = AccountKit.Part<UILabel>(go);
+				view.progressBar = AccountKit.Part<UIProgressBar>(go);
+				view.loadingView = NGUITools.AddChild(go);
+				view.blackMask = NGUITools.AddChild(go);
+				view.objFlyingBoat = NGUITools.AddChild(go);
+			});
+			game.Until(() => patch.progressBar.value == 1f && assets.ListPatchFiles().Length == 0);
+
+			Assert.EndsWith(listed + "/" + listed, patch.infoField.text);
+			Assert.StartsWith(ConstDataUtil.GetUIText(362), patch.infoField.text);
+			Assert.True(assets.LocalContains("Actor/MM012.unity3d"));
+			Assert.True(assets.LocalContains("BGM/MAINCITY.mp3"));
+			// A downloaded blank placeholder loads as the engine object its path holds.
+			Assert.IsType<UnityEngine.GameObject>(AccountKit.Load(game, "Actor/MM012.unity3d"));
+			Assert.IsType<UnityEngine.Texture2D>(AccountKit.Load(game, "ActorTexture/MM098/MM098_0.unity3d"));
+		}
+	}
+}
+
 public class ConstDataTests
 {
 	[Fact]
