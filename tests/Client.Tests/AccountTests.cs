@@ -287,7 +287,7 @@ public class AccountTextDataTests
 				ConstDataReader.Instance.isLazyMode = false;
 			}
 
-			Assert.Equal("Valid until 2015/6/1 9:05", ConstDataUtil.GetUIText(894, 2015, 6, 1, 9, "05"));
+			Assert.Equal("Valid until 2015/6/1 9:05", ConstDataUtil.GetUIText(894, 2015, 6, 1, 9, 5));
 			Assert.Equal("TEXT_NOT_FOUND_ID=99999", ConstDataUtil.GetUIText(99999));
 			Assert.Equal("No server is available.", ConstDataUtil.GetMessage(51200007));
 			Assert.Null(ConstDataUtil.GetMessage(99999));

@@ -3,12 +3,12 @@ using UnityEngine;
 
 /// <summary>
 /// Fills text from the data tables: "{0}", "{1}"... take the values in order (a placeholder with
-/// no value stays as it is), and the two characters "\n" become a line break, as a table cell
-/// cannot hold one.
+/// no value stays as it is; "{4:00}" formats a number as string.Format does), and the two
+/// characters "\n" become a line break, as a table cell cannot hold one.
 /// </summary>
 public static class StringParseUtil
 {
-	private static readonly Regex Placeholder = new Regex(@"\{(\d+)\}");
+	private static readonly Regex Placeholder = new Regex(@"\{(\d+)(?::([^}]*))?\}");
 
 	public static string Parse(string text, params object[] values)
 	{
@@ -24,7 +24,11 @@ public static class StringParseUtil
 		return Placeholder.Replace(text, m =>
 		{
 			int index = int.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
-			return index < values.Length ? System.Convert.ToString(values[index], System.Globalization.CultureInfo.InvariantCulture) : m.Value;
+			if (index >= values.Length)
+				return m.Value;
+			System.IFormattable number = values[index] as System.IFormattable;
+			return number != null && m.Groups[2].Success ? number.ToString(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture)
+				: System.Convert.ToString(values[index], System.Globalization.CultureInfo.InvariantCulture);
 		});
 	}
 }
