@@ -436,4 +436,23 @@ public class CardGalleryTests
 			Assert.Equal(4, CardWorld.Cards.CardNum);
 		}
 	}
+
+	[Fact]
+	public void TheGalleryScreenListsEveryIllustrationOnceTheDataCame()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			GalleryPanelController view = AccountKit.Screen<GalleryPanelController>((screen, go) =>
+			{
+				TreasureKit.Fill(screen);
+				TreasureKit.Fill(screen.FilterSelector);
+			});
+			view.Show(true);
+			game.Until(() => view.CheckCreated());
+
+			Assert.Equal(new[] { 1, 2, 3 }, view.galleryGridList.DataProvider.Cast<IIIUSTRATIONS>().Select(g => g.n_ID));
+			Assert.Equal("Gallery", view.Title);
+		}
+	}
 }

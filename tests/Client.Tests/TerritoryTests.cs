@@ -102,6 +102,20 @@ public class TerritoryFacilityTests
 	}
 
 	[Fact]
+	public void TheWorkshopListsItsRecipeAndTheInfirmaryItsBattleItems()
+	{
+		using (var game = new Game())
+		{
+			TerritoryModule territory = StartTerritory(game);
+			WorkshopItem recipe = Assert.Single(territory.ListWorkShopItems());
+			Assert.Equal(1, recipe.dataRef.n_ID);
+			Assert.Equal(4, recipe.itemDataRef.n_ID);
+			Assert.Equal("Workshop", ConstDataUtil.DataReader.GetRow<DEVELOPLAB_NAME>(524, territory.FindFacility(FacilityType.Craft1).NowLevelData.n_ID).s_NAME);
+			Assert.Equal(2, Assert.Single(ModuleBase<ItemModule>.Instance.ListAvaiableMedicinals()).n_ID);
+		}
+	}
+
+	[Fact]
 	public void HarvestingTheGoldMineRestartsItsFillTime()
 	{
 		using (var game = new Game())
