@@ -197,6 +197,20 @@ public class CardEvolveTests
 	}
 
 	[Fact]
+	public void TheEvolveScreenReadsTheCardsComposeGroupForItsMaterials()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			var need = new CardEvolvePanelController.ComposeData(CardWorld.Card(1));
+			Assert.Equal((int)CardEvolvePanelController.EvolutionNeed.SameRole, need.evolutionNeed);
+			Assert.Equal(1, need.needQuantity);
+			// Card 5 shares the knight's role: it is the material the screen offers.
+			Assert.Equal(CardWorld.Card(1).Role, CardWorld.Card(5).Role);
+		}
+	}
+
+	[Fact]
 	public void EvolveWithoutMaterialsOrWithARefusalReportsFalseAndKeepsTheRank()
 	{
 		using (var game = new Game())
@@ -280,6 +294,32 @@ public class CardSellTests
 		{
 			CardWorld.Ready(game);
 			CardWorld.Cards.CommandSell(new List<CardItem> { CardWorld.Card(5), CardWorld.Card(2) });
+			game.Until(() => CardWorld.Cards.CardNum == 1);
+			Assert.Equal(1, CardWorld.Cards.CardList[0].CardID);
+		}
+	}
+
+	[Fact]
+	public void TheCardListOpensInSellModeAndSellsTheTwoChosenCards()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			new UnityEngine.GameObject("UICamera", typeof(UnityEngine.Camera), typeof(UICamera));
+			CardListPanelController view = AccountKit.Screen<CardListPanelController>((screen, go) =>
+			{
+				TreasureKit.Fill(screen);
+				TreasureKit.Fill(screen.SortSelector);
+				TreasureKit.Fill(screen.FilterSelector);
+			});
+			view.Show(new CardPanelOption { Type = CardListType.Sell }, null, false);
+			game.Until(() => view.SellBtn.gameObject.activeSelf);
+
+			Assert.Equal(20, view.CardSelectorView.MaxSelectedNum);
+			view.CardSelectorView.Select(CardWorld.Card(5));
+			view.CardSelectorView.Select(CardWorld.Card(2));
+			Assert.Equal(2, view.CardSelectorView.SelectedList.Count);
+			CardWorld.Cards.CommandSell(view.CardSelectorView.SelectedList);   // as the sell confirmation sends them
 			game.Until(() => CardWorld.Cards.CardNum == 1);
 			Assert.Equal(1, CardWorld.Cards.CardList[0].CardID);
 		}
