@@ -204,6 +204,7 @@ public class AccountPatchTests
 			UnityEngine.EngineLoop.Step(1f / 30f);
 
 			game.Until(() => LoginServerService.Instance.CurrentRegion != null);
+			Assert.Equal("Connecting...", ConstDataUtil.GetUIText(818));   // the app's default text
 			RegionSetting region = LoginServerService.Instance.CurrentRegion;
 			Assert.Equal("Local", region.Name);
 			Assert.Equal(game.Server.Host, region.Url);
