@@ -437,7 +437,7 @@ public class TerritoryModule : ModuleBase<TerritoryModule>, INotifyCounter
         FacilityUpgradeRes response = data as FacilityUpgradeRes;
         if (response != null)
         {
-            if (response.iResultValue == DivinaMProtocol.Response_Result.success_Territory)
+            if (response.iResultValue == DivinaMProtocol.Response_Result.success_Upgrade)
             {
                 SyncFacilityInfo(response.m_Facility);
             }

@@ -37,7 +37,12 @@ namespace GameServerStandIn
 				List<CardInfo> materials = Materials(player, req.Target, req.MaterialList);
 				if (target == null || materials == null)
 					return new UpgradeCardRes { iResultValue = target == null ? Response_Result.err_Card_GradeTargetNotFound : Response_Result.err_Card_CardNotFound };
+				// Each material costs the LEVEL_DATA n_MONEY of the target's level (CardItem.FusionCost).
+				int cost = Cell(Row(4, Level(target)), "n_MONEY") * materials.Count;
+				if (player.Info.Gold < cost)
+					return new UpgradeCardRes { iResultValue = Response_Result.err_Card_MoneyNotEnough };
 				var res = new UpgradeCardRes { iResultValue = Response_Result.success_Upgrade, multiply = 1f };
+				AddGold(player, -cost, res);
 				target.m_iEXP += UpgradeExpPerMaterial * materials.Count;
 				res.CardNotifyInfo = RemoveCards(player, materials);
 				res.CardNotifyInfo.Add(target.m_iUniqueID, NotifyCardInfo.NotifyType.EXP, (long)target.m_iEXP);
@@ -49,6 +54,8 @@ namespace GameServerStandIn
 				List<CardInfo> materials = Materials(player, req.Target, req.MaterialList);
 				if (target == null || materials == null)
 					return new EvolveCardRes { iResultValue = Response_Result.err_Card_GradeMaterialNotEnough };
+				if (System.Math.Max(target.m_iRare, (byte)1) >= Cell(Row(2, target.m_iCardID), "n_COMPOSE_LIMIT"))
+					return new EvolveCardRes { iResultValue = Response_Result.err_Card_CardGradeIsMax };
 				target.m_iRare = (byte)(System.Math.Max(target.m_iRare, (byte)1) + 1);
 				var res = new EvolveCardRes { iResultValue = Response_Result.success_Card, CardNotifyInfo = RemoveCards(player, materials) };
 				res.CardNotifyInfo.Add(target.m_iUniqueID, NotifyCardInfo.NotifyType.Rare, (long)target.m_iRare);
@@ -67,6 +74,14 @@ namespace GameServerStandIn
 					if (item == null || item.m_iStack < trade.m_iAmount)
 						return new EnhanceCardRes { iResultValue = Response_Result.err_Card_GradeMaterialNotEnough };
 				}
+				// Each unit of material costs the n_STRENGTHENMONEY of the STRENGTHEN_INFO row the
+				// attribute's experience is in (the first whose n_EXPERIENCE_MAX reaches it, else the last).
+				int exp = req.EnhanceType == (byte)CardEnhanceType.ATK ? target.m_iAtkEnhanceExp : req.EnhanceType == (byte)CardEnhanceType.DEF ? target.m_iDefEnhanceExp : target.m_iHPEnhanceExp;
+				List<Dictionary<string, string>> rows = Table(67).Values.ToList();
+				int cost = Cell(rows.FirstOrDefault(r => Cell(r, "n_EXPERIENCE_MAX") >= exp) ?? rows.LastOrDefault(), "n_STRENGTHENMONEY") * req.MaterialList.Sum(t => t.m_iAmount);
+				if (player.Info.Gold < cost)
+					return new EnhanceCardRes { iResultValue = Response_Result.err_EnhanceGoldNotEnough };
+				AddGold(player, -cost, res);
 				foreach (TradeItemInfo trade in req.MaterialList)
 				{
 					ItemInfo item = player.Items.First(i => i.m_iUniqueID == trade.m_iItemUniqueID);
@@ -124,6 +139,9 @@ namespace GameServerStandIn
 				owned.TryGetValue(req.m_iGalleryID, out have);
 				if (have < row.Value)
 					return new GalleryMaterializeRes { iResultValue = Response_Result.err_FragmentNotEnough, m_iGalleryID = req.m_iGalleryID, m_iRemainScrap = have };
+				int cost = Cell(Row(76, req.m_iGalleryID), "n_MONEY");
+				if (player.Info.Gold < cost)
+					return new GalleryMaterializeRes { iResultValue = Response_Result.err_NotEnoughMoney, m_iGalleryID = req.m_iGalleryID, m_iRemainScrap = have };
 				owned[req.m_iGalleryID] = (short)(have - row.Value);
 				var card = new CardInfo { m_iUniqueID = nextUid++, m_iCardID = row.Key };
 				player.Cards.Add(card);
@@ -136,6 +154,7 @@ namespace GameServerStandIn
 					CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>(),
 				};
 				res.CardNotifyInfo.Add(card.m_iUniqueID, NotifyCardInfo.NotifyType.Add, (long)card.m_iCardID);
+				AddGold(player, -cost, res);
 				return res;
 			});
 		}
@@ -167,7 +186,23 @@ namespace GameServerStandIn
 			return notify;
 		}
 
-		/// <summary>Cards in a party are not sold.</summary>
+		/// <summary>
+		/// The card's level as CardItem.Level counts it: the last LEVEL_DATA row, up to ROLE_MAX_LEVEL of
+		/// its rank, whose n_ROLE_TOTALEXP its experience reaches.
+		/// </summary>
+		private static int Level(CardInfo card)
+		{
+			int level = 1;
+			for (int i = 1; i <= Variable("ROLE_MAX_LEVEL" + System.Math.Max(card.m_iRare, (byte)1)) && Row(4, i) != null; i++)
+			{
+				if (card.m_iEXP < Cell(Row(4, i), "n_ROLE_TOTALEXP"))
+					break;
+				level = i;
+			}
+			return level;
+		}
+
+		/// <summary>Cards in a party are not sold; each pays its CARD_DATA n_SELL times its level (CardItem.Price).</summary>
 		private static Response Sell(Player player, List<long> uids, GameServerRes res)
 		{
 			List<CardInfo> cards = uids == null ? null : uids.Select(uid => FindCard(player, uid)).ToList();
@@ -179,6 +214,7 @@ namespace GameServerStandIn
 			{
 				res.iResultValue = Response_Result.success_Upgrade;
 				res.CardNotifyInfo = RemoveCards(player, cards);
+				AddGold(player, cards.Sum(c => Cell(Row(2, c.m_iCardID), "n_SELL") * Level(c)), res);
 			}
 			return res;
 		}

@@ -148,11 +148,64 @@ namespace GameServerStandIn
 			}
 		}
 
-		private void GiveItem(Player player, int itemId, GameServerRes res)
+		/// <summary>
+		/// A new stack: the client makes it empty on Add and takes its amount from the Stack after it.
+		/// </summary>
+		private void GiveItem(Player player, int itemId, GameServerRes res, int amount = 1)
 		{
-			var item = new ItemInfo { m_iUniqueID = nextUid++, m_iItemID = itemId, m_iStack = 1, m_iUpdateTime = Now };
+			var item = new ItemInfo { m_iUniqueID = nextUid++, m_iItemID = itemId, m_iStack = (short)amount, m_iUpdateTime = Now };
 			player.Items.Add(item);
 			NotifyItem(res, item.m_iUniqueID, NotifyItemInfo.NotifyType.Add, itemId);
+			NotifyItem(res, item.m_iUniqueID, NotifyItemInfo.NotifyType.Stack, item.m_iStack);
+		}
+
+		/// <summary>Adds gold (a negative amount pays it) and tells the client the new sum.</summary>
+		private static void AddGold(Player player, int amount, GameServerRes res)
+		{
+			player.Info.Gold += amount;
+			NotifyPlayer(res, NotifyPlayInfo.NotifyType.Gold, player.Info.Gold);
+		}
+
+		/// <summary>
+		/// Grants a reward of an exchange type with its notify. Gold, friend and action points and
+		/// (free) diamonds count id, as the client's reward screens show them; items and cards give
+		/// num of id. False for a kind not kept here.
+		/// </summary>
+		private bool Grant(Player player, ExchangeType type, int id, int num, GameServerRes res)
+		{
+			switch (type)
+			{
+				case ExchangeType.Item:
+					GiveItem(player, id, res, num);
+					return true;
+				case ExchangeType.Gold:
+					AddGold(player, id, res);
+					return true;
+				case ExchangeType.Friend_Point:
+					player.Info.FriendPoint += (short)id;
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FriendPoint, player.Info.FriendPoint);
+					return true;
+				case ExchangeType.Action_Point:
+					player.Info.ActionPoint += (short)id;
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.ActionPoint, player.Info.ActionPoint);
+					return true;
+				case ExchangeType.Diamond:
+					player.Info.FreeDiamond += id;
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond);
+					return true;
+				case ExchangeType.Card:
+					if (res.CardNotifyInfo == null)
+						res.CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>();
+					for (int n = 0; n < num; n++)
+					{
+						var card = new CardInfo { m_iUniqueID = nextUid++, m_iCardID = id };
+						player.Cards.Add(card);
+						res.CardNotifyInfo.Add(card.m_iUniqueID, NotifyCardInfo.NotifyType.Add, card.m_iCardID);
+					}
+					return true;
+				default:
+					return false;
+			}
 		}
 
 		/// <summary>
@@ -171,10 +224,9 @@ namespace GameServerStandIn
 			}
 			for (int i = 0; i < lines.Count; i++)
 			{
-				player.Info.Gold += Cell(Row(51, items[i].m_iItemID), "n_PRICE_BUY") * lines[i].m_iAmount;
+				AddGold(player, Cell(Row(51, items[i].m_iItemID), "n_PRICE_BUY") * lines[i].m_iAmount, res);
 				TakeItem(player, items[i], lines[i].m_iAmount, res);
 			}
-			NotifyPlayer(res, NotifyPlayInfo.NotifyType.Gold, player.Info.Gold);
 			res.iResultValue = Response_Result.success_Sell;
 			return res;
 		}
@@ -239,8 +291,7 @@ namespace GameServerStandIn
 							break;
 					}
 				}
-				player.Info.Gold -= Cell(recipe, "n_COSTCOIN");
-				NotifyPlayer(res, NotifyPlayInfo.NotifyType.Gold, player.Info.Gold);
+				AddGold(player, -Cell(recipe, "n_COSTCOIN"), res);
 				res.m_iProduceItemID = Cell(recipe, "n_ITEMID_1");
 				GiveItem(player, res.m_iProduceItemID, res);
 				res.iResultValue = Response_Result.success_CraftItem;

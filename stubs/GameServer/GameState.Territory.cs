@@ -19,8 +19,6 @@ namespace GameServerStandIn
 			public NotifyFacilityInfo Facilities = new NotifyFacilityInfo();
 		}
 
-		private const int GOLD_PER_MINUTE = 10;
-		private const int FACILITY_COST = 100;
 		private readonly Dictionary<Player, Land> lands = new Dictionary<Player, Land>();
 
 		/// <summary>
@@ -60,16 +58,20 @@ namespace GameServerStandIn
 			});
 
 			OnPlayer<TerritoryInfoReq>((player, req) => new TerritoryInfoRes { iResultValue = Response_Result.success_Territory, Info = LandOf(player).Territory });
-			// The mine yields per whole minute since the last harvest; nothing yielded yet is refused.
+			// The mine yields its level's GOLD_MINE n_GOLD_EACH per whole GOLD_GAP since the last harvest, up to
+			// the mine limit level's MINE_LIMIT n_GOLD_LIMIT; nothing yielded yet is refused.
 			OnPlayer<HarvestGoldMineReq>((player, req) =>
 			{
-				TerritoryInfo territory = LandOf(player).Territory;
-				int gold = (Now - territory.GoldMineTime) / 60 * GOLD_PER_MINUTE;
+				Land land = LandOf(player);
+				TerritoryInfo territory = land.Territory;
+				int gold = (Now - territory.GoldMineTime) / Variable("GOLD_GAP") * Cell(FacilityRow(69, "n_DEVTYPE_NEED", FacilityType.GoldMine, land), "n_GOLD_EACH");
+				gold = System.Math.Min(gold, Cell(FacilityRow(73, "n_DEVTYPE_NEED", FacilityType.GoldMineLimit, land), "n_GOLD_LIMIT"));
 				if (gold <= 0)
 					return new HarvestGoldMineRes { iResultValue = Response_Result.err_Territory_CannotHarvest };
 				territory.GoldMineTime = Now;
-				player.Info.Gold += gold;
-				return new HarvestGoldMineRes { iResultValue = Response_Result.success_Territory, ProducedGold = gold, GoldMineTime = Now };
+				var res = new HarvestGoldMineRes { iResultValue = Response_Result.success_Territory, ProducedGold = gold, GoldMineTime = Now };
+				AddGold(player, gold, res);
+				return res;
 			});
 			OnPlayer<HarvestFountainReq>((player, req) =>
 			{
@@ -80,17 +82,22 @@ namespace GameServerStandIn
 				return new HarvestFountainRes { iResultValue = Response_Result.success_Territory, ProducedItems = new List<FountainItem>(), FountainTime = Now };
 			});
 			OnPlayer<FacilityInformationReq>((player, req) => new FacilityInformationRes { iResultValue = Response_Result.success_Territory, m_Facility = LandOf(player).Facilities });
-			// Each level up costs the same gold; the reply tells the upgraded facility's new level.
+			// A level up costs the DEVELOPLAB n_DEVCOST of the facility's level and needs a row for the next
+			// level; the reply tells the upgraded facility's new level and the gold left.
 			OnPlayer<FacilityUpgradeReq>((player, req) =>
 			{
-				if (player.Info.Gold < FACILITY_COST)
+				Land land = LandOf(player);
+				var type = (FacilityType)req.m_iUpgradeFacilityType;
+				short level = (short)(land.Facilities.GetFacilityLevel(req.m_iUpgradeFacilityType) + 1);
+				int cost = Cell(FacilityRow(41, "n_DEVTYPE", type, land), "n_DEVCOST");
+				if (FacilityRow(41, "n_DEVTYPE", type, land, 1) == null)
+					return new FacilityUpgradeRes { iResultValue = Response_Result.err_MaximumLevel };
+				if (player.Info.Gold < cost)
 					return new FacilityUpgradeRes { iResultValue = Response_Result.err_NotEnoughtGold };
-				NotifyFacilityInfo facilities = LandOf(player).Facilities;
-				short level = (short)(facilities.GetFacilityLevel(req.m_iUpgradeFacilityType) + 1);
-				facilities.Add((int)req.m_iUpgradeFacilityType, level);
-				player.Info.Gold -= FACILITY_COST;
-				var res = new FacilityUpgradeRes { iResultValue = Response_Result.success_Territory };
+				land.Facilities.Add((int)req.m_iUpgradeFacilityType, level);
+				var res = new FacilityUpgradeRes { iResultValue = Response_Result.success_Upgrade };
 				res.AddFacilityInfo((int)req.m_iUpgradeFacilityType, level);
+				AddGold(player, -cost, res);
 				return res;
 			});
 
@@ -113,6 +120,20 @@ namespace GameServerStandIn
 				player.Tutorial.executingID = 0;
 				return new SkipTutorialRes { iResultValue = Response_Result.success_Tutorial };
 			});
+		}
+
+		/// <summary>
+		/// The row of a facility table for the facility's level (plus ahead): the type in typeColumn, the
+		/// level in the column after it by name (n_DEVTYPE_NEED/n_DEVLV_NEED, n_DEVTYPE/n_DEVLV).
+		/// </summary>
+		private static Dictionary<string, string> FacilityRow(int tableId, string typeColumn, FacilityType type, Land land, int ahead = 0)
+		{
+			int level = land.Facilities.GetFacilityLevel((int)type) + ahead;
+			string levelColumn = typeColumn.Replace("TYPE", "LV");
+			foreach (Dictionary<string, string> row in Table(tableId).Values)
+				if (Cell(row, typeColumn) == (int)type && Cell(row, levelColumn) == level)
+					return row;
+			return null;
 		}
 	}
 }

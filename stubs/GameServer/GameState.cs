@@ -284,7 +284,7 @@ namespace GameServerStandIn
 				m_PVPPartyIndex = player.PvpParty,
 				m_TerritoryInfo = LandOf(player).Territory,
 				m_Facility = LandOf(player).Facilities,
-				m_dicPocketItem = new Dictionary<string, int>(),
+				m_dicPocketItem = new Dictionary<string, int>(Pocket(player)),
 			});
 			On<ActivitySeriesReq>((account, req) => new ActivitySeriesRes
 			{
@@ -307,13 +307,19 @@ namespace GameServerStandIn
 				iResultValue = Response_Result.success_GetMailList,
 				mListMail = player.Mails,
 			});
+			// The attachment is granted and cleared; the mail stays until it is deleted.
 			OnPlayer<DivinaMProtocol.Mail.RetrieveMailReq>((player, req) =>
 			{
 				MailInfo mail = player.Mails.FirstOrDefault(m => m.m_mailID == req.mailID);
-				if (mail == null)
-					return new DivinaMProtocol.Mail.RetrieveMailRes { iResultValue = Response_Result.err_InvalidMailOrOwner };
-				player.Mails.Remove(mail);
-				return new DivinaMProtocol.Mail.RetrieveMailRes { iResultValue = Response_Result.success_RetrieveMail, mail = mail };
+				var res = new DivinaMProtocol.Mail.RetrieveMailRes { iResultValue = Response_Result.err_InvalidMailOrOwner };
+				if (mail == null || mail.m_AttachID == 0 || !Grant(player, (ExchangeType)mail.m_AttachType, mail.m_AttachID, mail.m_AttachNum, res))
+					return res;
+				mail.m_AttachType = 0;
+				mail.m_AttachID = 0;
+				mail.m_AttachNum = 0;
+				res.iResultValue = Response_Result.success_RetrieveMail;
+				res.mail = mail;
+				return res;
 			});
 			OnPlayer<DivinaMProtocol.Mail.DeleteMailReq>((player, req) =>
 			{

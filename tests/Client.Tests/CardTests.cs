@@ -213,6 +213,15 @@ public class CardEvolveTests
 
 			Assert.False(results[1]);
 			Assert.Equal(1, knight.Rare);
+
+			// At its highest rank (n_COMPOSE_LIMIT 2) the card evolves no further and keeps the material.
+			CardWorld.Cards.CommandEvolve(knight, new List<CardItem> { CardWorld.Card(5) }, results.Add);
+			game.Until(() => results.Count == 3);
+			CardWorld.Cards.CommandEvolve(knight, new List<CardItem> { CardWorld.Card(2) }, results.Add);
+			game.Until(() => results.Count == 4);
+			Assert.Equal(new[] { false, false, true, false }, results);
+			Assert.Equal(2, knight.Rare);
+			Assert.NotNull(CardWorld.Card(2));
 		}
 	}
 }
@@ -242,6 +251,8 @@ public class CardStrengthenTests
 
 			Assert.Equal((byte)EnhanceSuccessType.GOOD, grade);
 			Assert.Equal(150, knight.GetEnhanceHPExp());
+			// Three potions at the first row's n_STRENGTHENMONEY of 10.
+			Assert.Equal(5000 - 30, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
 			Assert.Equal(plainHp + 10, knight.HealthPoint);
 			Assert.Equal(plainAtk, knight.Attack);
 
@@ -279,9 +290,12 @@ public class CardSellTests
 		using (var game = new Game())
 		{
 			CardWorld.Ready(game);
+			int price = CardWorld.Card(5).Price + CardWorld.Card(2).Price;
 			CardWorld.Cards.CommandSell(new List<CardItem> { CardWorld.Card(5), CardWorld.Card(2) });
 			game.Until(() => CardWorld.Cards.CardNum == 1);
 			Assert.Equal(1, CardWorld.Cards.CardList[0].CardID);
+			Assert.Equal(150 + 100, price);
+			Assert.Equal(5000 + price, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
 		}
 	}
 
@@ -428,6 +442,7 @@ public class CardGalleryTests
 			Assert.Equal(1, CardWorld.Cards.FindCardByUID(results[0].Item2).CardID);
 			Assert.Equal(15, CardWorld.Gallery.GetFragmentByGalleryID(1));
 			Assert.Equal(1, CardWorld.Gallery.NotifyCount);
+			Assert.Equal(5000 - 100, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
 
 			CardWorld.Gallery.MaterializeCard(2);
 			game.Until(() => results.Count == 2);

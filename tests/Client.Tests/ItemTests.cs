@@ -194,6 +194,14 @@ public class ItemEquipTests
 			Assert.Equal(Response_Result.success_Equip, result);
 			Assert.Equal(ItemGame.Sword, card.Weapon);
 			Assert.Null(ItemGame.Items.FindItemByUID(sword.UniqueID));
+
+			// A crafted sword takes the slot; the one worn before comes back to the bag as one piece.
+			var crafted = game.Send<CraftRes>(cb => GameServerService.Instance.SendCommand(new CraftReq { m_iCraftID = 1 }, cb));
+			result = null;
+			ModuleBase<CardModule>.Instance.CommandEquip(card, ItemGame.Items.FindItemByID(crafted.m_iProduceItemID), r => result = r);
+			game.Until(() => result != null);
+			Assert.Equal(crafted.m_iProduceItemID, card.Weapon);
+			Assert.Equal(1, ItemGame.Items.FindItemByID(ItemGame.Sword).StackNum);
 		}
 	}
 
@@ -231,9 +239,11 @@ public class ItemPocketTests
 			items.CommandSavePocket(pocket);
 			game.Until(() => items.CurrentPocket.SkillList[0] == 3);
 
-			items.UpdateItemBagFromIntegrateReq(new ItemBag());
-			Assert.True(items.CurrentPocket.IsEmpty);
-			game.Send<PocketItemListRes>(cb => items.SendCommand(new PocketItemListReq(), cb));
+			// The next login's first load resets the pocket with the bag, then restores it.
+			game.Login();
+			bool loaded = false;
+			new LoadFirstDataStep(null, () => loaded = true).Start();
+			game.Until(() => loaded);
 			Assert.Equal(3, items.CurrentPocket.SkillList[0]);
 		}
 	}
@@ -253,6 +263,7 @@ public class ItemWorkshopTests
 			var res = game.Send<CraftRes>(cb => GameServerService.Instance.SendCommand(new CraftReq { m_iCraftID = 1 }, cb));
 			Assert.Equal(Response_Result.success_CraftItem, res.iResultValue);
 			Assert.Equal(4, items.FindItemByID(res.m_iProduceItemID).ItemID);
+			Assert.Equal(1, items.FindItemByID(res.m_iProduceItemID).StackNum);
 			Assert.Equal(3, items.GetItemOwnNum(ItemGame.Potion));
 			Assert.Equal(4500, ItemGame.Player.Gold);
 			Assert.True(items.CheckWorkShopIsAvaiable(recipe));

@@ -68,10 +68,14 @@ public class SocialMailTests
 			MailInfo potions = mail.MailList.Single(m => m.m_AttachType == (byte)ExchangeType.Item);
 			MailInfo gold = mail.MailList.Single(m => m.m_AttachType == (byte)ExchangeType.Gold);
 
+			int purse = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold;
 			MailInfo received = null;
-			Assert.True(mail.ReceiveMail(potions.m_mailID, m => received = m));
+			Assert.True(mail.ReceiveMail(gold.m_mailID, m => received = m));
 			game.Until(() => received != null);
-			Assert.Equal(3, received.m_AttachNum);
+			Assert.Equal(purse + 1000, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
+			// Kept without its attachment, which the mail screen reads as a mail to delete.
+			Assert.Same(received, mail.FindMail(gold.m_mailID));
+			Assert.Equal(0, received.m_AttachID);
 
 			mail.DeleteMail(gold.m_mailID);
 			SocialPlay.Idle(game);
@@ -99,11 +103,13 @@ public class SocialMailTests
 	}
 
 	[Fact]
-	public void MailThatCannotBeTakenIsRefusedAndARefusedDeleteKeepsTheMail()
+	public void MailThatCannotBeTakenIsRefusedAndAnAttachmentIsTakenOnce()
 	{
 		using (var game = new Game())
 		{
 			SocialPlay.Begin(game);
+			ItemModule items = ModuleBase<ItemModule>.Instance;
+			game.Send<DivinaMProtocol.Item.ItemListRes>(cb => items.SendCommand(new DivinaMProtocol.Item.ItemListReq(), cb));
 			MailModule mail = ModuleBase<MailModule>.Instance;
 			game.Send<MailListRes>(cb => mail.SendCommand(new MailListReq(), cb));
 			MailInfo potions = mail.MailList.Single(m => m.m_AttachType == (byte)ExchangeType.Item);
@@ -115,12 +121,15 @@ public class SocialMailTests
 			Assert.False(mail.ReceiveMail(gold.m_mailID, null));
 			Assert.False(GameServerService.Instance.IsRunning);
 
-			// Taken once, the server no longer has the potions mail, so deleting it is refused.
+			// The three potions come as a new stack; taken once, the mail has nothing more to give.
 			mail.ReceiveMail(potions.m_mailID, null);
 			SocialPlay.Idle(game);
-			mail.DeleteMail(potions.m_mailID);
-			SocialPlay.Idle(game);
-			Assert.NotNull(mail.FindMail(potions.m_mailID));
+			Assert.Equal(5 + 3, items.GetItemOwnNum(potions.m_AttachID));
+			var results = new List<MailInfo>();
+			mail.ReceiveMail(potions.m_mailID, results.Add);
+			game.Until(() => results.Count == 1);
+			Assert.Null(results[0]);
+			Assert.Equal(5 + 3, items.GetItemOwnNum(potions.m_AttachID));
 		}
 	}
 }

@@ -110,9 +110,13 @@ public class TerritoryFacilityTests
 			// Both were last harvested an hour ago: the mine (1200 s) and the fountain (1800 s) are full.
 			Assert.Equal(2, territory.NotifyCount);
 
+			DivinaMProtocol.Common.PlayerInfo player = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
+			int gold = player.Gold;
 			var res = game.Send<HarvestGoldMineRes>(cb => territory.SendCommand(new HarvestGoldMineReq(), cb));
 			Assert.Equal(Response_Result.success_Territory, res.iResultValue);
 			Assert.Equal(res.GoldMineTime, territory.Info.GoldMineTime);
+			// A full mine holds its limit.
+			Assert.Equal(gold + 100, player.Gold);
 			// Limit 100 at 5 gold a unit, one unit each 60 s.
 			Assert.Equal(territory.GetGoldMineLastTime().AddSeconds(1200), territory.GetGoldMineEndTime());
 			Assert.Equal(1, territory.NotifyCount);
@@ -154,6 +158,11 @@ public class TerritoryFacilityTests
 			Assert.Equal(new List<int> { 2 }, levels);
 			Assert.True(mine.IsMaxLevel);
 			Assert.False(TerritoryModule.CheckFacilityAvaiable(mine));
+			// Each level up paid its level's n_DEVCOST (100 each); past the last row it is refused.
+			Assert.Equal(5000 - 200, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
+			var refused = game.Send<FacilityUpgradeRes>(cb => territory.SendCommand(new FacilityUpgradeReq { m_iUpgradeFacilityType = (short)FacilityType.GoldMine }, cb));
+			Assert.Equal(Response_Result.err_MaximumLevel, refused.iResultValue);
+			Assert.Equal(5000 - 200, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
 			// Limit 300 at 10 gold a unit.
 			Assert.Equal(territory.GetGoldMineLastTime().AddSeconds(1800), territory.GetGoldMineEndTime());
 		}
