@@ -1,5 +1,5 @@
-// Stand-in for the game server: the stage battle, daily stage record, PVP start and assist battle
-// requests, answered from the in-memory state.
+// Stand-in for the game server: the stage battle, daily stage record, PVP and assist battle
+// requests, answered from the in-memory state. The other players are the PVP rivals.
 using System.Collections.Generic;
 using System.Linq;
 using DivinaMProtocol;
@@ -12,13 +12,17 @@ namespace GameServerStandIn
 {
 	public sealed partial class GameState
 	{
-		/// <summary>A player's battle record: the stage in play, the day's plays and the assist battles.</summary>
+		/// <summary>A player's battle record: the stage and PVP rival in play, the day's plays and the assist battles.</summary>
 		private class BattleRecord
 		{
 			public int Stage;
+			public long Rival;
 			public Dictionary<string, short> Played = new Dictionary<string, short>();
 			public List<AssistBattle> Assists = new List<AssistBattle>();
 		}
+
+		/// <summary>PVP score a won match brings.</summary>
+		private const int PVP_WIN_SCORE = 20;
 
 		private readonly Dictionary<Player, BattleRecord> battles = new Dictionary<Player, BattleRecord>();
 
@@ -28,6 +32,13 @@ namespace GameServerStandIn
 			if (!battles.TryGetValue(player, out record))
 				battles[player] = record = new BattleRecord();
 			return record;
+		}
+
+		/// <summary>The cards of the player's PVP party, leader first.</summary>
+		private static List<CardInfo> PvpParty(Player player)
+		{
+			PartyInfo party = player.Parties.FirstOrDefault(p => p.PartyGroup == player.PvpParty) ?? player.Parties[0];
+			return party.Members.Select(uid => player.Cards.FirstOrDefault(c => c.m_iUniqueID == uid)).Where(c => c != null).ToList();
 		}
 
 		partial void RegisterBattleHandlers()
@@ -76,20 +87,80 @@ namespace GameServerStandIn
 			{
 				dicStageRecord = new Dictionary<string, short>(BattleOf(player).Played),
 			});
-			// Any positive rival answers with the player's own cards as the rival party, led by the last.
-			OnPlayer<PVPStartReq>((player, req) => req.m_rivalIdentify <= 0
-				? new PVPStartRes { iResultValue = Response_Result.err_InvalidRival, m_rivalIdentify = req.m_rivalIdentify }
-				: new PVPStartRes
+			// The other players, each with its PVP party's leader, known by invite code.
+			OnPlayer<PVPMatchReq>((player, req) => new PVPMatchRes
+			{
+				iResultValue = Response_Result.success_MatchList,
+				m_listRival = byId.Values.Select(a => a.Player).Where(p => p != null && p != player).Select(p => new RivalInfo
+				{
+					name = p.Info.Name,
+					exp = p.Info.Exp,
+					score = p.Pvp.score,
+					totalWin = p.Pvp.TotalWin,
+					leaderCard = PvpParty(p).FirstOrDefault(),
+					Identify = p.Info.InviteCode,
+				}).ToList(),
+			});
+			// A player's rival answers with its PVP party; any other positive rival with the player's
+			// own cards, led by the last.
+			OnPlayer<PVPStartReq>((player, req) =>
+			{
+				if (req.m_rivalIdentify <= 0)
+					return new PVPStartRes { iResultValue = Response_Result.err_InvalidRival, m_rivalIdentify = req.m_rivalIdentify };
+				BattleOf(player).Rival = req.m_rivalIdentify;
+				Player rival = FindPlayer(req.m_rivalIdentify);
+				List<CardInfo> cards = rival != null ? PvpParty(rival) : player.Cards;
+				return new PVPStartRes
 				{
 					iResultValue = Response_Result.success_PermitPVPStart,
 					m_rivalIdentify = req.m_rivalIdentify,
-					m_rivalBag = new CardBag { Cards = player.Cards },
-					m_leaderIdentify = player.Cards[player.Cards.Count - 1].m_iUniqueID,
-				});
+					m_rivalBag = new CardBag { Cards = cards },
+					m_leaderIdentify = rival != null ? cards[0].m_iUniqueID : cards[cards.Count - 1].m_iUniqueID,
+				};
+			});
+			// Sent encrypted: the match against the rival of the last PVPStart counts as won.
+			OnPlayer<PVPEndReq>((player, req) =>
+			{
+				BattleRecord record = BattleOf(player);
+				if (record.Rival == 0)
+					return new PVPEndRes { iResultValue = Response_Result.err_InvalidRival };
+				record.Rival = 0;
+				PlayerPVPInfo pvp = player.Pvp;
+				var res = new PVPEndRes { PlayerPVPNotifyInfo = new NotifyPlayPVPInfo() };
+				res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.Score, pvp.score += PVP_WIN_SCORE);
+				res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.TotalWin, ++pvp.TotalWin);
+				res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.DailyWin, ++pvp.DailyWin);
+				return res;
+			});
+			OnPlayer<MyPVPRankReq>((player, req) => new MyPVPRankRes
+			{
+				iResultValue = Response_Result.success_MatchList,
+				mMyRank = 1 + byId.Values.Count(a => a.Player != null && a.Player.Pvp.score > player.Pvp.score),
+			});
 			OnPlayer<AssistBattleListReq>((player, req) => new AssistBattleListRes { listAssistBattle = BattleOf(player).Assists.ToList() });
 			OnPlayer<AssistBattleGiveupReq>((player, req) => new AssistBattleGiveupRes
 			{
 				iResultValue = BattleOf(player).Assists.RemoveAll(a => a.m_IamOwner) > 0 ? Response_Result.success_Giveup : Response_Result.err_AssistBattle_BattleNotExist,
+			});
+			// The dealt HP comes off the boss; a boss brought to 0 is beaten and the battle ends.
+			OnPlayer<AssistBattleEndReq>((player, req) =>
+			{
+				List<AssistBattle> assists = BattleOf(player).Assists;
+				AssistBattle battle = assists.FirstOrDefault(a => a.m_Owner == req.m_AssistOwner);
+				if (battle == null)
+					return new AssistBattleEndRes { iResultValue = Response_Result.err_AssistBattle_BattleNotExist, m_AssistOwner = req.m_AssistOwner };
+				int dealt = System.Math.Min(System.Math.Max(req.m_DealHP, 0), battle.m_RemainHP);
+				battle.m_RemainHP -= dealt;
+				if (battle.m_RemainHP == 0)
+					assists.Remove(battle);
+				return new AssistBattleEndRes
+				{
+					iResultValue = Response_Result.success_AssistBattleEnd,
+					m_AssistOwner = req.m_AssistOwner,
+					m_AssistBattle = battle.m_RemainHP > 0 ? battle : null,
+					m_bWin = battle.m_RemainHP == 0,
+					m_iDamagePoint = dealt,
+				};
 			});
 			OnPlayer<AssistBattleStartReq>((player, req) =>
 			{

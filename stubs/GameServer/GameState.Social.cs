@@ -1,5 +1,8 @@
 // Stand-in for the game server: the friend, achievement, activity and activity quest requests,
-// answered from the in-memory state (players are known by their invite code).
+// answered from the in-memory state (players are known by their invite code). Achievements are
+// checked with the protocol's own AchievementUtility against the player's state, and a claim's
+// reward goes back as player notify info.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using DivinaMProtocol;
@@ -29,6 +32,8 @@ namespace GameServerStandIn
 		public readonly List<ActivityData> Activities = new List<ActivityData>();
 		public readonly List<ActivityData> RecentActivities = new List<ActivityData>();
 		public readonly List<ActivityQuestData> ActivityQuests = new List<ActivityQuestData>();
+		/// <summary>Assist activities on now, seeded from Data/seed.json.</summary>
+		public readonly List<AssistActivityData> AssistActivities = new List<AssistActivityData>();
 
 		public Social SocialOf(int inviteCode)
 		{
@@ -51,15 +56,108 @@ namespace GameServerStandIn
 			return codes.Select(c => FindPlayer(c)).Where(p => p != null).Select(p => Adventurer(p)).ToList();
 		}
 
+		/// <summary>The player as others see it, with the leader of party 0 and the level its experience reaches.</summary>
 		private static AdventurerInfo Adventurer(Player p)
 		{
+			PartyInfo party = p.Parties.FirstOrDefault(g => g.PartyGroup == 0);
+			long leader = party != null && party.Members.Count > 0 ? party.Members[0] : 0;
 			return new AdventurerInfo
 			{
 				m_nPlayerID = p.Info.InviteCode,
 				m_nInviteCode = p.Info.InviteCode,
 				m_sPlayerName = p.Info.Name,
 				m_nLastLoginTime = p.Info.LastLoginTime,
+				m_nPlayerLevel = PlayerLevel(p.Info.Exp),
+				m_leaderCardInfo = p.Cards.FirstOrDefault(c => c.m_iUniqueID == leader) ?? new CardInfo(),
 			};
+		}
+
+		/// <summary>The highest LEVEL_DATA row whose total experience the given experience reaches.</summary>
+		private static int PlayerLevel(int exp)
+		{
+			return Table(4).Where(r => Cell(r.Value, "n_TOTALEXP") <= exp).Select(r => r.Key).DefaultIfEmpty(1).Max();
+		}
+
+		/// <summary>
+		/// The player's status of an ACHIEVEMENT row: what the server holds, else its conditions
+		/// checked by AchievementUtility against the player's state (the prerequisite must be claimed).
+		/// </summary>
+		private AchievementUtility.AchievementStatus AchievementStatus(Player player, int id, Dictionary<string, string> row)
+		{
+			Dictionary<string, AchievementInfo> held = SocialOf(player.Info.InviteCode).Achievements;
+			var data = new AchievementCacheData
+			{
+				ID = id,
+				m_AchievementType = (short)Cell(row, "n_CONDITION_TYPE"),
+				m_Preposition = Cell(row, "n_PREPOSITION"),
+				m_Count = Cell(row, "n_COUNT"),
+				m_CountID = Cell(row, "n_COUNT_GROUP"),
+			};
+			for (short i = 1; i <= AchievementUtility.MAX_CONDITION; i++)
+				if (Cell(row, "n_MUSTBE_" + i) != 0)
+					data.listCondition.Add(new AchievementCondition { m_Index = i, m_Condition = (short)Cell(row, "n_MUSTBE_" + i), m_Value = Cell(row, "n_VALUE_" + i) });
+			AchievementInfo pre;
+			if (data.m_Preposition != 0 && !(held.TryGetValue(data.m_Preposition.ToString(), out pre) && pre.m_iStatus == (short)AchievementUtility.AchievementStatus.Got))
+				return AchievementUtility.AchievementStatus.Unfit;
+			var checker = new AchievementChecker
+			{
+				playerInfo = player.Info,
+				playerPVPInfo = player.Pvp,
+				dicAchievedAchievement = held,
+				dicAchievementCounter = new Dictionary<string, int>(),
+				stageType = data.listCondition.Count > 0 ? Cell(Row(9, data.listCondition[0].m_Value), "n_TYPE") : 0,
+				playerLevel = PlayerLevel(player.Info.Exp),
+				currentTime = DateTime.Now,
+			};
+			return AchievementUtility.IsAchieved(data, checker);
+		}
+
+		/// <summary>
+		/// Claims an achievement the player has reached: it is marked Got and its reward given, both
+		/// told in res. Only the rewards kept in the player's record (gold, diamonds, friend and
+		/// action points) can be given; another kind is refused.
+		/// </summary>
+		private Response_Result ClaimAchievement(Player player, int id, GameServerRes res)
+		{
+			Dictionary<string, string> row = Row(19, id);
+			if (row == null)
+				return Response_Result.err_AchievementNotExist;
+			AchievementUtility.AchievementStatus status = AchievementStatus(player, id, row);
+			if (status == AchievementUtility.AchievementStatus.Got)
+				return Response_Result.err_AchievementAlreadyFinished;
+			if (status != AchievementUtility.AchievementStatus.Ready)
+				return Response_Result.err_DoNotFinishrequireAchievement;
+			int amount = Cell(row, "n_QUANTITY");
+			switch ((ExchangeType)Cell(row, "n_ITEMTYPE"))
+			{
+				case ExchangeType.None:
+					break;
+				case ExchangeType.Gold:
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.Gold, player.Info.Gold += amount);
+					break;
+				case ExchangeType.Diamond:
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond += amount);
+					break;
+				case ExchangeType.Friend_Point:
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FriendPoint, player.Info.FriendPoint += (short)amount);
+					break;
+				case ExchangeType.Action_Point:
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.ActionPoint, player.Info.ActionPoint += (short)amount);
+					break;
+				default:
+					return Response_Result.err_ExchangeRewardFail;
+			}
+			Dictionary<string, AchievementInfo> held = SocialOf(player.Info.InviteCode).Achievements;
+			if (res.AchievementNotifyInfo == null)
+				res.AchievementNotifyInfo = new MutipleNotifyInfo<NotifyAchievementInfo, int>();
+			if (!held.ContainsKey(id.ToString()))
+			{
+				held[id.ToString()] = new AchievementInfo { m_iAchievementID = id };
+				res.AchievementNotifyInfo.Add(id, NotifyAchievementInfo.NotifyType.INSERT, id);
+			}
+			held[id.ToString()].m_iStatus = (short)AchievementUtility.AchievementStatus.Got;
+			res.AchievementNotifyInfo.Add(id, NotifyAchievementInfo.NotifyType.UPDATE, (int)AchievementUtility.AchievementStatus.Got);
+			return Response_Result.success_AchievementClaim;
 		}
 
 		partial void RegisterSocialHandlers()
@@ -149,24 +247,10 @@ namespace GameServerStandIn
 			{
 				dicAchievement = new Dictionary<string, AchievementInfo>(SocialOf(player.Info.InviteCode).Achievements),
 			});
-			// A claim is granted for an achievement the server holds as ready; the new status comes back as a notify update.
 			OnPlayer<AchievementClaimReq>((player, req) =>
 			{
-				AchievementInfo info;
 				var res = new AchievementClaimRes();
-				if (!SocialOf(player.Info.InviteCode).Achievements.TryGetValue(req.m_iAchievementID.ToString(), out info))
-					res.iResultValue = Response_Result.err_AchievementNotExist;
-				else if (info.m_iStatus == (short)AchievementUtility.AchievementStatus.Got)
-					res.iResultValue = Response_Result.err_AchievementAlreadyFinished;
-				else if (info.m_iStatus != (short)AchievementUtility.AchievementStatus.Ready)
-					res.iResultValue = Response_Result.err_DoNotFinishrequireAchievement;
-				else
-				{
-					info.m_iStatus = (short)AchievementUtility.AchievementStatus.Got;
-					res.iResultValue = Response_Result.success_AchievementClaim;
-					res.AchievementNotifyInfo = new MutipleNotifyInfo<NotifyAchievementInfo, int>();
-					res.AchievementNotifyInfo.Add(req.m_iAchievementID, NotifyAchievementInfo.NotifyType.UPDATE, info.m_iStatus);
-				}
+				res.iResultValue = ClaimAchievement(player, req.m_iAchievementID, res);
 				return res;
 			});
 
@@ -179,10 +263,26 @@ namespace GameServerStandIn
 			{
 				ActivityQuestList = new List<ActivityQuestData>(ActivityQuests),
 			});
-			OnPlayer<ActivityQuestRewardReq>((player, req) => new ActivityQuestRewardRes
+			// The quest must be on (a once quest within its daily hours) and each achievement of its
+			// group reached and not yet claimed.
+			OnPlayer<ActivityQuestRewardReq>((player, req) =>
 			{
-				iResultValue = ActivityQuests.Any(q => q.ActivityID == req.ActivityQuestID)
-					? Response_Result.success_ActivityQuestReward : Response_Result.err_ActivityQuestNotExist,
+				var res = new ActivityQuestRewardRes { iResultValue = Response_Result.success_ActivityQuestReward };
+				ActivityQuestData quest = ActivityQuests.FirstOrDefault(q => q.ActivityID == req.ActivityQuestID);
+				int hour = DateTime.Now.Hour;
+				List<int> ids = req.AchievementList ?? new List<int>();
+				if (quest == null || (quest.ActivityType == ActivityQuestData.ActivityQuestType.ONCE && (hour < quest.DailyStartTime || hour >= quest.DailyEndTime))
+					|| ids.Any(id => Cell(Row(19, id), "n_COUNT_GROUP") != quest.AchievementGroup))
+					res.iResultValue = Response_Result.err_ActivityQuestNotExist;
+				else if (ids.Any(id => AchievementStatus(player, id, Row(19, id)) != AchievementUtility.AchievementStatus.Ready))
+					res.iResultValue = Response_Result.err_DoNotFinishrequireAchievement;
+				else
+				{
+					foreach (int id in ids)
+						if (ClaimAchievement(player, id, res) != Response_Result.success_AchievementClaim)
+							res.iResultValue = Response_Result.err_ExchangeRewardFail;
+				}
+				return res;
 			});
 		}
 	}

@@ -1,6 +1,7 @@
 // Stand-in for the game server: the world tree, territory (gold mine, fountain, facilities) and
 // tutorial requests, answered from the in-memory state.
 using System.Collections.Generic;
+using System.Linq;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
 using DivinaMProtocol.Territory;
@@ -37,26 +38,94 @@ namespace GameServerStandIn
 			return land;
 		}
 
+		private static void SetLeaderSkill(CardInfo card, byte index, int skill, GameServerRes res)
+		{
+			if (index == 0)
+				card.m_iLeaderAbility1 = skill;
+			else
+				card.m_iLeaderAbility2 = skill;
+			res.CardNotifyInfo.Add(card.m_iUniqueID, index == 0 ? NotifyCardInfo.NotifyType.LeaderAbility1 : NotifyCardInfo.NotifyType.LeaderAbility2, (long)skill);
+		}
+
 		partial void RegisterTerritoryHandlers()
 		{
 			OnPlayer<GetWorldTreeInfoReq>((player, req) => new GetWorldTreeInfoRes { iResultValue = Response_Result.succes_WorldTree, Info = LandOf(player).Tree });
+			// A grow adds energy up to RE_LEADERSKILL_MAXENERGY and raises the level to the last
+			// RE_LEADERSKILL_PHASE threshold reached (the first reached at, the others passed), as
+			// WorldTreeModule.CalculateLevel reads them. Past the day's free grows one costs the
+			// diamonds of variable 58 + level (free diamonds first).
 			OnPlayer<GrowUpReq>((player, req) =>
 			{
 				WorldTreeInfo tree = LandOf(player).Tree;
-				tree.FreeCount++;
-				tree.Energy += 100;
-				return new GrowUpRes { iResultValue = Response_Result.succes_WorldTree, Info = tree };
+				var res = new GrowUpRes { iResultValue = Response_Result.succes_WorldTree, Info = tree };
+				if (tree.level >= Variable("RE_LEADERSKILL_MAXRANGE"))
+					return new GrowUpRes { iResultValue = Response_Result.err_WorldTree_GroupIsMax };
+				if (tree.FreeCount < Variable("RE_LEADERSKILL_FREE"))
+					tree.FreeCount++;
+				else
+				{
+					int price = Cell(Row(12, 58 + tree.level), "n_VALUE_VARIABLE");
+					if (player.Info.FreeDiamond + player.Info.DiamondAndroid < price)
+						return new GrowUpRes { iResultValue = Response_Result.err_WorldTree_DiamondNotEnough };
+					int free = System.Math.Min(price, player.Info.FreeDiamond);
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond -= free);
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.DiamondAndroid, player.Info.DiamondAndroid -= price - free);
+				}
+				tree.Energy = System.Math.Min(tree.Energy + 100, Variable("RE_LEADERSKILL_MAXENERGY"));
+				tree.level = (byte)(tree.Energy >= Variable("RE_LEADERSKILL_PHASE1") ? 1 : 0);
+				for (int phase = 2; phase <= 6; phase++)
+					if (tree.Energy > Variable("RE_LEADERSKILL_PHASE" + phase))
+						tree.level = (byte)phase;
+				return res;
 			});
-			// Only a ripe skill can be harvested.
+			// A tree of level 1 or more holding no skill yields one and starts over: the SKILL_DATA
+			// row at its level, counted in row order.
 			OnPlayer<HarvestSkillReq>((player, req) =>
 			{
 				WorldTreeInfo tree = LandOf(player).Tree;
-				if (tree.LastLeaderSkill <= 0)
+				if (tree.level <= 0)
 					return new HarvestSkillRes { iResultValue = Response_Result.err_WorldTree_SkillNotFound };
-				tree.LastLeaderSkill = 0;
+				if (tree.LastLeaderSkill > 0)
+					return new HarvestSkillRes { iResultValue = Response_Result.err_WorldTree_Harvested };
+				List<int> skills = Table(3).Keys.OrderBy(id => id).ToList();
+				tree.LastLeaderSkill = 300000 + skills[(tree.level - 1) % skills.Count];
 				tree.level = 0;
 				tree.Energy = 0;
 				return new HarvestSkillRes { iResultValue = Response_Result.succes_WorldTree, Info = tree };
+			});
+			OnPlayer<AbortHarvestSkillReq>((player, req) =>
+			{
+				LandOf(player).Tree.LastLeaderSkill = 0;
+				return new AbortHarvestSkillRes { iResultValue = Response_Result.succes_WorldTree, Info = LandOf(player).Tree };
+			});
+			// The held skill goes into the card's leader skill slot (0 or 1).
+			OnPlayer<ReplaceLeaderSkillReq>((player, req) =>
+			{
+				WorldTreeInfo tree = LandOf(player).Tree;
+				CardInfo card = FindCard(player, req.TargetCard);
+				if (tree.LastLeaderSkill <= 0 || card == null || req.SkillIndex > 1)
+					return new ReplaceLeaderSkillRes { iResultValue = card == null ? Response_Result.err_WorldTree_CardNotFound : Response_Result.err_WorldTree_SkillNotFound };
+				var res = new ReplaceLeaderSkillRes { iResultValue = Response_Result.succes_WorldTree, CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>() };
+				SetLeaderSkill(card, req.SkillIndex, tree.LastLeaderSkill, res);
+				tree.LastLeaderSkill = 0;
+				tree.level = 0;
+				return res;
+			});
+			// The source card's leader skill in the chosen slot moves to the target card's chosen
+			// slot. No transfer rate is kept here: a transfer between two owned cards always succeeds.
+			OnPlayer<TransferLeaderSkillReq>((player, req) =>
+			{
+				CardInfo source = FindCard(player, req.SourceCard);
+				CardInfo target = FindCard(player, req.TargetCard);
+				if (source == null || target == null || source == target)
+					return new TransferLeaderSkillRes { iResultValue = Response_Result.err_WorldTree_CardNotFound };
+				int skill = req.SourceSkillIndex == 0 ? source.m_iLeaderAbility1 : req.SourceSkillIndex == 1 ? source.m_iLeaderAbility2 : 0;
+				if (skill <= 0 || req.TargetSkillIndex > 1)
+					return new TransferLeaderSkillRes { iResultValue = Response_Result.err_WorldTree_SkillNotFound };
+				var res = new TransferLeaderSkillRes { iResultValue = Response_Result.succes_WorldTree, IsSuccess = true, TransRate = LandOf(player).Tree.TransRate, CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>() };
+				SetLeaderSkill(source, req.SourceSkillIndex, 0, res);
+				SetLeaderSkill(target, req.TargetSkillIndex, skill, res);
+				return res;
 			});
 
 			OnPlayer<TerritoryInfoReq>((player, req) => new TerritoryInfoRes { iResultValue = Response_Result.success_Territory, Info = LandOf(player).Territory });

@@ -28,6 +28,7 @@ namespace GameServerStandIn
 			public List<CardInfo> cards = new List<CardInfo>();
 			public List<ItemInfo> items = new List<ItemInfo>();
 			public List<MailInfo> mails = new List<MailInfo>();
+			public List<AssistActivityData> assistActivities = new List<AssistActivityData>();
 			public Dictionary<string, int> versionControl = new Dictionary<string, int>();
 		}
 
@@ -235,6 +236,7 @@ namespace GameServerStandIn
 			RegisterTerritoryHandlers();
 			RegisterAccountHandlers();
 			RegisterTreasureHandlers();
+			AssistActivities.AddRange(seed.assistActivities);
 			On<EnterGameServerReq>((account, req) =>
 			{
 				var res = new EnterGameServerRes { iResultValue = Response_Result.success_NewPlayer };
@@ -286,22 +288,50 @@ namespace GameServerStandIn
 				m_Facility = LandOf(player).Facilities,
 				m_dicPocketItem = new Dictionary<string, int>(),
 			});
-			On<ActivitySeriesReq>((account, req) => new ActivitySeriesRes
+			OnPlayer<ActivitySeriesReq>((player, req) => new ActivitySeriesRes
 			{
-				m_listActiveActivity = new List<ActivityData>(),
-				m_listRecentActivity = new List<ActivityData>(),
+				m_listActiveActivity = new List<ActivityData>(Activities),
+				m_listRecentActivity = new List<ActivityData>(RecentActivities),
 				m_listActiveBonusArea = new List<BonusAreaData>(),
 				m_listRecentBonusArea = new List<BonusAreaData>(),
-				m_listAssistBattle = new List<AssistBattle>(),
+				m_listAssistBattle = BattleOf(player).Assists.ToList(),
+				m_listAssistActivity = new List<AssistActivityData>(AssistActivities),
 			});
-			OnPlayer<SocietySeriesReq>((player, req) => new SocietySeriesRes
+			// The friend lists as they stand; the confirmed friends come as notices only, so the
+			// client adds them once, and the notices are used up.
+			OnPlayer<SocietySeriesReq>((player, req) =>
 			{
-				m_FriendList = new List<AdventurerInfo>(),
-				m_FriendApplyList = new List<AdventurerInfo>(),
-				m_MailList = player.Mails,
-				m_BeDeletedFriendIDlist = new List<long>(),
-				m_BeConfirmedFriendlist = new List<AdventurerInfo>(),
+				Social social = SocialOf(player.Info.InviteCode);
+				var res = new SocietySeriesRes
+				{
+					m_FriendList = Adventurers(social.Friends.Except(social.Confirmed)),
+					m_FriendApplyList = Adventurers(social.Applies),
+					m_MailList = player.Mails,
+					m_BeDeletedFriendIDlist = social.Deleted.Select(c => (long)c).ToList(),
+					m_BeConfirmedFriendlist = Adventurers(social.Confirmed.Intersect(social.Friends)),
+				};
+				social.Confirmed.Clear();
+				social.Deleted.Clear();
+				return res;
 			});
+			// The stand-in shows no banners and keeps no draw records; a setting is told for a GACHA_LIST event.
+			OnPlayer<DivinaMProtocol.Gacha.GetBannerInfoReq>((player, req) => new DivinaMProtocol.Gacha.GetBannerInfoRes
+			{
+				iResultValue = Response_Result.success_Gacha,
+				bannerInfoList = new List<BannerInfo>(),
+			});
+			OnPlayer<DivinaMProtocol.Gacha.GetGachaRecordsReq>((player, req) => new DivinaMProtocol.Gacha.GetGachaRecordsRes
+			{
+				iResultValue = Response_Result.success_Gacha,
+				records = new List<GachaRecordInfo>(),
+			});
+			OnPlayer<DivinaMProtocol.Gacha.GetGachaSettingReq>((player, req) => Row(79, req.activityID) == null
+				? new DivinaMProtocol.Gacha.GetGachaSettingRes { iResultValue = Response_Result.err_Gacha }
+				: new DivinaMProtocol.Gacha.GetGachaSettingRes
+				{
+					iResultValue = Response_Result.success_Gacha,
+					gachaSetting = new GachaSetting { id = req.activityID, imageURLs = new List<string>(), message = string.Empty },
+				});
 			OnPlayer<DivinaMProtocol.Mail.MailListReq>((player, req) => new DivinaMProtocol.Mail.MailListRes
 			{
 				iResultValue = Response_Result.success_GetMailList,
