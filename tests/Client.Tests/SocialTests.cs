@@ -202,6 +202,52 @@ public class SocialFriendTests
 	}
 
 	[Fact]
+	public void FriendsComeBackWithTheFirstLoadOfTheNextLoginAndTheNoticeOnlyOnce()
+	{
+		using (var game = new Game())
+		{
+			int bob = SocialPlay.LoginAs(game, "bob-device", "Bob");
+			int alice = SocialPlay.Begin(game, "Alice");
+			SocialModule social = ModuleBase<SocialModule>.Instance;
+			social.SendFriendApply(new AdventurerInfo { m_nInviteCode = bob, m_nPlayerID = bob }, null);
+			SocialPlay.LoginAs(game, "bob-device", "Bob");
+			social.UpdateFriendApplyList();
+			game.Until(() => social.ApplyNumber == 1);
+			SocialPlay.Wait<Response_Result>(game, cb => social.ConfirmApply(social.ApplyList[0], cb));
+
+			game.Login();
+			ModuleBase<MailModule>.Instance.Startup();
+			game.Send<SocietySeriesRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new SocietySeriesReq(), cb));
+			Assert.Equal(1, social.FriendNumber);
+			Assert.Equal("Bob", social.GetFriendData(bob).m_sPlayerName);
+			game.Send<SocietySeriesRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new SocietySeriesReq(), cb));
+			Assert.Equal(1, social.FriendNumber);
+			Assert.Empty(game.Server.State.SocialOf(alice).Confirmed);
+		}
+	}
+
+	[Fact]
+	public void ComradesCarryTheirLeaderSoTheRoleFilterKeepsThem()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.LoginAs(game, "bob-device", "Bob");
+			SocialPlay.Begin(game, "Alice");
+			SocialModule social = ModuleBase<SocialModule>.Instance;
+			social.UpdateAdventurerList();
+			game.Until(() => social.IsAdventurerUpdated);
+
+			AdventurerInfo bob = social.ComradeList.Single();
+			Assert.Equal(200001, bob.m_leaderCardInfo.m_iCardID);
+			Assert.Equal(1, bob.m_nPlayerLevel);
+			var selector = new GameObject("Comrades").AddComponent<ComradeSelector>();
+			var kept = (List<AdventurerInfo>)typeof(ComradeSelector).GetMethod("UpdateListView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+				.Invoke(selector, new object[] { social.ComradeList });
+			Assert.Equal(new[] { bob }, kept);
+		}
+	}
+
+	[Fact]
 	public void ComradesPutFriendsFirstLeaveOutFriendsAsAdventurersAndRestUsedFriends()
 	{
 		using (var game = new Game())
@@ -259,6 +305,31 @@ public class SocialAchievementTests
 				cb => achievements.RetrieveAchievementReward(levelTwo, (a, r) => cb(r))));
 			Assert.Equal(AchievementUtility.AchievementStatus.Got, achievements.GetAchievementStatus(levelTwo));
 			Assert.Equal(0, achievements.NotifyCount);
+		}
+	}
+
+	[Fact]
+	public void AnAchievementReachedOnTheServerIsClaimedOnceWithItsGold()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			AchievementModule achievements = ModuleBase<AchievementModule>.Instance;
+			ACHIEVEMENT login = achievements.GetAchievementData(5);     // one login: 10 gold
+			ACHIEVEMENT activity = achievements.GetAchievementData(4);  // activity points the player lacks
+			int gold = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold;
+			Assert.Equal(AchievementUtility.AchievementStatus.Ready, achievements.GetAchievementStatus(login));
+
+			Assert.Equal(Response_Result.success_AchievementClaim, SocialPlay.Wait<Response_Result>(game,
+				cb => achievements.RetrieveAchievementReward(login, (a, r) => cb(r))));
+			Assert.Equal(AchievementUtility.AchievementStatus.Got, achievements.GetAchievementStatus(login));
+			Assert.Equal(gold + 10, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
+
+			Assert.Equal(Response_Result.err_AchievementAlreadyFinished, SocialPlay.Wait<Response_Result>(game,
+				cb => achievements.RetrieveAchievementReward(login, (a, r) => cb(r))));
+			Assert.Equal(Response_Result.err_DoNotFinishrequireAchievement, SocialPlay.Wait<Response_Result>(game,
+				cb => achievements.RetrieveAchievementReward(activity, (a, r) => cb(r))));
+			Assert.Equal(gold + 10, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
 		}
 	}
 
@@ -396,7 +467,13 @@ public class SocialActivityTests
 
 			Assert.True(quests.IsAnyActiveActivity());
 			Assert.True(quests.IsActivityAchieveable(ActivityQuestData.ActivityQuestType.ONCE));
+			int gold = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold;
 			Assert.Equal(Response_Result.success_ActivityQuestReward, SocialPlay.Wait<Response_Result>(game,
+				cb => quests.ReceiveReward(7, new List<int> { 5 }, (r, id, list) => cb(r))));
+			Assert.Equal(gold + 10, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
+			Assert.Equal(AchievementUtility.AchievementStatus.Got, ModuleBase<AchievementModule>.Instance.GetAchievementStatus(ModuleBase<AchievementModule>.Instance.GetAchievementData(5)));
+			Assert.False(quests.IsActivityAchieveable(ActivityQuestData.ActivityQuestType.ONCE));
+			Assert.NotEqual(Response_Result.success_ActivityQuestReward, SocialPlay.Wait<Response_Result>(game,
 				cb => quests.ReceiveReward(7, new List<int> { 5 }, (r, id, list) => cb(r))));
 
 			bool changed = false;
@@ -421,7 +498,7 @@ public class SocialActivityTests
 
 			Assert.False(quests.IsActivityAchieveable(ActivityQuestData.ActivityQuestType.ONCE));
 			Assert.Equal(Response_Result.err_ActivityQuestNotExist, SocialPlay.Wait<Response_Result>(game,
-				cb => quests.ReceiveReward(8, new List<int>(), (r, id, list) => cb(r))));
+				cb => quests.ReceiveReward(7, new List<int> { 5 }, (r, id, list) => cb(r))));
 		}
 	}
 }
