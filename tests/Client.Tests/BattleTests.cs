@@ -140,6 +140,34 @@ public class BattlePVPTests
 	}
 
 	[Fact]
+	public void AnotherPlayerIsMatchedFoughtAndTheWonMatchRaisesTheScoreAndRank()
+	{
+		using (var game = new Game())
+		{
+			int bob = SocialPlay.LoginAs(game, "bob-device", "Bob");
+			BattleTown.Enter(game);
+			PVPModule pvp = ModuleBase<PVPModule>.Instance;
+			pvp.UpdatePVPRivalList();
+			game.Until(() => pvp.RivalList.Count == 1);
+			RivalInfo rival = pvp.RivalList[0];
+			Assert.Equal(bob, rival.Identify);
+			Assert.Equal("Bob", rival.name);
+
+			pvp.SendPVPBattleStartToServer(rival.Identify);
+			game.Until(() => pvp.rivalParty != null);
+			Assert.Equal(rival.leaderCard.m_iUniqueID, pvp.rivalParty.Leader.UniqueID);
+
+			PlayerPVPInfo mine = ModuleBase<PlayerDataModule>.Instance.PlayerPVPInfoData;
+			pvp.SendPVPBattleEndToServer(true);
+			game.Until(() => mine.TotalWin == 1);
+			Assert.Equal(pvp.MyOldPVPScore + 20, mine.score);
+			pvp.GetMyPVPRankFromServer(null);
+			game.Until(() => pvp.IsReceivedFirstMyPVPRank);
+			Assert.Equal(1, pvp.MyPVPRank);
+		}
+	}
+
+	[Fact]
 	public void ARefusedPVPStartBuildsNoPartyButStillDropsTheRival()
 	{
 		using (var game = new Game())
@@ -203,6 +231,28 @@ public class BattleAssistTests
 			Assert.Equal(mine.m_RemainHP, info.m_nRemainHP);
 			Assert.Equal(100, info.m_nAtk);   // level 1: the boss row's own attack
 			Assert.Equal(1500, info.m_nMaxHP);
+		}
+	}
+
+	[Fact]
+	public void TheFirstLoadBringsTheAssistActivityAndAnEndTakesTheDealtHPOffTheBoss()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			BattleTown.ClearStageOne(game);
+			AssistModule assist = ModuleBase<AssistModule>.Instance;
+			game.Send<DivinaMProtocol.Player.ActivitySeriesRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new DivinaMProtocol.Player.ActivitySeriesReq(), cb));
+			Assert.True(assist.IsAnyActiveActivity());
+			AssistBattle mine = assist.FindMyAssistBattle();
+			Assert.Equal(900001, assist.FindAssistActivity(mine.m_ID).m_iStageID);
+
+			assist.SendAssistBattleEndToServer(mine.m_Owner, 500, false);
+			game.Until(() => assist.FindMyAssistBattle() != mine);
+			Assert.Equal(mine.m_RemainHP - 500, assist.FindMyAssistBattle().m_RemainHP);
+
+			assist.SendAssistBattleEndToServer(mine.m_Owner, 5000, true);
+			game.Until(() => assist.FindMyAssistBattle() == null);
 		}
 	}
 

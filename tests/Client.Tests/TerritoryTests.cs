@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using DivinaMProtocol;
+using DivinaMProtocol.Common;
 using DivinaMProtocol.Player;
 using DivinaMProtocol.Territory;
 using DivinaMProtocol.Tutorial;
@@ -46,6 +47,52 @@ public class TerritoryWorldTreeTests
 
 			tree.ResetDaily();
 			Assert.Equal(3, tree.NotifyCount);
+		}
+	}
+
+	[Fact]
+	public void AGrowReachingAPhaseRaisesTheLevelAndTheHarvestTakesTheSkill()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
+			tree.Startup();
+			game.Send<GetWorldTreeInfoRes>(cb => tree.SendCommand(new GetWorldTreeInfoReq(), cb));
+			game.Send<GrowUpRes>(cb => tree.SendCommand(new GrowUpReq(), cb));
+			Assert.Equal(tree.CalculateLevel(tree.Info.Energy), tree.NowLevel);
+			Assert.Equal(1, tree.NowLevel);
+
+			var res = game.Send<HarvestSkillRes>(cb => tree.SendCommand(new HarvestSkillReq(), cb));
+			Assert.Equal(Response_Result.succes_WorldTree, res.iResultValue);
+			Assert.Equal(300001, tree.Info.LastLeaderSkill);
+			Assert.Equal(1, tree.NowSkill.SkillID);
+			Assert.Equal(0, tree.NowLevel);
+			Assert.Equal(0, tree.Info.Energy);
+		}
+	}
+
+	[Fact]
+	public void GrowsPastTheFreeOnesCostTheLevelsDiamonds()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
+			tree.Startup();
+			game.Send<GetWorldTreeInfoRes>(cb => tree.SendCommand(new GetWorldTreeInfoReq(), cb));
+			for (int i = 0; i < tree.MaxFreeNum; i++)
+				game.Send<GrowUpRes>(cb => tree.SendCommand(new GrowUpReq(), cb));
+			PlayerInfo player = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
+			int diamonds = player.FreeDiamond;
+			int price = WorldTreeModule.GetGrowPrice(tree.NowLevel);
+
+			game.Send<GrowUpRes>(cb => tree.SendCommand(new GrowUpReq(), cb));
+
+			Assert.Equal(0, tree.NotifyCount);
+			Assert.Equal(diamonds - price, player.FreeDiamond);
+			Assert.Equal(400, tree.Info.Energy);
+			Assert.Equal(2, tree.NowLevel);
 		}
 	}
 
