@@ -113,9 +113,8 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>
-		/// Claims an achievement the player has reached: it is marked Got and its reward given, both
-		/// told in res. Only the rewards kept in the player's record (gold, diamonds, friend and
-		/// action points) can be given; another kind is refused.
+		/// Claims an achievement the player has reached: it is marked Got and its reward given (Grant),
+		/// both told in res; a reward of a kind Grant doesn't keep is refused.
 		/// </summary>
 		private Response_Result ClaimAchievement(Player player, int id, GameServerRes res)
 		{
@@ -127,26 +126,9 @@ namespace GameServerStandIn
 				return Response_Result.err_AchievementAlreadyFinished;
 			if (status != AchievementUtility.AchievementStatus.Ready)
 				return Response_Result.err_DoNotFinishrequireAchievement;
-			int amount = Cell(row, "n_QUANTITY");
-			switch ((ExchangeType)Cell(row, "n_ITEMTYPE"))
-			{
-				case ExchangeType.None:
-					break;
-				case ExchangeType.Gold:
-					NotifyPlayer(res, NotifyPlayInfo.NotifyType.Gold, player.Info.Gold += amount);
-					break;
-				case ExchangeType.Diamond:
-					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond += amount);
-					break;
-				case ExchangeType.Friend_Point:
-					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FriendPoint, player.Info.FriendPoint += (short)amount);
-					break;
-				case ExchangeType.Action_Point:
-					NotifyPlayer(res, NotifyPlayInfo.NotifyType.ActionPoint, player.Info.ActionPoint += (short)amount);
-					break;
-				default:
-					return Response_Result.err_ExchangeRewardFail;
-			}
+			var type = (ExchangeType)Cell(row, "n_ITEMTYPE");
+			if (type != ExchangeType.None && !Grant(player, type, Cell(row, "n_QUANTITY"), Cell(row, "n_QUANTITY2"), res))
+				return Response_Result.err_ExchangeRewardFail;
 			Dictionary<string, AchievementInfo> held = SocialOf(player.Info.InviteCode).Achievements;
 			if (res.AchievementNotifyInfo == null)
 				res.AchievementNotifyInfo = new MutipleNotifyInfo<NotifyAchievementInfo, int>();
