@@ -21,6 +21,7 @@ namespace GameServerStandIn
 		}
 
 		private readonly Dictionary<Player, Land> lands = new Dictionary<Player, Land>();
+		private readonly System.Random transferRoll = new System.Random();
 
 		/// <summary>
 		/// The player's land, made on first use with the mine and fountain last harvested an hour ago.
@@ -120,9 +121,17 @@ namespace GameServerStandIn
 				int skill = req.SourceSkillIndex == 0 ? source.m_iLeaderAbility1 : req.SourceSkillIndex == 1 ? source.m_iLeaderAbility2 : 0;
 				if (skill <= 0 || req.TargetSkillIndex > 1)
 					return new TransferLeaderSkillRes { iResultValue = Response_Result.err_WorldTree_SkillNotFound };
-				var res = new TransferLeaderSkillRes { iResultValue = Response_Result.succes_WorldTree, IsSuccess = true, TransRate = LandOf(player).Tree.TransRate, CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>() };
-				SetLeaderSkill(source, req.SourceSkillIndex, 0, res);
-				SetLeaderSkill(target, req.TargetSkillIndex, skill, res);
+				// Succeeds at the rate the screen shows (WorldTreeModule.GetTransferRate, in 1/10000).
+				Dictionary<string, string> rates = Row(66, 2);
+				double rate = Cell(rates, "n_IMMOLATION_" + System.Math.Max(source.m_iRare, (byte)1))
+					* System.Math.Pow(double.Parse(rates["f_VALUE_2"], System.Globalization.CultureInfo.InvariantCulture), System.Math.Max(target.m_iRare, (byte)1) - 1);
+				var res = new TransferLeaderSkillRes { iResultValue = Response_Result.succes_WorldTree, TransRate = LandOf(player).Tree.TransRate, CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>() };
+				res.IsSuccess = transferRoll.Next(10000) < rate;
+				if (res.IsSuccess)
+				{
+					SetLeaderSkill(source, req.SourceSkillIndex, 0, res);
+					SetLeaderSkill(target, req.TargetSkillIndex, skill, res);
+				}
 				return res;
 			});
 
