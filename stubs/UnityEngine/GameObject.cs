@@ -113,6 +113,7 @@ namespace UnityEngine
 					if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
+			EmptySerializedCollections(c);
 			AttachComponent(c);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null) EngineLoop.OnComponentAdded(mb);

@@ -166,6 +166,15 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Gives a new component's serialized array and list fields an empty value, as the engine does.</summary>
+		internal static void EmptySerializedCollections(Component c)
+		{
+			for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (IsSerializedField(f) && (f.FieldType.IsArray || f.FieldType.IsGenericType) && IsSerializableType(f.FieldType, true) && f.GetValue(c) == null)
+						f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+		}
+
 		/// <summary>Whether the engine serializes a field of this type (and so copies it into a clone).</summary>
 		private static bool IsSerializableType(Type t, bool allowCollection)
 		{
