@@ -30,6 +30,30 @@ namespace GameServerStandIn
 			return record;
 		}
 
+		/// <summary>
+		/// The stage's scenes (STAGE n_SCENE_ID_1..6), each with its mobs: one per born point of the
+		/// SCENE row (n_MOB_BORN1..6), taking the scene's mobs (n_MOB_ID_1..3) in turn.
+		/// </summary>
+		private static Dictionary<string, SceneDisplayPack> StageScenes(int stage)
+		{
+			var scenes = new Dictionary<string, SceneDisplayPack>();
+			Dictionary<string, string> stageRow = Row(9, stage);
+			for (int i = 1; i <= 6; i++)
+			{
+				int scene = Cell(stageRow, "n_SCENE_ID_" + i);
+				Dictionary<string, string> sceneRow = scene > 0 ? Row(7, scene) : null;
+				if (sceneRow == null)
+					continue;
+				List<int> mobs = new[] { 1, 2, 3 }.Select(m => Cell(sceneRow, "n_MOB_ID_" + m)).Where(id => id > 0).ToList();
+				var pack = new SceneDisplayPack { m_iSceneID = scene };
+				for (int born = 1; born <= 6 && mobs.Count > 0; born++)
+					if (Cell(sceneRow, "n_MOB_BORN" + born) > 0)
+						pack.listMobID.Add(mobs[pack.listMobID.Count % mobs.Count]);
+				scenes[scene.ToString()] = pack;
+			}
+			return scenes;
+		}
+
 		partial void RegisterBattleHandlers()
 		{
 			// A stage past the next one to clear is refused; else the stage is entered and counted.
@@ -46,7 +70,7 @@ namespace GameServerStandIn
 				return new BattleStartRes
 				{
 					iResultValue = Response_Result.success_EnterBattleScene,
-					m_Pack = new StageDisplayPack { m_iStageID = stage, m_SelectGroupIndex = req.m_SelectGroupIndex },
+					m_Pack = new StageDisplayPack { m_iStageID = stage, m_SelectGroupIndex = req.m_SelectGroupIndex, dicSceneTreasure = StageScenes(stage) },
 					m_iComradeIdentify = req.m_iComradeIdentify,
 				};
 			});
