@@ -1,6 +1,7 @@
 // Stands in for the engine's (UnityEngine) web loader WWW, doing real HTTP (System.Net.Http) in
 // the background, and reading file:// URLs from disk; also AssetBundle (the stand-in holds the
-// bundle's bytes but no assets: every asset load gives null).
+// bundle's bytes: its main asset is a TextAsset of them, or, for a blank placeholder of art or sound,
+// a blank object of the type the file names; see AssetBundle).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -119,7 +120,11 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_AssetBundle == null && m_Done && m_Bytes != null) m_AssetBundle = AssetBundle.CreateFromMemoryImmediate(m_Bytes);
+				if (m_AssetBundle == null && m_Done && m_Bytes != null)
+				{
+					m_AssetBundle = AssetBundle.CreateFromMemoryImmediate(m_Bytes);
+					m_AssetBundle.name = Path.GetFileNameWithoutExtension(url.Split('?')[0]);
+				}
 				return m_AssetBundle;
 			}
 		}
@@ -151,27 +156,56 @@ namespace UnityEngine
 	}
 
 	/// <summary>A bundle of assets. The stand-in's bundles are the plain files the project ships: the main asset is
-	/// a TextAsset of the bytes, and every load by name gives null.</summary>
+	/// a TextAsset of the bytes, and every load by name gives null. Art and sound are not shipped: a blank
+	/// placeholder for one is a file whose whole content is the name of an engine asset type ("GameObject",
+	/// "Texture2D", "AudioClip", ...); its main asset is a blank object of that type (a GameObject in no scene, as
+	/// a prefab is), and it holds a blank object of any asked type under any name.</summary>
 	public sealed class AssetBundle : Object
 	{
 		private byte[] m_Data;
+		private Type m_Blank;
 
-		public Object mainAsset { get { return m_Data == null ? null : new TextAsset(m_Data); } }
-		public bool Contains(string name) { return false; }
-		public Object Load(string name) { return null; }
-		public Object Load(string name, Type type) { return null; }
-		public T Load<T>(string name) where T : Object { return null; }
-		public Object LoadAsset(string name) { return null; }
-		public Object LoadAsset(string name, Type type) { return null; }
-		public T LoadAsset<T>(string name) where T : Object { return null; }
-		public Object[] LoadAll() { return new Object[0]; }
-		public Object[] LoadAll(Type type) { return new Object[0]; }
-		public string[] GetAllAssetNames() { return new string[0]; }
+		public Object mainAsset { get { return m_Data == null ? null : m_Blank != null ? Blank(m_Blank, name) : new TextAsset(m_Data); } }
+		public bool Contains(string name) { return m_Blank != null; }
+		public Object Load(string name) { return Load(name, typeof(Object)); }
+		public Object Load(string name, Type type) { return m_Blank == null ? null : Blank(type.IsAssignableFrom(m_Blank) ? m_Blank : type, name); }
+		public T Load<T>(string name) where T : Object { return (T)Load(name, typeof(T)); }
+		public Object LoadAsset(string name) { return Load(name); }
+		public Object LoadAsset(string name, Type type) { return Load(name, type); }
+		public T LoadAsset<T>(string name) where T : Object { return Load<T>(name); }
+		public Object[] LoadAll() { return LoadAll(typeof(Object)); }
+		public Object[] LoadAll(Type type) { return m_Blank == null ? new Object[0] : new[] { Load(name, type) }; }
+		public string[] GetAllAssetNames() { return m_Blank == null ? new string[0] : new[] { name }; }
 		public void Unload(bool unloadAllLoadedObjects) { m_Data = null; Destroy(this); }
 
-		public static AssetBundle CreateFromMemoryImmediate(byte[] binary) { return new AssetBundle { m_Data = binary }; }
+		private static Object Blank(Type type, string name)
+		{
+			Object o;
+			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			{
+				GameObject go = new GameObject(name);
+				EngineLoop.s_GameObjects.Remove(go);
+				o = type == typeof(GameObject) ? (Object)go : go.AddComponent(type);
+			}
+			else o = type == typeof(Texture2D) ? new Texture2D(2, 2) : (Object)Activator.CreateInstance(type, true);
+			o.name = name;
+			return o;
+		}
+
+		public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
+		{
+			string text = binary.Length < 32 ? Encoding.ASCII.GetString(binary).Trim() : "";
+			Type blank = text.Length > 0 && System.Linq.Enumerable.All(text, char.IsLetterOrDigit) ? typeof(Object).Assembly.GetType("UnityEngine." + text) : null;
+			return new AssetBundle { m_Data = binary, m_Blank = blank != null && typeof(Object).IsAssignableFrom(blank) ? blank : null, name = "" };
+		}
 		public static AssetBundle LoadFromMemory(byte[] binary) { return CreateFromMemoryImmediate(binary); }
-		public static AssetBundle CreateFromFile(string path) { return File.Exists(path) ? CreateFromMemoryImmediate(File.ReadAllBytes(path)) : null; }
+		public static AssetBundle CreateFromFile(string path)
+		{
+			if (!File.Exists(path)) return null;
+			AssetBundle b = CreateFromMemoryImmediate(File.ReadAllBytes(path));
+			b.name = Path.GetFileNameWithoutExtension(path);
+			return b;
+		}
 		public static AssetBundle LoadFromFile(string path) { return CreateFromFile(path); }
 	}
 }
