@@ -12,6 +12,8 @@ static class BattleArena
 	{
 		Game.ReadShipped("DN_CONSTDATA_JP");
 		DnmAIModule ai = Singleton<DnmAIModule>.Instance;
+		// Its Start loads the stage in play (here none) before the field is set up by hand.
+		EngineLoop.Step(1f / 30f);
 		ai.Init();
 		ai.m_bLoadStart = true;
 		// The battle camera looks down on the field, so the field's middle is on screen.

@@ -15,7 +15,8 @@ static class TreasureKit
 	{
 		foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 		{
-			if (field.GetValue(owner) != null)
+			Array array = field.GetValue(owner) as Array;
+			if (field.GetValue(owner) != null && (array == null || array.Length > 0))
 				continue;
 			Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
 			if (!field.FieldType.IsArray)
