@@ -12,6 +12,7 @@ using DivinaMProtocol.Consume;
 using DivinaMProtocol.Gacha;
 using DivinaMProtocol.Item;
 using DivinaMProtocol.Territory;
+using ConsumptionType = DivinaMProtocol.Consume.ConsumeReq.ConsumptionType;
 
 namespace GameServerStandIn
 {
@@ -340,26 +341,91 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>
-		/// Spending diamonds (free ones first): only the bag's expansion (COST_ITEMBOX for EXPANSION_ITEMBOX slots) is kept here.
+		/// Spending at the price the client's screens show, diamonds free ones first: card box, bag and
+		/// friend space (COST_ROLEBOX, COST_ITEMBOX, COST_FRIENDSPACE for EXPANSION_ROLEBOX/ITEMBOX/
+		/// FRIENDSPACE more), stamina (RECUPERATE_COST adds the level's n_MAX_ACT, as the refill prompt
+		/// shows), challenge points (RECOVERY_COST fills PVP_NUMBER), assist spirit (RAID_RECUPERATE_COST
+		/// fills RAIDPOINT_LIMIT) and a revive (BASIC_REVIVE_COST; the battle revives on success). Treasure
+		/// points cost gold, as their prompt shows (TREASURE_POINT_PRICE fills n_TREASURE_MAX). BUY_GACHA,
+		/// which no screen sends, is refused.
 		/// </summary>
 		private Response Consume(Player player, ConsumeReq req)
 		{
 			var res = new ConsumeRes { type = req.type, iResultValue = Response_Result.err_InvalidConsumptionType };
-			if (req.type != (byte)ConsumeReq.ConsumptionType.EXPAND_ITEM_SPACE)
+			var prices = new Dictionary<ConsumptionType, string>
+			{
+				{ ConsumptionType.EXPAND_CARD_SPACE, "COST_ROLEBOX" }, { ConsumptionType.EXPAND_ITEM_SPACE, "COST_ITEMBOX" },
+				{ ConsumptionType.EXPAND_FRIEND_SPACE, "COST_FRIENDSPACE" }, { ConsumptionType.REFILL_ACTION_POINT, "RECUPERATE_COST" },
+				{ ConsumptionType.REFILL_CHALLENGE_POINT, "RECOVERY_COST" }, { ConsumptionType.REFILL_TREASURE_POINT, "TREASURE_POINT_PRICE" },
+				{ ConsumptionType.REFILL_COORDINATION_SPIRIT, "RAID_RECUPERATE_COST" }, { ConsumptionType.REBORN, "BASIC_REVIVE_COST" },
+			};
+			var type = (ConsumptionType)req.type;
+			if (!prices.ContainsKey(type))
 				return res;
-			int cost = Variable("COST_ITEMBOX");
-			if (player.Info.FreeDiamond + player.Info.DiamondAndroid < cost)
+			int cost = Variable(prices[type]);
+			if (type == ConsumptionType.REFILL_TREASURE_POINT)
+			{
+				if (player.Info.Gold < cost)
+				{
+					res.iResultValue = Response_Result.err_NotEnoughMoney;
+					return res;
+				}
+				AddGold(player, -cost, res);
+			}
+			else if (player.Info.FreeDiamond + player.Info.DiamondAndroid < cost)
 			{
 				res.iResultValue = Response_Result.err_NotEnoughDiamond;
 				return res;
 			}
-			int free = Math.Min(cost, player.Info.FreeDiamond);
-			player.Info.FreeDiamond -= free;
-			player.Info.DiamondAndroid -= cost - free;
-			player.Info.ExtraItemSpace += (short)Variable("EXPANSION_ITEMBOX");
-			NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond);
-			NotifyPlayer(res, NotifyPlayInfo.NotifyType.DiamondAndroid, player.Info.DiamondAndroid);
-			NotifyPlayer(res, NotifyPlayInfo.NotifyType.ExtraItemSpace, player.Info.ExtraItemSpace);
+			else
+			{
+				int free = Math.Min(cost, player.Info.FreeDiamond);
+				player.Info.FreeDiamond -= free;
+				player.Info.DiamondAndroid -= cost - free;
+				NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond);
+				NotifyPlayer(res, NotifyPlayInfo.NotifyType.DiamondAndroid, player.Info.DiamondAndroid);
+			}
+			switch (type)
+			{
+				case ConsumptionType.EXPAND_CARD_SPACE:
+					player.Info.ExtraCardSpace += (short)Variable("EXPANSION_ROLEBOX");
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.ExtraCardSpace, player.Info.ExtraCardSpace);
+					break;
+				case ConsumptionType.EXPAND_ITEM_SPACE:
+					player.Info.ExtraItemSpace += (short)Variable("EXPANSION_ITEMBOX");
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.ExtraItemSpace, player.Info.ExtraItemSpace);
+					break;
+				case ConsumptionType.EXPAND_FRIEND_SPACE:
+					player.Info.ExtraFriendSpace += (short)Variable("EXPANSION_FRIENDSPACE");
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.ExtraFriendSpace, player.Info.ExtraFriendSpace);
+					break;
+				case ConsumptionType.REFILL_ACTION_POINT:
+					player.Info.ActionPoint += (short)Cell(Row(4, PlayerLevel(player.Info.Exp)), "n_MAX_ACT");
+					player.Info.ActionUpdateTime = Now;
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.ActionPoint, player.Info.ActionPoint);
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.ActionUpdateTime, player.Info.ActionUpdateTime);
+					break;
+				case ConsumptionType.REFILL_CHALLENGE_POINT:
+					player.Pvp.challengePoint = (short)Variable("PVP_NUMBER");
+					player.Pvp.challengeUpdateTime = Now;
+					res.PlayerPVPNotifyInfo = new NotifyPlayPVPInfo();
+					res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.ChallengePoint, player.Pvp.challengePoint);
+					res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.ChallengeUpdateTime, player.Pvp.challengeUpdateTime);
+					break;
+				case ConsumptionType.REFILL_TREASURE_POINT:
+					player.Info.TreasurePoint = Variable("n_TREASURE_MAX");
+					player.Info.TreasureUpdateTime = Now;
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.TreasurePoint, player.Info.TreasurePoint);
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.TreasurePointUpdateTime, player.Info.TreasureUpdateTime);
+					break;
+				case ConsumptionType.REFILL_COORDINATION_SPIRIT:
+					player.Info.CoordinationSpirit = (sbyte)Variable("RAIDPOINT_LIMIT");
+					player.Info.CoordinationUpdateTime = Now;
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.CoordinationSpirit, player.Info.CoordinationSpirit);
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.CoordinationUpdateTime, player.Info.CoordinationUpdateTime);
+					break;
+			}
+			// REBORN only pays: the battle revives its actors itself on success.
 			res.iResultValue = Response_Result.success_deduct;
 			return res;
 		}

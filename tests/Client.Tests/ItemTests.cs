@@ -414,6 +414,33 @@ public class ItemPayStoreTests
 			Assert.Equal(125, items.MaxItemNum);
 		}
 	}
+
+	/// <summary>As the store menu and the stage prompt send it: RECUPERATE_COST (10) buys the level's n_MAX_ACT (30) more.</summary>
+	[Fact]
+	public void DiamondsRefillStaminaByTheLevelsMaximum()
+	{
+		using (var game = ItemGame.Start(false))
+		{
+			var res = game.Send<ConsumeRes>(cb => GameServerService.Instance.SendCommand(new ConsumeReq { type = (byte)ConsumeReq.ConsumptionType.REFILL_ACTION_POINT }, cb));
+			Assert.Equal(Response_Result.success_deduct, res.iResultValue);
+			Assert.Equal(30 + ModuleBase<PlayerDataModule>.Instance.LevelData.n_MAX_ACT, ItemGame.Player.ActionPoint);
+			Assert.Equal(40, ModuleBase<PlayerDataModule>.Instance.TotalDiamond);
+		}
+	}
+
+	/// <summary>As the treasure hunt screen sends it: the points cost TREASURE_POINT_PRICE gold, not diamonds, and fill n_TREASURE_MAX.</summary>
+	[Fact]
+	public void GoldRefillsTreasurePoints()
+	{
+		using (var game = ItemGame.Start(false))
+		{
+			var res = game.Send<ConsumeRes>(cb => GameServerService.Instance.SendCommand(new ConsumeReq { type = (byte)ConsumeReq.ConsumptionType.REFILL_TREASURE_POINT }, cb));
+			Assert.Equal(Response_Result.success_deduct, res.iResultValue);
+			Assert.Equal(4000, ItemGame.Player.Gold);
+			Assert.Equal(50, ModuleBase<PlayerDataModule>.Instance.TotalDiamond);
+			Assert.Equal(ConstDataUtil.GetIVariable(241), ItemGame.Player.TreasurePoint);
+		}
+	}
 }
 
 public class ItemVIPTests
