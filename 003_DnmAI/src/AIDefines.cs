@@ -156,7 +156,9 @@ public enum SELECTOR_WIPED
 /// </summary>
 public enum FightResultType
 {
-	DEFAULT_DMG = 0,
+	// Actor3DBehaviour applies a hit with nCritical 3 (at once when the attack skips its cast-out
+	// animation, else on its hit event) and finishes the command on its last hit.
+	DEFAULT_DMG = 3,
 }
 
 /// <summary>

@@ -1,7 +1,8 @@
 // Stands in for the engine's (UnityEngine) web loader WWW, doing real HTTP (System.Net.Http) in
 // the background, and reading file:// URLs from disk; also AssetBundle (the stand-in holds the
 // bundle's bytes: its main asset is a TextAsset of them, or, for a blank placeholder of art or sound,
-// a blank object of the type the file names; see AssetBundle).
+// a blank object of the type the file names, or for a component's name a blank GameObject holding
+// that component, as a prefab's root does; see AssetBundle).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -165,10 +166,12 @@ namespace UnityEngine
 		private byte[] m_Data;
 		private Type m_Blank;
 
-		public Object mainAsset { get { return m_Data == null ? null : m_Blank != null ? Blank(m_Blank, name) : new TextAsset(m_Data); } }
+		// A placeholder naming a component is a prefab: its main asset is the GameObject holding it.
+		private Type Main { get { return typeof(Component).IsAssignableFrom(m_Blank) ? typeof(GameObject) : m_Blank; } }
+		public Object mainAsset { get { return m_Data == null ? null : m_Blank != null ? Blank(Main, name) : new TextAsset(m_Data); } }
 		public bool Contains(string name) { return m_Blank != null; }
 		public Object Load(string name) { return Load(name, typeof(Object)); }
-		public Object Load(string name, Type type) { return m_Blank == null ? null : Blank(type.IsAssignableFrom(m_Blank) ? m_Blank : type, name); }
+		public Object Load(string name, Type type) { return m_Blank == null ? null : Blank(type == typeof(Object) ? Main : type.IsAssignableFrom(m_Blank) ? m_Blank : type, name); }
 		public T Load<T>(string name) where T : Object { return (T)Load(name, typeof(T)); }
 		public Object LoadAsset(string name) { return Load(name); }
 		public Object LoadAsset(string name, Type type) { return Load(name, type); }
@@ -178,14 +181,15 @@ namespace UnityEngine
 		public string[] GetAllAssetNames() { return m_Blank == null ? new string[0] : new[] { name }; }
 		public void Unload(bool unloadAllLoadedObjects) { m_Data = null; Destroy(this); }
 
-		private static Object Blank(Type type, string name)
+		private Object Blank(Type type, string name)
 		{
 			Object o;
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
 				GameObject go = new GameObject(name);
 				EngineLoop.s_GameObjects.Remove(go);
-				o = type == typeof(GameObject) ? (Object)go : go.AddComponent(type);
+				Component held = typeof(Component).IsAssignableFrom(m_Blank) ? go.AddComponent(m_Blank) : null;
+				o = type == typeof(GameObject) ? go : held != null && type.IsAssignableFrom(m_Blank) ? held : go.AddComponent(type);
 			}
 			else o = type == typeof(Texture2D) ? new Texture2D(2, 2) : (Object)Activator.CreateInstance(type, true);
 			o.name = name;

@@ -25,6 +25,8 @@ public sealed class Game : IDisposable
 		// The last run's modules save their local data when disposed: clean them before the wipe.
 		ModuleManager.Instance.Clean();
 		PlayerPrefs.DeleteAll();
+		// A fresh device: no files kept from an earlier run's downloads (placeholders change).
+		if (System.IO.Directory.Exists(Application.persistentDataPath)) System.IO.Directory.Delete(Application.persistentDataPath, true);
 		Galnevia.Common.ConstDataReader.Instance.Clear();
 		Server.Start();
 		PlayerPrefs.SetString("IP", Server.Host);
