@@ -1,6 +1,6 @@
 // Stands in for the engine's (UnityEngine) application services: Application (levels, paths,
 // platform), Time (driven by EngineLoop), Screen, Input (no touches or keys), PlayerPrefs (kept in
-// a file), SystemInfo, Debug (to the console), Resources (nothing is shipped) and Profiler.
+// a file), SystemInfo, Debug (to the console), Resources (what a host or test puts there) and Profiler.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -423,12 +423,20 @@ namespace UnityEngine
 		public static void Break() { }
 	}
 
-	/// <summary>Loads what the project ships in its Resources folders: the stand-in ships none, so every load gives null.</summary>
+	/// <summary>Loads what the build's Resources folders hold: here only what whoever stands in for the build (a host
+	/// or test) puts under a path with Add, kept out of the scene as an asset is; any other load gives null.</summary>
 	public static class Resources
 	{
-		public static Object Load(string path) { return null; }
-		public static Object Load(string path, Type systemTypeInstance) { return null; }
-		public static T Load<T>(string path) where T : Object { return null; }
+		internal static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>();
+		public static void Add(string path, Object asset)
+		{
+			GameObject go = asset is Component ? ((Component)asset).gameObject : asset as GameObject;
+			if (go != null) foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) EngineLoop.s_GameObjects.Remove(t.gameObject);
+			s_Assets[path] = asset;
+		}
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static Object Load(string path, Type systemTypeInstance) { Object o; return s_Assets.TryGetValue(path, out o) && systemTypeInstance.IsInstanceOfType(o) ? o : null; }
+		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object[] LoadAll(string path) { return new Object[0]; }
 		public static Object[] LoadAll(string path, Type systemTypeInstance) { return new Object[0]; }
 		public static T[] LoadAll<T>(string path) where T : Object { return new T[0]; }

@@ -100,7 +100,7 @@ namespace UnityEngine
 				if (!mb.m_Destroyed && mb.gameObject.activeInHierarchy) Call(mb, "OnApplicationPause", paused, 1);
 		}
 
-		/// <summary>Destroys every object at once and resets time, the loaded level, the level names and all timers (for tests).</summary>
+		/// <summary>Destroys every object at once and resets time, the loaded level, the level names, the Resources table and all timers (for tests).</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in s_GameObjects.ToArray())
@@ -116,6 +116,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			Application.s_LoadedLevel = 0;
 			Application.levelNames.Clear();
+			Resources.s_Assets.Clear();
 			Time.Reset();
 		}
 
