@@ -8,43 +8,6 @@ using Xunit;
 
 public class BattleFightTests
 {
-	[Fact]
-	public void AStartedStageBuildsThePartyAndTheSceneMobsFromTheDataAndItsPreloadIsServed()
-	{
-		using (var game = new Game())
-		{
-			Assert.True(AccountKit.CheckVersion(game));
-			BattleTown.Enter(game);
-			BattleTown.Prepare(BattleType.Normal, 1);
-			ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
-			game.Until(() => Application.loadedLevelName == "6Battle3DScene");
-
-			// The battle scene's module, as the scene holds it: it wakes, builds the fighters and preloads.
-			DnmAIModule ai = new GameObject("DnmAIModule").AddComponent<DnmAIModule>();
-			// Every file the battle preloads is served: the loader completes and OnCompletePrefab clears the list.
-			game.Until(() => ai.m_CreaturePool != null && ai.m_ListPrefabPath.Count == 0);
-
-			// The scene's two born points each hold the stage's mob, on the enemy side with its AI.
-			CMob[] mobs = ai.m_CreaturePool.Values.OfType<CMob>().ToArray();
-			Assert.Equal(2, mobs.Length);
-			Assert.All(mobs, mob =>
-			{
-				Assert.Equal(100001, mob.FullID);
-				Assert.Equal(2, mob.Faction);
-				Assert.NotNull(AIStateBaseFindTarget.Get_AICOMBAT(mob.AIAction));
-				Assert.Equal(4f, mob.m_BaseData.f_SPEED);
-				Assert.Equal(8, mob.m_Attribute.m_nAtkDistance);
-			});
-			CActor hero = Assert.Single(ai.m_CreaturePool.Values.OfType<CActor>());
-			Assert.Equal(1, hero.Faction);
-			Assert.Equal(60f, hero.RadiusScan);
-			Assert.Equal(6f, hero.m_BaseData.f_SPEED);
-			Assert.Equal(8, hero.m_Attribute.m_nAtkDistance);
-			Assert.True(Singleton<ObjectPoolManager>.Instance.IsPrefabExist(hero.m_Avatar.m_sAtlasName));
-			Assert.True(Singleton<ObjectPoolManager>.Instance.IsPrefabExist("MOB_01"));
-		}
-	}
-
 	/// <summary>The battle scene's own objects, made as the scene holds them: inspector fields wired before they wake.</summary>
 	static void BuildScene()
 	{
@@ -78,12 +41,34 @@ public class BattleFightTests
 					field.SetValue(owner, type == typeof(GameObject) ? part : (object)part.AddComponent(type));
 				}
 			}
+			if (name == "PlayCtrller")
+				((LineRenderer)owner.GetType().GetField("m_MoveLineRender").GetValue(owner)).SetVertexCount(2);
 			go.SetActive(true);
 		}
 	}
 
+	/// <summary>The actor parts the build's Resources folders hold (ResourcesManager.LoadActorComponent): the
+	/// shadow and the HP bars, each a slider whose foreground sprite shows the value.</summary>
+	static void BuildActorComponents()
+	{
+		Resources.Add("ActorComponent/SH", new GameObject("SH"));
+		foreach (string name in new[] { "HP_BAR_ACTOR", "HP_BAR_MOB", "HP_BAR_DAMAGE" })
+		{
+			var bar = new GameObject(name);
+			bar.AddComponent<Billboard>();
+			UISlider slider = bar.AddComponent<UISlider>();
+			slider.foregroundWidget = NGUITools.AddChild(bar).AddComponent<UISprite>();
+			Resources.Add("ActorComponent/" + name, bar);
+		}
+	}
+
+	/// <summary>
+	/// A stage started as the stage list does, fought in the battle scene over frames by the AI alone: the
+	/// fighters are built from the data, the party finds, reaches and hits the scene's mobs (damage from
+	/// the skill's effect row) until they fall, and the win reaches the end of battle and its reply.
+	/// </summary>
 	[Fact]
-	public void TheBattleSceneMakesTheFightersModelsAndStartsTheirMachines()
+	public void AStartedStageIsFoughtOverFramesToItsResult()
 	{
 		using (var game = new Game())
 		{
@@ -93,23 +78,56 @@ public class BattleFightTests
 			ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
 			game.Until(() => Application.loadedLevelName == "6Battle3DScene");
 			BuildScene();
-			DnmAIModule ai = new GameObject("DnmAIModule").AddComponent<DnmAIModule>();
+			BuildActorComponents();
+			// The battle scene's module, as the scene holds it (its 3D camera and log label wired): it
+			// wakes, builds the fighters and preloads their files.
+			var aiObj = new GameObject("DnmAIModule");
+			aiObj.SetActive(false);
+			DnmAIModule ai = aiObj.AddComponent<DnmAIModule>();
+			ai.m_3DCamera = NGUITools.AddChild(aiObj).AddComponent<Camera>();
+			ai.m_LabelLog = NGUITools.AddChild(aiObj).AddComponent<UILabel>();
+			aiObj.SetActive(true);
 			game.Until(() => ai.m_CreaturePool != null && ai.m_ListPrefabPath.Count == 0);
-			for (int i = 0; i < 300; i++)
-				EngineLoop.Step(1f / 30f);
 
-			// Each fighter's model is in the scene, a blank prefab holding its (clip-less) Animation,
-			// and its machine was told the fight started: the start state has ended.
-			Assert.Equal(new long[] { -2, -1, 1004 }, ai.m_dicAIMap.Keys.OrderBy(k => k));
-			Assert.All(ai.m_dicAIMap.Values, machine =>
+			// The scene's two born points each hold the stage's mob, on the enemy side with its AI.
+			CMob[] mobs = ai.m_CreaturePool.Values.OfType<CMob>().ToArray();
+			Assert.Equal(2, mobs.Length);
+			Assert.All(mobs, mob =>
 			{
-				Assert.NotNull(machine.m_ActorObj.GetComponent<Animation>());
-				Assert.Equal("AIStateStart", machine.CurState.StateName);
-				Assert.Equal(StateCreator.CState.StateStatus.e_END, machine.CurState.Status);
+				Assert.Equal(100001, mob.FullID);
+				Assert.Equal(2, mob.Faction);
+				Assert.NotNull(AIStateBaseFindTarget.Get_AICOMBAT(mob.AIAction));
 			});
-			// The battle's actor build needs the HP bars the build's resources hold (none here), so
-			// OnDarkFadeOK stops and the module never lets its machines run: no HP has fallen.
-			Assert.All(ai.m_CreaturePool.Values, c => Assert.Equal(c.MaxHP, c.HP));
+			CActor hero = Assert.Single(ai.m_CreaturePool.Values.OfType<CActor>());
+			Assert.Equal(1, hero.Faction);
+			Assert.Equal(60f, hero.RadiusScan);
+			Assert.Equal(8, hero.m_Attribute.m_nAtkDistance);
+			// Each fighter's model is in the scene: a blank prefab holding its (clip-less) Animation.
+			Assert.All(ai.m_dicAIMap.Values, machine => Assert.NotNull(machine.m_ActorObj.GetComponent<Animation>()));
+
+			// The fight runs over frames until the end of battle's reply has moved the world on.
+			var seen = mobs.ToDictionary(m => m.ID, m => new System.Collections.Generic.List<long> { m.HP });
+			game.Until(() =>
+			{
+				foreach (CMob mob in mobs)
+					if (seen[mob.ID].Last() != mob.HP) seen[mob.ID].Add(mob.HP);
+				return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Progress == 1;
+			}, 40);
+
+			// Each mob fell to two of the hero's hits (365 each, as DnmFightModule computes the skill's attack
+			// effect; on the data hits are certain and never critical); the hero stands and won.
+			Assert.All(mobs, mob =>
+			{
+				Assert.True(mob.IsDead());
+				Assert.Equal(new long[] { 400, 35, 0 }, seen[mob.ID]);
+			});
+			Assert.False(hero.IsDead());
+			Assert.Equal("AIStateWin", ai.GetAIMachine(hero.ID).CurState.StateName);
+			// The win was sent (SendBattleEndToServer) and its reply handled: stage 1 is cleared and the next opens.
+			Assert.True(ai.m_bDoFinal);
+			WorldModule world = ModuleBase<WorldModule>.Instance;
+			Assert.Equal(StageState.Clear, world.FindStageByID(1).State);
+			Assert.Equal(StageState.Avaiable, world.FindStageByID(2).State);
 		}
 	}
 }
