@@ -1,8 +1,8 @@
 // Stands in for the engine's (UnityEngine) web loader WWW, doing real HTTP (System.Net.Http) in
 // the background, and reading file:// URLs from disk; also AssetBundle (the stand-in holds the
 // bundle's bytes: its main asset is a TextAsset of them, or, for a blank placeholder of art or sound,
-// a blank object of the type the file names, or for a component's name a blank GameObject holding
-// that component, as a prefab's root does; see AssetBundle).
+// a blank object of the type the file names, or for a component's name (or several, space-separated)
+// a blank GameObject holding those components, as a prefab's root does; see AssetBundle).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -159,12 +159,14 @@ namespace UnityEngine
 	/// <summary>A bundle of assets. The stand-in's bundles are the plain files the project ships: the main asset is
 	/// a TextAsset of the bytes, and every load by name gives null. Art and sound are not shipped: a blank
 	/// placeholder for one is a file whose whole content is the name of an engine asset type ("GameObject",
-	/// "Texture2D", "AudioClip", ...); its main asset is a blank object of that type (a GameObject in no scene, as
-	/// a prefab is), and it holds a blank object of any asked type under any name.</summary>
+	/// "Texture2D", "AudioClip", ...), or the space-separated components a prefab's root holds ("Animation
+	/// CapsuleCollider": an actor model); its main asset is a blank object of that type (a GameObject in no scene,
+	/// as a prefab is), and it holds a blank object of any asked type under any name.</summary>
 	public sealed class AssetBundle : Object
 	{
 		private byte[] m_Data;
 		private Type m_Blank;
+		private Type[] m_Parts;	// the further components a placeholder prefab holds ("Animation CapsuleCollider")
 
 		// A placeholder naming a component is a prefab: its main asset is the GameObject holding it.
 		private Type Main { get { return typeof(Component).IsAssignableFrom(m_Blank) ? typeof(GameObject) : m_Blank; } }
@@ -189,6 +191,7 @@ namespace UnityEngine
 				GameObject go = new GameObject(name);
 				EngineLoop.s_GameObjects.Remove(go);
 				Component held = typeof(Component).IsAssignableFrom(m_Blank) ? go.AddComponent(m_Blank) : null;
+				foreach (Type part in m_Parts) go.AddComponent(part);
 				o = type == typeof(GameObject) ? go : held != null && type.IsAssignableFrom(m_Blank) ? held : go.AddComponent(type);
 			}
 			else o = type == typeof(Texture2D) ? new Texture2D(2, 2) : (Object)Activator.CreateInstance(type, true);
@@ -198,9 +201,10 @@ namespace UnityEngine
 
 		public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
 		{
-			string text = binary.Length < 32 ? Encoding.ASCII.GetString(binary).Trim() : "";
-			Type blank = text.Length > 0 && System.Linq.Enumerable.All(text, char.IsLetterOrDigit) ? typeof(Object).Assembly.GetType("UnityEngine." + text) : null;
-			return new AssetBundle { m_Data = binary, m_Blank = blank != null && typeof(Object).IsAssignableFrom(blank) ? blank : null, name = "" };
+			string[] names = (binary.Length < 32 ? Encoding.ASCII.GetString(binary).Trim() : "").Split(' ');
+			Type[] types = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(names, text => text.Length > 0 && System.Linq.Enumerable.All(text, char.IsLetterOrDigit) ? typeof(Object).Assembly.GetType("UnityEngine." + text) : null));
+			bool blank = System.Linq.Enumerable.All(types, t => t != null && (types.Length == 1 ? typeof(Object) : typeof(Component)).IsAssignableFrom(t));
+			return new AssetBundle { m_Data = binary, m_Blank = blank ? types[0] : null, m_Parts = blank ? types[1..] : new Type[0], name = "" };
 		}
 		public static AssetBundle LoadFromMemory(byte[] binary) { return CreateFromMemoryImmediate(binary); }
 		public static AssetBundle CreateFromFile(string path)

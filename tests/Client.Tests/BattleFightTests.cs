@@ -65,7 +65,8 @@ public class BattleFightTests
 	/// <summary>
 	/// A stage started as the stage list does, fought in the battle scene over frames by the AI alone: the
 	/// fighters are built from the data, the party finds, reaches and hits the scene's mobs (damage from
-	/// the skill's effect row) until they fall, and the win reaches the end of battle and its reply.
+	/// the skill's effect row) until they fall while they come at it and hit back, and the win reaches the end
+	/// of battle and its reply.
 	/// </summary>
 	[Fact]
 	public void AStartedStageIsFoughtOverFramesToItsResult()
@@ -96,21 +97,23 @@ public class BattleFightTests
 			{
 				Assert.Equal(100001, mob.FullID);
 				Assert.Equal(2, mob.Faction);
-				Assert.NotNull(AIStateBaseFindTarget.Get_AICOMBAT(mob.AIAction));
+				Assert.Equal((int)EN_ACTION_CMD.e_FindNear, AIStateBaseFindTarget.Get_AICOMBAT(mob.AIAction).n_ACTION);
 			});
 			CActor hero = Assert.Single(ai.m_CreaturePool.Values.OfType<CActor>());
 			Assert.Equal(1, hero.Faction);
 			Assert.Equal(60f, hero.RadiusScan);
 			Assert.Equal(8, hero.m_Attribute.m_nAtkDistance);
-			// Each fighter's model is in the scene: a blank prefab holding its (clip-less) Animation.
+			// Each fighter's model is in the scene: a blank prefab holding its (clip-less) Animation and the
+			// capsule whose radius is its width (a fighter closer than that to another steps aside first).
 			Assert.All(ai.m_dicAIMap.Values, machine => Assert.NotNull(machine.m_ActorObj.GetComponent<Animation>()));
+			Assert.All(ai.m_dicAIMap.Values, machine => Assert.Equal(0.5f, machine.m_Behaviour.ModelW));
 
 			// The fight runs over frames until the end of battle's reply has moved the world on.
-			var seen = mobs.ToDictionary(m => m.ID, m => new System.Collections.Generic.List<long> { m.HP });
+			var seen = ai.m_CreaturePool.Values.ToDictionary(c => c.ID, c => new System.Collections.Generic.List<long> { c.HP });
 			game.Until(() =>
 			{
-				foreach (CMob mob in mobs)
-					if (seen[mob.ID].Last() != mob.HP) seen[mob.ID].Add(mob.HP);
+				foreach (Creature.CCreature fighter in ai.m_CreaturePool.Values)
+					if (seen[fighter.ID].Last() != fighter.HP) seen[fighter.ID].Add(fighter.HP);
 				return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Progress == 1;
 			}, 40);
 
@@ -122,6 +125,10 @@ public class BattleFightTests
 				Assert.Equal(new long[] { 400, 35, 0 }, seen[mob.ID]);
 			});
 			Assert.False(hero.IsDead());
+			// The mobs walked up to the nearest enemy (their AI row: find near) and hit back, 30 a hit.
+			long[] heroHP = seen[hero.ID].ToArray();
+			Assert.True(heroHP.Length > 1);
+			Assert.All(heroHP.Skip(1), (hp, i) => Assert.Equal(heroHP[i] - 30, hp));
 			Assert.Equal("AIStateWin", ai.GetAIMachine(hero.ID).CurState.StateName);
 			// The win was sent (SendBattleEndToServer) and its reply handled: stage 1 is cleared and the next opens.
 			Assert.True(ai.m_bDoFinal);
