@@ -110,10 +110,13 @@ public class BattleFightTests
 
 			// The fight runs over frames until the end of battle's reply has moved the world on.
 			var seen = ai.m_CreaturePool.Values.ToDictionary(c => c.ID, c => new System.Collections.Generic.List<long> { c.HP });
+			var slows = new System.Collections.Generic.List<int> { 0 };
 			game.Until(() =>
 			{
 				foreach (Creature.CCreature fighter in ai.m_CreaturePool.Values)
 					if (seen[fighter.ID].Last() != fighter.HP) seen[fighter.ID].Add(fighter.HP);
+				int slow = hero.m_BuffSet.m_dicBuff.Values.Count(buff => buff.m_SkillData.n_EFFECT_BUFF > 0);
+				if (mobs.Any(mob => !mob.IsDead()) && slows.Last() != slow) slows.Add(slow);
 				return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Progress == 1;
 			}, 40);
 
@@ -129,6 +132,12 @@ public class BattleFightTests
 			long[] heroHP = seen[hero.ID].ToArray();
 			Assert.True(heroHP.Length > 1);
 			Assert.All(heroHP.Skip(1), (hp, i) => Assert.Equal(heroHP[i] - 30, hp));
+			// Each of their hits also slowed the hero for a second (the strike's state row: speed -0.3): slows were
+			// put on and ran out while the mobs still stood, and none is left on the hero, back at its own speed.
+			Assert.Equal(1, slows[1]);
+			Assert.Contains(slows.Zip(slows.Skip(1)), step => step.Second < step.First);
+			Assert.Empty(hero.m_BuffSet.m_dicBuff);
+			Assert.Equal(6f, hero.GetEffFloatValue((int)EffectKeep.eMoveSpeed), 3);
 			Assert.Equal("AIStateWin", ai.GetAIMachine(hero.ID).CurState.StateName);
 			// The win was sent (SendBattleEndToServer) and its reply handled: stage 1 is cleared and the next opens.
 			Assert.True(ai.m_bDoFinal);
