@@ -85,19 +85,21 @@ namespace GameServerStandIn
 					m_iComradeIdentify = req.m_iComradeIdentify,
 				};
 			});
-			// Sent encrypted: the stage in play counts as won; a first clear moves the progress
-			// and finds the player's assist battle.
+			// Sent encrypted: the stage in play counts as won and gives its experience and gold (STAGE
+			// n_EXP, n_MONEY); a first clear moves the progress and finds the player's assist battle.
 			OnPlayer<BattleEndReq>((player, req) =>
 			{
 				BattleRecord record = BattleOf(player);
 				if (record.Stage == 0)
 					return new BattleEndRes { iResultValue = Response_Result.err_Progress_Invalid };
 				var res = new BattleEndRes { iResultValue = Response_Result.success_RemoveReward, m_iStageID = record.Stage };
+				Dictionary<string, string> stageRow = Row(9, record.Stage);
+				NotifyPlayer(res, NotifyPlayInfo.NotifyType.EXP, player.Info.Exp += Cell(stageRow, "n_EXP"));
+				NotifyPlayer(res, NotifyPlayInfo.NotifyType.Gold, player.Info.Gold += Cell(stageRow, "n_MONEY"));
 				if (record.Stage > player.Info.Progress)
 				{
 					player.Info.Progress = record.Stage;
-					res.PlayerNotifyInfo = new NotifyPlayInfo();
-					res.PlayerNotifyInfo.Add(NotifyPlayInfo.NotifyType.Progress, record.Stage.ToString());
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.Progress, record.Stage);
 					if (!record.Assists.Any(a => a.m_IamOwner))
 					{
 						res.m_AssistBattle = new AssistBattle { m_Owner = player.Info.InviteCode, m_ID = 1, m_Level = 1, m_RemainHP = 1500, m_ExpireTime = Now + 3600, m_IamOwner = true };

@@ -109,6 +109,8 @@ public class BattleFightTests
 			Assert.All(ai.m_dicAIMap.Values, machine => Assert.Equal(0.5f, machine.m_Behaviour.ModelW));
 
 			// The fight runs over frames until the end of battle's reply has moved the world on.
+			var before = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
+			int expBefore = before.Exp, goldBefore = before.Gold;
 			var seen = ai.m_CreaturePool.Values.ToDictionary(c => c.ID, c => new System.Collections.Generic.List<long> { c.HP });
 			var slows = new System.Collections.Generic.List<int> { 0 };
 			game.Until(() =>
@@ -144,6 +146,13 @@ public class BattleFightTests
 			WorldModule world = ModuleBase<WorldModule>.Instance;
 			Assert.Equal(StageState.Clear, world.FindStageByID(1).State);
 			Assert.Equal(StageState.Avaiable, world.FindStageByID(2).State);
+			// The result screen's data: the experience and gold before the win (kept as it was sent) against the
+			// player's after the reply, the stage's 50 experience and 100 gold.
+			SaveDataMgr saved = ModuleBase<SaveDataMgr>.Instance;
+			Assert.Equal(expBefore, saved.OldEXP);
+			Assert.Equal(goldBefore, saved.OldGold);
+			Assert.Equal(expBefore + 50, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Exp);
+			Assert.Equal(goldBefore + 100, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
 		}
 	}
 }
