@@ -22,6 +22,11 @@ public class BattleFightTests
 				ui.m_Prefab_ActorUIObj = new GameObject("ActorUIObj");
 				foreach (string part in new[] { "ActorDnmIcon", "SkillIcon1", "ActorFront" })
 					NGUITools.AddChild(ui.m_Prefab_ActorUIObj).name = part;
+				// The skill charge bar, filled by its tween, and the SP point labels.
+				NGUITools.AddChild(ui.m_Prefab_ActorUIObj).name = "ActorBar";
+				ui.m_Prefab_ActorUIObj.FindInChild("ActorBar").AddComponent<TweenFill>();
+				foreach (string part in new[] { "ActorTextNormal", "ActorTextUse" })
+					NGUITools.AddChild(ui.m_Prefab_ActorUIObj).AddComponent<UILabel>().name = part;
 			}
 			foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 			{
