@@ -160,6 +160,17 @@ namespace GameServerStandIn
 			NotifyItem(res, item.m_iUniqueID, NotifyItemInfo.NotifyType.Stack, item.m_iStack);
 		}
 
+		/// <summary>Spends diamonds, free ones first, and tells the client both counts; false, spending none, when short.</summary>
+		private static bool SpendDiamonds(Player player, int cost, GameServerRes res)
+		{
+			if (player.Info.FreeDiamond + player.Info.DiamondAndroid < cost)
+				return false;
+			int free = Math.Min(cost, player.Info.FreeDiamond);
+			NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond -= free);
+			NotifyPlayer(res, NotifyPlayInfo.NotifyType.DiamondAndroid, player.Info.DiamondAndroid -= cost - free);
+			return true;
+		}
+
 		/// <summary>Adds gold (a negative amount pays it) and tells the client the new sum.</summary>
 		private static void AddGold(Player player, int amount, GameServerRes res)
 		{
@@ -372,18 +383,10 @@ namespace GameServerStandIn
 				}
 				AddGold(player, -cost, res);
 			}
-			else if (player.Info.FreeDiamond + player.Info.DiamondAndroid < cost)
+			else if (!SpendDiamonds(player, cost, res))
 			{
 				res.iResultValue = Response_Result.err_NotEnoughDiamond;
 				return res;
-			}
-			else
-			{
-				int free = Math.Min(cost, player.Info.FreeDiamond);
-				player.Info.FreeDiamond -= free;
-				player.Info.DiamondAndroid -= cost - free;
-				NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond);
-				NotifyPlayer(res, NotifyPlayInfo.NotifyType.DiamondAndroid, player.Info.DiamondAndroid);
 			}
 			switch (type)
 			{

@@ -63,12 +63,8 @@ namespace GameServerStandIn
 					tree.FreeCount++;
 				else
 				{
-					int price = Cell(Row(12, 58 + tree.level), "n_VALUE_VARIABLE");
-					if (player.Info.FreeDiamond + player.Info.DiamondAndroid < price)
+					if (!SpendDiamonds(player, Cell(Row(12, 58 + tree.level), "n_VALUE_VARIABLE"), res))
 						return new GrowUpRes { iResultValue = Response_Result.err_WorldTree_DiamondNotEnough };
-					int free = System.Math.Min(price, player.Info.FreeDiamond);
-					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond -= free);
-					NotifyPlayer(res, NotifyPlayInfo.NotifyType.DiamondAndroid, player.Info.DiamondAndroid -= price - free);
 				}
 				tree.Energy = System.Math.Min(tree.Energy + 100, Variable("RE_LEADERSKILL_MAXENERGY"));
 				tree.level = (byte)(tree.Energy >= Variable("RE_LEADERSKILL_PHASE1") ? 1 : 0);
