@@ -163,6 +163,8 @@ public class GameSystem : MonoBehaviour {
 		ConstDataReader.Instance.RegisterTableType<WORKSHOP>((int)ConstDataTables.WORKSHOP);
 		ConstDataReader.Instance.RegisterTableType<DEVELOPLAB>((int)ConstDataTables.DEVELOPLAB);
 		ConstDataReader.Instance.RegisterTableType<LEADERSKILL_GROUP>((int)ConstDataTables.LEADERSKILL_GROUP);
+		// WorldTreeModule.GetTransferRate reads its columns by name; no row class of its own.
+		ConstDataReader.Instance.RegisterTableType<DataRow>((int)ConstDataTables.STRENGTHEN_MAIN);
 		ConstDataReader.Instance.RegisterTableType<IIIUSTRATIONS>((int)ConstDataTables.IIIUSTRATIONS);
 		ConstDataReader.Instance.RegisterTableType<CARD_DATA>((int)ConstDataTables.CARD_DATA);
 		ConstDataReader.Instance.RegisterTableType<MOB_DATA>((int)ConstDataTables.MOB_DATA);

@@ -146,7 +146,7 @@ public class MailModule : ModuleBase<MailModule>, INotifyCounter
 
         ExchangeType exchangeType = (ExchangeType)receiveMail.m_AttachType;
 
-        if (!DNMTools.CheckExcnangeValueAvaiable(exchangeType, receiveMail.m_AttachNum))
+        if (!DNMTools.CheckExcnangeValueAvaiable(exchangeType, receiveMail.m_AttachID))
             return false;
 
         var req = new RetrieveMailReq();

@@ -124,7 +124,8 @@ namespace UnityEngine
 		public static string persistentDataPath { get { return SubFolder("persistent"); } }
 		public static string temporaryCachePath { get { return SubFolder("cache"); } }
 		public static string dataPath { get { return SubFolder("data"); } }
-		public static string streamingAssetsPath { get { return SubFolder("streaming"); } }
+		/// <summary>The app's own streaming assets, shipped in its build folder whatever the data folder is.</summary>
+		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 

@@ -267,6 +267,8 @@ public class AccountTextDataTests
 			host.StartCoroutine(ConstDataReader.Instance.ReadDataAsync(constant, () => done = true));
 			game.Until(() => done);
 			Assert.Equal(5, ConstDataUtil.MAX_LEVEL);
+			// The leader-skill transfer screen's rate (table 66): 5000 * 1.1^2 from rarity 1 to 3.
+			Assert.Equal(6050, WorldTreeModule.GetTransferRate(1, 3));
 			Assert.Equal("Guest", ConstDataUtil.GetUIText(287));
 			Assert.Equal("The password is wrong.", ConstDataUtil.GetMessage((int)Response_Result.err_PasswordIncorrect));
 		}

@@ -116,8 +116,8 @@ public class SocialMailTests
 			MailInfo gold = mail.MailList.Single(m => m.m_AttachType == (byte)ExchangeType.Gold);
 
 			Assert.False(mail.ReceiveMail(987654, null));
-			// The gold would pass the purse's cap.
-			ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold = ConstDataUtil.GetIVariable("MONEY_MAX") - gold.m_AttachNum + 1;
+			// The gold (its amount is the id; the count is 1) would pass the purse's cap.
+			ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold = ConstDataUtil.GetIVariable("MONEY_MAX") - gold.m_AttachID + 1;
 			Assert.False(mail.ReceiveMail(gold.m_mailID, null));
 			Assert.False(GameServerService.Instance.IsRunning);
 
