@@ -12,10 +12,6 @@ namespace GameServerStandIn
 {
 	public sealed partial class GameState
 	{
-		/// <summary>Experience a material card gives on upgrade; enhance experience per material item.</summary>
-		public const int UpgradeExpPerMaterial = 300;
-		public const int EnhanceExpPerItem = 50;
-
 		/// <summary>The gallery rows of the served data: gallery id -> (card made, fragments it takes).</summary>
 		private static readonly Dictionary<int, KeyValuePair<int, short>> galleryCards = new Dictionary<int, KeyValuePair<int, short>>
 		{
@@ -43,7 +39,9 @@ namespace GameServerStandIn
 					return new UpgradeCardRes { iResultValue = Response_Result.err_Card_MoneyNotEnough };
 				var res = new UpgradeCardRes { iResultValue = Response_Result.success_Upgrade, multiply = 1f };
 				AddGold(player, -cost, res);
-				target.m_iEXP += UpgradeExpPerMaterial * materials.Count;
+				// Each material gives its CardItem.FusionExp: n_COMPOSE_EXP + its experience * f_COMPOSE_BONUS.
+				target.m_iEXP += materials.Sum(m => (int)(Cell(Row(2, m.m_iCardID), "n_COMPOSE_EXP")
+					+ m.m_iEXP * float.Parse(Row(2, m.m_iCardID)["f_COMPOSE_BONUS"], System.Globalization.CultureInfo.InvariantCulture)));
 				res.CardNotifyInfo = RemoveCards(player, materials);
 				res.CardNotifyInfo.Add(target.m_iUniqueID, NotifyCardInfo.NotifyType.EXP, (long)target.m_iEXP);
 				return res;
@@ -56,8 +54,13 @@ namespace GameServerStandIn
 					return new EvolveCardRes { iResultValue = Response_Result.err_Card_GradeMaterialNotEnough };
 				if (System.Math.Max(target.m_iRare, (byte)1) >= Cell(Row(2, target.m_iCardID), "n_COMPOSE_LIMIT"))
 					return new EvolveCardRes { iResultValue = Response_Result.err_Card_CardGradeIsMax };
+				// The evolve screen's gold: EVOLUTION_MONEY_ of the next rank.
+				int cost = Variable("EVOLUTION_MONEY_" + (System.Math.Max(target.m_iRare, (byte)1) + 1));
+				if (player.Info.Gold < cost)
+					return new EvolveCardRes { iResultValue = Response_Result.err_Card_MoneyNotEnough };
 				target.m_iRare = (byte)(System.Math.Max(target.m_iRare, (byte)1) + 1);
 				var res = new EvolveCardRes { iResultValue = Response_Result.success_Card, CardNotifyInfo = RemoveCards(player, materials) };
+				AddGold(player, -cost, res);
 				res.CardNotifyInfo.Add(target.m_iUniqueID, NotifyCardInfo.NotifyType.Rare, (long)target.m_iRare);
 				return res;
 			});
@@ -75,10 +78,15 @@ namespace GameServerStandIn
 						return new EnhanceCardRes { iResultValue = Response_Result.err_Card_GradeMaterialNotEnough };
 				}
 				// Each unit of material costs the n_STRENGTHENMONEY of the STRENGTHEN_INFO row the
-				// attribute's experience is in (the first whose n_EXPERIENCE_MAX reaches it, else the last).
+				// attribute's experience is in (the first whose n_EXPERIENCE_MAX reaches it, else the last),
+				// capped at the last row the card's level reaches (CardItem.UpdateEnhanceInfo).
 				int exp = req.EnhanceType == (byte)CardEnhanceType.ATK ? target.m_iAtkEnhanceExp : req.EnhanceType == (byte)CardEnhanceType.DEF ? target.m_iDefEnhanceExp : target.m_iHPEnhanceExp;
 				List<Dictionary<string, string>> rows = Table(67).Values.ToList();
-				int cost = Cell(rows.FirstOrDefault(r => Cell(r, "n_EXPERIENCE_MAX") >= exp) ?? rows.LastOrDefault(), "n_STRENGTHENMONEY") * req.MaterialList.Sum(t => t.m_iAmount);
+				Dictionary<string, string> row = rows.FirstOrDefault(r => Cell(r, "n_EXPERIENCE_MAX") >= exp) ?? rows.LastOrDefault();
+				Dictionary<string, string> cap = rows.TakeWhile(r => Cell(r, "n_STRENGTHENLV") <= Level(target)).LastOrDefault();
+				if (Cell(row, "n_EXPERIENCE_MAX") > Cell(cap, "n_EXPERIENCE_MAX"))
+					row = cap;
+				int cost = Cell(row, "n_STRENGTHENMONEY") * req.MaterialList.Sum(t => t.m_iAmount);
 				if (player.Info.Gold < cost)
 					return new EnhanceCardRes { iResultValue = Response_Result.err_EnhanceGoldNotEnough };
 				AddGold(player, -cost, res);
@@ -86,7 +94,7 @@ namespace GameServerStandIn
 				{
 					ItemInfo item = player.Items.First(i => i.m_iUniqueID == trade.m_iItemUniqueID);
 					item.m_iStack -= trade.m_iAmount;
-					gained += EnhanceExpPerItem * trade.m_iAmount;
+					gained += Cell(Row(51, item.m_iItemID), "n_STRENGTHEN_ITEM") * trade.m_iAmount;
 					if (item.m_iStack > 0)
 						res.ItemNotifyInfo.Add(item.m_iUniqueID, NotifyItemInfo.NotifyType.Stack, (long)item.m_iStack);
 					else

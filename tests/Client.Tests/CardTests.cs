@@ -107,23 +107,29 @@ public class CardListTests
 public class CardUpgradeTests
 {
 	[Fact]
-	public void UpgradeEatsTheMaterialAndTheLevelStopsAtTheCapOfTheRank()
+	public void UpgradeEatsTheMaterialForTheExperienceTheScreenPreviewsAndTheLevelStopsAtTheCapOfTheRank()
 	{
 		using (var game = new Game())
 		{
 			CardWorld.Ready(game);
-			CardItem knight = CardWorld.Card(1);
+			CardItem knight = CardWorld.Card(1), material = CardWorld.Card(5);
 			bool? ok = null;
 			float multiply = 0;
 			CardWorld.Cards.OnCardFusionComplete += (s, m) => { ok = s; multiply = m; };
+			CardWorld.Cards.CommandUpgrade(material, new List<CardItem> { CardWorld.Card(2) });
+			game.Until(() => ok != null);
+			ok = null;
+			// The upgrade screen previews the sum of its materials' FusionExp (n_COMPOSE_EXP + Exp * f_COMPOSE_BONUS).
+			int preview = material.FusionExp;
 
-			CardWorld.Cards.CommandUpgrade(knight, new List<CardItem> { CardWorld.Card(5) });
+			CardWorld.Cards.CommandUpgrade(knight, new List<CardItem> { material });
 			game.Until(() => ok != null);
 
 			Assert.True(ok);
 			Assert.Equal(1f, multiply);
 			Assert.Null(CardWorld.Card(5));
-			Assert.Equal(300, knight.Exp);
+			Assert.Equal(300 + 300 / 2, preview);
+			Assert.Equal(preview, knight.Exp);
 			Assert.Equal(3, knight.Level);
 			Assert.False(knight.CanUpgrade);
 		}
@@ -182,11 +188,15 @@ public class CardEvolveTests
 			game.Until(() => fused != null);
 			Assert.Equal(3, knight.Level);
 			Assert.True(knight.CanEvolution);
+			int gold = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold;
+			int price = ConstDataUtil.GetIVariable("EVOLUTION_MONEY_" + (knight.Rare + 1));   // the evolve screen's gold, of the next rank
 
 			CardWorld.Cards.CommandEvolve(knight, new List<CardItem> { CardWorld.Card(5) }, s => evolved = s);
 			game.Until(() => evolved != null);
 
 			Assert.True(evolved);
+			Assert.Equal(1000, price);
+			Assert.Equal(gold - price, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
 			Assert.Null(CardWorld.Card(5));
 			Assert.Equal(2, knight.Rare);
 			Assert.Equal(5, knight.MaxLevel);
@@ -205,8 +215,8 @@ public class CardEvolveTests
 			var need = new CardEvolvePanelController.ComposeData(CardWorld.Card(1));
 			Assert.Equal((int)CardEvolvePanelController.EvolutionNeed.SameRole, need.evolutionNeed);
 			Assert.Equal(1, need.needQuantity);
-			// Card 5 shares the knight's role: it is the material the screen offers.
-			Assert.Equal(CardWorld.Card(1).Role, CardWorld.Card(5).Role);
+			// Card 5 shares the knight's n_IDENTITY, card 2 does not: card 5 is the material the screen offers.
+			Assert.Equal(new[] { CardWorld.Card(5) }, CardWorld.Cards.GetCardListByRole(CardWorld.Card(1).Data.n_IDENTITY, CardWorld.Card(1)));
 		}
 	}
 
@@ -242,15 +252,20 @@ public class CardEvolveTests
 
 public class CardStrengthenTests
 {
-	static TradeItemInfo Potions(Game game, short amount)
+	/// <summary>The bag loaded, the one item the strengthen screen's material picker offers (its item type mask), amount of it.</summary>
+	static TradeItemInfo Material(Game game, short amount)
 	{
-		var bag = game.Send<ItemListRes>(cb => ModuleBase<ItemModule>.Instance.SendCommand(new ItemListReq(), cb));
-		ItemInfo potion = bag.m_ItemBag.Items.First(i => ConstDataUtil.FullToHalf(i.m_iItemID) == 3);
-		return new TradeItemInfo { m_iItemUniqueID = potion.m_iUniqueID, m_iItemID = potion.m_iItemID, m_iAmount = amount };
+		game.Send<ItemListRes>(cb => ModuleBase<ItemModule>.Instance.SendCommand(new ItemListReq(), cb));
+		var go = new UnityEngine.GameObject("CardStrengthen");
+		go.SetActive(false);
+		var offered = (List<BackpackItem>)typeof(CardStrengthenController).GetMethod("GetMaterialItemList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.Invoke(go.AddComponent<CardStrengthenController>(), new object[] { (int)ItemType.STRENGTHEN_MATERIAL });
+		BackpackItem item = Assert.Single(offered);
+		return new TradeItemInfo { m_iItemUniqueID = item.UniqueID, m_iItemID = item.ItemID, m_iAmount = amount };
 	}
 
 	[Fact]
-	public void StrengthenAddsEnhanceExpWhoseBonusIsCappedByTheCardLevel()
+	public void StrengthenPaysAndGainsWhatTheScreenComputesAndTheBonusIsCappedByTheCardLevel()
 	{
 		using (var game = new Game())
 		{
@@ -259,18 +274,29 @@ public class CardStrengthenTests
 			int plainHp = knight.HealthPoint, plainAtk = knight.Attack;
 			byte? grade = null;
 			CardWorld.Cards.OnCardEnhanceComplete += g => grade = g;
+			TradeItemInfo stones = Material(game, 3);
+			// The screen charges its attribute row's n_STRENGTHENMONEY and gains each item's n_STRENGTHEN_ITEM, per unit.
+			int price = knight.EnhanceHPInfo.n_STRENGTHENMONEY, gain = ModuleBase<ItemModule>.Instance.FindItemByUID(stones.m_iItemUniqueID).StrengthenItem;
 
-			CardWorld.Cards.CommandEnhance(knight, new List<TradeItemInfo> { Potions(game, 3) }, CardEnhanceType.HP);
+			CardWorld.Cards.CommandEnhance(knight, new List<TradeItemInfo> { stones }, CardEnhanceType.HP);
 			game.Until(() => grade != null);
 
 			Assert.Equal((byte)EnhanceSuccessType.GOOD, grade);
-			Assert.Equal(150, knight.GetEnhanceHPExp());
-			// Three potions at the first row's n_STRENGTHENMONEY of 10.
-			Assert.Equal(5000 - 30, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
+			Assert.Equal(60, gain);
+			Assert.Equal(3 * gain, knight.GetEnhanceHPExp());
+			Assert.Equal(5000 - 3 * price, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
 			Assert.Equal(plainHp + 10, knight.HealthPoint);
 			Assert.Equal(plainAtk, knight.Attack);
 
-			// At level 3 the cap row allows the row the 150 exp reach.
+			// At 180 the level-1 card's row is its level's cap row, whose price the next stone pays (20, not 30).
+			grade = null;
+			price = knight.EnhanceHPInfo.n_STRENGTHENMONEY;
+			CardWorld.Cards.CommandEnhance(knight, new List<TradeItemInfo> { Material(game, 1) }, CardEnhanceType.HP);
+			game.Until(() => grade != null);
+			Assert.Equal(20, price);
+			Assert.Equal(5000 - 3 * 10 - price, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
+
+			// At level 3 the cap row allows the row the 240 exp reach.
 			CardWorld.Cards.UpdateSyncData(CardWorld.Notify(knight.UniqueID, NotifyCardInfo.NotifyType.EXP, 120));
 			Assert.Equal(3, knight.Level);
 			Assert.Equal(30, knight.EnhanceHPInfo.n_STRENGTHE_HP);
@@ -287,7 +313,7 @@ public class CardStrengthenTests
 			byte? grade = null;
 			CardWorld.Cards.OnCardEnhanceComplete += g => grade = g;
 
-			CardWorld.Cards.CommandEnhance(knight, new List<TradeItemInfo> { Potions(game, 50) }, CardEnhanceType.ATK);
+			CardWorld.Cards.CommandEnhance(knight, new List<TradeItemInfo> { Material(game, 50) }, CardEnhanceType.ATK);
 			game.Until(() => grade != null);
 
 			Assert.Equal((byte)EnhanceSuccessType.FAIL, grade);

@@ -13,7 +13,7 @@ using Xunit;
 /// <summary>
 /// A new player with the constant data read, the modules started (as LoadFirstDataStep does) and
 /// the backpack loaded, as the items jobs start.
-/// Seed bag: sword 5100001 (price 100) and five potions 5100003 (price 50); 5000 gold, 50 free diamonds.
+/// Seed bag: sword 5100001 (price 100), five potions 5100003 (price 50) and five enhance stones 5100005; 5000 gold, 50 free diamonds.
 /// </summary>
 static class ItemGame
 {
@@ -56,7 +56,7 @@ public class ItemBackpackTests
 		using (var game = ItemGame.Start())
 		{
 			ItemModule items = ItemGame.Items;
-			Assert.Equal(2, items.ItemNum);
+			Assert.Equal(3, items.ItemNum);
 			BackpackItem potion = items.FindItemByID(ItemGame.Potion);
 			BackpackItem sword = items.FindItemByID(ItemGame.Sword);
 			Assert.Equal(5, potion.StackNum);
@@ -114,7 +114,7 @@ public class ItemBackpackTests
 				sword.UniqueID, NotifyItemInfo.NotifyType.Delete, 0) });
 
 			Assert.Equal(1, updates);
-			Assert.Equal(2, items.ItemNum);
+			Assert.Equal(3, items.ItemNum);
 			Assert.Equal(2, items.FindItemByUID(900).ItemID);
 			Assert.Equal(1, items.FindItemByUID(900).StackNum);
 			Assert.Equal(7, potion.StackNum);
