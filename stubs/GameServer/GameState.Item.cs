@@ -19,7 +19,8 @@ namespace GameServerStandIn
 	public sealed partial class GameState
 	{
 		private readonly Dictionary<Player, Dictionary<string, int>> pockets = new Dictionary<Player, Dictionary<string, int>>();
-		private int gachaDraws;
+		private readonly Dictionary<Player, List<GachaRecordInfo>> gachaRecords = new Dictionary<Player, List<GachaRecordInfo>>();
+		private readonly Random gachaRoll = new Random();
 
 		partial void RegisterItemHandlers()
 		{
@@ -37,12 +38,12 @@ namespace GameServerStandIn
 				m_dicPocketItem = new Dictionary<string, int>(Pocket(player)),
 			});
 			OnPlayer<CraftReq>(Craft);
-			// Every GACHA_LIST row is an event running from yesterday for 30 days, showing the starters.
+			// Every GACHA_LIST row is an event running from yesterday for 30 days, showing its GACHA rows' cards.
 			OnPlayer<GetGachaInfoReq>((player, req) => new GetGachaInfoRes
 			{
 				iResultValue = Response_Result.success_Gacha,
 				version = 1,
-				activities = Table(79).Keys.Select(id => new GachaActivityInfo { id = id, startTime = Now - 86400, endTime = Now + 30 * 86400, displayCards = seed.starters.ToList() }).ToList(),
+				activities = Table(79).Keys.Select(id => new GachaActivityInfo { id = id, startTime = Now - 86400, endTime = Now + 30 * 86400, displayCards = GachaRows(id).Select(g => Cell(g, "n_GACHAID")).ToList() }).ToList(),
 			});
 			OnPlayer<GachaReq>(Draw);
 			OnPlayer<GetDiamondGoodsReq>((player, req) => new GetDiamondGoodsRes
@@ -63,6 +64,21 @@ namespace GameServerStandIn
 			if (!pockets.TryGetValue(player, out pocket))
 				pockets.Add(player, pocket = new Dictionary<string, int>());
 			return pocket;
+		}
+
+		private List<GachaRecordInfo> GachaRecords(Player player)
+		{
+			List<GachaRecordInfo> records;
+			if (!gachaRecords.TryGetValue(player, out records))
+				gachaRecords.Add(player, records = new List<GachaRecordInfo>());
+			return records;
+		}
+
+		/// <summary>The GACHA rows of a GACHA_LIST event's group (n_GROUP its n_GROUPID).</summary>
+		private static List<Dictionary<string, string>> GachaRows(int activityId)
+		{
+			int group = Cell(Row(79, activityId), "n_GROUPID");
+			return Table(80).Values.Where(g => Cell(g, "n_GROUP") == group).ToList();
 		}
 
 		/// <summary>
@@ -312,13 +328,15 @@ namespace GameServerStandIn
 		}
 
 		/// <summary>
-		/// A draw of a GACHA_LIST event (ten for a continuous one): pays its coin and gives the starters in turn.
+		/// A draw of a GACHA_LIST event (ten for a continuous one): pays its coin and gives, for each, the
+		/// card (n_GACHAID) of one of its GACHA rows picked by n_RATE, kept in the player's draw records.
 		/// </summary>
 		private Response Draw(Player player, GachaReq req)
 		{
 			var res = new GachaRes { iResultValue = Response_Result.err_Gacha };
 			Dictionary<string, string> row = Row(79, req.activityID);
-			if (row == null)
+			List<Dictionary<string, string>> rows = GachaRows(req.activityID);
+			if (row == null || rows.Count == 0)
 				return res;
 			int price = Cell(row, req.useMulit ? "n_CONTINUOUS_COIN" : "n_COIN");
 			switch ((GachaCoinType)Cell(row, "n_COINTYPE"))
@@ -330,10 +348,8 @@ namespace GameServerStandIn
 					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FriendPoint, player.Info.FriendPoint);
 					break;
 				case GachaCoinType.Diamond:
-					if (player.Info.FreeDiamond < price)
+					if (!SpendDiamonds(player, price, res))
 						return new GachaRes { iResultValue = Response_Result.err_Gacha_CoinNotEnough };
-					player.Info.FreeDiamond -= price;
-					NotifyPlayer(res, NotifyPlayInfo.NotifyType.FreeDiamond, player.Info.FreeDiamond);
 					break;
 				default:
 					return res;
@@ -342,10 +358,13 @@ namespace GameServerStandIn
 			res.CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>();
 			for (int n = req.useMulit ? 10 : 1; n > 0; n--)
 			{
-				var card = new CardInfo { m_iUniqueID = nextUid++, m_iCardID = seed.starters[gachaDraws++ % seed.starters.Length] };
+				int roll = gachaRoll.Next(rows.Sum(g => Cell(g, "n_RATE")));
+				var card = new CardInfo { m_iUniqueID = nextUid++, m_iCardID = Cell(rows.First(g => (roll -= Cell(g, "n_RATE")) < 0), "n_GACHAID") };
 				player.Cards.Add(card);
 				res.CardNotifyInfo.Add(card.m_iUniqueID, NotifyCardInfo.NotifyType.Add, card.m_iCardID);
-				res.gachaResultList.Add(new GachaResult { id = card.m_iCardID });
+				res.gachaResultList.Add(new GachaResult { type = GachaType.Card, id = card.m_iCardID });
+				GachaRecords(player).Insert(0, new GachaRecordInfo { playerName = player.Info.Name, cardID = card.m_iCardID, recordTime = Now,
+					inviteCode = player.Info.InviteCode, exp = player.Info.Exp, gachaGroup = Cell(row, "n_GROUPID") });
 			}
 			res.iResultValue = Response_Result.success_Gacha;
 			return res;

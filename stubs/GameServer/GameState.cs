@@ -314,7 +314,8 @@ namespace GameServerStandIn
 				social.Deleted.Clear();
 				return res;
 			});
-			// The stand-in shows no banners and keeps no draw records; a setting is told for a GACHA_LIST event.
+			// The stand-in shows no banners; the draw records are the player's own, of the group asked (-1: all);
+			// a setting is told for a GACHA_LIST event.
 			OnPlayer<DivinaMProtocol.Gacha.GetBannerInfoReq>((player, req) => new DivinaMProtocol.Gacha.GetBannerInfoRes
 			{
 				iResultValue = Response_Result.success_Gacha,
@@ -323,7 +324,7 @@ namespace GameServerStandIn
 			OnPlayer<DivinaMProtocol.Gacha.GetGachaRecordsReq>((player, req) => new DivinaMProtocol.Gacha.GetGachaRecordsRes
 			{
 				iResultValue = Response_Result.success_Gacha,
-				records = new List<GachaRecordInfo>(),
+				records = GachaRecords(player).Where(r => req.group < 0 || r.gachaGroup == req.group).ToList(),
 			});
 			OnPlayer<DivinaMProtocol.Gacha.GetGachaSettingReq>((player, req) => Row(79, req.activityID) == null
 				? new DivinaMProtocol.Gacha.GetGachaSettingRes { iResultValue = Response_Result.err_Gacha }

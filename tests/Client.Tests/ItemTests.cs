@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
 using DivinaMProtocol.Consume;
@@ -299,7 +300,7 @@ public class ItemGachaTests
 	}
 
 	[Fact]
-	public void GachaListsLiveEventsApartFromTheTutorialAndADrawPaysForANewCard()
+	public void GachaListsLiveEventsApartFromTheTutorialAndADrawPaysForACardOfItsRowsAndIsRecorded()
 	{
 		using (var game = ItemGame.Start())
 		{
@@ -307,14 +308,22 @@ public class ItemGachaTests
 			GachaModule gacha = ModuleBase<GachaModule>.Instance;
 			Assert.Equal(new[] { 1, 2 }, gacha.AvaiableGachaList.ConvertAll(g => g.ActivityID));
 			Assert.Equal(1, gacha.NowVersion);
+			GACHA_LIST diamond = gacha.AvaiableGachaList[1].DataRef;
+			int diamonds = ModuleBase<PlayerDataModule>.Instance.TotalDiamond;   // what the screen checks the price against
 
 			List<CardItem> drawn = null;
 			ModuleBase<CardModule>.Instance.CommandGacha(new GachaReq { activityID = 2 }, cards => drawn = cards);
 			game.Until(() => drawn != null);
 			Assert.Single(drawn);
-			Assert.Equal(1, drawn[0].CardID);
+			var rows = ConstDataReader.Instance.GetTable(80).Cast<GACHA>().Where(g => g.n_GROUP == diamond.n_GROUPID);
+			Assert.Contains(drawn[0].CardID, rows.Select(g => ConstDataUtil.FullToHalf(g.n_GACHAID)));
 			Assert.Same(drawn[0], ModuleBase<CardModule>.Instance.FindCardByUID(drawn[0].UniqueID));
-			Assert.Equal(20, ItemGame.Player.FreeDiamond);
+			Assert.Equal(diamonds - diamond.n_COIN, ModuleBase<PlayerDataModule>.Instance.TotalDiamond);
+
+			GachaActivityRecord record = null;
+			gacha.CommandGetGachaRecords(diamond.n_GROUPID, r => record = r);
+			game.Until(() => record != null);
+			Assert.Equal(drawn[0].CardID, ConstDataUtil.FullToHalf(Assert.Single(record.records).cardID));
 
 			var refused = game.Send<GachaRes>(cb => GameServerService.Instance.SendCommand(new GachaReq { activityID = 2 }, cb));
 			Assert.Equal(Response_Result.err_Gacha_CoinNotEnough, refused.iResultValue);
