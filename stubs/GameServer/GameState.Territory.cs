@@ -107,7 +107,7 @@ namespace GameServerStandIn
 				return res;
 			});
 			// The source card's leader skill in the chosen slot moves to the target card's chosen
-			// slot. No transfer rate is kept here: a transfer between two owned cards always succeeds.
+			// slot when the roll at the transfer rate succeeds.
 			OnPlayer<TransferLeaderSkillReq>((player, req) =>
 			{
 				CardInfo source = FindCard(player, req.SourceCard);
