@@ -21,7 +21,7 @@ namespace GameServerStandIn
 		}
 
 		private readonly Dictionary<Player, Land> lands = new Dictionary<Player, Land>();
-		private readonly System.Random transferRoll = new System.Random();
+		private readonly System.Random roll = new System.Random();
 
 		/// <summary>
 		/// The player's land, made on first use with the mine and fountain last harvested an hour ago.
@@ -122,7 +122,7 @@ namespace GameServerStandIn
 				double rate = Cell(rates, "n_IMMOLATION_" + System.Math.Max(source.m_iRare, (byte)1))
 					* System.Math.Pow(double.Parse(rates["f_VALUE_2"], System.Globalization.CultureInfo.InvariantCulture), System.Math.Max(target.m_iRare, (byte)1) - 1);
 				var res = new TransferLeaderSkillRes { iResultValue = Response_Result.succes_WorldTree, TransRate = LandOf(player).Tree.TransRate, CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>() };
-				res.IsSuccess = transferRoll.Next(10000) < rate;
+				res.IsSuccess = roll.Next(10000) < rate;
 				if (res.IsSuccess)
 				{
 					SetLeaderSkill(source, req.SourceSkillIndex, 0, res);
@@ -194,6 +194,14 @@ namespace GameServerStandIn
 				player.Tutorial.executingID = 0;
 				return new SkipTutorialRes { iResultValue = Response_Result.success_Tutorial };
 			});
+		}
+
+		/// <summary>One of the choices drawn by its weight (any sum); the default when the weights sum to nothing.</summary>
+		private T DrawByChance<T>(IEnumerable<T> choices, System.Func<T, int> weight)
+		{
+			List<T> list = choices.ToList();
+			int pick = roll.Next(list.Sum(weight));
+			return list.FirstOrDefault(c => (pick -= weight(c)) < 0);
 		}
 
 		/// <summary>

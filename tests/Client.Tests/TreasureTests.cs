@@ -1,9 +1,11 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
 using DivinaMProtocol.Player;
 using DivinaMProtocol.SearchTreasure;
+using Galnevia.Common;
 using UnityEngine;
 using Xunit;
 
@@ -86,17 +88,29 @@ public class TreasureHuntTests
 			game.Until(() => TreasureKit.Player.LocalData.LastTreasureInvestigateTime != 0);
 			Assert.InRange(ServerTime.UnixTimeStamp - TreasureKit.Player.LocalData.LastTreasureInvestigateTime, 0, 1);
 			Assert.Equal(4900, TreasureKit.Player.PlayerInfoData.Gold);
-			Assert.Equal(new[] { "500", "5", "20" }, Array.ConvertAll(view.Results, r => r.LabelNum.text));
-			Assert.Equal("U_MAIN_025_FUN_02", view.Results[1].GoldIcon.spriteName);
+			// Three different TREASURE rows of the player's band (group 1, level 0): an item's id and
+			// count, or gold, diamonds or friend points by their sprite, counting from X to Y.
+			var sprites = new[] { null, null, "U_MAIN_025_FUN_01", "U_MAIN_025_FUN_03", null, "U_MAIN_025_FUN_02" };
+			var rows = ConstDataReader.Instance.GetTable(ConstDataTables.TREASURE).ListRows<TREASURE>();
+			TREASURE[] shown = Array.ConvertAll(view.Results, r => rows.Single(t => t.n_GROUP == 1 && t.n_LEVEL_GROUP == 0 && (r.IsItem()
+				? t.n_ITEMS_EVENT == (int)ExchangeType.Item && r.ID == t.n_ITEMS_VALUE_X && r.Num == t.n_ITEMS_VALUE_Y
+				: sprites[t.n_ITEMS_EVENT] == r.GoldIcon.spriteName && r.LabelNum.text == r.Num.ToString() && r.Num >= t.n_ITEMS_VALUE_X && r.Num <= t.n_ITEMS_VALUE_Y)));
+			Assert.Equal(3, shown.Distinct().Count());
 			Assert.All(view.Results, r => Assert.True(r.ResultObj.activeSelf));
 			Assert.All(view.InstanceBtns, b => Assert.False(b.isEnabled));
 			EngineLoop.Step(1f / 30f);   // the button's countdown is drawn by the next Update
 			Assert.False(view.InvestigateBtnGoldIcon.gameObject.activeSelf);
 			Assert.EndsWith(" 10:00", view.InvestigateLable.Text.Replace("09:59", "10:00"));
 
-			UICamera.Notify(view.Results[1].ResultObj, "OnClick", null);
+			// A taken count is added to what its sprite shows.
+			TreasureHuntResult taken = view.Results.First(r => !r.IsItem());
+			PlayerInfo info = TreasureKit.Player.PlayerInfoData;
+			var kind = (ExchangeType)Array.IndexOf(sprites, taken.GoldIcon.spriteName);
+			Func<int> held = () => kind == ExchangeType.Gold ? info.Gold : kind == ExchangeType.Diamond ? info.FreeDiamond : info.FriendPoint;
+			int before = held();
+			UICamera.Notify(taken.ResultObj, "OnClick", null);
 			game.Until(() => TreasureKit.Player.PlayerInfoData.TreasurePoint == 9);
-			Assert.Equal(55, TreasureKit.Player.PlayerInfoData.FreeDiamond);
+			Assert.Equal(before + taken.Num, held());
 			Assert.InRange(ServerTime.UnixTimeStamp - TreasureKit.Player.PlayerInfoData.TreasureUpdateTime, 0, 1);
 			Assert.False(view.InvestigateBtn.gameObject.activeSelf);
 			Assert.Equal(Response_Result.err_RewardItem_NoReceive, game.Send<TreasureStatusCheckRes>(cb =>
