@@ -147,13 +147,28 @@ namespace GameServerStandIn
 				AddGold(player, gold, res);
 				return res;
 			});
+			// The fountain fills one unit per whole MYSTERY_GAP since the last harvest, up to the limit level's
+			// FOUNTAIN_LIMIT n_ITEM_LIMIT; a unit yields at the rate level's FOUNTAIN_SUCCESS n_SUCCESS (in
+			// 1/10000) an item of the fountain level's MYSTERY_FOUNTAIN row, drawn by n_CHANCE_k.
 			OnPlayer<HarvestFountainReq>((player, req) =>
 			{
-				TerritoryInfo territory = LandOf(player).Territory;
+				Land land = LandOf(player);
+				TerritoryInfo territory = land.Territory;
 				if (Now - territory.FountainTime < 60)
 					return new HarvestFountainRes { iResultValue = Response_Result.err_Territory_CannotHarvest };
+				int units = System.Math.Min((Now - territory.FountainTime) / Variable("MYSTERY_GAP"), Cell(FacilityRow(74, "n_DEVTYPE_NEED", FacilityType.FountainLimit, land), "n_ITEM_LIMIT"));
+				int success = Cell(FacilityRow(75, "n_DEVTYPE_NEED", FacilityType.FountainRate, land), "n_SUCCESS");
+				Dictionary<string, string> row = FacilityRow(70, "n_DEVTYPE_NEED", FacilityType.Fountain, land);
 				territory.FountainTime = Now;
-				return new HarvestFountainRes { iResultValue = Response_Result.success_Territory, ProducedItems = new List<FountainItem>(), FountainTime = Now };
+				var res = new HarvestFountainRes { iResultValue = Response_Result.success_Territory, ProducedItems = new List<FountainItem>(), FountainTime = Now };
+				IEnumerable<int> yielded = Enumerable.Range(0, units).Where(u => roll.Next(10000) < success)
+					.Select(u => Cell(row, "n_ITEM_" + DrawByChance(Enumerable.Range(1, 20), k => Cell(row, "n_CHANCE_" + k))));
+				foreach (IGrouping<int, int> item in yielded.Where(id => id > 0).GroupBy(id => id))
+				{
+					GiveItem(player, item.Key, res, item.Count());
+					res.ProducedItems.Add(new FountainItem { ItemID = item.Key, Heap = item.Count() });
+				}
+				return res;
 			});
 			OnPlayer<FacilityInformationReq>((player, req) => new FacilityInformationRes { iResultValue = Response_Result.success_Territory, m_Facility = LandOf(player).Facilities });
 			// A level up costs the DEVELOPLAB n_DEVCOST of the facility's level and needs a row for the next

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
 using DivinaMProtocol.Player;
@@ -181,6 +182,27 @@ public class TerritoryFacilityTests
 			// Limit 100 at 5 gold a unit, one unit each 60 s.
 			Assert.Equal(territory.GetGoldMineLastTime().AddSeconds(1200), territory.GetGoldMineEndTime());
 			Assert.Equal(1, territory.NotifyCount);
+		}
+	}
+
+	[Fact]
+	public void HarvestingTheFountainGivesItsRowsItemsIntoTheBag()
+	{
+		using (var game = new Game())
+		{
+			TerritoryModule territory = StartTerritory(game);
+			ItemModule items = ModuleBase<ItemModule>.Instance;
+			game.Send<DivinaMProtocol.Item.ItemListRes>(cb => items.SendCommand(new DivinaMProtocol.Item.ItemListReq(), cb));
+			int potions = items.FindItemByID(5100003).StackNum;
+			var fountain = AccountKit.Part<FountainController>(new GameObject("Facility - Fountain"));
+			Assert.True(fountain.IsAvaiable);
+
+			fountain.SendMessage("OnClick");
+			game.Until(() => !fountain.IsAvaiable);
+			// Full after an hour: FOUNTAIN_LIMIT's 3 units, each a sure yield (FOUNTAIN_SUCCESS 10000) of
+			// MYSTERY_FOUNTAIN row 1's potion 5100003 or armour 5100002.
+			int armour = items.ItemList.Where(i => i.ItemID == 2).Sum(i => i.StackNum);
+			Assert.Equal(3, items.ItemList.Where(i => i.ItemID == 3).Sum(i => i.StackNum) - potions + armour);
 		}
 	}
 
