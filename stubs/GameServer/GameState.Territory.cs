@@ -73,8 +73,8 @@ namespace GameServerStandIn
 						tree.level = (byte)phase;
 				return res;
 			});
-			// A tree of level 1 or more holding no skill yields one and starts over: the SKILL_DATA
-			// row at its level, counted in row order.
+			// A tree of level 1 or more holding no skill yields one and starts over: the n_SKILL_ID of a
+			// LEADERSKILL_GROUP row of its level (n_GROUP), drawn by n_PROBABILITY.
 			OnPlayer<HarvestSkillReq>((player, req) =>
 			{
 				WorldTreeInfo tree = LandOf(player).Tree;
@@ -82,8 +82,7 @@ namespace GameServerStandIn
 					return new HarvestSkillRes { iResultValue = Response_Result.err_WorldTree_SkillNotFound };
 				if (tree.LastLeaderSkill > 0)
 					return new HarvestSkillRes { iResultValue = Response_Result.err_WorldTree_Harvested };
-				List<int> skills = Table(3).Keys.OrderBy(id => id).ToList();
-				tree.LastLeaderSkill = 300000 + skills[(tree.level - 1) % skills.Count];
+				tree.LastLeaderSkill = Cell(DrawByChance(Table(68).Values.Where(r => Cell(r, "n_GROUP") == tree.level), r => Cell(r, "n_PROBABILITY")), "n_SKILL_ID");
 				tree.level = 0;
 				tree.Energy = 0;
 				return new HarvestSkillRes { iResultValue = Response_Result.succes_WorldTree, Info = tree };

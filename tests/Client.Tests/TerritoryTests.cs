@@ -66,10 +66,30 @@ public class TerritoryWorldTreeTests
 
 			var res = game.Send<HarvestSkillRes>(cb => tree.SendCommand(new HarvestSkillReq(), cb));
 			Assert.Equal(Response_Result.succes_WorldTree, res.iResultValue);
-			Assert.Equal(300001, tree.Info.LastLeaderSkill);
-			Assert.Equal(1, tree.NowSkill.SkillID);
+			// One of the leader skills the tip screen lists for level 1 (LEADERSKILL_GROUP group 1).
+			Assert.Contains(tree.Info.LastLeaderSkill, ConstDataUtil.GetLeaderSkill(MAGIC_AREA.eNormal, 1).ConvertAll(g => g.n_SKILL_ID));
+			Assert.Equal(tree.Info.LastLeaderSkill, tree.NowSkill.SkillID);
 			Assert.Equal(0, tree.NowLevel);
 			Assert.Equal(0, tree.Info.Energy);
+		}
+	}
+
+	[Fact]
+	public void TheTipScreenListsTheLeaderSkillsOfTheLevelItShows()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			WorldTreeTipView view = AccountKit.Screen<WorldTreeTipView>((screen, go) =>
+			{
+				TreasureKit.Fill(screen);
+				TreasureKit.Fill(screen.energyBar);
+				screen.energyBar.energySlider.foregroundWidget = AccountKit.Part<UISprite>(screen.energyBar.gameObject);
+			});
+			// Level 1's two LEADERSKILL_GROUP rows, then level 2's one.
+			Assert.Equal(new[] { 1, 2 }, view.WorldTreeSkillList.DataProvider.Cast<LEADERSKILL_GROUP>().Select(g => g.n_SKILL_ID));
+			UICamera.Notify(view.WorldTreeLvUpBtn.gameObject, "OnClick", null);
+			Assert.Equal(new[] { 2 }, view.WorldTreeSkillList.DataProvider.Cast<LEADERSKILL_GROUP>().Select(g => g.n_SKILL_ID));
 		}
 	}
 
