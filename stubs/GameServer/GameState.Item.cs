@@ -20,7 +20,6 @@ namespace GameServerStandIn
 	{
 		private readonly Dictionary<Player, Dictionary<string, int>> pockets = new Dictionary<Player, Dictionary<string, int>>();
 		private readonly Dictionary<Player, List<GachaRecordInfo>> gachaRecords = new Dictionary<Player, List<GachaRecordInfo>>();
-		private readonly Random gachaRoll = new Random();
 
 		partial void RegisterItemHandlers()
 		{
@@ -358,8 +357,7 @@ namespace GameServerStandIn
 			res.CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>();
 			for (int n = req.useMulit ? 10 : 1; n > 0; n--)
 			{
-				int roll = gachaRoll.Next(rows.Sum(g => Cell(g, "n_RATE")));
-				var card = new CardInfo { m_iUniqueID = nextUid++, m_iCardID = Cell(rows.First(g => (roll -= Cell(g, "n_RATE")) < 0), "n_GACHAID") };
+				var card = new CardInfo { m_iUniqueID = nextUid++, m_iCardID = Cell(DrawByChance(rows, g => Cell(g, "n_RATE")), "n_GACHAID") };
 				player.Cards.Add(card);
 				res.CardNotifyInfo.Add(card.m_iUniqueID, NotifyCardInfo.NotifyType.Add, card.m_iCardID);
 				res.gachaResultList.Add(new GachaResult { type = GachaType.Card, id = card.m_iCardID });

@@ -21,7 +21,7 @@ namespace GameServerStandIn
 		}
 
 		private readonly Dictionary<Player, Land> lands = new Dictionary<Player, Land>();
-		private readonly System.Random transferRoll = new System.Random();
+		private readonly System.Random roll = new System.Random();
 
 		/// <summary>
 		/// The player's land, made on first use with the mine and fountain last harvested an hour ago.
@@ -73,8 +73,8 @@ namespace GameServerStandIn
 						tree.level = (byte)phase;
 				return res;
 			});
-			// A tree of level 1 or more holding no skill yields one and starts over: the SKILL_DATA
-			// row at its level, counted in row order.
+			// A tree of level 1 or more holding no skill yields one and starts over: the n_SKILL_ID of a
+			// LEADERSKILL_GROUP row of its level (n_GROUP), drawn by n_PROBABILITY.
 			OnPlayer<HarvestSkillReq>((player, req) =>
 			{
 				WorldTreeInfo tree = LandOf(player).Tree;
@@ -82,8 +82,7 @@ namespace GameServerStandIn
 					return new HarvestSkillRes { iResultValue = Response_Result.err_WorldTree_SkillNotFound };
 				if (tree.LastLeaderSkill > 0)
 					return new HarvestSkillRes { iResultValue = Response_Result.err_WorldTree_Harvested };
-				List<int> skills = Table(3).Keys.OrderBy(id => id).ToList();
-				tree.LastLeaderSkill = 300000 + skills[(tree.level - 1) % skills.Count];
+				tree.LastLeaderSkill = Cell(DrawByChance(Table(68).Values.Where(r => Cell(r, "n_GROUP") == tree.level), r => Cell(r, "n_PROBABILITY")), "n_SKILL_ID");
 				tree.level = 0;
 				tree.Energy = 0;
 				return new HarvestSkillRes { iResultValue = Response_Result.succes_WorldTree, Info = tree };
@@ -122,7 +121,7 @@ namespace GameServerStandIn
 				double rate = Cell(rates, "n_IMMOLATION_" + System.Math.Max(source.m_iRare, (byte)1))
 					* System.Math.Pow(double.Parse(rates["f_VALUE_2"], System.Globalization.CultureInfo.InvariantCulture), System.Math.Max(target.m_iRare, (byte)1) - 1);
 				var res = new TransferLeaderSkillRes { iResultValue = Response_Result.succes_WorldTree, TransRate = LandOf(player).Tree.TransRate, CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>() };
-				res.IsSuccess = transferRoll.Next(10000) < rate;
+				res.IsSuccess = roll.Next(10000) < rate;
 				if (res.IsSuccess)
 				{
 					SetLeaderSkill(source, req.SourceSkillIndex, 0, res);
@@ -147,13 +146,28 @@ namespace GameServerStandIn
 				AddGold(player, gold, res);
 				return res;
 			});
+			// The fountain fills one unit per whole MYSTERY_GAP since the last harvest, up to the limit level's
+			// FOUNTAIN_LIMIT n_ITEM_LIMIT; a unit yields at the rate level's FOUNTAIN_SUCCESS n_SUCCESS (in
+			// 1/10000) an item of the fountain level's MYSTERY_FOUNTAIN row, drawn by n_CHANCE_k.
 			OnPlayer<HarvestFountainReq>((player, req) =>
 			{
-				TerritoryInfo territory = LandOf(player).Territory;
+				Land land = LandOf(player);
+				TerritoryInfo territory = land.Territory;
 				if (Now - territory.FountainTime < 60)
 					return new HarvestFountainRes { iResultValue = Response_Result.err_Territory_CannotHarvest };
+				int units = System.Math.Min((Now - territory.FountainTime) / Variable("MYSTERY_GAP"), Cell(FacilityRow(74, "n_DEVTYPE_NEED", FacilityType.FountainLimit, land), "n_ITEM_LIMIT"));
+				int success = Cell(FacilityRow(75, "n_DEVTYPE_NEED", FacilityType.FountainRate, land), "n_SUCCESS");
+				Dictionary<string, string> row = FacilityRow(70, "n_DEVTYPE_NEED", FacilityType.Fountain, land);
 				territory.FountainTime = Now;
-				return new HarvestFountainRes { iResultValue = Response_Result.success_Territory, ProducedItems = new List<FountainItem>(), FountainTime = Now };
+				var res = new HarvestFountainRes { iResultValue = Response_Result.success_Territory, ProducedItems = new List<FountainItem>(), FountainTime = Now };
+				IEnumerable<int> yielded = Enumerable.Range(0, units).Where(u => roll.Next(10000) < success)
+					.Select(u => Cell(row, "n_ITEM_" + DrawByChance(Enumerable.Range(1, 20), k => Cell(row, "n_CHANCE_" + k))));
+				foreach (IGrouping<int, int> item in yielded.Where(id => id > 0).GroupBy(id => id))
+				{
+					GiveItem(player, item.Key, res, item.Count());
+					res.ProducedItems.Add(new FountainItem { ItemID = item.Key, Heap = item.Count() });
+				}
+				return res;
 			});
 			OnPlayer<FacilityInformationReq>((player, req) => new FacilityInformationRes { iResultValue = Response_Result.success_Territory, m_Facility = LandOf(player).Facilities });
 			// A level up costs the DEVELOPLAB n_DEVCOST of the facility's level and needs a row for the next
@@ -194,6 +208,14 @@ namespace GameServerStandIn
 				player.Tutorial.executingID = 0;
 				return new SkipTutorialRes { iResultValue = Response_Result.success_Tutorial };
 			});
+		}
+
+		/// <summary>One of the choices drawn by its weight (any sum); the default when the weights sum to nothing.</summary>
+		private T DrawByChance<T>(IEnumerable<T> choices, System.Func<T, int> weight)
+		{
+			List<T> list = choices.ToList();
+			int pick = roll.Next(list.Sum(weight));
+			return list.FirstOrDefault(c => (pick -= weight(c)) < 0);
 		}
 
 		/// <summary>

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
 using DivinaMProtocol.Player;
@@ -65,10 +66,30 @@ public class TerritoryWorldTreeTests
 
 			var res = game.Send<HarvestSkillRes>(cb => tree.SendCommand(new HarvestSkillReq(), cb));
 			Assert.Equal(Response_Result.succes_WorldTree, res.iResultValue);
-			Assert.Equal(300001, tree.Info.LastLeaderSkill);
-			Assert.Equal(1, tree.NowSkill.SkillID);
+			// One of the leader skills the tip screen lists for level 1 (LEADERSKILL_GROUP group 1).
+			Assert.Contains(tree.Info.LastLeaderSkill, ConstDataUtil.GetLeaderSkill(MAGIC_AREA.eNormal, 1).ConvertAll(g => g.n_SKILL_ID));
+			Assert.Equal(tree.Info.LastLeaderSkill, tree.NowSkill.SkillID);
 			Assert.Equal(0, tree.NowLevel);
 			Assert.Equal(0, tree.Info.Energy);
+		}
+	}
+
+	[Fact]
+	public void TheTipScreenListsTheLeaderSkillsOfTheLevelItShows()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			WorldTreeTipView view = AccountKit.Screen<WorldTreeTipView>((screen, go) =>
+			{
+				TreasureKit.Fill(screen);
+				TreasureKit.Fill(screen.energyBar);
+				screen.energyBar.energySlider.foregroundWidget = AccountKit.Part<UISprite>(screen.energyBar.gameObject);
+			});
+			// Level 1's two LEADERSKILL_GROUP rows, then level 2's one.
+			Assert.Equal(new[] { 1, 2 }, view.WorldTreeSkillList.DataProvider.Cast<LEADERSKILL_GROUP>().Select(g => g.n_SKILL_ID));
+			UICamera.Notify(view.WorldTreeLvUpBtn.gameObject, "OnClick", null);
+			Assert.Equal(new[] { 2 }, view.WorldTreeSkillList.DataProvider.Cast<LEADERSKILL_GROUP>().Select(g => g.n_SKILL_ID));
 		}
 	}
 
@@ -181,6 +202,27 @@ public class TerritoryFacilityTests
 			// Limit 100 at 5 gold a unit, one unit each 60 s.
 			Assert.Equal(territory.GetGoldMineLastTime().AddSeconds(1200), territory.GetGoldMineEndTime());
 			Assert.Equal(1, territory.NotifyCount);
+		}
+	}
+
+	[Fact]
+	public void HarvestingTheFountainGivesItsRowsItemsIntoTheBag()
+	{
+		using (var game = new Game())
+		{
+			TerritoryModule territory = StartTerritory(game);
+			ItemModule items = ModuleBase<ItemModule>.Instance;
+			game.Send<DivinaMProtocol.Item.ItemListRes>(cb => items.SendCommand(new DivinaMProtocol.Item.ItemListReq(), cb));
+			int potions = items.FindItemByID(5100003).StackNum;
+			var fountain = AccountKit.Part<FountainController>(new GameObject("Facility - Fountain"));
+			Assert.True(fountain.IsAvaiable);
+
+			fountain.SendMessage("OnClick");
+			game.Until(() => !fountain.IsAvaiable);
+			// Full after an hour: FOUNTAIN_LIMIT's 3 units, each a sure yield (FOUNTAIN_SUCCESS 10000) of
+			// MYSTERY_FOUNTAIN row 1's potion 5100003 or armour 5100002.
+			int armour = items.ItemList.Where(i => i.ItemID == 2).Sum(i => i.StackNum);
+			Assert.Equal(3, items.ItemList.Where(i => i.ItemID == 3).Sum(i => i.StackNum) - potions + armour);
 		}
 	}
 
