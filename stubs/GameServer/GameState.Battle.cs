@@ -1,5 +1,6 @@
 // Stand-in for the game server: the stage battle, daily stage record, PVP and assist battle
-// requests, answered from the in-memory state. The other players are the PVP rivals.
+// requests, answered from the in-memory state. The other players are the PVP rivals, ranked by
+// score; a PVP start spends a challenge point. Friends join each other's assist battles.
 using System.Collections.Generic;
 using System.Linq;
 using DivinaMProtocol;
@@ -32,6 +33,33 @@ namespace GameServerStandIn
 			if (!battles.TryGetValue(player, out record))
 				battles[player] = record = new BattleRecord();
 			return record;
+		}
+
+		/// <summary>1 + the players of a higher PVP score.</summary>
+		private int PvpRank(Player player)
+		{
+			return 1 + byId.Values.Count(a => a.Player != null && a.Player.Pvp.score > player.Pvp.score);
+		}
+
+		/// <summary>The assist battles of the owner's record, if the owner is the player or a friend; else none.</summary>
+		private List<AssistBattle> AssistsOf(Player player, long owner)
+		{
+			Player host = owner == player.Info.InviteCode || SocialOf(player.Info.InviteCode).Friends.Contains((int)owner) ? FindPlayer(owner) : null;
+			return host != null ? BattleOf(host).Assists : new List<AssistBattle>();
+		}
+
+		/// <summary>The player's own assist battles and the friends' live ones, each as a copy seen by the player (m_IamOwner).</summary>
+		private List<AssistBattle> AssistList(Player player)
+		{
+			return new[] { player.Info.InviteCode }.Concat(SocialOf(player.Info.InviteCode).Friends)
+				.SelectMany(owner => AssistsOf(player, owner)).Where(a => a.m_Owner == player.Info.InviteCode || a.m_ExpireTime > Now)
+				.Select(a => AssistSeenBy(player, a)).ToList();
+		}
+
+		/// <summary>A copy of the battle, m_IamOwner telling whether it is the player's.</summary>
+		private static AssistBattle AssistSeenBy(Player player, AssistBattle a)
+		{
+			return new AssistBattle { m_Owner = a.m_Owner, m_ID = a.m_ID, m_Level = a.m_Level, m_RemainHP = a.m_RemainHP, m_ExpireTime = a.m_ExpireTime, m_RequiredHelp = a.m_RequiredHelp, m_IamOwner = a.m_Owner == player.Info.InviteCode };
 		}
 
 		/// <summary>The cards of the player's PVP party, leader first.</summary>
@@ -128,21 +156,40 @@ namespace GameServerStandIn
 				}).ToList(),
 			});
 			// A player's rival answers with its PVP party; any other positive rival with the player's
-			// own cards, led by the last.
+			// own cards, led by the last. A start spends a challenge point; points come back one per
+			// PVP_POINTRESTORE seconds up to PVP_NUMBER, as PlayerDataModule counts them, and spent
+			// from full, the update time starts now.
 			OnPlayer<PVPStartReq>((player, req) =>
 			{
 				if (req.m_rivalIdentify <= 0)
 					return new PVPStartRes { iResultValue = Response_Result.err_InvalidRival, m_rivalIdentify = req.m_rivalIdentify };
+				PlayerPVPInfo pvp = player.Pvp;
+				int max = Variable("PVP_NUMBER"), restore = Variable("PVP_POINTRESTORE");
+				int back = pvp.challengePoint < max ? (Now - pvp.challengeUpdateTime) / restore : 0;
+				if (back > 0)
+				{
+					pvp.challengePoint = (short)System.Math.Min(pvp.challengePoint + back, max);
+					pvp.challengeUpdateTime += back * restore;
+				}
+				if (pvp.challengePoint <= 0)
+					return new PVPStartRes { iResultValue = Response_Result.err_ChallengePointNotEnough, m_rivalIdentify = req.m_rivalIdentify };
+				if (pvp.challengePoint >= max)
+					pvp.challengeUpdateTime = Now;
+				pvp.challengePoint--;
 				BattleOf(player).Rival = req.m_rivalIdentify;
 				Player rival = FindPlayer(req.m_rivalIdentify);
 				List<CardInfo> cards = rival != null ? PvpParty(rival) : player.Cards;
-				return new PVPStartRes
+				var res = new PVPStartRes
 				{
 					iResultValue = Response_Result.success_PermitPVPStart,
 					m_rivalIdentify = req.m_rivalIdentify,
 					m_rivalBag = new CardBag { Cards = cards },
 					m_leaderIdentify = rival != null ? cards[0].m_iUniqueID : cards[cards.Count - 1].m_iUniqueID,
+					PlayerPVPNotifyInfo = new NotifyPlayPVPInfo(),
 				};
+				res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.ChallengePoint, pvp.challengePoint);
+				res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.ChallengeUpdateTime, pvp.challengeUpdateTime);
+				return res;
 			});
 			// Sent encrypted: the match against the rival of the last PVPStart counts as won.
 			OnPlayer<PVPEndReq>((player, req) =>
@@ -161,17 +208,24 @@ namespace GameServerStandIn
 			OnPlayer<MyPVPRankReq>((player, req) => new MyPVPRankRes
 			{
 				iResultValue = Response_Result.success_MatchList,
-				mMyRank = 1 + byId.Values.Count(a => a.Player != null && a.Player.Pvp.score > player.Pvp.score),
+				mMyRank = PvpRank(player),
 			});
-			OnPlayer<AssistBattleListReq>((player, req) => new AssistBattleListRes { listAssistBattle = BattleOf(player).Assists.ToList() });
+			// Every player, highest score first, each ranked as MyPVPRankReq ranks the player.
+			OnPlayer<PVPRankListReq>((player, req) => new PVPRankListRes
+			{
+				iResultValue = Response_Result.success_MatchList,
+				m_listPVPRank = byId.Values.Select(a => a.Player).Where(p => p != null).OrderByDescending(p => p.Pvp.score)
+					.Select(p => new PVPRankInfo { name = p.Info.Name, score = p.Pvp.score, rank = PvpRank(p), totalWin = p.Pvp.TotalWin }).ToList(),
+			});
+			OnPlayer<AssistBattleListReq>((player, req) => new AssistBattleListRes { listAssistBattle = AssistList(player) });
 			OnPlayer<AssistBattleGiveupReq>((player, req) => new AssistBattleGiveupRes
 			{
 				iResultValue = BattleOf(player).Assists.RemoveAll(a => a.m_IamOwner) > 0 ? Response_Result.success_Giveup : Response_Result.err_AssistBattle_BattleNotExist,
 			});
-			// The dealt HP comes off the boss; a boss brought to 0 is beaten and the battle ends.
+			// The dealt HP comes off the boss, in its owner's record; a boss brought to 0 is beaten and the battle ends.
 			OnPlayer<AssistBattleEndReq>((player, req) =>
 			{
-				List<AssistBattle> assists = BattleOf(player).Assists;
+				List<AssistBattle> assists = AssistsOf(player, req.m_AssistOwner);
 				AssistBattle battle = assists.FirstOrDefault(a => a.m_Owner == req.m_AssistOwner);
 				if (battle == null)
 					return new AssistBattleEndRes { iResultValue = Response_Result.err_AssistBattle_BattleNotExist, m_AssistOwner = req.m_AssistOwner };
@@ -183,14 +237,14 @@ namespace GameServerStandIn
 				{
 					iResultValue = Response_Result.success_AssistBattleEnd,
 					m_AssistOwner = req.m_AssistOwner,
-					m_AssistBattle = battle.m_RemainHP > 0 ? battle : null,
+					m_AssistBattle = battle.m_RemainHP > 0 ? AssistSeenBy(player, battle) : null,
 					m_bWin = battle.m_RemainHP == 0,
 					m_iDamagePoint = dealt,
 				};
 			});
 			OnPlayer<AssistBattleStartReq>((player, req) =>
 			{
-				AssistBattle battle = BattleOf(player).Assists.FirstOrDefault(a => a.m_Owner == req.m_AssistOwner);
+				AssistBattle battle = AssistsOf(player, req.m_AssistOwner).FirstOrDefault(a => a.m_Owner == req.m_AssistOwner);
 				var res = new AssistBattleStartRes { m_AssistOwner = req.m_AssistOwner, m_iComradeIdentify = req.m_iComradeIdentify };
 				res.iResultValue = battle == null ? Response_Result.err_AssistBattle_BattleNotExist
 					: battle.m_RemainHP <= 0 ? Response_Result.err_AssistRetrieve_BossDead

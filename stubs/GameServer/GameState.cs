@@ -294,7 +294,7 @@ namespace GameServerStandIn
 				m_listRecentActivity = new List<ActivityData>(RecentActivities),
 				m_listActiveBonusArea = new List<BonusAreaData>(),
 				m_listRecentBonusArea = new List<BonusAreaData>(),
-				m_listAssistBattle = BattleOf(player).Assists.ToList(),
+				m_listAssistBattle = AssistList(player),
 				m_listAssistActivity = new List<AssistActivityData>(AssistActivities),
 			});
 			// The friend lists as they stand; the confirmed friends come as notices only, so the

@@ -140,7 +140,7 @@ public class BattlePVPTests
 	}
 
 	[Fact]
-	public void AnotherPlayerIsMatchedFoughtAndTheWonMatchRaisesTheScoreAndRank()
+	public void AnotherPlayerIsMatchedFoughtAndTheWonMatchRaisesTheScoreRankAndRankList()
 	{
 		using (var game = new Game())
 		{
@@ -164,6 +164,32 @@ public class BattlePVPTests
 			pvp.GetMyPVPRankFromServer(null);
 			game.Until(() => pvp.IsReceivedFirstMyPVPRank);
 			Assert.Equal(1, pvp.MyPVPRank);
+			pvp.GetPVPRankFromServer(null);
+			game.Until(() => pvp.IsReceivedFirstPVPRankList);
+			Assert.Equal(new[] { "Tester", "Bob" }, pvp.PVPRankInfoList.Select(r => r.name));
+			Assert.Equal(new[] { 1, 2 }, pvp.PVPRankInfoList.Select(r => r.rank));
+			Assert.Equal(new[] { mine.score, 1000 }, pvp.PVPRankInfoList.Select(r => r.score));
+		}
+	}
+
+	[Fact]
+	public void EachPVPStartSpendsAChallengePointAndWithNoneLeftItIsRefused()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			PVPModule pvp = ModuleBase<PVPModule>.Instance;
+			PlayerPVPInfo mine = ModuleBase<PlayerDataModule>.Instance.PlayerPVPInfoData;
+			for (int left = 4; left >= 0; left--)
+			{
+				pvp.SendPVPBattleStartToServer(7);
+				game.Until(() => mine.challengePoint == left);
+			}
+			Assert.InRange(ServerTime.UnixTimeStamp - mine.challengeUpdateTime, 0, 60);
+
+			var refused = game.Send<DivinaMProtocol.PVP.PVPStartRes>(cb => GameServerService.Instance.SendCommand(new DivinaMProtocol.PVP.PVPStartReq { m_rivalIdentify = 7 }, cb));
+			Assert.Equal(Response_Result.err_ChallengePointNotEnough, refused.iResultValue);
+			Assert.Equal(0, mine.challengePoint);
 		}
 	}
 
@@ -253,6 +279,38 @@ public class BattleAssistTests
 
 			assist.SendAssistBattleEndToServer(mine.m_Owner, 5000, true);
 			game.Until(() => assist.FindMyAssistBattle() == null);
+		}
+	}
+
+	[Fact]
+	public void AFriendStartsAndEndsTheOwnersAssistBattleAndTheOwnerSeesTheDamage()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			BattleTown.ClearStageOne(game);
+			int owner = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.InviteCode;
+			int bob = SocialPlay.LoginAs(game, "bob-device", "Bob");
+			game.Server.State.SocialOf(owner).Friends.Add(bob);
+			game.Server.State.SocialOf(bob).Friends.Add(owner);
+			AssistModule assist = ModuleBase<AssistModule>.Instance;
+			game.Send<DivinaMProtocol.Player.ActivitySeriesRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new DivinaMProtocol.Player.ActivitySeriesReq(), cb));
+			AssistBattle theirs = assist.FindAssistBattle(owner);
+			Assert.False(theirs.m_IamOwner);
+			Assert.Null(assist.FindMyAssistBattle());
+
+			BattleTown.Prepare(BattleType.ASSIST, 1).AssistOwnerID = owner;
+			AssistInfo before = ModuleBase<SaveDataMgr>.Instance.m_AssistInfo;
+			ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
+			game.Until(() => ModuleBase<SaveDataMgr>.Instance.m_AssistInfo != before);
+			Assert.Equal(owner, ModuleBase<SaveDataMgr>.Instance.m_AssistInfo.m_AssistOwner);
+			assist.SendAssistBattleEndToServer(owner, 500, false);
+			game.Until(() => assist.FindAssistBattle(owner) != theirs);
+			Assert.Equal(theirs.m_RemainHP - 500, assist.FindAssistBattle(owner).m_RemainHP);
+
+			game.Login();
+			game.Send<AssistBattleListRes>(cb => GameServerService.Instance.SendCommand(new AssistBattleListReq(), cb));
+			Assert.Equal(theirs.m_RemainHP - 500, assist.FindMyAssistBattle().m_RemainHP);
 		}
 	}
 
