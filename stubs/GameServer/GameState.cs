@@ -68,6 +68,9 @@ namespace GameServerStandIn
 		private long nextUid = 1000;
 		private int nextInviteCode = 100001;
 
+		/// <summary>The app versions served (this protocol's Android and iOS builds); a device on another is older and refused.</summary>
+		public readonly List<string> ServedVersions = new List<string> { CommonData.AppVersion_Android, CommonData.AppVersion_IOS };
+
 		/// <param name="resourceVersion">The patch file list's version, told to the client in every game reply.</param>
 		public GameState(string seedText, string gameServerUrl, string patchUrl, int resourceVersion)
 		{
@@ -116,6 +119,8 @@ namespace GameServerStandIn
 				}
 				if (req is InheritOthersAccountReq)
 					return Inherit((InheritOthersAccountReq)req);
+				if (req is ApplicationVersionCheckReq)
+					return new ApplicationVersionCheckRes { iResultValue = ServedVersions.Contains(((ApplicationVersionCheckReq)req).m_sDeviceVersion) ? Response_Result.Default : Response_Result.err_InvalidVersion };
 				return Default(req);
 			}
 		}
