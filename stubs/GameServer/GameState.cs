@@ -1,7 +1,8 @@
 // Stand-in for the login and game servers' records: accounts made by guest login, their tokens,
-// and one player each (cards, items, parties, mail) seeded from Data/seed.json. Requests of the
-// start, login, player creation and first data load are answered from it; any other request gets
-// its own response type with the default result.
+// and one player each (cards, items, parties, mail) seeded from Data/seed.json, as are the
+// activities, activity quests and town banners. Requests of the start, version check, login,
+// player creation and first data load are answered from it; any other request gets its own
+// response type with the default result.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,8 +18,9 @@ namespace GameServerStandIn
 	public sealed partial class GameState
 	{
 		/// <summary>
-		/// What Data/seed.json holds: a new player's record and belongings, and the starting card
-		/// for each ActorIndex of CreatePlayerReq.
+		/// What Data/seed.json holds: a new player's record and belongings, the starting card
+		/// for each ActorIndex of CreatePlayerReq, and what every player sees: activities (on now and
+		/// coming), activity quests, assist activities and banners (image and page paths under Patch/).
 		/// </summary>
 		public class Seed
 		{
@@ -29,6 +31,10 @@ namespace GameServerStandIn
 			public List<ItemInfo> items = new List<ItemInfo>();
 			public List<MailInfo> mails = new List<MailInfo>();
 			public List<AssistActivityData> assistActivities = new List<AssistActivityData>();
+			public List<ActivityData> activities = new List<ActivityData>();
+			public List<ActivityData> recentActivities = new List<ActivityData>();
+			public List<DivinaMProtocol.ActivityQuest.ActivityQuestData> activityQuests = new List<DivinaMProtocol.ActivityQuest.ActivityQuestData>();
+			public List<BannerInfo> banners = new List<BannerInfo>();
 			public Dictionary<string, int> versionControl = new Dictionary<string, int>();
 		}
 
@@ -242,6 +248,9 @@ namespace GameServerStandIn
 			RegisterAccountHandlers();
 			RegisterTreasureHandlers();
 			AssistActivities.AddRange(seed.assistActivities);
+			Activities.AddRange(seed.activities);
+			RecentActivities.AddRange(seed.recentActivities);
+			ActivityQuests.AddRange(seed.activityQuests);
 			On<EnterGameServerReq>((account, req) =>
 			{
 				var res = new EnterGameServerRes { iResultValue = Response_Result.success_NewPlayer };
@@ -319,11 +328,12 @@ namespace GameServerStandIn
 				social.Deleted.Clear();
 				return res;
 			});
-			// The stand-in shows no banners and keeps no draw records; a setting is told for a GACHA_LIST event.
+			// The seed's banners, their images (and a URL banner's page) under Patch/; the stand-in keeps
+			// no draw records; a setting is told for a GACHA_LIST event.
 			OnPlayer<DivinaMProtocol.Gacha.GetBannerInfoReq>((player, req) => new DivinaMProtocol.Gacha.GetBannerInfoRes
 			{
 				iResultValue = Response_Result.success_Gacha,
-				bannerInfoList = new List<BannerInfo>(),
+				bannerInfoList = seed.banners.Select(b => new BannerInfo { ImageURL = patchUrl + b.ImageURL, Type = b.Type, Val = b.Type == 0 ? patchUrl + b.Val : b.Val }).ToList(),
 			});
 			OnPlayer<DivinaMProtocol.Gacha.GetGachaRecordsReq>((player, req) => new DivinaMProtocol.Gacha.GetGachaRecordsRes
 			{

@@ -440,8 +440,8 @@ public class SocialActivityTests
 		using (var game = new Game())
 		{
 			SocialPlay.Begin(game);
-			foreach (int id in new[] { 3, 2, 99, 1 })
-				game.Server.State.Activities.Add(new ActivityData { m_iActivityID = id });
+			// The seeded activities 1 and 3, after 2 and 99 (which has no schedule row).
+			game.Server.State.Activities.InsertRange(0, new[] { 2, 99 }.Select(id => new ActivityData { m_iActivityID = id }));
 			ActivityModule activities = ModuleBase<ActivityModule>.Instance;
 			bool changed = false;
 			activities.OnActivityChanged += () => changed = true;
@@ -625,6 +625,35 @@ public class SocialPlayerInfoTests
 			Assert.Equal(stage.n_SCENE_ID_1, save.CurrentSceneID);
 			Assert.Equal(stage.n_FINAL_MONEY, save.BonusMoney);
 			Assert.Equal(stage.n_MONEY * 15 / 100, save.TimeBonusMoney);
+		}
+	}
+
+	[Fact]
+	public void TheTownShowsTheServersBannersOnceTheirImagesCame()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			UIView panel = null;
+			UIImageBanner banner = null;
+			MainController main = AccountKit.Screen<MainController>((view, go) =>
+			{
+				TreasureKit.Fill(view);
+				view.ActorPlate.ActorLoaders = new ActorRender[0];
+				AccountKit.SetPrivate(view, "bannerPanel", panel = AccountKit.Part<UIView>(go));
+				AccountKit.SetPrivate(view, "bannerOffsetPanel", NGUITools.AddChild(go));
+				AccountKit.SetPrivate(view, "banner", banner = AccountKit.Part<UIImageBanner>(go));
+				banner.UseCreationCheck = true;
+				AccountKit.SetPrivate(view, "switchFoldBtn", NGUITools.AddChild(go));
+				AccountKit.SetPrivate(view, "bannerEventListener", NGUITools.AddChild(go));
+			});
+			main.Show();
+			game.Until(() => panel.IsVisible);
+
+			// The two banners, then the first again, which the carousel wraps to.
+			Assert.NotNull(banner.getImageObj(2).GetComponent<UITexture>().mainTexture);
+			Assert.Equal(game.Server.PatchUrl + "Web/Announce.html", banner.getImageObj(0).bannerInfo.Val);
+			Assert.Equal(((int)UIName.Gacha).ToString(), banner.getImageObj(1).bannerInfo.Val);
 		}
 	}
 }
