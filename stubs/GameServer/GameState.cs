@@ -1,7 +1,8 @@
 // Stand-in for the login and game servers' records: accounts made by guest login, their tokens,
-// and one player each (cards, items, parties, mail) seeded from Data/seed.json. Requests of the
-// start, login, player creation and first data load are answered from it; any other request gets
-// its own response type with the default result.
+// and one player each (cards, items, parties, mail) seeded from Data/seed.json, as are the
+// activities, activity quests and town banners. Requests of the start, version check, login,
+// player creation and first data load are answered from it; any other request gets its own
+// response type with the default result.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,8 +18,9 @@ namespace GameServerStandIn
 	public sealed partial class GameState
 	{
 		/// <summary>
-		/// What Data/seed.json holds: a new player's record and belongings, and the starting card
-		/// for each ActorIndex of CreatePlayerReq.
+		/// What Data/seed.json holds: a new player's record and belongings, the starting card
+		/// for each ActorIndex of CreatePlayerReq, and what every player sees: activities (on now and
+		/// coming), activity quests, assist activities and banners (image and page paths under Patch/).
 		/// </summary>
 		public class Seed
 		{
@@ -29,6 +31,10 @@ namespace GameServerStandIn
 			public List<ItemInfo> items = new List<ItemInfo>();
 			public List<MailInfo> mails = new List<MailInfo>();
 			public List<AssistActivityData> assistActivities = new List<AssistActivityData>();
+			public List<ActivityData> activities = new List<ActivityData>();
+			public List<ActivityData> recentActivities = new List<ActivityData>();
+			public List<DivinaMProtocol.ActivityQuest.ActivityQuestData> activityQuests = new List<DivinaMProtocol.ActivityQuest.ActivityQuestData>();
+			public List<BannerInfo> banners = new List<BannerInfo>();
 			public Dictionary<string, int> versionControl = new Dictionary<string, int>();
 		}
 
@@ -67,6 +73,9 @@ namespace GameServerStandIn
 		private readonly Dictionary<string, Func<Account, Request, Response>> handlers = new Dictionary<string, Func<Account, Request, Response>>();
 		private long nextUid = 1000;
 		private int nextInviteCode = 100001;
+
+		/// <summary>The app versions served (this protocol's Android and iOS builds); a device on another is older and refused.</summary>
+		public readonly List<string> ServedVersions = new List<string> { CommonData.AppVersion_Android, CommonData.AppVersion_IOS };
 
 		/// <param name="resourceVersion">The patch file list's version, told to the client in every game reply.</param>
 		public GameState(string seedText, string gameServerUrl, string patchUrl, int resourceVersion)
@@ -116,6 +125,8 @@ namespace GameServerStandIn
 				}
 				if (req is InheritOthersAccountReq)
 					return Inherit((InheritOthersAccountReq)req);
+				if (req is ApplicationVersionCheckReq)
+					return new ApplicationVersionCheckRes { iResultValue = ServedVersions.Contains(((ApplicationVersionCheckReq)req).m_sDeviceVersion) ? Response_Result.Default : Response_Result.err_InvalidVersion };
 				return Default(req);
 			}
 		}
@@ -237,6 +248,9 @@ namespace GameServerStandIn
 			RegisterAccountHandlers();
 			RegisterTreasureHandlers();
 			AssistActivities.AddRange(seed.assistActivities);
+			Activities.AddRange(seed.activities);
+			RecentActivities.AddRange(seed.recentActivities);
+			ActivityQuests.AddRange(seed.activityQuests);
 			On<EnterGameServerReq>((account, req) =>
 			{
 				var res = new EnterGameServerRes { iResultValue = Response_Result.success_NewPlayer };
@@ -294,7 +308,7 @@ namespace GameServerStandIn
 				m_listRecentActivity = new List<ActivityData>(RecentActivities),
 				m_listActiveBonusArea = new List<BonusAreaData>(),
 				m_listRecentBonusArea = new List<BonusAreaData>(),
-				m_listAssistBattle = BattleOf(player).Assists.ToList(),
+				m_listAssistBattle = AssistList(player),
 				m_listAssistActivity = new List<AssistActivityData>(AssistActivities),
 			});
 			// The friend lists as they stand; the confirmed friends come as notices only, so the
@@ -314,12 +328,12 @@ namespace GameServerStandIn
 				social.Deleted.Clear();
 				return res;
 			});
-			// The stand-in shows no banners; the draw records are the player's own, of the group asked (-1: all);
-			// a setting is told for a GACHA_LIST event.
+			// The seed's banners, their images (and a URL banner's page) under Patch/; the draw records are the
+			// player's own, of the group asked (-1: all); a setting is told for a GACHA_LIST event.
 			OnPlayer<DivinaMProtocol.Gacha.GetBannerInfoReq>((player, req) => new DivinaMProtocol.Gacha.GetBannerInfoRes
 			{
 				iResultValue = Response_Result.success_Gacha,
-				bannerInfoList = new List<BannerInfo>(),
+				bannerInfoList = seed.banners.Select(b => new BannerInfo { ImageURL = patchUrl + b.ImageURL, Type = b.Type, Val = b.Type == 0 ? patchUrl + b.Val : b.Val }).ToList(),
 			});
 			OnPlayer<DivinaMProtocol.Gacha.GetGachaRecordsReq>((player, req) => new DivinaMProtocol.Gacha.GetGachaRecordsRes
 			{
