@@ -201,7 +201,7 @@ namespace UnityEngine
 
 		public static AssetBundle CreateFromMemoryImmediate(byte[] binary)
 		{
-			string[] names = (binary.Length < 32 ? Encoding.ASCII.GetString(binary).Trim() : "").Split(' ');
+			string[] names = (binary.Length < 64 ? Encoding.ASCII.GetString(binary).Trim() : "").Split(' ');
 			Type[] types = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(names, text => text.Length > 0 && System.Linq.Enumerable.All(text, char.IsLetterOrDigit) ? typeof(Object).Assembly.GetType("UnityEngine." + text) : null));
 			bool blank = System.Linq.Enumerable.All(types, t => t != null && (types.Length == 1 ? typeof(Object) : typeof(Component)).IsAssignableFrom(t));
 			return new AssetBundle { m_Data = binary, m_Blank = blank ? types[0] : null, m_Parts = blank ? types[1..] : new Type[0], name = "" };

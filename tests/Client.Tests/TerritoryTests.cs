@@ -269,6 +269,66 @@ public class TerritoryDramaTests
 			Assert.Null(drama.FindDrama(7));
 		}
 	}
+
+	/// <summary>
+	/// Stage 1's story (STAGE n_STORY_ID 5) popped up on the drama screen as its scene holds it: each line
+	/// types out over frames with its speaker's name, the speaker's model is loaded and posed, and a click
+	/// on each finished line moves on until the drama ends, with nothing logged as an error.
+	/// </summary>
+	[Fact]
+	public void AStageDramaPlaysItsLinesAndSpeakersOverFramesToItsEnd()
+	{
+		using (var game = new Game())
+		{
+			Assert.True(AccountKit.CheckVersion(game));
+			TerritorySetup.Start(game);
+			ModuleBase<WorldModule>.Instance.Startup();
+			ModuleBase<DramaModule>.Instance.Startup();
+			Resources.Add("ActorComponent/SH", new GameObject("SH"));   // the actors' shadow, from the build's Resources
+			var errors = new List<string>();
+			Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+			Application.logMessageReceived += log;
+			try
+			{
+				DramaController view = AccountKit.Screen<DramaController>((screen, go) =>
+				{
+					screen.ChatBox = AccountKit.Part<UIChatBox>(go);
+					screen.ChatBox.MessageField = AccountKit.Part<UILabel>(screen.ChatBox.gameObject);
+					screen.ChatBox.MessageField.width = 800;
+					screen.SkipBtn = AccountKit.Part<UIButton>(go);
+					screen.ActorContainer = NGUITools.AddChild(go);
+					screen.NextPageMark = NGUITools.AddChild(go);
+					screen.nameGroup = NGUITools.AddChild(go);
+					screen.NameField = AccountKit.Part<UILabel>(screen.nameGroup);
+				});
+				bool ended = false;
+				view.DramaCompleteEvent += () => ended = true;
+				Singleton<UIManager>.Instance.Popup(view, 5);
+
+				var shown = new List<string>();
+				var speakers = new List<Actor3DLoader>();
+				while (!ended)
+				{
+					game.Until(() => view.ChatBox.IsEnd);
+					Actor3DLoader speaker = view.ActorContainer.GetComponentInChildren<Actor3DLoader>();
+					shown.Add((speaker != null ? speaker.Content.ModelName : "") + " " + view.NameField.text + ": " + view.ChatBox.MessageField.text);
+					speakers.Add(speaker);
+					UICamera.Notify(view.gameObject, "OnClick", null);
+				}
+				// At its end the screen closes and its speakers' models are destroyed.
+				game.Until(() => !view.gameObject.activeSelf && speakers.TrueForAll(s => s == null));
+				Assert.Equal(2, shown.Count);
+				// The first line has no seat (DRAMA n_SEAT 0): no speaker; the second shows the boss's model and name.
+				Assert.StartsWith(" : [000000]Something stirs in the tall grass ahead.", shown[0]);
+				Assert.StartsWith("MOB_BOSS_01 Slime King: [000000]Who goes there, Tester? These fields are mine!", shown[1]);
+				Assert.Empty(errors);
+			}
+			finally
+			{
+				Application.logMessageReceived -= log;
+			}
+		}
+	}
 }
 
 public class TerritoryComicTests
