@@ -28,6 +28,8 @@ public sealed class Game : IDisposable
 		// A fresh device: no files kept from an earlier run's downloads (placeholders change).
 		if (System.IO.Directory.Exists(Application.persistentDataPath)) System.IO.Directory.Delete(Application.persistentDataPath, true);
 		Galnevia.Common.ConstDataReader.Instance.Clear();
+		// Nor the patch queue's loaded files (a drama's speakers stay listed there after it ends).
+		typeof(DNMPatchManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		Server.Start();
 		PlayerPrefs.SetString("IP", Server.Host);
 		Config.PATCH_IP = Server.PatchHost;
