@@ -103,8 +103,11 @@ namespace UnityEngine
 		/// <summary>Destroys every object at once and resets time, the loaded level, the level names, the Resources table and all timers (for tests).</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in s_GameObjects.ToArray())
-				if (!go.m_Destroyed && go.transform.m_Parent == null) DestroyNow(go);
+			// Objects an OnDestroy makes meanwhile (a singleton looked up again) go too, else they
+			// would outlive the reset with no frame ever reaching them.
+			List<GameObject> live;
+			for (int pass = 0; pass < 5 && (live = s_GameObjects.FindAll(go => !go.m_Destroyed && go.transform.m_Parent == null)).Count > 0; pass++)
+				foreach (GameObject go in live) DestroyNow(go);
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
 			s_Coroutines.Clear();
