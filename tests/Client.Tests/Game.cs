@@ -19,6 +19,15 @@ public sealed class Game : IDisposable
 {
 	public readonly StandInServer Server = new StandInServer();
 
+	static Game()
+	{
+		// VIPUtility reads the VIP table once per process, when first used: in the game that is after
+		// the data is read; so it is here too, before any test's login can use it.
+		GameSystem.RegisterConstData();
+		ReadShipped("DN_CONSTDATA_JP");
+		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(VIPUtility).TypeHandle);
+	}
+
 	public Game()
 	{
 		EngineLoop.Reset();

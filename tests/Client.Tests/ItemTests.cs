@@ -459,8 +459,6 @@ public class ItemVIPTests
 	{
 		using (var game = ItemGame.Start())
 		{
-			// VIPUtility reads the VIP table once per process; read it again now that the table is in.
-			typeof(VIPUtility).TypeInitializer.Invoke(null, null);
 			PlayerDataModule player = ModuleBase<PlayerDataModule>.Instance;
 			var levels = new List<int>();
 			player.VIPLevelChangedEvent += (from, to) => levels.Add(to);
