@@ -185,10 +185,8 @@ namespace GameServerStandIn
 					m_rivalIdentify = req.m_rivalIdentify,
 					m_rivalBag = new CardBag { Cards = cards },
 					m_leaderIdentify = rival != null ? cards[0].m_iUniqueID : cards[cards.Count - 1].m_iUniqueID,
-					PlayerPVPNotifyInfo = new NotifyPlayPVPInfo(),
 				};
-				res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.ChallengePoint, pvp.challengePoint);
-				res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.ChallengeUpdateTime, pvp.challengeUpdateTime);
+				NotifyChallenge(res, pvp);
 				return res;
 			});
 			// Sent encrypted: the match against the rival of the last PVPStart counts as won.

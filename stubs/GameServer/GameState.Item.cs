@@ -142,6 +142,14 @@ namespace GameServerStandIn
 			res.PlayerNotifyInfo.Add((short)type, value.ToString());
 		}
 
+		/// <summary>Tells the PVP challenge point and its update time, as PlayerDataModule.SyncPlayerPVPInfo reads them.</summary>
+		private static void NotifyChallenge(GameServerRes res, PlayerPVPInfo pvp)
+		{
+			res.PlayerPVPNotifyInfo = new NotifyPlayPVPInfo();
+			res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.ChallengePoint, pvp.challengePoint);
+			res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.ChallengeUpdateTime, pvp.challengeUpdateTime);
+		}
+
 		private static void NotifyItem(GameServerRes res, long uid, NotifyItemInfo.NotifyType type, long value)
 		{
 			if (res.ItemNotifyInfo == null)
@@ -428,9 +436,7 @@ namespace GameServerStandIn
 				case ConsumptionType.REFILL_CHALLENGE_POINT:
 					player.Pvp.challengePoint = (short)Variable("PVP_NUMBER");
 					player.Pvp.challengeUpdateTime = Now;
-					res.PlayerPVPNotifyInfo = new NotifyPlayPVPInfo();
-					res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.ChallengePoint, player.Pvp.challengePoint);
-					res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.ChallengeUpdateTime, player.Pvp.challengeUpdateTime);
+					NotifyChallenge(res, player.Pvp);
 					break;
 				case ConsumptionType.REFILL_TREASURE_POINT:
 					player.Info.TreasurePoint = Variable("n_TREASURE_MAX");
