@@ -80,6 +80,8 @@ public class BattleFightTests
 		{
 			Assert.True(AccountKit.CheckVersion(game));
 			BattleTown.Enter(game);
+			// The party screen puts the player's card 5 (model ACTOR_05) beside the starter, card 1.
+			ModuleBase<PartyModule>.Instance.SelectedParty.ChangeMember(1, ModuleBase<CardModule>.Instance.FindCardByCardID(200005));
 			BattleTown.Prepare(BattleType.Normal, 1);
 			ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
 			game.Until(() => Application.loadedLevelName == "6Battle3DScene");
@@ -104,7 +106,8 @@ public class BattleFightTests
 				Assert.Equal(2, mob.Faction);
 				Assert.Equal((int)EN_ACTION_CMD.e_FindNear, AIStateBaseFindTarget.Get_AICOMBAT(mob.AIAction).n_ACTION);
 			});
-			CActor hero = Assert.Single(ai.m_CreaturePool.Values.OfType<CActor>());
+			CActor[] party = ai.m_CreaturePool.Values.OfType<CActor>().ToArray();
+			CActor hero = party.Single(a => a.FullID == 200001);
 			Assert.Equal(1, hero.Faction);
 			Assert.Equal(60f, hero.RadiusScan);
 			Assert.Equal(8, hero.m_Attribute.m_nAtkDistance);
@@ -127,14 +130,17 @@ public class BattleFightTests
 				return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Progress == 1;
 			}, 40);
 
-			// Each mob fell to two of the hero's hits (365 each, as DnmFightModule computes the skill's attack
-			// effect; on the data hits are certain and never critical); the hero stands and won.
+			// Each mob fell to the party's hits: card 1's takes 365 (as DnmFightModule computes the skill's attack
+			// effect; on the data hits are certain and never critical), card 5's more than its 400 HP, and whichever
+			// came first, the next hit felled it; the party stands and won.
 			Assert.All(mobs, mob =>
 			{
 				Assert.True(mob.IsDead());
-				Assert.Equal(new long[] { 400, 35, 0 }, seen[mob.ID]);
+				Assert.Equal(400, seen[mob.ID].First());
+				Assert.Equal(0, seen[mob.ID].Last());
+				Assert.All(seen[mob.ID].Skip(1).SkipLast(1), hp => Assert.Equal(35, hp));
 			});
-			Assert.False(hero.IsDead());
+			Assert.All(party, actor => Assert.False(actor.IsDead()));
 			// The mobs walked up to the nearest enemy (their AI row: find near) and hit back, 30 a hit.
 			long[] heroHP = seen[hero.ID].ToArray();
 			Assert.True(heroHP.Length > 1);
@@ -145,7 +151,7 @@ public class BattleFightTests
 			Assert.Contains(slows.Zip(slows.Skip(1)), step => step.Second < step.First);
 			Assert.Empty(hero.m_BuffSet.m_dicBuff);
 			Assert.Equal(6f, hero.GetEffFloatValue((int)EffectKeep.eMoveSpeed), 3);
-			Assert.Equal("AIStateWin", ai.GetAIMachine(hero.ID).CurState.StateName);
+			Assert.All(party, actor => Assert.Equal("AIStateWin", ai.GetAIMachine(actor.ID).CurState.StateName));
 			// The win was sent (SendBattleEndToServer) and its reply handled: stage 1 is cleared and the next opens.
 			Assert.True(ai.m_bDoFinal);
 			WorldModule world = ModuleBase<WorldModule>.Instance;

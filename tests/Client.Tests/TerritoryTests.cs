@@ -332,8 +332,10 @@ public class TerritoryDramaTests
 			Application.logMessageReceived += log;
 			try
 			{
+				// The screen as its prefab holds it: it shows once its speakers are made (CheckCreated).
 				DramaController view = AccountKit.Screen<DramaController>((screen, go) =>
 				{
+					screen.UseCreationCheck = true;
 					screen.ChatBox = AccountKit.Part<UIChatBox>(go);
 					screen.ChatBox.MessageField = AccountKit.Part<UILabel>(screen.ChatBox.gameObject);
 					screen.ChatBox.MessageField.width = 800;
@@ -345,24 +347,32 @@ public class TerritoryDramaTests
 				});
 				bool ended = false;
 				view.DramaCompleteEvent += () => ended = true;
-				Singleton<UIManager>.Instance.Popup(view, 5);
-
-				var shown = new List<string>();
-				var speakers = new List<Actor3DLoader>();
-				while (!ended)
+				System.Func<int, List<string>> play = drama =>
 				{
-					game.Until(() => view.ChatBox.IsEnd);
-					Actor3DLoader speaker = view.ActorContainer.GetComponentInChildren<Actor3DLoader>();
-					shown.Add((speaker != null ? speaker.Content.ModelName : "") + " " + view.NameField.text + ": " + view.ChatBox.MessageField.text);
-					speakers.Add(speaker);
-					UICamera.Notify(view.gameObject, "OnClick", null);
-				}
-				// At its end the screen closes and its speakers' models are destroyed.
-				game.Until(() => !view.gameObject.activeSelf && speakers.TrueForAll(s => s == null));
+					ended = false;
+					Singleton<UIManager>.Instance.Popup(view, drama);
+					game.Until(() => view.IsOpened);
+					var shown = new List<string>();
+					var speakers = new List<Actor3DLoader>();
+					while (!ended)
+					{
+						game.Until(() => view.ChatBox.IsEnd);
+						Actor3DLoader speaker = view.ActorContainer.GetComponentInChildren<Actor3DLoader>();
+						shown.Add((speaker != null ? speaker.Content.ModelName : "") + " " + view.NameField.text + ": " + view.ChatBox.MessageField.text);
+						speakers.Add(speaker);
+						UICamera.Notify(view.gameObject, "OnClick", null);
+					}
+					// At its end the screen closes and its speakers' models are destroyed.
+					game.Until(() => !view.gameObject.activeSelf && speakers.TrueForAll(s => s == null));
+					return shown;
+				};
+				List<string> shown = play(5);
 				Assert.Equal(2, shown.Count);
 				// The first line has no seat (DRAMA n_SEAT 0): no speaker; the second shows the boss's model and name.
 				Assert.StartsWith(" : [000000]Something stirs in the tall grass ahead.", shown[0]);
 				Assert.StartsWith("MOB_BOSS_01 Slime King: [000000]Who goes there, Tester? These fields are mine!", shown[1]);
+				// Stage 2's closing story (n_STORY_END_ID 6): the slime speaks its one line.
+				Assert.StartsWith("MOB_01 Slime: [000000]The fields are calm again. Thank you.", Assert.Single(play(6)));
 				Assert.Empty(errors);
 			}
 			finally
