@@ -95,11 +95,12 @@ namespace GameServerStandIn
 
 		partial void RegisterBattleHandlers()
 		{
-			// A stage past the next one to clear is refused; else the stage is entered and counted.
+			// A stage past the next one to clear is refused, but for an activity stage (STAGE n_TYPE);
+			// else the stage is entered and counted.
 			OnPlayer<BattleStartReq>((player, req) =>
 			{
 				int stage = req.m_iStage % 100000;
-				if (stage <= 0 || stage > player.Info.Progress + 1)
+				if (stage <= 0 || Cell(Row(9, stage), "n_TYPE") != (int)StageType.ACTIVITY && stage > player.Info.Progress + 1)
 					return new BattleStartRes { iResultValue = Response_Result.err_Progress_Invalid };
 				BattleRecord record = BattleOf(player);
 				record.Stage = stage;
@@ -114,7 +115,8 @@ namespace GameServerStandIn
 				};
 			});
 			// Sent encrypted: the stage in play counts as won and gives its experience and gold (STAGE
-			// n_EXP, n_MONEY); a first clear moves the progress and finds the player's assist battle.
+			// n_EXP, n_MONEY); a first clear (not of an activity stage) moves the progress and finds the
+			// player's assist battle.
 			OnPlayer<BattleEndReq>((player, req) =>
 			{
 				BattleRecord record = BattleOf(player);
@@ -124,7 +126,7 @@ namespace GameServerStandIn
 				Dictionary<string, string> stageRow = Row(9, record.Stage);
 				NotifyPlayer(res, NotifyPlayInfo.NotifyType.EXP, player.Info.Exp += Cell(stageRow, "n_EXP"));
 				NotifyPlayer(res, NotifyPlayInfo.NotifyType.Gold, player.Info.Gold += Cell(stageRow, "n_MONEY"));
-				if (record.Stage > player.Info.Progress)
+				if (Cell(stageRow, "n_TYPE") != (int)StageType.ACTIVITY && record.Stage > player.Info.Progress)
 				{
 					player.Info.Progress = record.Stage;
 					NotifyPlayer(res, NotifyPlayInfo.NotifyType.Progress, record.Stage);

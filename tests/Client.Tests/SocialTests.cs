@@ -458,6 +458,25 @@ public class SocialActivityTests
 	}
 
 	[Fact]
+	public void TheSeedsActivityGroupPageListsItsActivity()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			ModuleBase<WorldModule>.Instance.Startup();
+			game.Send<ActivityListRes>(cb => ModuleBase<ActivityModule>.Instance.SendCommand(new ActivityListReq(), cb));
+			var go = new GameObject("SubActivity");
+			go.SetActive(false);
+			var page = go.AddComponent<SubActivityUIController>();
+			page.listView = go.AddComponent<UIItemList>();
+
+			typeof(SubActivityUIController).GetMethod("OnShow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { 10 });
+
+			Assert.Equal(1, Assert.Single(page.listView.DataProvider.Cast<ActivityData>()).m_iActivityID);
+		}
+	}
+
+	[Fact]
 	public void ActivityQuestListIsFetchedOncePerIntervalAndRewardsAreClaimed()
 	{
 		using (var game = new Game())
