@@ -477,6 +477,31 @@ public class SocialActivityTests
 	}
 
 	[Fact]
+	public void TheSeedQuestsPageShowsItsRowWhoseRewardIsClaimed()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			ActivityQuestModule quests = ModuleBase<ActivityQuestModule>.Instance;
+			quests.UpdateActivityQuestList();
+			game.Until(() => quests.ActivityList != null);
+			var go = new GameObject("ActivityQuest");
+			go.SetActive(false);
+			var page = go.AddComponent<ActivityQuestController>();
+			page.ItemListQuestContent = go.AddComponent<UIItemList>();
+
+			typeof(ActivityQuestController).GetMethod("UpdateQuestContent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, new object[] { quests.ActivityList });
+
+			var row = Assert.Single(page.ItemListQuestContent.DataProvider.Cast<ActivityQuestQuestContentItem.UIData>());
+			List<int> ids = row.AchievementList.Select(a => a.n_ID).ToList();
+			int gold = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold;
+			Assert.Equal(Response_Result.success_ActivityQuestReward, SocialPlay.Wait<Response_Result>(game,
+				cb => quests.ReceiveReward(row.Activity.ActivityID, ids, (r, id, list) => cb(r))));
+			Assert.Equal(gold + row.AchievementList.Sum(a => a.n_QUANTITY), ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
+		}
+	}
+
+	[Fact]
 	public void ActivityQuestListIsFetchedOncePerIntervalAndRewardsAreClaimed()
 	{
 		using (var game = new Game())
