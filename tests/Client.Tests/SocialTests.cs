@@ -736,4 +736,19 @@ public class SocialNotificationTests
 			Assert.Empty(NotificationBinding.Alarms);
 		}
 	}
+
+	[Fact]
+	public void TheSeedsComingActivitysReminderHoldsItsName()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			game.Send<ActivityListRes>(cb => ModuleBase<ActivityModule>.Instance.SendCommand(new ActivityListReq(), cb));
+
+			EngineLoop.Pause(true);
+
+			Assert.Equal("Golden Hunt has begun.", NotificationBinding.Alarms.Single(a => a.type == "Activity").body);
+			EngineLoop.Pause(false);
+		}
+	}
 }

@@ -2,13 +2,14 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 
 /// <summary>
-/// Fills text from the data tables: "{0}", "{1}"... take the values in order (a placeholder with
-/// no value stays as it is; "{4:00}" formats a number as string.Format does), and the two
+/// Fills text from the data tables: "{0}", "{1}"... take the values in order, as do "$V1", "$V2"...
+/// (the data's own markers; a placeholder with no value stays as it is; "{4:00}" formats a number
+/// as string.Format does), and the two
 /// characters "\n" become a line break, as a table cell cannot hold one.
 /// </summary>
 public static class StringParseUtil
 {
-	private static readonly Regex Placeholder = new Regex(@"\{(\d+)(?::([^}]*))?\}");
+	private static readonly Regex Placeholder = new Regex(@"\{(\d+)(?::([^}]*))?\}|\$V(\d+)");
 
 	public static string Parse(string text, params object[] values)
 	{
@@ -23,8 +24,9 @@ public static class StringParseUtil
 		}
 		return Placeholder.Replace(text, m =>
 		{
-			int index = int.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
-			if (index >= values.Length)
+			int index = m.Groups[1].Success ? int.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture)
+				: int.Parse(m.Groups[3].Value, System.Globalization.CultureInfo.InvariantCulture) - 1;
+			if (index < 0 || index >= values.Length)
 				return m.Value;
 			System.IFormattable number = values[index] as System.IFormattable;
 			return number != null && m.Groups[2].Success ? number.ToString(m.Groups[2].Value, System.Globalization.CultureInfo.InvariantCulture)
