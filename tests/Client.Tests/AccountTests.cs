@@ -292,7 +292,7 @@ public class AccountTextDataTests
 
 			Assert.Equal("Valid until 2015/6/1 9:05", ConstDataUtil.GetUIText(894, 2015, 6, 1, 9, 5));
 			Assert.Equal("TEXT_NOT_FOUND_ID=99999", ConstDataUtil.GetUIText(99999));
-			Assert.Equal("No server is available.", ConstDataUtil.GetMessage(51200007));
+			Assert.Equal("This version of the app is out of date. Please update it.", ConstDataUtil.GetMessage(51200007));
 			Assert.Null(ConstDataUtil.GetMessage(99999));
 		}
 	}
