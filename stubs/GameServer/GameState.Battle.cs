@@ -116,7 +116,8 @@ namespace GameServerStandIn
 			});
 			// Sent encrypted: the stage in play counts as won and gives its experience and gold (STAGE
 			// n_EXP, n_MONEY); a first clear (not of an activity stage) moves the progress and finds the
-			// player's assist battle.
+			// player's assist battle: the assist activity's boss at its level (MOB_DATA n_LEVEL), its HP
+			// grown toward m_iMaxHP as AssistModule.CalculateMobData grows it.
 			OnPlayer<BattleEndReq>((player, req) =>
 			{
 				BattleRecord record = BattleOf(player);
@@ -130,9 +131,13 @@ namespace GameServerStandIn
 				{
 					player.Info.Progress = record.Stage;
 					NotifyPlayer(res, NotifyPlayInfo.NotifyType.Progress, record.Stage);
-					if (!record.Assists.Any(a => a.m_IamOwner))
+					AssistActivityData assist = AssistActivities.FirstOrDefault();
+					if (assist != null && !record.Assists.Any(a => a.m_IamOwner))
 					{
-						res.m_AssistBattle = new AssistBattle { m_Owner = player.Info.InviteCode, m_ID = 1, m_Level = 1, m_RemainHP = 1500, m_ExpireTime = Now + 3600, m_IamOwner = true };
+						Dictionary<string, string> boss = Row(1, assist.m_iBossID);
+						int level = Cell(boss, "n_LEVEL"), hp = Cell(boss, "n_HP");
+						hp += (int)((assist.m_iMaxHP - hp) * System.Math.Pow((float)(level - 1) / (float)(assist.m_iMaxLevel - 1), assist.m_fHPCurve));
+						res.m_AssistBattle = new AssistBattle { m_Owner = player.Info.InviteCode, m_ID = assist.m_iAssistID, m_Level = level, m_RemainHP = hp, m_ExpireTime = Now + 3600, m_IamOwner = true };
 						record.Assists.Add(res.m_AssistBattle);
 					}
 				}

@@ -255,8 +255,8 @@ public class BattleAssistTests
 			Assert.Equal(mine.m_Owner, info.m_AssistOwner);
 			Assert.Equal(100002, info.m_nBossID);
 			Assert.Equal(mine.m_RemainHP, info.m_nRemainHP);
-			Assert.Equal(100, info.m_nAtk);   // level 1: the boss row's own attack
-			Assert.Equal(1500, info.m_nMaxHP);
+			Assert.Equal(144, info.m_nAtk);   // level 3, the boss row's n_LEVEL: 100 + (300 - 100) * 2 / 9
+			Assert.Equal(mine.m_RemainHP, info.m_nMaxHP);   // found at its full HP for that level
 		}
 	}
 
