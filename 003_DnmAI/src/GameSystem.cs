@@ -246,6 +246,8 @@ public class GameSystem : MonoBehaviour {
 		ConstDataReader.Instance.RegisterTableType<TEACH_MESSAGE>((int)ConstDataTables.TEACH_MESSAGE);
 		ConstDataReader.Instance.RegisterTableType<GACHA_NAME>((int)ConstDataTables.GACHA_NAME);
 		ConstDataReader.Instance.RegisterTableType<STRENGTHEN_NAME>((int)ConstDataTables.STRENGTHEN_NAME);
+		// SelectPocketController reads its s_itemInfo by name; no row class of its own.
+		ConstDataReader.Instance.RegisterTableType<DataRow>((int)ConstDataTables.POCKET_CONTEXT);
 		ConstDataReader.Instance.RegisterTableType<TRANSACTION_NAME>((int)ConstDataTables.TRANSACTION_NAME);
 		ConstDataReader.Instance.RegisterTableType<PVP_RANK_REWARD_TIP>((int)ConstDataTables.PVP_RANK_REWARD_TIP);
 		ConstDataReader.Instance.RegisterTableType<RANK_UP_TIP>((int)ConstDataTables.RANK_UP_TIP);
