@@ -48,11 +48,11 @@ namespace GameServerStandIn
 			return host != null ? BattleOf(host).Assists : new List<AssistBattle>();
 		}
 
-		/// <summary>The player's own assist battles and the friends' live ones, each as a copy seen by the player (m_IamOwner).</summary>
+		/// <summary>The player's own assist battles and the friends' live ones (boss not beaten), each as a copy seen by the player (m_IamOwner).</summary>
 		private List<AssistBattle> AssistList(Player player)
 		{
 			return new[] { player.Info.InviteCode }.Concat(SocialOf(player.Info.InviteCode).Friends)
-				.SelectMany(owner => AssistsOf(player, owner)).Where(a => a.m_Owner == player.Info.InviteCode || a.m_ExpireTime > Now)
+				.SelectMany(owner => AssistsOf(player, owner)).Where(a => a.m_Owner == player.Info.InviteCode || a.m_ExpireTime > Now && a.m_RemainHP > 0)
 				.Select(a => AssistSeenBy(player, a)).ToList();
 		}
 
@@ -60,6 +60,12 @@ namespace GameServerStandIn
 		private static AssistBattle AssistSeenBy(Player player, AssistBattle a)
 		{
 			return new AssistBattle { m_Owner = a.m_Owner, m_ID = a.m_ID, m_Level = a.m_Level, m_RemainHP = a.m_RemainHP, m_ExpireTime = a.m_ExpireTime, m_RequiredHelp = a.m_RequiredHelp, m_IamOwner = a.m_Owner == player.Info.InviteCode };
+		}
+
+		/// <summary>A value grown from its level 1 value toward max by the level, as AssistModule.CalculateMobData grows the boss's stats.</summary>
+		private static int Grown(int from, int max, float curve, int level, int maxLevel)
+		{
+			return from + (int)((max - from) * System.Math.Pow((float)(level - 1) / (float)(maxLevel - 1), curve));
 		}
 
 		/// <summary>The cards of the player's PVP party, leader first.</summary>
@@ -135,8 +141,7 @@ namespace GameServerStandIn
 					if (assist != null && !record.Assists.Any(a => a.m_IamOwner))
 					{
 						Dictionary<string, string> boss = Row(1, assist.m_iBossID);
-						int level = Cell(boss, "n_LEVEL"), hp = Cell(boss, "n_HP");
-						hp += (int)((assist.m_iMaxHP - hp) * System.Math.Pow((float)(level - 1) / (float)(assist.m_iMaxLevel - 1), assist.m_fHPCurve));
+						int level = Cell(boss, "n_LEVEL"), hp = Grown(Cell(boss, "n_HP"), assist.m_iMaxHP, assist.m_fHPCurve, level, assist.m_iMaxLevel);
 						res.m_AssistBattle = new AssistBattle { m_Owner = player.Info.InviteCode, m_ID = assist.m_iAssistID, m_Level = level, m_RemainHP = hp, m_ExpireTime = Now + 3600, m_IamOwner = true };
 						record.Assists.Add(res.m_AssistBattle);
 					}
@@ -227,7 +232,8 @@ namespace GameServerStandIn
 			{
 				iResultValue = BattleOf(player).Assists.RemoveAll(a => a.m_IamOwner) > 0 ? Response_Result.success_Giveup : Response_Result.err_AssistBattle_BattleNotExist,
 			});
-			// The dealt HP comes off the boss, in its owner's record; a boss brought to 0 is beaten and the battle ends.
+			// The dealt HP comes off the boss, in its owner's record; a boss brought to 0 is beaten: the battle ends
+			// for the friends and stays, at 0, in its owner's list until the owner retrieves the finder points.
 			OnPlayer<AssistBattleEndReq>((player, req) =>
 			{
 				List<AssistBattle> assists = AssistsOf(player, req.m_AssistOwner);
@@ -236,16 +242,46 @@ namespace GameServerStandIn
 					return new AssistBattleEndRes { iResultValue = Response_Result.err_AssistBattle_BattleNotExist, m_AssistOwner = req.m_AssistOwner };
 				int dealt = System.Math.Min(System.Math.Max(req.m_DealHP, 0), battle.m_RemainHP);
 				battle.m_RemainHP -= dealt;
-				if (battle.m_RemainHP == 0)
-					assists.Remove(battle);
 				return new AssistBattleEndRes
 				{
 					iResultValue = Response_Result.success_AssistBattleEnd,
 					m_AssistOwner = req.m_AssistOwner,
-					m_AssistBattle = battle.m_RemainHP > 0 ? AssistSeenBy(player, battle) : null,
+					m_AssistBattle = battle.m_RemainHP > 0 || battle.m_Owner == player.Info.InviteCode ? AssistSeenBy(player, battle) : null,
 					m_bWin = battle.m_RemainHP == 0,
 					m_iDamagePoint = dealt,
 				};
+			});
+			// Help asked of friends marks the player's own battle m_RequiredHelp, as it shows in the friends' lists.
+			OnPlayer<AssistBattleHelpReq>((player, req) =>
+			{
+				AssistBattle mine = BattleOf(player).Assists.FirstOrDefault(a => a.m_IamOwner);
+				var res = new AssistBattleHelpRes { iResultValue = Response_Result.success_HelpSent };
+				if (mine == null)
+					res.iResultValue = Response_Result.err_AssistHelp_BattleNotExist;
+				else if (req.listRequireAssister.Any(f => !SocialOf(player.Info.InviteCode).Friends.Contains((int)f)))
+					res.iResultValue = Response_Result.err_AssistHelp_InvalidAssister;
+				else
+					mine.m_RequiredHelp = true;
+				return res;
+			});
+			// The owner's beaten battle gives the finder's CoordinationPoint: the activity's m_iPoint grown toward
+			// m_iMaxPoint by the battle's level (m_fPointCurve), as the boss's HP is grown; the battle then goes.
+			OnPlayer<AssistBattleFinderRetrieveReq>((player, req) =>
+			{
+				AssistBattle mine = BattleOf(player).Assists.FirstOrDefault(a => a.m_IamOwner);
+				AssistActivityData assist = mine == null ? null : AssistActivities.FirstOrDefault(a => a.m_iAssistID == mine.m_ID);
+				var res = new AssistBattleFinderRetrieveRes { iResultValue = Response_Result.success_FinderRetrieve };
+				if (assist == null)
+					res.iResultValue = Response_Result.err_AssistRetrieve_BattleNotExist;
+				else if (mine.m_RemainHP > 0)
+					res.iResultValue = Response_Result.err_AssistRetrieve_NotFinishedYet;
+				else
+				{
+					BattleOf(player).Assists.Remove(mine);
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.CoordinationPoint,
+						player.Info.CoordinationPoint += Grown(assist.m_iPoint, assist.m_iMaxPoint, assist.m_fPointCurve, mine.m_Level, assist.m_iMaxLevel));
+				}
+				return res;
 			});
 			OnPlayer<AssistBattleStartReq>((player, req) =>
 			{

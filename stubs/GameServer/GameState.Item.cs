@@ -25,7 +25,31 @@ namespace GameServerStandIn
 		{
 			OnPlayer<ItemSellReq>((player, req) => Sell(player, new[] { new TradeItemInfo { m_iItemUniqueID = req.m_iItemUniqueID, m_iItemID = req.m_iItemID, m_iAmount = req.m_iAmount } }, new ItemSellRes()));
 			OnPlayer<SellListItemReq>((player, req) => Sell(player, req.listItemSellList, new SellListItemRes()));
-			OnPlayer<ItemEquipReq>(Equip);
+			OnPlayer<ItemEquipReq>((player, req) => Equip(player, req.m_iItemUniqueID, req.m_iCardUniqueID, new ItemEquipRes()));
+			// Each item goes on the card as ItemEquipReq puts it, once all are checked: owned, of a gear slot's
+			// type, within the card's level (ITEM_DATA n_CONDITION_LV) and role (n_CONDITION_ROLE holding the
+			// card's CARD_DATA n_ROLE_TYPE), as AutoMountEquipment picks them.
+			OnPlayer<AutoItemEquipReq>((player, req) =>
+			{
+				CardInfo card = FindCard(player, req.m_iCardUniqueID);
+				List<ItemInfo> items = (req.m_listItemUniqueID ?? new List<long>()).Select(uid => player.Items.FirstOrDefault(i => i.m_iUniqueID == uid)).ToList();
+				Func<ItemInfo, string, int> cell = (item, column) => Cell(Row(51, item.m_iItemID), column);
+				var res = new AutoItemEquipRes();
+				if (card == null || items.Count == 0 || items.Contains(null))
+					res.iResultValue = Response_Result.err_Auto_ItemOrCardNotExist;
+				else if (items.Any(i => !gearSlots.ContainsKey(cell(i, "n_TYPE"))))
+					res.iResultValue = Response_Result.err_Auto_InvalidEquipmentType;
+				else if (items.Any(i => cell(i, "n_CONDITION_LV") > Level(card)))
+					res.iResultValue = Response_Result.err_Auto_LevelNotEnought;
+				else if (items.Any(i => (cell(i, "n_CONDITION_ROLE") & Cell(Row(2, card.m_iCardID), "n_ROLE_TYPE")) == 0))
+					res.iResultValue = Response_Result.err_Auto_InvalidRoleType;
+				else
+				{
+					items.ForEach(i => Equip(player, i.m_iUniqueID, card.m_iUniqueID, res));
+					res.iResultValue = Response_Result.success_AutoEquipItems;
+				}
+				return res;
+			});
 			OnPlayer<PocketItemSettingReq>((player, req) =>
 			{
 				Pocket(player)[req.m_iLocation.ToString()] = req.m_iItemID;
@@ -135,7 +159,7 @@ namespace GameServerStandIn
 		/// <summary>
 		/// Player changes go by the kind's number, the form GachaModule looks for.
 		/// </summary>
-		private static void NotifyPlayer(GameServerRes res, NotifyPlayInfo.NotifyType type, int value)
+		private static void NotifyPlayer(GameServerRes res, NotifyPlayInfo.NotifyType type, long value)
 		{
 			if (res.PlayerNotifyInfo == null)
 				res.PlayerNotifyInfo = new NotifyPlayInfo();
@@ -266,24 +290,26 @@ namespace GameServerStandIn
 			return res;
 		}
 
+		/// <summary>The card notify of each gear slot, by ITEM_DATA n_TYPE.</summary>
+		private static readonly Dictionary<int, NotifyCardInfo.NotifyType> gearSlots = new Dictionary<int, NotifyCardInfo.NotifyType>
+		{
+			{ 1, NotifyCardInfo.NotifyType.SlotHead }, { 2, NotifyCardInfo.NotifyType.SlotBody }, { 4, NotifyCardInfo.NotifyType.SlotArm },
+			{ 8, NotifyCardInfo.NotifyType.SlotFeet }, { 16, NotifyCardInfo.NotifyType.SlotRing }, { 32, NotifyCardInfo.NotifyType.SlotWeapon },
+			{ 64, NotifyCardInfo.NotifyType.SlotAbility1 }, { 128, NotifyCardInfo.NotifyType.SlotAbility2 },
+		};
+
 		/// <summary>
 		/// One piece of the bag item goes into the card's slot of its type; what the slot held returns to the bag.
 		/// </summary>
-		private Response Equip(Player player, ItemEquipReq req)
+		private Response Equip(Player player, long itemUid, long cardUid, GameServerRes res)
 		{
-			var res = new ItemEquipRes { iResultValue = Response_Result.err_Equip };
-			ItemInfo item = player.Items.FirstOrDefault(i => i.m_iUniqueID == req.m_iItemUniqueID);
-			CardInfo card = player.Cards.FirstOrDefault(c => c.m_iUniqueID == req.m_iCardUniqueID);
+			res.iResultValue = Response_Result.err_Equip;
+			ItemInfo item = player.Items.FirstOrDefault(i => i.m_iUniqueID == itemUid);
+			CardInfo card = player.Cards.FirstOrDefault(c => c.m_iUniqueID == cardUid);
 			if (item == null || card == null)
 				return res;
 			int part = Cell(Row(51, item.m_iItemID), "n_TYPE");
-			var slots = new Dictionary<int, NotifyCardInfo.NotifyType>
-			{
-				{ 1, NotifyCardInfo.NotifyType.SlotHead }, { 2, NotifyCardInfo.NotifyType.SlotBody }, { 4, NotifyCardInfo.NotifyType.SlotArm },
-				{ 8, NotifyCardInfo.NotifyType.SlotFeet }, { 16, NotifyCardInfo.NotifyType.SlotRing }, { 32, NotifyCardInfo.NotifyType.SlotWeapon },
-				{ 64, NotifyCardInfo.NotifyType.SlotAbility1 }, { 128, NotifyCardInfo.NotifyType.SlotAbility2 },
-			};
-			if (!slots.ContainsKey(part))
+			if (!gearSlots.ContainsKey(part))
 			{
 				res.iResultValue = Response_Result.err_InvalidEquipmentType;
 				return res;
@@ -293,8 +319,9 @@ namespace GameServerStandIn
 			if (worn != 0)
 				GiveItem(player, worn, res);
 			card.SetEquipmentByPart(item.m_iItemID, part);
-			res.CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>();
-			res.CardNotifyInfo.Add(card.m_iUniqueID, slots[part], item.m_iItemID);
+			if (res.CardNotifyInfo == null)
+				res.CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>();
+			res.CardNotifyInfo.Add(card.m_iUniqueID, gearSlots[part], item.m_iItemID);
 			res.iResultValue = Response_Result.success_Equip;
 			return res;
 		}

@@ -1,7 +1,7 @@
-// Stand-in for the game server: the friend, achievement, activity and activity quest requests,
-// answered from the in-memory state (players are known by their invite code). Achievements are
-// checked with the protocol's own AchievementUtility against the player's state, and a claim's
-// reward goes back as player notify info.
+// Stand-in for the game server: the friend (with invite code, agent card, login time), achievement,
+// activity and activity quest requests, answered from the in-memory state (players are known by
+// their invite code). Achievements are checked with the protocol's own AchievementUtility against
+// the player's state, and a claim's reward goes back as player notify info.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,7 +46,7 @@ namespace GameServerStandIn
 			}
 		}
 
-		private Player FindPlayer(long inviteCode)
+		public Player FindPlayer(long inviteCode)
 		{
 			return byId.Values.Select(a => a.Player).FirstOrDefault(p => p != null && p.Info.InviteCode == inviteCode);
 		}
@@ -56,11 +56,11 @@ namespace GameServerStandIn
 			return codes.Select(c => FindPlayer(c)).Where(p => p != null).Select(p => Adventurer(p)).ToList();
 		}
 
-		/// <summary>The player as others see it, with the leader of party 0 and the level its experience reaches.</summary>
+		/// <summary>The player as others see it, with its agent card (else the leader of party 0) and the level its experience reaches.</summary>
 		private static AdventurerInfo Adventurer(Player p)
 		{
 			PartyInfo party = p.Parties.FirstOrDefault(g => g.PartyGroup == 0);
-			long leader = party != null && party.Members.Count > 0 ? party.Members[0] : 0;
+			long leader = p.Info.AgentUID != 0 ? p.Info.AgentUID : party != null && party.Members.Count > 0 ? party.Members[0] : 0;
 			return new AdventurerInfo
 			{
 				m_nPlayerID = p.Info.InviteCode,
@@ -210,6 +210,37 @@ namespace GameServerStandIn
 				SocialOf(other).Friends.Remove(player.Info.InviteCode);
 				SocialOf(other).Deleted.Add(player.Info.InviteCode);
 				return new DeleteFriendRes { iResultValue = Response_Result.success_SocialDeleteFriend };
+			});
+			// An invite code sets the player's inviter once (another player's code) and counts one more invited for the inviter.
+			OnPlayer<SetInviterReq>((player, req) =>
+			{
+				Player inviter = FindPlayer(req.m_nInviteCode);
+				var res = new SetInviterRes { iResultValue = Response_Result.success_SocialSetInviter };
+				if (player.Info.InviterID != 0)
+					res.iResultValue = Response_Result.err_InviterAlreadySetted;
+				else if (inviter == null || inviter == player)
+					res.iResultValue = Response_Result.err_SocialSetInviter;
+				else
+				{
+					inviter.Info.InvitedNumber++;
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.InviterID, player.Info.InviterID = inviter.Info.InviteCode);
+				}
+				return res;
+			});
+			// One of the player's cards becomes the agent that others' friend and comrade lists show for the player.
+			OnPlayer<SetPlayerAgentReq>((player, req) =>
+			{
+				if (FindCard(player, req.m_iAgentIdentify) == null)
+					return new SetPlayerAgentRes { iResultValue = Response_Result.err_NotExistAgent };
+				var res = new SetPlayerAgentRes { iResultValue = Response_Result.success_SetAgent };
+				NotifyPlayer(res, NotifyPlayInfo.NotifyType.AgentIdentify, player.Info.AgentUID = req.m_iAgentIdentify);
+				return res;
+			});
+			// The player's last login time, which friends see.
+			OnPlayer<UpdateMyLastLoginTimeReq>((player, req) =>
+			{
+				player.Info.LastLoginTime = Now;
+				return new UpdateMyLastLoginTimeRes();
 			});
 			OnPlayer<GetMyFriendNotifyReq>((player, req) =>
 			{

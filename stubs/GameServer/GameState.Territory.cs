@@ -116,17 +116,40 @@ namespace GameServerStandIn
 				int skill = req.SourceSkillIndex == 0 ? source.m_iLeaderAbility1 : req.SourceSkillIndex == 1 ? source.m_iLeaderAbility2 : 0;
 				if (skill <= 0 || req.TargetSkillIndex > 1)
 					return new TransferLeaderSkillRes { iResultValue = Response_Result.err_WorldTree_SkillNotFound };
-				// Succeeds at the rate the screen shows (WorldTreeModule.GetTransferRate, in 1/10000).
+				// Succeeds at the rate the screen shows (WorldTreeModule.GetTransferRate, in 1/10000), grown by
+				// the tree's TransRate in percent, which the transfer uses up.
 				Dictionary<string, string> rates = Row(66, 2);
 				double rate = Cell(rates, "n_IMMOLATION_" + System.Math.Max(source.m_iRare, (byte)1))
 					* System.Math.Pow(double.Parse(rates["f_VALUE_2"], System.Globalization.CultureInfo.InvariantCulture), System.Math.Max(target.m_iRare, (byte)1) - 1);
-				var res = new TransferLeaderSkillRes { iResultValue = Response_Result.succes_WorldTree, TransRate = LandOf(player).Tree.TransRate, CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>() };
-				res.IsSuccess = roll.Next(10000) < rate;
+				var res = new TransferLeaderSkillRes { iResultValue = Response_Result.succes_WorldTree, CardNotifyInfo = new MutipleNotifyInfo<NotifyCardInfo, long>() };
+				res.IsSuccess = roll.Next(10000) < rate * (100 + LandOf(player).Tree.TransRate) / 100;
+				LandOf(player).Tree.TransRate = 0;
 				if (res.IsSuccess)
 				{
 					SetLeaderSkill(source, req.SourceSkillIndex, 0, res);
 					SetLeaderSkill(target, req.TargetSkillIndex, skill, res);
 				}
+				return res;
+			});
+			// The doubled transfer rate costs RE_LEADERSKILL_DOUBLECOST diamonds (free ones first) and sets the
+			// tree's TransRate to RE_LEADERSKILL_DOUBLE_RATE.
+			OnPlayer<RefreshTransferRateReq>((player, req) =>
+			{
+				var res = new RefreshTransferRateRes { iResultValue = Response_Result.succes_WorldTree };
+				if (!SpendDiamonds(player, Variable("RE_LEADERSKILL_DOUBLECOST"), res))
+					return new RefreshTransferRateRes { iResultValue = Response_Result.err_WorldTree_DiamondNotEnough };
+				res.iTransRate = LandOf(player).Tree.TransRate = Variable("RE_LEADERSKILL_DOUBLE_RATE");
+				return res;
+			});
+			// Fertilising, which the tree's screen offers at its top level, costs MANURE_PRICE diamonds (free
+			// ones first) and adds a grow's energy up to RE_LEADERSKILL_MAXENERGY.
+			OnPlayer<ManureReq>((player, req) =>
+			{
+				WorldTreeInfo tree = LandOf(player).Tree;
+				var res = new ManureRes { iResultValue = Response_Result.succes_WorldTree, SuccessType = WorldTreeSuccessType.Normal };
+				if (!SpendDiamonds(player, Variable("MANURE_PRICE"), res))
+					return new ManureRes { iResultValue = Response_Result.err_WorldTree_DiamondNotEnough };
+				res.Energy = tree.Energy = System.Math.Min(tree.Energy + 100, Variable("RE_LEADERSKILL_MAXENERGY"));
 				return res;
 			});
 

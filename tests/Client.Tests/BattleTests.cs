@@ -276,9 +276,53 @@ public class BattleAssistTests
 			assist.SendAssistBattleEndToServer(mine.m_Owner, 500, false);
 			game.Until(() => assist.FindMyAssistBattle() != mine);
 			Assert.Equal(mine.m_RemainHP - 500, assist.FindMyAssistBattle().m_RemainHP);
+		}
+	}
+
+	[Fact]
+	public void TheBeatenBossStaysForItsFinderWhoseClaimGivesThePointsOfItsLevel()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			BattleTown.ClearStageOne(game);
+			AssistModule assist = ModuleBase<AssistModule>.Instance;
+			AssistBattle mine = assist.FindMyAssistBattle();
+			var early = game.Send<AssistBattleFinderRetrieveRes>(cb => GameServerService.Instance.SendCommand(new AssistBattleFinderRetrieveReq(), cb));
+			Assert.Equal(Response_Result.err_AssistRetrieve_NotFinishedYet, early.iResultValue);
 
 			assist.SendAssistBattleEndToServer(mine.m_Owner, 5000, true);
+			game.Until(() => assist.FindMyAssistBattle() != mine);
+			Assert.Equal(0, assist.FindMyAssistBattle().m_RemainHP);
+			assist.RetrieveFinderPoint();
 			game.Until(() => assist.FindMyAssistBattle() == null);
+			// The boss's level 3 of 10: 10 + (100 - 10) * 2 / 9.
+			Assert.Equal(30, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.CoordinationPoint);
+		}
+	}
+
+	[Fact]
+	public void HelpIsAskedForTheOwnBattleWhichTheFriendThenSeesMarked()
+	{
+		using (var game = new Game())
+		{
+			int bob = SocialPlay.LoginAs(game, "bob-device", "Bob");
+			BattleTown.Enter(game);
+			int owner = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.InviteCode;
+			game.Server.State.SocialOf(owner).Friends.Add(bob);
+			game.Server.State.SocialOf(bob).Friends.Add(owner);
+			SocialModule social = ModuleBase<SocialModule>.Instance;
+			social.GetFriendList();
+			game.Until(() => social.FriendNumber == 1);
+			AssistModule assist = ModuleBase<AssistModule>.Instance;
+			Assert.Equal((int)Response_Result.err_AssistHelp_BattleNotExist, SocialPlay.Wait<int>(game, assist.AssistBattleHelp));
+
+			BattleTown.ClearStageOne(game);
+			Assert.Equal((int)Response_Result.success_HelpSent, SocialPlay.Wait<int>(game, assist.AssistBattleHelp));
+			Assert.True(assist.FindMyAssistBattle().m_RequiredHelp);
+			SocialPlay.LoginAs(game, "bob-device", "Bob");
+			game.Send<AssistBattleListRes>(cb => GameServerService.Instance.SendCommand(new AssistBattleListReq(), cb));
+			Assert.True(assist.FindAssistBattle(owner).m_RequiredHelp);
 		}
 	}
 

@@ -224,6 +224,24 @@ public class ItemEquipTests
 			Assert.NotNull(ItemGame.Items.FindItemByID(ItemGame.Sword));
 		}
 	}
+
+	[Fact]
+	public void AutoEquipPutsTheSeedSwordOnTheEmptyWeaponSlotAndGearTheServerLacksIsRefused()
+	{
+		using (var game = ItemGame.Start())
+		{
+			CardItem card = LoadLeader(game);
+			CardModule cards = ModuleBase<CardModule>.Instance;
+			Assert.Equal(Response_Result.success_AutoEquipItems, SocialPlay.Wait<Response_Result>(game, cb => cards.AutoMountEquipment(card, cb)));
+			Assert.Equal(ItemGame.Sword, card.Weapon);
+			Assert.Null(ItemGame.Items.FindItemByID(ItemGame.Sword));
+
+			// A better sword in the client's bag only.
+			ItemGame.Items.ItemList.Add(ItemGame.Gear(999, 32, 90));
+			Assert.Equal(Response_Result.err_Auto_ItemOrCardNotExist, SocialPlay.Wait<Response_Result>(game, cb => cards.AutoMountEquipment(card, cb)));
+			Assert.Equal(ItemGame.Sword, card.Weapon);
+		}
+	}
 }
 
 public class ItemPocketTests

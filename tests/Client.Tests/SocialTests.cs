@@ -280,6 +280,51 @@ public class SocialFriendTests
 			Assert.Empty(social.ComradeList);
 		}
 	}
+
+	[Fact]
+	public void AnInviteCodeSetsTheInviterOnceAndCountsForTheInviter()
+	{
+		using (var game = new Game())
+		{
+			int bob = SocialPlay.LoginAs(game, "bob-device", "Bob");
+			SocialPlay.Begin(game, "Alice");
+			SocialModule social = ModuleBase<SocialModule>.Instance;
+			Assert.Equal(Response_Result.err_SocialSetInviter, SocialPlay.Wait<Response_Result>(game, cb => social.SetInviter(1, cb)));
+			Assert.Equal(Response_Result.success_SocialSetInviter, SocialPlay.Wait<Response_Result>(game, cb => social.SetInviter(bob, cb)));
+			Assert.Equal(bob, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.InviterID);
+			Assert.True(social.HaveAlreadySetInviter);
+			Assert.Equal(Response_Result.err_InviterAlreadySetted, SocialPlay.Wait<Response_Result>(game, cb => social.SetInviter(bob, cb)));
+
+			SocialPlay.LoginAs(game, "bob-device", "Bob");
+			Assert.Equal(1, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.InvitedNumber);
+		}
+	}
+
+	[Fact]
+	public void TheAgentCardStandsForThePlayerInOthersComradeLists()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.LoginAs(game, "bob-device", "Bob");
+			SocialPlay.Begin(game, "Alice");
+			CardModule cards = ModuleBase<CardModule>.Instance;
+			cards.Startup();
+			game.Send<DivinaMProtocol.Card.CardListRes>(cb => cards.SendCommand(new DivinaMProtocol.Card.CardListReq(), cb));
+			CardItem agent = cards.FindCardByCardID(200005);
+			SocialModule social = ModuleBase<SocialModule>.Instance;
+			bool set = false;
+			social.SetAgentCard(agent.UniqueID, () => set = true);
+			game.Until(() => set);
+			Assert.True(agent.IsPlayerAgent());
+			var refused = game.Send<DivinaMProtocol.Friend.SetPlayerAgentRes>(cb => GameServerService.Instance.SendCommand(new DivinaMProtocol.Friend.SetPlayerAgentReq { m_iAgentIdentify = 1 }, cb));
+			Assert.Equal(Response_Result.err_NotExistAgent, refused.iResultValue);
+
+			SocialPlay.LoginAs(game, "bob-device", "Bob");
+			social.UpdateAdventurerList();
+			game.Until(() => social.IsAdventurerUpdated);
+			Assert.Equal(200005, social.ComradeList.Single().m_leaderCardInfo.m_iCardID);
+		}
+	}
 }
 
 public class SocialAchievementTests

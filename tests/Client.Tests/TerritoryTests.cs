@@ -142,7 +142,7 @@ public class TerritoryWorldTreeTests
 		{
 			TerritorySetup.Start(game);
 			WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
-			// Thresholds 100, 300, 500, 700, 900, 1100 of a 1200 maximum.
+			// Thresholds 100, 300, 500, 700, 900, 1000 of a 1200 maximum.
 			Assert.Equal(0, tree.CalculateLevel(99));
 			Assert.Equal(1, tree.CalculateLevel(100));
 			Assert.Equal(1, tree.CalculateLevel(300));
@@ -152,8 +152,64 @@ public class TerritoryWorldTreeTests
 			List<float> phases = tree.ListEnergyPhase(0, 9);
 			Assert.Equal(6, phases.Count);
 			Assert.Equal(100f / 1200f, phases[0], 4);
-			Assert.Equal(1100f / 1200f, phases[5], 4);
+			Assert.Equal(1000f / 1200f, phases[5], 4);
 			Assert.Equal(new List<float> { 300f / 1200f, 500f / 1200f }, tree.ListEnergyPhase(2, 3));
+		}
+	}
+
+	[Fact]
+	public void ADoubledRateMakesTheNextTransferSureAndIsUsedUpByIt()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
+			tree.Startup();
+			CardModule cards = ModuleBase<CardModule>.Instance;
+			cards.Startup();
+			game.Send<DivinaMProtocol.Card.CardListRes>(cb => cards.SendCommand(new DivinaMProtocol.Card.CardListReq(), cb));
+			long source = cards.FindCardByCardID(200001).UniqueID, target = cards.FindCardByCardID(200005).UniqueID;
+			game.Send<GetWorldTreeInfoRes>(cb => tree.SendCommand(new GetWorldTreeInfoReq(), cb));
+			game.Send<GrowUpRes>(cb => tree.SendCommand(new GrowUpReq(), cb));
+			game.Send<HarvestSkillRes>(cb => tree.SendCommand(new HarvestSkillReq(), cb));
+			game.Send<ReplaceLeaderSkillRes>(cb => tree.SendCommand(new ReplaceLeaderSkillReq { TargetCard = source }, cb));
+			PlayerInfo player = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
+
+			game.Send<RefreshTransferRateRes>(cb => tree.SendCommand(new RefreshTransferRateReq(), cb));
+			Assert.Equal(100, tree.Info.TransRate);
+			Assert.Equal(50 - tree.DoublePrice, player.FreeDiamond);
+			// A rank 1 source's skill moves at 50% (5000 of 10000), doubled to a sure 100%.
+			var moved = game.Send<TransferLeaderSkillRes>(cb => tree.SendCommand(new TransferLeaderSkillReq { SourceCard = source, TargetCard = target }, cb));
+			Assert.True(moved.IsSuccess);
+			Assert.Equal(0, tree.Info.TransRate);
+
+			game.Server.State.FindPlayer(player.InviteCode).Info.FreeDiamond = 0;
+			var refused = game.Send<RefreshTransferRateRes>(cb => tree.SendCommand(new RefreshTransferRateReq(), cb));
+			Assert.Equal(Response_Result.err_WorldTree_DiamondNotEnough, refused.iResultValue);
+		}
+	}
+
+	[Fact]
+	public void TheTopLevelComesBelowFullEnergyAndFertilisingAddsToIt()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
+			tree.Startup();
+			PlayerInfo player = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
+			game.Server.State.FindPlayer(player.InviteCode).Info.FreeDiamond = 1000;
+			game.Send<GetWorldTreeInfoRes>(cb => tree.SendCommand(new GetWorldTreeInfoReq(), cb));
+			// Eleven grows of 100 give 1100 of the 1200 energy: the top level, where the screen's fertilise button is on.
+			for (int i = 0; i < 11; i++)
+				game.Send<GrowUpRes>(cb => tree.SendCommand(new GrowUpReq(), cb));
+			Assert.Equal(tree.MaxLevel, tree.NowLevel);
+			int diamonds = player.FreeDiamond;
+
+			var res = game.Send<ManureRes>(cb => tree.SendCommand(new ManureReq(), cb));
+			Assert.Equal(1200, res.Energy);
+			Assert.Equal(1200, tree.Info.Energy);
+			Assert.Equal(diamonds - ConstDataUtil.GetIVariable("MANURE_PRICE"), player.FreeDiamond);
 		}
 	}
 }
