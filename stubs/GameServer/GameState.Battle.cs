@@ -222,6 +222,19 @@ namespace GameServerStandIn
 				m_listPVPRank = byId.Values.Select(a => a.Player).Where(p => p != null).OrderByDescending(p => p.Pvp.score)
 					.Select(p => new PVPRankInfo { name = p.Info.Name, score = p.Pvp.score, rank = PvpRank(p), totalWin = p.Pvp.TotalWin }).ToList(),
 			});
+			// The reward ranges of the PVP_RANK_REWARD rows (ranks n_RANK_LIMIT to n_RANK_MAX), each reward one of
+			// the MAIL rows the range links (n_TYPE, n_VALUE1, n_VALUE2), as the rank reward screen lists them.
+			OnPlayer<PVPRankRewardReq>((player, req) => new PVPRankRewardRes
+			{
+				listPVPRankRewardDBData = Table(34).Values.Select(r => new PVPRankRewardData
+				{
+					m_MailContextID = Cell(r, "n_LINKMAIL_1"),
+					m_RankMin = (short)Cell(r, "n_RANK_LIMIT"),
+					m_RankMax = (short)Cell(r, "n_RANK_MAX"),
+					listReward = Enumerable.Range(1, 3).Select(k => Row(56, Cell(r, "n_LINKMAIL_" + k))).Where(m => m != null)
+						.Select(m => new PVPRankRewardDetail { m_RewardType = (short)Cell(m, "n_TYPE"), m_RewardID = Cell(m, "n_VALUE1"), m_RewardNum = (short)Cell(m, "n_VALUE2") }).ToList(),
+				}).ToList(),
+			});
 			OnPlayer<AssistBattleListReq>((player, req) => new AssistBattleListRes { listAssistBattle = AssistList(player) });
 			OnPlayer<AssistBattleGiveupReq>((player, req) => new AssistBattleGiveupRes
 			{

@@ -172,6 +172,18 @@ namespace GameServerStandIn
 			}
 		}
 
+		/// <summary>Takes amount of an item (full or half id) off the player's stacks, first stack first.</summary>
+		private static void TakeItems(Player player, int itemId, int amount, GameServerRes res)
+		{
+			foreach (ItemInfo item in player.Items.Where(i => i.m_iItemID % 100000 == itemId % 100000).ToList())
+			{
+				int take = Math.Min(amount, (int)item.m_iStack);
+				TakeItem(player, item, take, res);
+				if ((amount -= take) == 0)
+					break;
+			}
+		}
+
 		/// <summary>
 		/// A new stack: the client makes it empty on Add and takes its amount from the Stack after it.
 		/// </summary>
@@ -316,16 +328,7 @@ namespace GameServerStandIn
 			else
 			{
 				foreach (var m in needs)
-				{
-					int left = m.amount;
-					foreach (ItemInfo item in player.Items.Where(i => i.m_iItemID % 100000 == m.id % 100000).ToList())
-					{
-						int take = Math.Min(left, (int)item.m_iStack);
-						TakeItem(player, item, take, res);
-						if ((left -= take) == 0)
-							break;
-					}
-				}
+					TakeItems(player, m.id, m.amount, res);
 				AddGold(player, -Cell(recipe, "n_COSTCOIN"), res);
 				res.m_iProduceItemID = Cell(recipe, "n_ITEMID_1");
 				GiveItem(player, res.m_iProduceItemID, res);

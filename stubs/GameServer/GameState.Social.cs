@@ -1,7 +1,7 @@
 // Stand-in for the game server: the friend, achievement, activity and activity quest requests,
 // answered from the in-memory state (players are known by their invite code). Achievements are
-// checked with the protocol's own AchievementUtility against the player's state, and a claim's
-// reward goes back as player notify info.
+// checked with the protocol's own AchievementUtility against the player's state and counters, and a
+// claim's reward goes back as player notify info.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +16,7 @@ namespace GameServerStandIn
 {
 	public sealed partial class GameState
 	{
-		/// <summary>A player's friends, applications, pending friend notices and achievements.</summary>
+		/// <summary>A player's friends, applications, pending friend notices, achievements and achievement counters (by count group).</summary>
 		public class Social
 		{
 			public List<int> Friends = new List<int>();
@@ -24,6 +24,7 @@ namespace GameServerStandIn
 			public List<int> Confirmed = new List<int>();
 			public List<int> Deleted = new List<int>();
 			public Dictionary<string, AchievementInfo> Achievements = new Dictionary<string, AchievementInfo>();
+			public Dictionary<string, int> Counters = new Dictionary<string, int>();
 		}
 
 		private readonly Dictionary<int, Social> socials = new Dictionary<int, Social>();
@@ -104,7 +105,7 @@ namespace GameServerStandIn
 				playerInfo = player.Info,
 				playerPVPInfo = player.Pvp,
 				dicAchievedAchievement = held,
-				dicAchievementCounter = new Dictionary<string, int>(),
+				dicAchievementCounter = SocialOf(player.Info.InviteCode).Counters,
 				stageType = data.listCondition.Count > 0 ? Cell(Row(9, data.listCondition[0].m_Value), "n_TYPE") : 0,
 				playerLevel = PlayerLevel(player.Info.Exp),
 				currentTime = DateTime.Now,
@@ -140,6 +141,24 @@ namespace GameServerStandIn
 			held[id.ToString()].m_iStatus = (short)AchievementUtility.AchievementStatus.Got;
 			res.AchievementNotifyInfo.Add(id, NotifyAchievementInfo.NotifyType.UPDATE, (int)AchievementUtility.AchievementStatus.Got);
 			return Response_Result.success_AchievementClaim;
+		}
+
+		/// <summary>
+		/// A login raises the count groups of the ACHIEVEMENT rows counting logins (n_CONDITION_TYPE
+		/// Login_Accumulation), each told as AchievementModule reads a counter.
+		/// </summary>
+		private void CountLogin(Player player, GameServerRes res)
+		{
+			Dictionary<string, int> counters = SocialOf(player.Info.InviteCode).Counters;
+			res.AchievementCounterNotifyInfo = new MutipleNotifyInfo<NotifyAchievementCounter, int>();
+			foreach (int group in Table(19).Values.Where(r => Cell(r, "n_CONDITION_TYPE") == (int)AchievementType.Login_Accumulation).Select(r => Cell(r, "n_COUNT_GROUP")).Distinct())
+			{
+				int count;
+				counters.TryGetValue(group.ToString(), out count);
+				counters[group.ToString()] = ++count;
+				res.AchievementCounterNotifyInfo.Add(group, NotifyAchievementCounter.NotifyType.INSERT, group);
+				res.AchievementCounterNotifyInfo.Add(group, NotifyAchievementCounter.NotifyType.UPDATE, count);
+			}
 		}
 
 		partial void RegisterSocialHandlers()
@@ -235,12 +254,21 @@ namespace GameServerStandIn
 				res.iResultValue = ClaimAchievement(player, req.m_iAchievementID, res);
 				return res;
 			});
+			// A commission (n_CONDITION_TYPE COMMISSION, COMMISSION2) is claimed as any achievement is.
+			OnPlayer<AchievementClaimActivityReq>((player, req) =>
+			{
+				var res = new AchievementClaimActivityRes();
+				res.iResultValue = ClaimAchievement(player, req.m_iAchievementID, res);
+				return res;
+			});
 
 			On<ActivityListReq>((account, req) => new ActivityListRes
 			{
 				listActiveActivity = new List<ActivityData>(Activities),
 				listRecentActivity = new List<ActivityData>(RecentActivities),
 			});
+			// The seed's bonus areas, as the activity series sends them (the ten-minute refresh).
+			On<BonusAreaListReq>((account, req) => new BonusAreaListRes { listActiveBonusArea = new List<BonusAreaData>(seed.bonusAreas) });
 			OnPlayer<ActivityQuestListReq>((player, req) => new ActivityQuestListRes
 			{
 				ActivityQuestList = new List<ActivityQuestData>(ActivityQuests),

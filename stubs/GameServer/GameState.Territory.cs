@@ -1,5 +1,5 @@
-// Stand-in for the game server: the world tree, territory (gold mine, fountain, facilities) and
-// tutorial requests, answered from the in-memory state.
+// Stand-in for the game server: the world tree, territory (gold mine, fountain, facilities, exchange)
+// and tutorial requests, answered from the in-memory state.
 using System.Collections.Generic;
 using System.Linq;
 using DivinaMProtocol;
@@ -12,12 +12,13 @@ namespace GameServerStandIn
 {
 	public sealed partial class GameState
 	{
-		/// <summary>A player's world tree, territory and facility levels (all facilities start at 1).</summary>
+		/// <summary>A player's world tree, territory, facility levels (all facilities start at 1) and exchanges made by TRANSACTION row.</summary>
 		private class Land
 		{
 			public WorldTreeInfo Tree = new WorldTreeInfo();
 			public TerritoryInfo Territory;
 			public NotifyFacilityInfo Facilities = new NotifyFacilityInfo();
+			public Dictionary<int, int> Exchanged = new Dictionary<int, int>();
 		}
 
 		private readonly Dictionary<Player, Land> lands = new Dictionary<Player, Land>();
@@ -188,6 +189,45 @@ namespace GameServerStandIn
 				AddGold(player, -cost, res);
 				return res;
 			});
+			// Every TRANSACTION row is offered, with the player's exchanges of it and its end (n_EXCHANGEEND, yyyyMMdd).
+			OnPlayer<GetTransactableListReq>((player, req) => new GetTransactableListRes
+			{
+				listTransactable = Table(86).Keys.Select(id => Offer(LandOf(player), id)).ToList(),
+			});
+			// An exchange past the row's n_EXCHANGEMAX (-1: none) or short of a need (n_NEEDTYPEk: items in
+			// the bag, gold n_NEEDNUMBERk, the cards sent) is refused; else the needs are taken, the product
+			// given (n_EXCHANGETYPE, n_EXCHANGE, n_EXCHANGENUMBER) and the exchange counted.
+			OnPlayer<TransactionReq>((player, req) =>
+			{
+				Dictionary<string, string> row = Row(86, req.m_iTransactionID);
+				if (row == null)
+					return new TransactionRes { iResultValue = Response_Result.err_GetTransactionData };
+				Land land = LandOf(player);
+				TransactionInfo offer = Offer(land, req.m_iTransactionID);
+				List<CardInfo> cards = req.m_listCards.Select(uid => FindCard(player, uid)).Where(c => c != null).ToList();
+				var needs = Enumerable.Range(1, 3).Select(k => new { type = (ExchangeType)Cell(row, "n_NEEDTYPE" + k), id = Cell(row, "n_NEED" + k), num = Cell(row, "n_NEEDNUMBER" + k) })
+					.Where(n => n.type != ExchangeType.None).ToList();
+				System.Func<ExchangeType, int, int> owned = (type, id) => type == ExchangeType.Item ? player.Items.Where(i => i.m_iItemID % 100000 == id % 100000).Sum(i => i.m_iStack)
+					: type == ExchangeType.Gold ? player.Info.Gold : type == ExchangeType.Card ? cards.Count(c => c.m_iCardID % 100000 == id % 100000) : 0;
+				if (Cell(row, "n_EXCHANGEMAX") != -1 && offer.m_iExchangedTimes >= Cell(row, "n_EXCHANGEMAX"))
+					return new TransactionRes { iResultValue = Response_Result.err_ExchangedMaxTimes };
+				if (needs.Any(n => owned(n.type, n.id) < n.num))
+					return new TransactionRes { iResultValue = Response_Result.err_RequirementItemNotEnough };
+				var res = new TransactionRes { iResultValue = Response_Result.success_Transaction, m_iTransactionID = req.m_iTransactionID };
+				foreach (var n in needs)
+				{
+					if (n.type == ExchangeType.Item)
+						TakeItems(player, n.id, n.num, res);
+					else if (n.type == ExchangeType.Gold)
+						AddGold(player, -n.num, res);
+					else
+						res.CardNotifyInfo = RemoveCards(player, cards.Where(c => c.m_iCardID % 100000 == n.id % 100000).Take(n.num).ToList());
+				}
+				Grant(player, (ExchangeType)Cell(row, "n_EXCHANGETYPE"), Cell(row, "n_EXCHANGE"), Cell(row, "n_EXCHANGENUMBER"), res);
+				land.Exchanged[req.m_iTransactionID] = ++offer.m_iExchangedTimes;
+				res.m_transactionInfo = offer;
+				return res;
+			});
 
 			// One tutorial runs at a time: another start while one runs is refused.
 			OnPlayer<StartTutorialReq>((player, req) =>
@@ -208,6 +248,15 @@ namespace GameServerStandIn
 				player.Tutorial.executingID = 0;
 				return new SkipTutorialRes { iResultValue = Response_Result.success_Tutorial };
 			});
+		}
+
+		/// <summary>A TRANSACTION row's offer to the player: its exchanges made and its end as a Unix time.</summary>
+		private static TransactionInfo Offer(Land land, int id)
+		{
+			int done;
+			land.Exchanged.TryGetValue(id, out done);
+			System.DateTime end = System.DateTime.ParseExact(Row(86, id)["n_EXCHANGEEND"], "yyyyMMdd", null);
+			return new TransactionInfo { m_iTransactionGroupID = id, m_iExchangedTimes = done, m_iEndTime = (int)new System.DateTimeOffset(end, System.TimeSpan.Zero).ToUnixTimeSeconds() };
 		}
 
 		/// <summary>One of the choices drawn by its weight (any sum); the default when the weights sum to nothing.</summary>

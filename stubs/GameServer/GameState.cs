@@ -1,7 +1,7 @@
 // Stand-in for the login and game servers' records: accounts made by guest login, their tokens,
 // and one player each (cards, items, parties, mail) seeded from Data/seed.json, as are the
-// activities, activity quests and town banners. Requests of the start, version check, login,
-// player creation and first data load are answered from it; any other request gets its own
+// activities, bonus areas, activity quests and town banners. Requests of the start, version check,
+// login, player creation and first data load are answered from it; any other request gets its own
 // response type with the default result.
 using System;
 using System.Collections.Generic;
@@ -20,7 +20,8 @@ namespace GameServerStandIn
 		/// <summary>
 		/// What Data/seed.json holds: a new player's record and belongings, the starting card
 		/// for each ActorIndex of CreatePlayerReq, and what every player sees: activities (on now and
-		/// coming), activity quests, assist activities and banners (image and page paths under Patch/).
+		/// coming), bonus areas (on now), activity quests, assist activities and banners (image and page
+		/// paths under Patch/).
 		/// </summary>
 		public class Seed
 		{
@@ -33,6 +34,7 @@ namespace GameServerStandIn
 			public List<AssistActivityData> assistActivities = new List<AssistActivityData>();
 			public List<ActivityData> activities = new List<ActivityData>();
 			public List<ActivityData> recentActivities = new List<ActivityData>();
+			public List<BonusAreaData> bonusAreas = new List<BonusAreaData>();
 			public List<DivinaMProtocol.ActivityQuest.ActivityQuestData> activityQuests = new List<DivinaMProtocol.ActivityQuest.ActivityQuestData>();
 			public List<BannerInfo> banners = new List<BannerInfo>();
 			public Dictionary<string, int> versionControl = new Dictionary<string, int>();
@@ -260,6 +262,7 @@ namespace GameServerStandIn
 					res.iResultValue = Response_Result.success_LoginToGameServer;
 					res.Info = account.Player.Info;
 					res.mPVPInfo = account.Player.Pvp;
+					CountLogin(account.Player, res);
 				}
 				return res;
 			});
@@ -306,7 +309,7 @@ namespace GameServerStandIn
 			{
 				m_listActiveActivity = new List<ActivityData>(Activities),
 				m_listRecentActivity = new List<ActivityData>(RecentActivities),
-				m_listActiveBonusArea = new List<BonusAreaData>(),
+				m_listActiveBonusArea = new List<BonusAreaData>(seed.bonusAreas),
 				m_listRecentBonusArea = new List<BonusAreaData>(),
 				m_listAssistBattle = AssistList(player),
 				m_listAssistActivity = new List<AssistActivityData>(AssistActivities),

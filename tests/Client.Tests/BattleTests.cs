@@ -113,10 +113,75 @@ public class BattleWorldTests
 			Assert.True(world.IsOverBattleTimes(stage));
 		}
 	}
+
+	[Fact]
+	public void TheDropTipOfAClearedStageNamesWhatItGives()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			BattleTown.ClearStageOne(game);
+			StageDropTipControl tip = AccountKit.Screen<StageDropTipControl>((view, go) => TreasureKit.Fill(view));
+			tip.Show(ModuleBase<WorldModule>.Instance.FindAreaByID(1));
+			// Stage 1's DROP_RECOMMEND row: the gold the stage gives (STAGE n_MONEY).
+			TreasureHuntTipItem gold = Assert.Single(tip.ItemListView.DataProvider.Cast<TreasureHuntTipItem>());
+			Assert.Equal(ExchangeType.Gold, gold.type);
+			Assert.Equal(100, gold.iValueX);
+		}
+	}
+
+	[Fact]
+	public void AnAreaShowsTheBonusOfTheTenMinuteList()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			Game.ReadShipped("DN_TEXTDATA_JP");
+			// As DNMTimerManager asks every ten minutes.
+			game.Send<BonusAreaListRes>(cb => ModuleBase<BonusModule>.Instance.SendCommand(new BonusAreaListReq(), cb));
+			AreaUnit area = AccountKit.Screen<AreaUnit>((view, go) => TreasureKit.Fill(view));
+			area.Data = ModuleBase<WorldModule>.Instance.FindAreaByID(1);
+			EngineLoop.Step(1f / 30f);
+			// The seed's gold bonus on area 1, 150 hundredths.
+			Assert.True(area.BonusGroup.activeSelf);
+			Assert.Equal("Gold x1.5", area.BonusField.text);
+		}
+	}
 }
 
 public class BattlePVPTests
 {
+	[Fact]
+	public void TheRankRewardScreenListsTheServersRangesWithTheirRewards()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			Game.ReadShipped("DN_TEXTDATA_JP");
+			// As the first data load asks for them.
+			game.Send<DivinaMProtocol.PVP.PVPRankRewardRes>(cb => ModuleBase<PVPModule>.Instance.SendCommand(new DivinaMProtocol.PVP.PVPRankRewardReq(), cb));
+			PVPRankRewardUIController screen = AccountKit.Screen<PVPRankRewardUIController>((view, go) =>
+			{
+				TreasureKit.Fill(view);
+				view.rankRewardListGrid.AddComponent<UIGrid>();
+				view.listViewItemPrefab = AccountKit.Screen<PVPRankRewardListItem>((item, o) =>
+				{
+					TreasureKit.Fill(item);
+					item.spriteNormalReward = AccountKit.Part<UISprite>(o);
+					item.itemReward = AccountKit.Part<DNMIcon>(o);
+					item.spriteFragment = AccountKit.Part<UISprite>(o);
+					item.spriteRetrieveMark = AccountKit.Part<UISprite>(o);
+				}).gameObject;
+			});
+			screen.Show();
+			PVPRankRewardListItem[] ranges = screen.rankRewardListGrid.GetComponentsInChildren<PVPRankRewardListItem>();
+			// PVP_RANK_REWARD's ranges, each with its first MAIL reward's gold; the top one also gives diamonds.
+			Assert.Equal(new[] { "Rank 1", "Rank 2 - 10", "Rank 11 - 100" }, ranges.Select(r => r.labelRankingRange.text));
+			Assert.Equal(new[] { "3000", "1000", "300" }, ranges.Select(r => r.labelRewardNum.text));
+			Assert.Equal(new[] { true, false, false }, ranges.Select(r => r.objRewardIcon2.activeSelf));
+		}
+	}
+
 	[Fact]
 	public void PVPStartBuildsTheRivalPartyLedByTheRivalLeader()
 	{

@@ -343,6 +343,28 @@ public class SocialAchievementTests
 	}
 
 	[Fact]
+	public void ACommissionCountedByALoginIsClaimedOnce()
+	{
+		using (var game = new Game())
+		{
+			SocialPlay.Begin(game);
+			AchievementModule achievements = ModuleBase<AchievementModule>.Instance;
+			ACHIEVEMENT commission = achievements.GetAchievementData(7);   // one login counted (group 50): 30 gold
+			Assert.Equal(AchievementUtility.AchievementStatus.Unfit, achievements.GetAchievementStatus(commission));
+			game.Login();
+			Assert.Equal(AchievementUtility.AchievementStatus.Ready, achievements.GetAchievementStatus(commission));
+			int gold = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold;
+
+			Assert.Equal(Response_Result.success_AchievementClaim, SocialPlay.Wait<Response_Result>(game,
+				cb => achievements.RetrieveAchievementReward(commission, (a, r) => cb(r))));
+			Assert.Equal(AchievementUtility.AchievementStatus.Got, achievements.GetAchievementStatus(commission));
+			Assert.Equal(gold + 30, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
+			Assert.Equal(Response_Result.err_AchievementAlreadyFinished, SocialPlay.Wait<Response_Result>(game,
+				cb => achievements.RetrieveAchievementReward(commission, (a, r) => cb(r))));
+		}
+	}
+
+	[Fact]
 	public void StatusNeedsThePrerequisiteClaimedAndTheCounterReachedUnlessTheServerSaysReady()
 	{
 		using (var game = new Game())

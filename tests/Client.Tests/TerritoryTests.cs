@@ -270,6 +270,38 @@ public class TerritoryFacilityTests
 			Assert.Equal(territory.GetGoldMineLastTime().AddSeconds(1800), territory.GetGoldMineEndTime());
 		}
 	}
+
+	[Fact]
+	public void AnExchangeTakesItsNeedsForItsProductThenIsRefusedShortOfThem()
+	{
+		using (var game = new Game())
+		{
+			TerritoryModule territory = StartTerritory(game);
+			ItemModule items = ModuleBase<ItemModule>.Instance;
+			game.Send<DivinaMProtocol.Item.ItemListRes>(cb => items.SendCommand(new DivinaMProtocol.Item.ItemListReq(), cb));
+			// The offers, asked for as TerritoryController's exchange button asks before the screen opens.
+			game.Send<GetTransactableListRes>(cb => GameServerService.Instance.SendCommand(new GetTransactableListReq(), cb));
+			TransactionController screen = AccountKit.Screen<TransactionController>((view, go) => TreasureKit.Fill(view));
+			screen.OnUpdateListView();
+			TransactionItemRenderer offer = AccountKit.Screen<TransactionItemRenderer>((row, go) => TreasureKit.Fill(row));
+			offer.Data = screen.listView.DataProvider.Cast<TransactionCacheData>().Single(t => t.m_ID == 1);
+			EngineLoop.Step(1f / 30f);
+			Assert.Equal("Steel Sword for potions", offer.TradeNameLabel.text);
+			Assert.True(offer.ExchangeButton.isEnabled);
+
+			UICamera.Notify(offer.ExchangeButton.gameObject, "OnClick", null);
+			game.Until(() => territory.GetTransactableList().Single(t => t.m_iTransactionGroupID == 1).m_iExchangedTimes == 1);
+			// Three of the five potions and 100 gold for a steel sword; two potions are too few for another.
+			Assert.Equal(2, items.FindItemByID(5100003).StackNum);
+			Assert.Equal(5000 - 100, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
+			Assert.Equal(1, items.ItemList.Count(i => i.ItemID == 4));
+			offer.Data = screen.listView.DataProvider.Cast<TransactionCacheData>().Single(t => t.m_ID == 1);
+			EngineLoop.Step(1f / 30f);
+			Assert.False(offer.ExchangeButton.isEnabled);
+			var refused = game.Send<TransactionRes>(cb => GameServerService.Instance.SendCommand(new TransactionReq { m_iTransactionID = 1 }, cb));
+			Assert.Equal(Response_Result.err_RequirementItemNotEnough, refused.iResultValue);
+		}
+	}
 }
 
 public class TerritoryDramaTests
