@@ -1,6 +1,7 @@
 // Stand-in for the game server: the stage battle, daily stage record, PVP and assist battle
 // requests, answered from the in-memory state. The other players are the PVP rivals, ranked by
-// score; a PVP start spends a challenge point. Friends join each other's assist battles.
+// score; a PVP start spends a challenge point. Friends join each other's assist battles. A stage's
+// sudden events come with its pack, and its boss challenge resets the battle.
 using System.Collections.Generic;
 using System.Linq;
 using DivinaMProtocol;
@@ -93,10 +94,23 @@ namespace GameServerStandIn
 			return scenes;
 		}
 
+		/// <summary>The stage's sudden events (STAGE s_SUDDEN_ID: SUDDEN full ids split by ';'); null for none.</summary>
+		private static List<int> StageEvents(int stage)
+		{
+			string ids;
+			return Row(9, stage) != null && Row(9, stage).TryGetValue("s_SUDDEN_ID", out ids) && ids.Length > 0 ? ids.Split(';').Select(int.Parse).ToList() : null;
+		}
+
+		/// <summary>The stage's pack: its scenes with their mobs and its sudden events.</summary>
+		private static StageDisplayPack StagePack(int stage, byte group = 0)
+		{
+			return new StageDisplayPack { m_iStageID = stage, m_SelectGroupIndex = group, dicSceneTreasure = StageScenes(stage), m_listSuddenEvent = StageEvents(stage) };
+		}
+
 		partial void RegisterBattleHandlers()
 		{
 			// A stage past the next one to clear is refused, but for an activity stage (STAGE n_TYPE);
-			// else the stage is entered and counted.
+			// else the stage is entered and counted, and its pack sent.
 			OnPlayer<BattleStartReq>((player, req) =>
 			{
 				int stage = req.m_iStage % 100000;
@@ -110,7 +124,7 @@ namespace GameServerStandIn
 				return new BattleStartRes
 				{
 					iResultValue = Response_Result.success_EnterBattleScene,
-					m_Pack = new StageDisplayPack { m_iStageID = stage, m_SelectGroupIndex = req.m_SelectGroupIndex, dicSceneTreasure = StageScenes(stage) },
+					m_Pack = StagePack(stage, req.m_SelectGroupIndex),
 					m_iComradeIdentify = req.m_iComradeIdentify,
 				};
 			});
@@ -143,6 +157,17 @@ namespace GameServerStandIn
 				}
 				record.Stage = 0;
 				return res;
+			});
+			// A sudden event of the stage in play (a boss challenge) resets the battle: the stage's pack
+			// with the event's boss (SUDDEN n_VALUE_1) as its scenes' boss; another event is refused.
+			OnPlayer<SuddenEventResetBattleReq>((player, req) =>
+			{
+				StageDisplayPack pack = StagePack(BattleOf(player).Stage);
+				if (pack.m_listSuddenEvent == null || !pack.m_listSuddenEvent.Contains(req.m_suddenEventID))
+					return new SuddenEventResetBattleRes { iResultValue = Response_Result.err_EventNotExist, m_suddenEventID = req.m_suddenEventID };
+				foreach (SceneDisplayPack scene in pack.dicSceneTreasure.Values)
+					scene.m_iBossID = Cell(Row(23, req.m_suddenEventID), "n_VALUE_1");
+				return new SuddenEventResetBattleRes { iResultValue = Response_Result.success_SuddenEvent, m_Pack = pack, m_suddenEventID = req.m_suddenEventID };
 			});
 			OnPlayer<DailyStageRecordReq>((player, req) => new DailyStageRecordRes
 			{

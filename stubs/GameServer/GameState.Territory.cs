@@ -1,5 +1,5 @@
-// Stand-in for the game server: the world tree, territory (gold mine, fountain, facilities) and
-// tutorial requests, answered from the in-memory state.
+// Stand-in for the game server: the world tree, territory (gold mine, fountain, facilities, their
+// tutorial harvests) and tutorial requests, answered from the in-memory state.
 using System.Collections.Generic;
 using System.Linq;
 using DivinaMProtocol;
@@ -131,42 +131,30 @@ namespace GameServerStandIn
 			});
 
 			OnPlayer<TerritoryInfoReq>((player, req) => new TerritoryInfoRes { iResultValue = Response_Result.success_Territory, Info = LandOf(player).Territory });
-			// The mine yields its level's GOLD_MINE n_GOLD_EACH per whole GOLD_GAP since the last harvest, up to
-			// the mine limit level's MINE_LIMIT n_GOLD_LIMIT; nothing yielded yet is refused.
+			// The mine's gold (HarvestGold) and the fountain's items (HarvestFountain), with the new harvest time.
 			OnPlayer<HarvestGoldMineReq>((player, req) =>
 			{
-				Land land = LandOf(player);
-				TerritoryInfo territory = land.Territory;
-				int gold = (Now - territory.GoldMineTime) / Variable("GOLD_GAP") * Cell(FacilityRow(69, "n_DEVTYPE_NEED", FacilityType.GoldMine, land), "n_GOLD_EACH");
-				gold = System.Math.Min(gold, Cell(FacilityRow(73, "n_DEVTYPE_NEED", FacilityType.GoldMineLimit, land), "n_GOLD_LIMIT"));
-				if (gold <= 0)
-					return new HarvestGoldMineRes { iResultValue = Response_Result.err_Territory_CannotHarvest };
-				territory.GoldMineTime = Now;
-				var res = new HarvestGoldMineRes { iResultValue = Response_Result.success_Territory, ProducedGold = gold, GoldMineTime = Now };
-				AddGold(player, gold, res);
+				var res = new HarvestGoldMineRes { GoldMineTime = Now };
+				res.ProducedGold = HarvestGold(player, res, false);
 				return res;
 			});
-			// The fountain fills one unit per whole MYSTERY_GAP since the last harvest, up to the limit level's
-			// FOUNTAIN_LIMIT n_ITEM_LIMIT; a unit yields at the rate level's FOUNTAIN_SUCCESS n_SUCCESS (in
-			// 1/10000) an item of the fountain level's MYSTERY_FOUNTAIN row, drawn by n_CHANCE_k.
 			OnPlayer<HarvestFountainReq>((player, req) =>
 			{
-				Land land = LandOf(player);
-				TerritoryInfo territory = land.Territory;
-				if (Now - territory.FountainTime < 60)
-					return new HarvestFountainRes { iResultValue = Response_Result.err_Territory_CannotHarvest };
-				int units = System.Math.Min((Now - territory.FountainTime) / Variable("MYSTERY_GAP"), Cell(FacilityRow(74, "n_DEVTYPE_NEED", FacilityType.FountainLimit, land), "n_ITEM_LIMIT"));
-				int success = Cell(FacilityRow(75, "n_DEVTYPE_NEED", FacilityType.FountainRate, land), "n_SUCCESS");
-				Dictionary<string, string> row = FacilityRow(70, "n_DEVTYPE_NEED", FacilityType.Fountain, land);
-				territory.FountainTime = Now;
-				var res = new HarvestFountainRes { iResultValue = Response_Result.success_Territory, ProducedItems = new List<FountainItem>(), FountainTime = Now };
-				IEnumerable<int> yielded = Enumerable.Range(0, units).Where(u => roll.Next(10000) < success)
-					.Select(u => Cell(row, "n_ITEM_" + DrawByChance(Enumerable.Range(1, 20), k => Cell(row, "n_CHANCE_" + k))));
-				foreach (IGrouping<int, int> item in yielded.Where(id => id > 0).GroupBy(id => id))
-				{
-					GiveItem(player, item.Key, res, item.Count());
-					res.ProducedItems.Add(new FountainItem { ItemID = item.Key, Heap = item.Count() });
-				}
+				var res = new HarvestFountainRes { FountainTime = Now };
+				res.ProducedItems = HarvestFountain(player, res, false);
+				return res;
+			});
+			// The gold mine and fountain tutorials' harvests, answered as the harvests are, whatever the time since the last.
+			OnPlayer<TutorialHarvestGoldMineReq>((player, req) =>
+			{
+				var res = new TutorialHarvestGoldMineRes();
+				HarvestGold(player, res, true);
+				return res;
+			});
+			OnPlayer<TutorialHarvestFountainReq>((player, req) =>
+			{
+				var res = new TutorialHarvestFountainRes();
+				HarvestFountain(player, res, true);
 				return res;
 			});
 			OnPlayer<FacilityInformationReq>((player, req) => new FacilityInformationRes { iResultValue = Response_Result.success_Territory, m_Facility = LandOf(player).Facilities });
@@ -208,6 +196,53 @@ namespace GameServerStandIn
 				player.Tutorial.executingID = 0;
 				return new SkipTutorialRes { iResultValue = Response_Result.success_Tutorial };
 			});
+		}
+
+		/// <summary>
+		/// The mine yields its level's GOLD_MINE n_GOLD_EACH per whole GOLD_GAP since the last harvest, up to
+		/// the mine limit level's MINE_LIMIT n_GOLD_LIMIT, told in res; nothing yielded yet is refused unless
+		/// anyTime. The gold yielded.
+		/// </summary>
+		private int HarvestGold(Player player, GameServerRes res, bool anyTime)
+		{
+			Land land = LandOf(player);
+			TerritoryInfo territory = land.Territory;
+			int gold = (Now - territory.GoldMineTime) / Variable("GOLD_GAP") * Cell(FacilityRow(69, "n_DEVTYPE_NEED", FacilityType.GoldMine, land), "n_GOLD_EACH");
+			gold = System.Math.Min(gold, Cell(FacilityRow(73, "n_DEVTYPE_NEED", FacilityType.GoldMineLimit, land), "n_GOLD_LIMIT"));
+			res.iResultValue = gold > 0 || anyTime ? Response_Result.success_Territory : Response_Result.err_Territory_CannotHarvest;
+			if (res.iResultValue != Response_Result.success_Territory)
+				return 0;
+			territory.GoldMineTime = Now;
+			AddGold(player, gold, res);
+			return gold;
+		}
+
+		/// <summary>
+		/// The fountain fills one unit per whole MYSTERY_GAP since the last harvest, up to the limit level's
+		/// FOUNTAIN_LIMIT n_ITEM_LIMIT; a unit yields at the rate level's FOUNTAIN_SUCCESS n_SUCCESS (in
+		/// 1/10000) an item of the fountain level's MYSTERY_FOUNTAIN row, drawn by n_CHANCE_k, given through
+		/// res; a harvest within a minute of the last is refused unless anyTime. The items yielded.
+		/// </summary>
+		private List<FountainItem> HarvestFountain(Player player, GameServerRes res, bool anyTime)
+		{
+			Land land = LandOf(player);
+			TerritoryInfo territory = land.Territory;
+			res.iResultValue = Now - territory.FountainTime >= 60 || anyTime ? Response_Result.success_Territory : Response_Result.err_Territory_CannotHarvest;
+			if (res.iResultValue != Response_Result.success_Territory)
+				return null;
+			int units = System.Math.Min((Now - territory.FountainTime) / Variable("MYSTERY_GAP"), Cell(FacilityRow(74, "n_DEVTYPE_NEED", FacilityType.FountainLimit, land), "n_ITEM_LIMIT"));
+			int success = Cell(FacilityRow(75, "n_DEVTYPE_NEED", FacilityType.FountainRate, land), "n_SUCCESS");
+			Dictionary<string, string> row = FacilityRow(70, "n_DEVTYPE_NEED", FacilityType.Fountain, land);
+			territory.FountainTime = Now;
+			var produced = new List<FountainItem>();
+			IEnumerable<int> yielded = Enumerable.Range(0, units).Where(u => roll.Next(10000) < success)
+				.Select(u => Cell(row, "n_ITEM_" + DrawByChance(Enumerable.Range(1, 20), k => Cell(row, "n_CHANCE_" + k))));
+			foreach (IGrouping<int, int> item in yielded.Where(id => id > 0).GroupBy(id => id))
+			{
+				GiveItem(player, item.Key, res, item.Count());
+				produced.Add(new FountainItem { ItemID = item.Key, Heap = item.Count() });
+			}
+			return produced;
 		}
 
 		/// <summary>One of the choices drawn by its weight (any sum); the default when the weights sum to nothing.</summary>

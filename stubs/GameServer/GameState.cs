@@ -419,7 +419,7 @@ namespace GameServerStandIn
 
 		/// <summary>
 		/// A player made from the seed (a fresh copy each time), holding the chosen starting card
-		/// as leader of party 0.
+		/// as leader of party 0, the login's tutorials done.
 		/// </summary>
 		private Player NewPlayer(string name, int starterCardId)
 		{
@@ -456,6 +456,9 @@ namespace GameServerStandIn
 			{
 				new PartyInfo { PartyGroup = 0, Members = new List<long> { starter.m_iUniqueID } },
 			};
+			// The login's tutorials (TEACH after flag 0: the first battle and the creation) end with the creation.
+			foreach (Dictionary<string, string> teach in Table(82).Values.Where(t => Cell(t, "n_CONDITION_TYPE") == 1 && Cell(t, "n_VALUE_1") == 0))
+				new FlagArray(player.Tutorial.flags).UpdateFlag(Cell(teach, "n_FLAG") - 1, true);
 			return player;
 		}
 

@@ -115,6 +115,53 @@ public class BattleWorldTests
 	}
 }
 
+public class BattleSuddenEventTests
+{
+	/// <summary>Prepares and starts the stage as the stage list does.</summary>
+	static void StartStage(Game game, int stageID)
+	{
+		BattleTown.Prepare(BattleType.Normal, stageID);
+		List<int> scenes = ModuleBase<SaveDataMgr>.Instance.StageSceneList;
+		ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
+		game.Until(() => ModuleBase<SaveDataMgr>.Instance.StageSceneList != scenes);
+	}
+
+	static bool Accept(Game game)
+	{
+		bool? accepted = null;
+		ModuleBase<BattleModule>.Instance.SendAcceptSuddenEventToServer(ok => accepted = ok);
+		game.Until(() => accepted != null);
+		return accepted.Value;
+	}
+
+	[Fact]
+	public void AStagesBossEventIsSavedAndAcceptedWithTheBossFightsPackButNotOnAnotherStage()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			BattleTown.ClearStageOne(game);
+			SaveDataMgr saved = ModuleBase<SaveDataMgr>.Instance;
+
+			// Stage 2's events (STAGE s_SUDDEN_ID): the boss challenge (mob 2), the speed-up and the drop box.
+			StartStage(game, 2);
+			Assert.Equal(new[] { 1, 2, 3 }, saved.m_ListSudden.Select(e => e.n_TYPE));
+			Assert.Equal(100002, saved.GetSuddenData(1).n_VALUE_1);
+
+			// Accepted, the boss fight's pack is the stage's, the event's boss its scene's boss.
+			Assert.True(Accept(game));
+			Assert.True(ModuleBase<BattleModule>.Instance.IsSuddenEventBattle);
+			saved.EnterBattleScene();
+			Assert.Equal(100002, saved.GetBossID());
+
+			// Stage 1 brings no events and the client keeps stage 2's: its boss event is refused there.
+			StartStage(game, 1);
+			Assert.False(Accept(game));
+			Assert.False(ModuleBase<BattleModule>.Instance.IsSuddenEventBattle);
+		}
+	}
+}
+
 public class BattlePVPTests
 {
 	[Fact]

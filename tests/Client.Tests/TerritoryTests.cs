@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using DivinaMProtocol;
 using DivinaMProtocol.Common;
 using DivinaMProtocol.Player;
@@ -430,21 +431,6 @@ public class TerritoryComicTests
 
 public class TerritoryTutorialTests
 {
-	public class QuickScript : TutorialScript
-	{
-		public static int Runs;
-
-		protected override IEnumerator OnTutorial(object data)
-		{
-			Runs++;
-			yield return null;
-		}
-
-		protected override void OnTerminate()
-		{
-		}
-	}
-
 	public class WaitingScript : TutorialScript
 	{
 		public static int Terminated;
@@ -468,39 +454,100 @@ public class TerritoryTutorialTests
 		}
 	}
 
-	/// <summary>The main UI camera under a UI root, which the tutorial's own camera and mask join.</summary>
+	/// <summary>The main UI camera (an NGUI UI camera) under a UI root, which UIManager shows its views on and the tutorial's own camera and mask join.</summary>
 	private static void MakeUIRoot()
 	{
 		var root = new GameObject("UIRoot").AddComponent<UIRoot>();
 		var camera = new GameObject("Camera");
 		camera.transform.parent = root.transform;
 		camera.AddComponent<Camera>();
+		camera.AddComponent<UICamera>();
 	}
 
 	[Fact]
-	public void FinishedTutorialsSetTheirFlagAndStartTheNextInTheChain()
+	public void ANewPlayersLoginPlaysTheFirstBattleAtItsStage()
+	{
+		using (var game = new Game())
+		{
+			Game.ReadShipped("DN_CONSTDATA_JP");
+			Application.LoadLevel("3Login");
+			game.Until(() => !Application.isLoadingLevel);
+			MakeUIRoot();
+			Singleton<UIManager>.Instance.UpdateCamera();
+			// The boot drama screen's prefab, listed among UIManager's views as the scene lists them.
+			Resources.Add("UI/BootDrama", AccountKit.Screen<BootDramaController2>((view, go) =>
+			{
+				view.group = AccountKit.Part<UIPanel>(go);
+				view.touchScreenView = NGUITools.AddChild(go);
+				view.skipBtn = NGUITools.AddChild(go);
+				view.touchScreenEffect = AccountKit.Part<TweenEffect>(go);
+			}).gameObject);
+			var views = (Dictionary<UIName, UIManager.UIViewInfo>)typeof(UIManager).GetField("infoMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<UIManager>.Instance);
+			views[UIName.BootDrama] = new UIManager.UIViewInfo { Name = UIName.BootDrama, PrefabPath = "UI/BootDrama", UseOption = false };
+
+			// LoginController's step for a new account starts the tutorial after no flag: the first battle.
+			var login = new GameObject("Login");
+			login.SetActive(false);
+			typeof(LoginController).GetMethod("CreatePlayer", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(login.AddComponent<LoginController>(), null);
+			Assert.IsType<FirstBattleTutorialScript>(TutorialManager.Instance.CurrentScript);
+			// The boot drama shown is skipped; then its stage (900999) is fought by the party its needs name.
+			game.Until(() => Singleton<UIManager>.Instance.FindUI(UIName.BootDrama) != null);
+			GameObject skip = ((BootDramaController2)Singleton<UIManager>.Instance.FindUI(UIName.BootDrama)).skipBtn;
+			UIEventListener.Get(skip).onClick(skip);
+			game.Until(() => Application.loadedLevelName == "6Battle3DScene");
+			BattlePrepareInfo battle = ModuleBase<BattleModule>.Instance.CurrentBattleInfo;
+			Assert.Equal(999, battle.stage.Data.n_ID);
+			Assert.Equal(new[] { 1, 2, 3 }, battle.party.MemberList.Take(3).Select(slot => slot.CurrentItem.CardID));
+			Assert.Equal(new List<int> { 700001 }, ModuleBase<SaveDataMgr>.Instance.StageSceneList);
+		}
+	}
+
+	[Fact]
+	public void AfterTheCreationTheChainRunsFromThePartyTutorialSkippingOnesWhoseNeedsAreNotHeld()
+	{
+		using (var game = new Game())
+		{
+			Game.ReadShipped("DN_CONSTDATA_JP");
+			game.Login();
+			game.Send<CreatePlayerRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new CreatePlayerReq { Name = "Tester", ActorIndex = 1 }, cb));
+			MakeUIRoot();
+			TutorialModule tutorial = ModuleBase<TutorialModule>.Instance;
+
+			// The first data load brings the server's flags, the login's tutorials done: the party tutorial
+			// after them starts, its need (card 2) in the bag.
+			new LoadFirstDataStep(null, null).Start();
+			game.Until(() => TutorialManager.Instance.CurrentScript is PartyTutorialScript);
+			Assert.True(tutorial.CheckTutorialIsComplete(2));
+			// Ended (here skipped), it sets its flag; the second battle after it needs card 1, which this
+			// player (starting with card 2) lacks, so it is skipped too, and the upgrade tutorial starts.
+			TutorialManager.Instance.SkipTutorial();
+			game.Until(() => TutorialManager.Instance.CurrentScript is UpgradeTutorialScript);
+			Assert.True(tutorial.CheckTutorialIsComplete(3));
+			Assert.True(tutorial.CheckTutorialIsComplete(4));
+		}
+	}
+
+	[Fact]
+	public void TheGoldMineTutorialsHarvestIsAnsweredWhateverTheTimeAndItsGoldTold()
 	{
 		using (var game = new Game())
 		{
 			TerritorySetup.Start(game);
 			MakeUIRoot();
-			TutorialManager.Instance.RegisterScriptAlias<QuickScript>("SCRIPT_TEST_STEP");
-			QuickScript.Runs = 0;
-			TutorialModule tutorial = ModuleBase<TutorialModule>.Instance;
+			TutorialManager.Instance.RegisterScriptAlias<WaitingScript>("SCRIPT_TEST_WAIT");
+			TutorialManager.Instance.StartTutorial("SCRIPT_TEST_WAIT");
+			var mine = AccountKit.Part<GoldMineController>(new GameObject("Facility - GoldMine"));
+			PlayerInfo player = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
+			int gold = player.Gold;
 
-			// Flag 1 is done: tutorial 2 (after flag 1) runs and sets flag 2; tutorial 3 (after
-			// flag 2) needs more gold than the player has, so it is skipped, which still sets flag 3.
-			tutorial.GetTutorialInfoHandler(new GetTutorialInfoRes
-			{
-				iResultValue = Response_Result.success_Tutorial,
-				info = new TutorialInfo { flags = new[] { 1 } },
-			});
-			game.Until(() => tutorial.CheckTutorialIsComplete(3));
-
-			Assert.Equal(1, QuickScript.Runs);
-			Assert.True(tutorial.CheckTutorialIsComplete(2));
-			Assert.False(tutorial.IsRunning);
-			Assert.False(TutorialManager.Instance.IsRunning);
+			// While a tutorial runs, the mine sends the tutorial's harvest: the full mine's 100 gold, told back.
+			var res = (GameServerRes)AccountKit.AwaitReply<TutorialHarvestGoldMineReq>(game, () => mine.SendMessage("OnClick"));
+			Assert.Equal(Response_Result.success_Territory, res.iResultValue);
+			Assert.Equal(gold + 100, player.Gold);
+			// Emptied a moment ago, it is harvested again.
+			res = (GameServerRes)AccountKit.AwaitReply<TutorialHarvestGoldMineReq>(game, () => mine.SendMessage("OnClick"));
+			Assert.Equal(Response_Result.success_Territory, res.iResultValue);
+			Assert.Equal(gold + 100, player.Gold);
 		}
 	}
 
