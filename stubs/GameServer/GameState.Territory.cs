@@ -248,17 +248,25 @@ namespace GameServerStandIn
 				player.Tutorial.executingID = req.id;
 				return new StartTutorialRes { iResultValue = Response_Result.success_Tutorial, executingID = req.id };
 			});
+			// An ended or skipped tutorial sets its TEACH row's n_FLAG, so the chain goes on from it at the next login.
 			OnPlayer<EndTutorialReq>((player, req) =>
 			{
 				var res = new EndTutorialRes { iResultValue = Response_Result.success_Tutorial, id = player.Tutorial.executingID };
-				player.Tutorial.executingID = 0;
+				EndTutorial(player, player.Tutorial.executingID);
 				return res;
 			});
 			OnPlayer<SkipTutorialReq>((player, req) =>
 			{
-				player.Tutorial.executingID = 0;
+				EndTutorial(player, req.tutorialID);
 				return new SkipTutorialRes { iResultValue = Response_Result.success_Tutorial };
 			});
+		}
+
+		private static void EndTutorial(Player player, int id)
+		{
+			if (Row(82, id) != null)
+				new FlagArray(player.Tutorial.flags).UpdateFlag(Cell(Row(82, id), "n_FLAG") - 1, true);
+			player.Tutorial.executingID = 0;
 		}
 
 		/// <summary>A TRANSACTION row's offer to the player: its exchanges made and its end as a Unix time.</summary>

@@ -612,6 +612,9 @@ public class TerritoryTutorialTests
 			game.Until(() => TutorialManager.Instance.CurrentScript is UpgradeTutorialScript);
 			Assert.True(tutorial.CheckTutorialIsComplete(3));
 			Assert.True(tutorial.CheckTutorialIsComplete(4));
+			// The server keeps both: the next login's tutorial info holds their flags.
+			var flags = new FlagArray(game.Send<GetTutorialInfoRes>(cb => tutorial.SendCommand(new GetTutorialInfoReq(), cb)).info.flags);
+			Assert.True(flags.CheckFlag(2) && flags.CheckFlag(3));
 		}
 	}
 
