@@ -19,13 +19,15 @@ namespace GameServerStandIn
 			public TerritoryInfo Territory;
 			public NotifyFacilityInfo Facilities = new NotifyFacilityInfo();
 			public Dictionary<int, int> Exchanged = new Dictionary<int, int>();
+			public System.DateTime Day;
 		}
 
 		private readonly Dictionary<Player, Land> lands = new Dictionary<Player, Land>();
 		private readonly System.Random roll = new System.Random();
 
 		/// <summary>
-		/// The player's land, made on first use with the mine and fountain last harvested an hour ago.
+		/// The player's land, made on first use with the mine and fountain last harvested an hour ago; the
+		/// tree's free grows come back each day, as WorldTreeModule.ResetDaily counts them.
 		/// </summary>
 		private Land LandOf(Player player)
 		{
@@ -34,6 +36,11 @@ namespace GameServerStandIn
 			{
 				land = new Land { Territory = new TerritoryInfo { GoldMineTime = Now - 3600, FountainTime = Now - 3600 } };
 				lands.Add(player, land);
+			}
+			if (land.Day != System.DateTime.Now.Date)
+			{
+				land.Day = System.DateTime.Now.Date;
+				land.Tree.FreeCount = 0;
 			}
 			return land;
 		}
