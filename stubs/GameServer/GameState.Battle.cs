@@ -115,12 +115,13 @@ namespace GameServerStandIn
 
 		partial void RegisterBattleHandlers()
 		{
-			// A stage past the next one to clear is refused, but for an activity stage (STAGE n_TYPE);
-			// else the stage is entered and counted, and its pack sent.
+			// A stage not shipped, or whose condition (STAGE n_CONDITION_ID, the progress it opens at)
+			// is not reached, is refused, but for an activity stage (STAGE n_TYPE); else the stage is
+			// entered and counted, and its pack sent.
 			OnPlayer<BattleStartReq>((player, req) =>
 			{
 				int stage = req.m_iStage % 100000;
-				if (stage <= 0 || Cell(Row(9, stage), "n_TYPE") != (int)StageType.ACTIVITY && stage > player.Info.Progress + 1)
+				if (Row(9, stage) == null || Cell(Row(9, stage), "n_TYPE") != (int)StageType.ACTIVITY && Cell(Row(9, stage), "n_CONDITION_ID") > player.Info.Progress)
 					return new BattleStartRes { iResultValue = Response_Result.err_Progress_Invalid };
 				BattleRecord record = BattleOf(player);
 				record.Stage = stage;

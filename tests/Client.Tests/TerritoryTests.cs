@@ -363,6 +363,47 @@ public class TerritoryFacilityTests
 
 public class TerritoryDramaTests
 {
+	/// <summary>The drama screen as its prefab holds it: it shows once its speakers are made (CheckCreated).</summary>
+	internal static DramaController Screen()
+	{
+		return AccountKit.Screen<DramaController>((screen, go) =>
+		{
+			screen.UseCreationCheck = true;
+			screen.ChatBox = AccountKit.Part<UIChatBox>(go);
+			screen.ChatBox.MessageField = AccountKit.Part<UILabel>(screen.ChatBox.gameObject);
+			screen.ChatBox.MessageField.width = 800;
+			screen.SkipBtn = AccountKit.Part<UIButton>(go);
+			screen.ActorContainer = NGUITools.AddChild(go);
+			screen.NextPageMark = NGUITools.AddChild(go);
+			screen.nameGroup = NGUITools.AddChild(go);
+			screen.NameField = AccountKit.Part<UILabel>(screen.nameGroup);
+		});
+	}
+
+	/// <summary>
+	/// Opens a drama on the screen and clicks on each finished line to its end, each line read as
+	/// "speaker's model, name: text"; at its end the screen closes and its speakers' models are destroyed.
+	/// </summary>
+	internal static List<string> Play(Game game, System.Func<DramaController> open)
+	{
+		bool ended = false;
+		DramaController view = open();
+		view.DramaCompleteEvent += () => ended = true;
+		game.Until(() => view.IsOpened);
+		var shown = new List<string>();
+		var speakers = new List<Actor3DLoader>();
+		while (!ended)
+		{
+			game.Until(() => view.ChatBox.IsEnd);
+			Actor3DLoader speaker = view.ActorContainer.GetComponentInChildren<Actor3DLoader>();
+			shown.Add((speaker != null ? speaker.Content.ModelName : "") + " " + view.NameField.text + ": " + view.ChatBox.MessageField.text);
+			speakers.Add(speaker);
+			UICamera.Notify(view.gameObject, "OnClick", null);
+		}
+		game.Until(() => !view.gameObject.activeSelf && speakers.TrueForAll(s => s == null));
+		return shown;
+	}
+
 	[Fact]
 	public void DramaTextTakesThePlayerAreaAndMobNames()
 	{
@@ -421,40 +462,8 @@ public class TerritoryDramaTests
 			Application.logMessageReceived += log;
 			try
 			{
-				// The screen as its prefab holds it: it shows once its speakers are made (CheckCreated).
-				DramaController view = AccountKit.Screen<DramaController>((screen, go) =>
-				{
-					screen.UseCreationCheck = true;
-					screen.ChatBox = AccountKit.Part<UIChatBox>(go);
-					screen.ChatBox.MessageField = AccountKit.Part<UILabel>(screen.ChatBox.gameObject);
-					screen.ChatBox.MessageField.width = 800;
-					screen.SkipBtn = AccountKit.Part<UIButton>(go);
-					screen.ActorContainer = NGUITools.AddChild(go);
-					screen.NextPageMark = NGUITools.AddChild(go);
-					screen.nameGroup = NGUITools.AddChild(go);
-					screen.NameField = AccountKit.Part<UILabel>(screen.nameGroup);
-				});
-				bool ended = false;
-				view.DramaCompleteEvent += () => ended = true;
-				System.Func<int, List<string>> play = drama =>
-				{
-					ended = false;
-					Singleton<UIManager>.Instance.Popup(view, drama);
-					game.Until(() => view.IsOpened);
-					var shown = new List<string>();
-					var speakers = new List<Actor3DLoader>();
-					while (!ended)
-					{
-						game.Until(() => view.ChatBox.IsEnd);
-						Actor3DLoader speaker = view.ActorContainer.GetComponentInChildren<Actor3DLoader>();
-						shown.Add((speaker != null ? speaker.Content.ModelName : "") + " " + view.NameField.text + ": " + view.ChatBox.MessageField.text);
-						speakers.Add(speaker);
-						UICamera.Notify(view.gameObject, "OnClick", null);
-					}
-					// At its end the screen closes and its speakers' models are destroyed.
-					game.Until(() => !view.gameObject.activeSelf && speakers.TrueForAll(s => s == null));
-					return shown;
-				};
+				DramaController view = Screen();
+				System.Func<int, List<string>> play = drama => Play(game, () => { Singleton<UIManager>.Instance.Popup(view, drama); return view; });
 				List<string> shown = play(5);
 				Assert.Equal(2, shown.Count);
 				// The first line has no seat (DRAMA n_SEAT 0): no speaker; the second shows the boss's model and name.
@@ -612,6 +621,37 @@ public class TerritoryTutorialTests
 			game.Until(() => TutorialManager.Instance.CurrentScript is UpgradeTutorialScript);
 			Assert.True(tutorial.CheckTutorialIsComplete(3));
 			Assert.True(tutorial.CheckTutorialIsComplete(4));
+		}
+	}
+
+	[Fact]
+	public void TheBossTutorialOpensWithItsShippedDramaAndSpeakers()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			ModuleBase<WorldModule>.Instance.Startup();
+			ModuleBase<DramaModule>.Instance.Startup();
+			Application.LoadLevel("4Main");
+			game.Until(() => !Application.isLoadingLevel);
+			MakeUIRoot();
+			Singleton<UIManager>.Instance.UpdateCamera();
+			Resources.Add("ActorComponent/SH", new GameObject("SH"));   // the actors' shadow, from the build's Resources
+			// The drama screen's prefab, listed among UIManager's views as the scene lists them.
+			Resources.Add("UI/Drama", TerritoryDramaTests.Screen().gameObject);
+			var views = (Dictionary<UIName, UIManager.UIViewInfo>)typeof(UIManager).GetField("infoMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<UIManager>.Instance);
+			views[UIName.Drama] = new UIManager.UIViewInfo { Name = UIName.Drama, PrefabPath = "UI/Drama" };
+
+			// The boss tutorial opens with its drama (VARIABLE 210's group): the boss, then the slime.
+			List<string> shown = TerritoryDramaTests.Play(game, () =>
+			{
+				TutorialManager.Instance.StartTutorial("SCRIPT_TRIALS&BLACKGOD");
+				game.Until(() => Singleton<UIManager>.Instance.FindUI(UIName.Drama) != null);
+				return (DramaController)Singleton<UIManager>.Instance.FindUI(UIName.Drama);
+			});
+			Assert.Equal(2, shown.Count);
+			Assert.StartsWith("MOB_BOSS_01 Slime King: [000000]So you came back. This time I will crush you!", shown[0]);
+			Assert.StartsWith("MOB_01 Slime: [000000]It's the Slime King! Let's beat him this time.", shown[1]);
 		}
 	}
 
