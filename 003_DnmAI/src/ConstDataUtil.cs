@@ -20,10 +20,10 @@ public class ConstDataUtil
         POWER_TIME = 9005,
     }
 
-    /// <summary>SKILL_DATA id of the skill a weakened enemy gets.</summary>
+    /// <summary>SKILL_DATA full id (as LoadSkillData takes it) of the skill a weakened enemy gets.</summary>
     public enum ConstWeakSKill
     {
-        WEAK_SKILL = 9001,
+        WEAK_SKILL = 309001,
     }
 
     public const int MAX_ELEMENT_NUM = 6;

@@ -168,4 +168,30 @@ public class BattleAIBuffTests
 			Assert.Equal(30, hero.GetEffIntValue(2));
 		}
 	}
+
+	[Fact]
+	public void TheBossTutorialsUndeadBuffHoldsTheBossAtOneHPUntilWeakAndOnceRemovedTheBlowKills()
+	{
+		using (new Game())
+		{
+			DnmAIModule ai = BattleArena.Open();
+			CActor hero = BattleArena.Hero(1);
+			hero.m_BaseData.n_ATK = 1000;
+			BattleArena.Join(ai, hero, new Vector3(0, 0, 0));
+			CMob bossCre = BattleArena.Mob(-1);
+			bossCre.m_BaseData.n_WEAK = 10000;
+			DnmAIStateMachine boss = BattleArena.Join(ai, bossCre, new Vector3(5, 0, 0));
+			// A battle skill (always hits) on every enemy: weapon damage by SKILL_EFFECT_DIRECT 1.
+			var blow = new SKILL_DATA { n_ID = 300011, n_SKILL_TYPE = 2, n_VALIDTARGET_FLAG = 2, n_EFFECT_AREA_RADIUS = 100, n_EFFECT_DIRECT = 6200001 };
+
+			boss.DoAddBuffCmd(399001, 9999999f);
+			ai.AddBuff(hero, blow, ActorCommandType.Buff);
+			Assert.Equal(1, bossCre.HP);
+			Assert.True(bossCre.IsWeak());
+
+			bossCre.m_BuffSet.DelStackBuff(ConstDataUtil.GetRowData<SKILL_DATA>(399001).n_EIGEN_BUFF);
+			ai.AddBuff(hero, blow, ActorCommandType.Buff);
+			Assert.True(bossCre.IsDead());
+		}
+	}
 }
