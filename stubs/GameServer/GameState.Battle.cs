@@ -171,8 +171,9 @@ namespace GameServerStandIn
 				StageDisplayPack pack = StagePack(BattleOf(player).Stage);
 				if (pack.m_listSuddenEvent == null || !pack.m_listSuddenEvent.Contains(req.m_suddenEventID))
 					return new SuddenEventResetBattleRes { iResultValue = Response_Result.err_EventNotExist, m_suddenEventID = req.m_suddenEventID };
+				int boss = Cell(Row(23, req.m_suddenEventID), "n_VALUE_1");
 				foreach (SceneDisplayPack scene in pack.dicSceneTreasure.Values)
-					scene.m_iBossID = Cell(Row(23, req.m_suddenEventID), "n_VALUE_1");
+					scene.m_iBossID = boss;
 				return new SuddenEventResetBattleRes { iResultValue = Response_Result.success_SuddenEvent, m_Pack = pack, m_suddenEventID = req.m_suddenEventID };
 			});
 			OnPlayer<DailyStageRecordReq>((player, req) => new DailyStageRecordRes

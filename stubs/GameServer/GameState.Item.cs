@@ -196,6 +196,12 @@ namespace GameServerStandIn
 			}
 		}
 
+		/// <summary>How many of an item (full or half id) the player's stacks hold.</summary>
+		private static int ItemCount(Player player, int itemId)
+		{
+			return player.Items.Where(i => i.m_iItemID % 100000 == itemId % 100000).Sum(i => i.m_iStack);
+		}
+
 		/// <summary>Takes amount of an item (full or half id) off the player's stacks, first stack first.</summary>
 		private static void TakeItems(Player player, int itemId, int amount, GameServerRes res)
 		{
@@ -350,7 +356,7 @@ namespace GameServerStandIn
 				res.iResultValue = Response_Result.err_InvalidCraftLv;
 			else if (player.Info.Gold < Cell(recipe, "n_COSTCOIN"))
 				res.iResultValue = Response_Result.err_NotEnoughCraftGold;
-			else if (needs.Any(m => player.Items.Where(i => i.m_iItemID % 100000 == m.id % 100000).Sum(i => i.m_iStack) < m.amount))
+			else if (needs.Any(m => ItemCount(player, m.id) < m.amount))
 				res.iResultValue = Response_Result.err_NotEnoughCraftItem;
 			else
 			{

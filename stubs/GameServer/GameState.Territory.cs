@@ -74,7 +74,7 @@ namespace GameServerStandIn
 					if (!SpendDiamonds(player, Cell(Row(12, 58 + tree.level), "n_VALUE_VARIABLE"), res))
 						return new GrowUpRes { iResultValue = Response_Result.err_WorldTree_DiamondNotEnough };
 				}
-				tree.Energy = System.Math.Min(tree.Energy + 100, Variable("RE_LEADERSKILL_MAXENERGY"));
+				AddGrowEnergy(tree);
 				tree.level = (byte)(tree.Energy >= Variable("RE_LEADERSKILL_PHASE1") ? 1 : 0);
 				for (int phase = 2; phase <= 6; phase++)
 					if (tree.Energy > Variable("RE_LEADERSKILL_PHASE" + phase))
@@ -157,7 +157,7 @@ namespace GameServerStandIn
 				var res = new ManureRes { iResultValue = Response_Result.succes_WorldTree, SuccessType = WorldTreeSuccessType.Normal };
 				if (!SpendDiamonds(player, Variable("MANURE_PRICE"), res))
 					return new ManureRes { iResultValue = Response_Result.err_WorldTree_DiamondNotEnough };
-				res.Energy = tree.Energy = System.Math.Min(tree.Energy + 100, Variable("RE_LEADERSKILL_MAXENERGY"));
+				res.Energy = AddGrowEnergy(tree);
 				return res;
 			});
 
@@ -225,7 +225,7 @@ namespace GameServerStandIn
 				List<CardInfo> cards = req.m_listCards.Select(uid => FindCard(player, uid)).Where(c => c != null).ToList();
 				var needs = Enumerable.Range(1, 3).Select(k => new { type = (ExchangeType)Cell(row, "n_NEEDTYPE" + k), id = Cell(row, "n_NEED" + k), num = Cell(row, "n_NEEDNUMBER" + k) })
 					.Where(n => n.type != ExchangeType.None).ToList();
-				System.Func<ExchangeType, int, int> owned = (type, id) => type == ExchangeType.Item ? player.Items.Where(i => i.m_iItemID % 100000 == id % 100000).Sum(i => i.m_iStack)
+				System.Func<ExchangeType, int, int> owned = (type, id) => type == ExchangeType.Item ? ItemCount(player, id)
 					: type == ExchangeType.Gold ? player.Info.Gold : type == ExchangeType.Card ? cards.Count(c => c.m_iCardID % 100000 == id % 100000) : 0;
 				if (Cell(row, "n_EXCHANGEMAX") != -1 && offer.m_iExchangedTimes >= Cell(row, "n_EXCHANGEMAX"))
 					return new TransactionRes { iResultValue = Response_Result.err_ExchangedMaxTimes };
@@ -269,10 +269,17 @@ namespace GameServerStandIn
 			});
 		}
 
+		/// <summary>A grow's 100 energy, up to RE_LEADERSKILL_MAXENERGY; the tree's energy after it.</summary>
+		private static int AddGrowEnergy(WorldTreeInfo tree)
+		{
+			return tree.Energy = System.Math.Min(tree.Energy + 100, Variable("RE_LEADERSKILL_MAXENERGY"));
+		}
+
 		private static void EndTutorial(Player player, int id)
 		{
-			if (Row(82, id) != null)
-				new FlagArray(player.Tutorial.flags).UpdateFlag(Cell(Row(82, id), "n_FLAG") - 1, true);
+			Dictionary<string, string> teach = Row(82, id);
+			if (teach != null)
+				new FlagArray(player.Tutorial.flags).UpdateFlag(Cell(teach, "n_FLAG") - 1, true);
 			player.Tutorial.executingID = 0;
 		}
 
