@@ -161,6 +161,24 @@ namespace GameServerStandIn
 			}
 		}
 
+		/// <summary>
+		/// The player's first login (or login time update) of a server day counts a day of
+		/// attendance, of continuous login (back to 1 after a missed day) and of accumulated login,
+		/// each told; the login time is kept either way.
+		/// </summary>
+		private static void CountLoginDay(Player player, GameServerRes res)
+		{
+			PlayerInfo info = player.Info;
+			DateTime last = DateTimeOffset.FromUnixTimeSeconds(info.LastLoginTime).LocalDateTime.Date;
+			info.LastLoginTime = Now;
+			if (last >= DateTime.Today)
+				return;
+			info.ContinuousLogin = (short)(last == DateTime.Today.AddDays(-1) ? info.ContinuousLogin + 1 : 1);
+			NotifyPlayer(res, NotifyPlayInfo.NotifyType.ContinuousLogin, info.ContinuousLogin);
+			NotifyPlayer(res, NotifyPlayInfo.NotifyType.AccumulateLogin, ++info.AccumulateLogin);
+			NotifyPlayer(res, NotifyPlayInfo.NotifyType.AttendanceCount, ++info.AttendanceCount);
+		}
+
 		partial void RegisterSocialHandlers()
 		{
 			OnPlayer<FriendListReq>((player, req) => new FriendListRes
@@ -255,11 +273,12 @@ namespace GameServerStandIn
 				NotifyPlayer(res, NotifyPlayInfo.NotifyType.AgentIdentify, player.Info.AgentUID = req.m_iAgentIdentify);
 				return res;
 			});
-			// The player's last login time, which friends see.
+			// The player's last login time, which friends see; the client sends it on a new day.
 			OnPlayer<UpdateMyLastLoginTimeReq>((player, req) =>
 			{
-				player.Info.LastLoginTime = Now;
-				return new UpdateMyLastLoginTimeRes();
+				var res = new UpdateMyLastLoginTimeRes();
+				CountLoginDay(player, res);
+				return res;
 			});
 			OnPlayer<GetMyFriendNotifyReq>((player, req) =>
 			{

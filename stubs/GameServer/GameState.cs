@@ -258,7 +258,7 @@ namespace GameServerStandIn
 				var res = new EnterGameServerRes { iResultValue = Response_Result.success_NewPlayer };
 				if (account.Player != null)
 				{
-					account.Player.Info.LastLoginTime = Now;
+					CountLoginDay(account.Player, res);
 					res.iResultValue = Response_Result.success_LoginToGameServer;
 					res.Info = account.Player.Info;
 					res.mPVPInfo = account.Player.Pvp;

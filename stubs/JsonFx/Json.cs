@@ -1,7 +1,7 @@
 // Replacement for JsonFx (not served): the reader, writer and attributes that 001, 002 and 003
 // call, handing on to the served Newtonsoft.Json. Public fields and settable public properties
 // round-trip under their [JsonName] names; [JsonIgnore] members and values equal to their
-// [DefaultValue] are left out, as JsonFx does.
+// [DefaultValue] are left out, as JsonFx does, and a member left out reads as its [DefaultValue].
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -52,7 +52,7 @@ namespace JsonFx.Json
 		public static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
 		{
 			ContractResolver = new JsonFxContract(),
-			DefaultValueHandling = DefaultValueHandling.Ignore,
+			DefaultValueHandling = DefaultValueHandling.IgnoreAndPopulate,
 			ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
 			NullValueHandling = NullValueHandling.Ignore,
 			MissingMemberHandling = MissingMemberHandling.Ignore,

@@ -497,6 +497,58 @@ public class SocialAchievementTests
 			game.Until(() => achievements.AchievementData.ContainsKey("5"));
 		}
 	}
+
+	/// <summary>
+	/// A login on a new server day counts the day (another that day counts nothing, and a missed day
+	/// restarts the continuous count); the attendance book popped up shows this month's tiles, the
+	/// day-2 tile now ready, and a click on it claims its 200 gold once.
+	/// </summary>
+	[Fact]
+	public void ALoginOnANewDayReadiesTheBooksTileWhoseClaimGivesItsRewardOnce()
+	{
+		using (var game = new Game())
+		{
+			PlayerInfo server = game.Server.State.FindPlayer(SocialPlay.Begin(game)).Info;
+			Func<int[]> days = () =>
+			{
+				game.Login();
+				PlayerInfo p = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
+				return new int[] { p.AttendanceCount, p.ContinuousLogin, p.AccumulateLogin };
+			};
+			Assert.Equal(new[] { 1, 1, 1 }, days());
+			server.LastLoginTime -= 86400;
+			Assert.Equal(new[] { 2, 2, 2 }, days());
+			AttendanceBookController book = AccountKit.Screen<AttendanceBookController>((view, go) =>
+			{
+				view.listView = AccountKit.Part<UIItemList>(go);
+				view.listView.itemRendererPrefab = AccountKit.Screen<AttendanceBookRewardItemRenderer>((tile, o) =>
+				{
+					AccountKit.SetPrivate(tile, "dailyField", AccountKit.Part<UILabel>(o).gameObject.AddComponent<DNMText>());
+					AccountKit.SetPrivate(tile, "achievedMark", NGUITools.AddChild(o));
+					AccountKit.SetPrivate(tile, "achieveEffect", AccountKit.Part<TweenEffect>(o));
+					AccountKit.SetPrivate(tile, "rewardIcon", AccountKit.Part<ExchangeIcon>(o));
+				}).gameObject;
+			});
+			Singleton<UIManager>.Instance.Popup(book, null, true);
+			game.Until(() => book.listView.ItemRendererNum == 3);
+			EngineLoop.Step(1f / 30f);   // the tiles' first frame
+			var tiles = book.listView.ListItemRenderers().Cast<AttendanceBookRewardItemRenderer>().ToList();
+			int book1 = ServerTime.Date.Month * 100 + 1;   // this month's book: ACHIEVEMENT month * 100 + day
+			Assert.Equal(new[] { book1, book1 + 1, book1 + 2 }, tiles.Select(t => ((ACHIEVEMENT)t.Data).n_ID));
+			Assert.Equal(new[] { AchievementUtility.AchievementStatus.Ready, AchievementUtility.AchievementStatus.Ready, AchievementUtility.AchievementStatus.Unfit }, tiles.Select(t => t.Status));
+
+			int gold = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold;
+			UICamera.Notify(tiles[1].gameObject, "OnClick", null);
+			game.Until(() => tiles[1].Status == AchievementUtility.AchievementStatus.Got);
+			UICamera.Notify(tiles[1].gameObject, "OnClick", null);
+			UICamera.Notify(tiles[2].gameObject, "OnClick", null);
+			Assert.False(GameServerService.Instance.IsRunning);
+			Assert.Equal(gold + 200, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
+
+			server.LastLoginTime -= 2 * 86400;
+			Assert.Equal(new[] { 3, 1, 3 }, days());
+		}
+	}
 }
 
 public class SocialActivityTests
