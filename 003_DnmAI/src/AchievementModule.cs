@@ -476,6 +476,7 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
         checker.vipLevel = PlayerDataModule.Instance.VIPLevel;
         checker.dicAchievementCounter = AchievementCounterData;
         checker.activityPoint = GetActivityPoint();
+        checker.pvpGrade = ModuleBase<PVPModule>.Instance.GetPVPGradeByPoint(PlayerDataModule.Instance.PlayerPVPInfoData.score);
         return AchievementUtility.IsAchieved(cacheData, checker);
     }
     int GetStageType(int stageid)

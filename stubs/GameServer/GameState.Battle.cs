@@ -235,6 +235,7 @@ namespace GameServerStandIn
 				if (record.Rival == 0)
 					return new PVPEndRes { iResultValue = Response_Result.err_InvalidRival };
 				record.Rival = 0;
+				AchievementsToday(player);
 				PlayerPVPInfo pvp = player.Pvp;
 				var res = new PVPEndRes { PlayerPVPNotifyInfo = new NotifyPlayPVPInfo() };
 				res.PlayerPVPNotifyInfo.Add(NotifyPlayPVPInfo.NotifyType.Score, pvp.score += PVP_WIN_SCORE);

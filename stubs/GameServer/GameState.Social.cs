@@ -16,7 +16,7 @@ namespace GameServerStandIn
 {
 	public sealed partial class GameState
 	{
-		/// <summary>A player's friends, applications, pending friend notices, achievements and achievement counters (by count group).</summary>
+		/// <summary>A player's friends, applications, pending friend notices, achievements and achievement counters (by count group), and the day they hold.</summary>
 		public class Social
 		{
 			public List<int> Friends = new List<int>();
@@ -25,6 +25,7 @@ namespace GameServerStandIn
 			public List<int> Deleted = new List<int>();
 			public Dictionary<string, AchievementInfo> Achievements = new Dictionary<string, AchievementInfo>();
 			public Dictionary<string, int> Counters = new Dictionary<string, int>();
+			public DateTime Day;
 		}
 
 		private readonly Dictionary<int, Social> socials = new Dictionary<int, Social>();
@@ -85,7 +86,7 @@ namespace GameServerStandIn
 		/// </summary>
 		private AchievementUtility.AchievementStatus AchievementStatus(Player player, int id, Dictionary<string, string> row)
 		{
-			Dictionary<string, AchievementInfo> held = SocialOf(player.Info.InviteCode).Achievements;
+			Dictionary<string, AchievementInfo> held = AchievementsToday(player);
 			var data = new AchievementCacheData
 			{
 				ID = id,
@@ -109,8 +110,26 @@ namespace GameServerStandIn
 				stageType = data.listCondition.Count > 0 ? Cell(Row(9, data.listCondition[0].m_Value), "n_TYPE") : 0,
 				playerLevel = PlayerLevel(player.Info.Exp),
 				currentTime = DateTime.Now,
+				pvpGrade = Table(20).Where(r => Cell(r.Value, "n_RANKPOINT") <= player.Pvp.score).Select(r => r.Key).DefaultIfEmpty(1).Max(),
 			};
 			return AchievementUtility.IsAchieved(data, checker);
+		}
+
+		/// <summary>
+		/// The player's achievements; on a new day the daily ones (n_RESET DailyReset) are dropped and
+		/// the day's PVP wins start again, as the client's PassDay drops and zeroes them.
+		/// </summary>
+		private Dictionary<string, AchievementInfo> AchievementsToday(Player player)
+		{
+			Social social = SocialOf(player.Info.InviteCode);
+			if (social.Day != DateTime.Now.Date)
+			{
+				social.Day = DateTime.Now.Date;
+				foreach (string id in social.Achievements.Keys.Where(id => Cell(Row(19, int.Parse(id)), "n_RESET") == (int)AchievementResetType.DailyReset).ToList())
+					social.Achievements.Remove(id);
+				player.Pvp.DailyWin = 0;
+			}
+			return social.Achievements;
 		}
 
 		/// <summary>
@@ -277,7 +296,7 @@ namespace GameServerStandIn
 
 			OnPlayer<AchievementListReq>((player, req) => new AchievementListRes
 			{
-				dicAchievement = new Dictionary<string, AchievementInfo>(SocialOf(player.Info.InviteCode).Achievements),
+				dicAchievement = new Dictionary<string, AchievementInfo>(AchievementsToday(player)),
 			});
 			OnPlayer<AchievementClaimReq>((player, req) =>
 			{

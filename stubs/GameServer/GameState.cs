@@ -261,6 +261,7 @@ namespace GameServerStandIn
 					account.Player.Info.LastLoginTime = Now;
 					res.iResultValue = Response_Result.success_LoginToGameServer;
 					res.Info = account.Player.Info;
+					AchievementsToday(account.Player);
 					res.mPVPInfo = account.Player.Pvp;
 					CountLogin(account.Player, res);
 				}

@@ -230,6 +230,50 @@ public class BattlePVPTests
 	}
 
 	[Fact]
+	public void TheGradeListShowsAGradeRowPerGradeAndTheReachedOneIsClaimedOnce()
+	{
+		using (var game = new Game())
+		{
+			int me = SocialPlay.Begin(game);
+			game.Server.State.FindPlayer(me).Pvp.score = 1200;   // the second grade's points
+			game.Login();
+			PVPGradeListUIController screen = AccountKit.Screen<PVPGradeListUIController>((view, go) =>
+			{
+				TreasureKit.Fill(view);
+				view.gradeListGrid.AddComponent<UIGrid>();
+				view.listViewItemPrefab = AccountKit.Screen<PVPGradeListItem>((item, o) =>
+				{
+					TreasureKit.Fill(item);
+					item.spriteNormalReward = AccountKit.Part<UISprite>(o);
+					item.itemReward = AccountKit.Part<DNMIcon>(o);
+					item.spriteFragment = AccountKit.Part<UISprite>(o);
+					item.spriteRetrieveMark = AccountKit.Part<UISprite>(o);
+					item.spriteRetrieveMark.gameObject.AddComponent<BoxCollider>();
+				}).gameObject;
+			});
+			screen.Show();
+			PVPGradeListItem[] rows = screen.gradeListGrid.GetComponentsInChildren<PVPGradeListItem>();
+			Assert.Equal("Silver", screen.labelGradeName.text);
+			Assert.Equal(new[] { "Bronze", "Silver", "Gold" }, rows.Select(r => r.labelGrade.text));
+			Assert.Equal(new[] { true, true, false }, rows.Select(r => r.spriteRetrieveMark.gameObject.activeSelf));
+
+			PlayerInfo info = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
+			int gold = info.Gold;
+			ACHIEVEMENT silver = (ACHIEVEMENT)rows[1].parentData, top = (ACHIEVEMENT)rows[2].parentData;
+			AccountKit.Click(rows[1].spriteRetrieveMark);
+			game.Until(() => info.Gold == gold + 2000);
+			SocialPlay.Idle(game);
+			rows = screen.gradeListGrid.GetComponentsInChildren<PVPGradeListItem>();
+			Assert.Equal("U_SHARE_102", rows[1].spriteRetrieveMark.spriteName);
+			Assert.Equal(Response_Result.err_AchievementAlreadyFinished, SocialPlay.Wait<Response_Result>(game,
+				cb => ModuleBase<AchievementModule>.Instance.RetrieveAchievementReward(silver, (a, r) => cb(r))));
+			Assert.Equal(Response_Result.err_DoNotFinishrequireAchievement, SocialPlay.Wait<Response_Result>(game,
+				cb => ModuleBase<AchievementModule>.Instance.RetrieveAchievementReward(top, (a, r) => cb(r))));
+			Assert.Equal(gold + 2000, info.Gold);
+		}
+	}
+
+	[Fact]
 	public void PVPStartBuildsTheRivalPartyLedByTheRivalLeader()
 	{
 		using (var game = new Game())

@@ -20,6 +20,8 @@ namespace DivinaMProtocol.Common
 		public DateTime currentTime;
 		public int vipLevel;
 		public int activityPoint;
+		/// <summary>The player's PVP grade: the ID of the last PVP row whose n_RANKPOINT the score reaches.</summary>
+		public int pvpGrade;
 	}
 
 	/// <summary>
@@ -152,8 +154,14 @@ namespace DivinaMProtocol.Common
 					value = c.activityPoint;
 					return true;
 				case AchievementType.PVP_DailyWins:
+					// Slot 1 names a PVP grade: the player's grade once the player has won today, else none.
 					if (index != 1 || c.playerPVPInfo == null) return false;
-					value = c.playerPVPInfo.DailyWin;
+					value = c.playerPVPInfo.DailyWin > 0 ? c.pvpGrade : 0;
+					return true;
+				case AchievementType.PVP_Rank:
+					// Slot 1 names a PVP grade, reached by the player's grade.
+					if (index != 1) return false;
+					value = c.pvpGrade;
 					return true;
 				case AchievementType.Survival_TotalWins:
 					if (index != 1 || p == null) return false;
