@@ -261,6 +261,7 @@ namespace GameServerStandIn
 					CountLoginDay(account.Player, res);
 					res.iResultValue = Response_Result.success_LoginToGameServer;
 					res.Info = account.Player.Info;
+					AchievementsToday(account.Player);
 					res.mPVPInfo = account.Player.Pvp;
 					CountLogin(account.Player, res);
 				}
