@@ -136,9 +136,10 @@ namespace GameServerStandIn
 				};
 			});
 			// Sent encrypted: the stage in play counts as won and gives its experience and gold (STAGE
-			// n_EXP, n_MONEY); a first clear (not of an activity stage) moves the progress and finds the
-			// player's assist battle: the assist activity's boss at its level (MOB_DATA n_LEVEL), its HP
-			// grown toward m_iMaxHP as AssistModule.CalculateMobData grows it.
+			// n_EXP, n_MONEY); a first clear (not of an activity or survival stage) moves the progress and
+			// finds the player's assist battle: the assist activity's boss at its level (MOB_DATA n_LEVEL),
+			// its HP grown toward m_iMaxHP as AssistModule.CalculateMobData grows it. A survival end's
+			// m_survivalPoint is in the encrypted body, so no SurvivalPoint is told.
 			OnPlayer<BattleEndReq>((player, req) =>
 			{
 				BattleRecord record = BattleOf(player);
@@ -148,7 +149,8 @@ namespace GameServerStandIn
 				Dictionary<string, string> stageRow = Row(9, record.Stage);
 				NotifyPlayer(res, NotifyPlayInfo.NotifyType.EXP, player.Info.Exp += Cell(stageRow, "n_EXP"));
 				NotifyPlayer(res, NotifyPlayInfo.NotifyType.Gold, player.Info.Gold += Cell(stageRow, "n_MONEY"));
-				if (Cell(stageRow, "n_TYPE") != (int)StageType.ACTIVITY && record.Stage > player.Info.Progress)
+				int type = Cell(stageRow, "n_TYPE");
+				if (type != (int)StageType.ACTIVITY && type != (int)StageType.SURVIVAL && record.Stage > player.Info.Progress)
 				{
 					player.Info.Progress = record.Stage;
 					NotifyPlayer(res, NotifyPlayInfo.NotifyType.Progress, record.Stage);

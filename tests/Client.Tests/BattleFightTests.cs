@@ -67,6 +67,24 @@ public class BattleFightTests
 		}
 	}
 
+	/// <summary>Sends the prepared battle's start and, in the battle scene, makes its module as the scene holds it (its 3D
+	/// camera and log label wired): it wakes, builds the fighters and preloads their files.</summary>
+	static DnmAIModule Start(Game game)
+	{
+		ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
+		game.Until(() => Application.loadedLevelName == "6Battle3DScene");
+		BuildScene();
+		BuildActorComponents();
+		var aiObj = new GameObject("DnmAIModule");
+		aiObj.SetActive(false);
+		DnmAIModule ai = aiObj.AddComponent<DnmAIModule>();
+		ai.m_3DCamera = NGUITools.AddChild(aiObj).AddComponent<Camera>();
+		ai.m_LabelLog = NGUITools.AddChild(aiObj).AddComponent<UILabel>();
+		aiObj.SetActive(true);
+		game.Until(() => ai.m_CreaturePool != null && ai.m_ListPrefabPath.Count == 0);
+		return ai;
+	}
+
 	/// <summary>
 	/// A stage started as the stage list does, fought in the battle scene over frames by the AI alone: the
 	/// fighters are built from the data, the party finds, reaches and hits the scene's mobs (damage from
@@ -83,19 +101,7 @@ public class BattleFightTests
 			// The party screen puts the player's card 5 (model ACTOR_05) beside the starter, card 1.
 			ModuleBase<PartyModule>.Instance.SelectedParty.ChangeMember(1, ModuleBase<CardModule>.Instance.FindCardByCardID(200005));
 			BattleTown.Prepare(BattleType.Normal, 1);
-			ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
-			game.Until(() => Application.loadedLevelName == "6Battle3DScene");
-			BuildScene();
-			BuildActorComponents();
-			// The battle scene's module, as the scene holds it (its 3D camera and log label wired): it
-			// wakes, builds the fighters and preloads their files.
-			var aiObj = new GameObject("DnmAIModule");
-			aiObj.SetActive(false);
-			DnmAIModule ai = aiObj.AddComponent<DnmAIModule>();
-			ai.m_3DCamera = NGUITools.AddChild(aiObj).AddComponent<Camera>();
-			ai.m_LabelLog = NGUITools.AddChild(aiObj).AddComponent<UILabel>();
-			aiObj.SetActive(true);
-			game.Until(() => ai.m_CreaturePool != null && ai.m_ListPrefabPath.Count == 0);
+			DnmAIModule ai = Start(game);
 
 			// The scene's two born points each hold the stage's mob, on the enemy side with its AI.
 			CMob[] mobs = ai.m_CreaturePool.Values.OfType<CMob>().ToArray();
@@ -164,6 +170,37 @@ public class BattleFightTests
 			Assert.Equal(goldBefore, saved.OldGold);
 			Assert.Equal(expBefore + 50, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Exp);
 			Assert.Equal(goldBefore + 100, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
+		}
+	}
+
+	/// <summary>
+	/// The survival page shows its stage's (SURVIVE_STAGE_ID) cost, the day's tries and the next reward of its gift
+	/// group; a fight started on that stage brings in the scene's waves, a killed wave mob gives its MOB_JOYIN points,
+	/// and the end leaves the progress as it was.
+	/// </summary>
+	[Fact]
+	public void TheSurvivalPageShowsItsStageAndItsFightScoresWaveKillsWithoutMovingProgress()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			Game.ReadShipped("DN_TEXTDATA_JP");
+			SurvivalUIController page = AccountKit.Screen<SurvivalUIController>((view, go) => TreasureKit.Fill(view));
+			page.Show();
+			game.Until(page.CheckCreated);
+			Assert.Equal(new[] { "Stamina cost: 5", "Tries left: 3", "100 points", ConstDataUtil.GetUIText(276) + " X 300" },
+				new[] { page.labelAPCost.text, page.labelNum.Text, page.labelNextPoints.text, page.labelReward.text });
+
+			BattleTown.Prepare(BattleType.Living, ConstDataUtil.FullToHalf(ConstDataUtil.GetIVariable("SURVIVE_STAGE_ID")));
+			DnmAIModule ai = Start(game);
+			game.Until(() => ModuleBase<SaveDataMgr>.Instance.SurvivalPoints > 0, 60);
+			// The scene's own two mobs fell, then the first wave's (team 1: MOB_JOYIN 1, 10 points a kill).
+			Assert.Equal(10, ModuleBase<SaveDataMgr>.Instance.SurvivalPoints);
+			Assert.Contains(ai.m_CreaturePool.Values, mob => mob.Team == 1 && mob.IsDead());
+			bool? received = null;
+			ModuleBase<BattleModule>.Instance.SendBattleEndToServer(false, false, ok => received = ok);
+			game.Until(() => received != null);
+			Assert.Equal(0, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Progress);
 		}
 	}
 }

@@ -38,7 +38,11 @@ public class BattleSceneLoader : Singleton<BattleSceneLoader>
 		StartCoroutine(LoadScene(onLoaded));
 	}
 
-	/// <summary>Lets the next wave join: onAdded runs on the next frame.</summary>
+	/// <summary>
+	/// Adds the next wave (team m_nCurMobJoin + 1) to the scene on the next frame: its waiting mobs
+	/// get their models and join machines, and are told to start (notify 1) and to join now
+	/// (notify 2); then onAdded runs.
+	/// </summary>
 	public void StartAddChild(Action onAdded)
 	{
 		StartCoroutine(AddChild(onAdded));
@@ -93,6 +97,13 @@ public class BattleSceneLoader : Singleton<BattleSceneLoader>
 	private IEnumerator AddChild(Action onAdded)
 	{
 		yield return null;
+		DnmAI.DnmAIModule module = Singleton<DnmAI.DnmAIModule>.Instance;
+		int team = module.m_nCurMobJoin + 1;
+		foreach (CJoinCreature join in module.m_dicJoinMob.Values)
+			if (!join.m_bCreate && join.m_Creature.Team == team)
+				join.m_bCreate = module.CreateActor((int)join.m_nID, join.m_Creature, false, true);
+		module.NotifyMachine(1, team, 0, 0f);
+		module.NotifyMachine(2, team, 0, 0f);
 		if (onAdded != null)
 			onAdded();
 	}
