@@ -113,27 +113,60 @@ namespace GameServerStandIn
 			return new StageDisplayPack { m_iStageID = stage, m_SelectGroupIndex = group, dicSceneTreasure = StageScenes(stage), m_listSuddenEvent = StageEvents(stage) };
 		}
 
+		/// <summary>
+		/// The AP the stage's start spends, as StageItem.CalculateCost shows it: STAGE n_COST less the percent of
+		/// the AP bonus (type 3) on the area (AREA s_SCENARIO_ID) of the stage's scene (SCENEARIO s_STAGE_ID) and,
+		/// with such a bonus, the VIP APDecrease of the level the player's Consumption reaches; at least 1.
+		/// </summary>
+		private int StageCost(Player player, int stage)
+		{
+			int cost = Cell(Row(9, stage), "n_COST");
+			int scene = Table(22).Where(s => s.Value["s_STAGE_ID"].Split(';').Any(id => int.Parse(id) % 100000 == stage)).Select(s => s.Key).FirstOrDefault();
+			int area = Table(10).Where(a => scene > 0 && a.Value["s_SCENARIO_ID"].Split(';').Any(id => int.Parse(id) % 100000 == scene)).Select(a => a.Key).FirstOrDefault();
+			int discount = seed.bonusAreas.Where(b => b.m_iBonusAreaID == area && b.m_iBonusType == 3).Select(b => b.m_iBonusValue).LastOrDefault();
+			if (discount == 0)
+				return cost;
+			System.Func<VIPFunction, Dictionary<string, string>> vip = f => Table(54).Values.FirstOrDefault(r => Cell(r, "n_TYPE") == (int)f);
+			int level = Enumerable.Range(0, 11).TakeWhile(i => player.Info.Consumption >= Cell(vip(VIPFunction.DiamondNum), "n_VIP" + i)).LastOrDefault();
+			discount += Cell(vip(VIPFunction.APDecrease), "n_VIP" + level);
+			return System.Math.Max((int)System.Math.Floor(cost * (100f - discount) / 100f), 1);
+		}
+
 		partial void RegisterBattleHandlers()
 		{
 			// A stage not shipped, or whose condition (STAGE n_CONDITION_ID, the progress it opens at)
 			// is not reached, is refused, but for an activity stage (STAGE n_TYPE); else the stage is
-			// entered and counted, and its pack sent.
+			// entered and counted, and its pack sent. The start spends the stage's cost (StageCost) of
+			// the AP, which come back one per AP_RESTORATION seconds up to the level's n_MAX_ACT, as
+			// PlayerInfoPanel.UpdateAP counts them; spent from full, the update time starts now. Too
+			// few AP are refused.
 			OnPlayer<BattleStartReq>((player, req) =>
 			{
 				int stage = req.m_iStage % 100000;
 				if (Row(9, stage) == null || Cell(Row(9, stage), "n_TYPE") != (int)StageType.ACTIVITY && Cell(Row(9, stage), "n_CONDITION_ID") > player.Info.Progress)
 					return new BattleStartRes { iResultValue = Response_Result.err_Progress_Invalid };
+				PlayerInfo info = player.Info;
+				int max = Cell(Row(4, PlayerLevel(info.Exp)), "n_MAX_ACT"), restore = Variable("AP_RESTORATION");
+				int back = info.ActionPoint < max ? (Now - info.ActionUpdateTime) / restore : 0;
+				int ap = back > 0 ? System.Math.Min(info.ActionPoint + back, max) : info.ActionPoint, cost = StageCost(player, stage);
+				if (ap < cost)
+					return new BattleStartRes { iResultValue = Response_Result.err_AP_Inadequate };
 				BattleRecord record = BattleOf(player);
 				record.Stage = stage;
 				short played;
 				record.Played.TryGetValue(stage.ToString(), out played);
 				record.Played[stage.ToString()] = (short)(played + 1);
-				return new BattleStartRes
+				var res = new BattleStartRes
 				{
 					iResultValue = Response_Result.success_EnterBattleScene,
 					m_Pack = StagePack(stage, req.m_SelectGroupIndex),
 					m_iComradeIdentify = req.m_iComradeIdentify,
 				};
+				int time = ap >= max ? Now : info.ActionUpdateTime + back * restore;
+				if (time != info.ActionUpdateTime)
+					NotifyPlayer(res, NotifyPlayInfo.NotifyType.ActionUpdateTime, info.ActionUpdateTime = time);
+				NotifyPlayer(res, NotifyPlayInfo.NotifyType.ActionPoint, info.ActionPoint = (short)(ap - cost));
+				return res;
 			});
 			// Sent encrypted: the stage in play counts as won and gives its experience and gold (STAGE
 			// n_EXP, n_MONEY); a first clear (not of an activity stage) moves the progress and finds the

@@ -175,7 +175,8 @@ namespace GameServerStandIn
 				res.ProducedItems = HarvestFountain(player, res, false);
 				return res;
 			});
-			// The gold mine and fountain tutorials' harvests, answered as the harvests are, whatever the time since the last.
+			// The gold mine and fountain tutorials' harvests, answered as the harvests are, whatever the time since the last;
+			// their replies tell no time, so the mine's and fountain's times stay as the client holds them.
 			OnPlayer<TutorialHarvestGoldMineReq>((player, req) =>
 			{
 				var res = new TutorialHarvestGoldMineRes();
@@ -295,7 +296,7 @@ namespace GameServerStandIn
 		/// <summary>
 		/// The mine yields its level's GOLD_MINE n_GOLD_EACH per whole GOLD_GAP since the last harvest, up to
 		/// the mine limit level's MINE_LIMIT n_GOLD_LIMIT, told in res; nothing yielded yet is refused unless
-		/// anyTime. The gold yielded.
+		/// anyTime, which leaves the harvest time. The gold yielded.
 		/// </summary>
 		private int HarvestGold(Player player, GameServerRes res, bool anyTime)
 		{
@@ -306,7 +307,8 @@ namespace GameServerStandIn
 			res.iResultValue = gold > 0 || anyTime ? Response_Result.success_Territory : Response_Result.err_Territory_CannotHarvest;
 			if (res.iResultValue != Response_Result.success_Territory)
 				return 0;
-			territory.GoldMineTime = Now;
+			if (!anyTime)
+				territory.GoldMineTime = Now;
 			AddGold(player, gold, res);
 			return gold;
 		}
@@ -315,7 +317,7 @@ namespace GameServerStandIn
 		/// The fountain fills one unit per whole MYSTERY_GAP since the last harvest, up to the limit level's
 		/// FOUNTAIN_LIMIT n_ITEM_LIMIT; a unit yields at the rate level's FOUNTAIN_SUCCESS n_SUCCESS (in
 		/// 1/10000) an item of the fountain level's MYSTERY_FOUNTAIN row, drawn by n_CHANCE_k, given through
-		/// res; a harvest within a minute of the last is refused unless anyTime. The items yielded.
+		/// res; a harvest within a minute of the last is refused unless anyTime, which leaves the harvest time. The items yielded.
 		/// </summary>
 		private List<FountainItem> HarvestFountain(Player player, GameServerRes res, bool anyTime)
 		{
@@ -327,7 +329,8 @@ namespace GameServerStandIn
 			int units = System.Math.Min((Now - territory.FountainTime) / Variable("MYSTERY_GAP"), Cell(FacilityRow(74, "n_DEVTYPE_NEED", FacilityType.FountainLimit, land), "n_ITEM_LIMIT"));
 			int success = Cell(FacilityRow(75, "n_DEVTYPE_NEED", FacilityType.FountainRate, land), "n_SUCCESS");
 			Dictionary<string, string> row = FacilityRow(70, "n_DEVTYPE_NEED", FacilityType.Fountain, land);
-			territory.FountainTime = Now;
+			if (!anyTime)
+				territory.FountainTime = Now;
 			var produced = new List<FountainItem>();
 			IEnumerable<int> yielded = Enumerable.Range(0, units).Where(u => roll.Next(10000) < success)
 				.Select(u => Cell(row, "n_ITEM_" + DrawByChance(Enumerable.Range(1, 20), k => Cell(row, "n_CHANCE_" + k))));

@@ -95,6 +95,27 @@ public class BattleWorldTests
 	}
 
 	[Fact]
+	public void AStageStartSpendsItsCostAndWithTooFewPointsItIsRefused()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			PlayerInfo player = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
+			// The seed's 30 AP: each start of stage 1 spends its n_COST, 5, told back.
+			for (int left = 25; left >= 5; left -= 5)
+			{
+				BattleTown.Prepare(BattleType.Normal, 1);
+				ModuleBase<BattleModule>.Instance.SendBattleStartReqToServer();
+				game.Until(() => player.ActionPoint == left);
+			}
+			// The activity stage 4 costs 10: refused, the 5 left kept.
+			var refused = game.Send<BattleStartRes>(cb => GameServerService.Instance.SendCommand(new BattleStartReq { m_iStage = 900004 }, cb));
+			Assert.Equal(Response_Result.err_AP_Inadequate, refused.iResultValue);
+			Assert.Equal(5, player.ActionPoint);
+		}
+	}
+
+	[Fact]
 	public void DailyPlaysAreCountedResetByTheDayAndRestoredFromTheServer()
 	{
 		using (var game = new Game())

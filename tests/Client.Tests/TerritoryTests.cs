@@ -217,7 +217,7 @@ public class TerritoryWorldTreeTests
 
 public class TerritoryFacilityTests
 {
-	private static TerritoryModule StartTerritory(Game game)
+	internal static TerritoryModule StartTerritory(Game game)
 	{
 		TerritorySetup.Start(game);
 		TerritoryModule territory = ModuleBase<TerritoryModule>.Instance;
@@ -663,7 +663,7 @@ public class TerritoryTutorialTests
 	{
 		using (var game = new Game())
 		{
-			TerritorySetup.Start(game);
+			TerritoryFacilityTests.StartTerritory(game);
 			MakeUIRoot();
 			TutorialManager.Instance.RegisterScriptAlias<WaitingScript>("SCRIPT_TEST_WAIT");
 			TutorialManager.Instance.StartTutorial("SCRIPT_TEST_WAIT");
@@ -675,10 +675,12 @@ public class TerritoryTutorialTests
 			var res = (GameServerRes)AccountKit.AwaitReply<TutorialHarvestGoldMineReq>(game, () => mine.SendMessage("OnClick"));
 			Assert.Equal(Response_Result.success_Territory, res.iResultValue);
 			Assert.Equal(gold + 100, player.Gold);
-			// Emptied a moment ago, it is harvested again.
-			res = (GameServerRes)AccountKit.AwaitReply<TutorialHarvestGoldMineReq>(game, () => mine.SendMessage("OnClick"));
+			// Its reply tells no time, so the mine keeps its time: still full after the tutorial, its plain harvest is answered.
+			TutorialManager.Instance.StopTutorial();
+			game.Until(() => !TutorialManager.Instance.IsRunning);
+			Assert.True(mine.IsAvaiable);
+			res = (GameServerRes)AccountKit.AwaitReply<HarvestGoldMineReq>(game, () => mine.SendMessage("OnClick"));
 			Assert.Equal(Response_Result.success_Territory, res.iResultValue);
-			Assert.Equal(gold + 100, player.Gold);
 		}
 	}
 
