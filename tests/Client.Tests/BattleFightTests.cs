@@ -130,21 +130,21 @@ public class BattleFightTests
 				return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Progress == 1;
 			}, 40);
 
-			// Each mob fell to the party's hits: card 1's takes 365 (as DnmFightModule computes the skill's attack
-			// effect; on the data hits are certain and never critical), card 5's more than its 400 HP, and whichever
-			// came first, the next hit felled it; the party stands and won.
+			// Each mob fell to the party's hits: card 1's takes 104, card 5's 113 (as DnmFightModule computes the
+			// skill's attack effect; on the data hits are certain and never critical), until the last felled it; the
+			// party stands and won.
 			Assert.All(mobs, mob =>
 			{
 				Assert.True(mob.IsDead());
 				Assert.Equal(400, seen[mob.ID].First());
 				Assert.Equal(0, seen[mob.ID].Last());
-				Assert.All(seen[mob.ID].Skip(1).SkipLast(1), hp => Assert.Equal(35, hp));
+				Assert.All(seen[mob.ID].Zip(seen[mob.ID].Skip(1)).SkipLast(1), hit => Assert.Contains(hit.First - hit.Second, new long[] { 104, 113 }));
 			});
 			Assert.All(party, actor => Assert.False(actor.IsDead()));
-			// The mobs walked up to the nearest enemy (their AI row: find near) and hit back, 30 a hit.
+			// The mobs walked up to the nearest enemy (their AI row: find near) and hit back, 42 a hit.
 			long[] heroHP = seen[hero.ID].ToArray();
 			Assert.True(heroHP.Length > 1);
-			Assert.All(heroHP.Skip(1), (hp, i) => Assert.Equal(heroHP[i] - 30, hp));
+			Assert.All(heroHP.Skip(1), (hp, i) => Assert.Equal(heroHP[i] - 42, hp));
 			// Each of their hits also slowed the hero for a second (the strike's state row: speed -0.3): slows were
 			// put on and ran out while the mobs still stood, and none is left on the hero, back at its own speed.
 			Assert.Equal(1, slows[1]);

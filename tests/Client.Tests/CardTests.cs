@@ -541,3 +541,37 @@ public class CardGalleryTests
 		}
 	}
 }
+
+public class CardDetailTests
+{
+	[Fact]
+	public void TheDetailScreenShowsTheCheerSkillItsLocksAndStatsThatGrowByLevel()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			CardItem knight = CardWorld.Card(1);
+			CardDetailPanelController view = AccountKit.Screen<CardDetailPanelController>((screen, go) =>
+			{
+				screen.LabelLockCheerSkill = Enumerable.Range(0, 3).Select(i => AccountKit.Part<UILabel>(go)).ToList();
+				screen.equipment = Enumerable.Range(0, 8).Select(i => AccountKit.Part<MountEquipmentRenderer>(go)).ToArray();
+				screen.spriteRare = Enumerable.Range(0, 6).Select(i => AccountKit.Part<UISprite>(go)).ToArray();
+				TreasureKit.Fill(screen);
+				TreasureKit.Fill(screen, typeof(CardDetail<CardItem>));
+			});
+			view.Show(knight, null, false);
+
+			Assert.Equal("A strong attack on a line of foes.", view.LabelCheerSkillTip.text);
+			Assert.Equal(new[] { "Reach card level 3", "Clear The Slime King", "" }, view.LabelLockCheerSkill.Select(l => l.text));
+			Assert.True(view.GroupLockCheerSkill.activeSelf);
+			Assert.Equal(new[] { "120", "900", "80", "918" }, new[] { view.labelAttack, view.labelHealthPoint, view.labelDefence, view.LabelCheerHP }.Select(l => l.text));
+
+			// At level 3 each stat has grown by its n_CONSTANT per level, and the level lock is open.
+			CardWorld.Cards.UpdateSyncData(CardWorld.Notify(knight.UniqueID, NotifyCardInfo.NotifyType.EXP, 120));
+			view.OnAgentChanged();
+			Assert.Equal(3, knight.Level);
+			Assert.Equal(new[] { "127", "950", "85" }, new[] { view.labelAttack, view.labelHealthPoint, view.labelDefence }.Select(l => l.text));
+			Assert.Equal("", view.LabelLockCheerSkill[0].text);
+		}
+	}
+}

@@ -12,10 +12,10 @@ using Xunit;
 /// <summary>The treasure hunt screen as its scene holds it, shown after a new player's data came.</summary>
 static class TreasureKit
 {
-	/// <summary>Gives each empty inspector field of the component's own class a new child holding the field's type (arrays: 3).</summary>
-	public static void Fill(Component owner)
+	/// <summary>Gives each empty inspector field of the component's own class (or of the given base class) a new child holding the field's type (arrays: 3).</summary>
+	public static void Fill(Component owner, Type declaring = null)
 	{
-		foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+		foreach (FieldInfo field in (declaring ?? owner.GetType()).GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 		{
 			Array array = field.GetValue(owner) as Array;
 			if (field.GetValue(owner) != null && (array == null || array.Length > 0))
