@@ -126,10 +126,20 @@ namespace GameServerStandIn
 			int discount = seed.bonusAreas.Where(b => b.m_iBonusAreaID == area && b.m_iBonusType == 3).Select(b => b.m_iBonusValue).LastOrDefault();
 			if (discount == 0)
 				return cost;
-			System.Func<VIPFunction, Dictionary<string, string>> vip = f => Table(54).Values.FirstOrDefault(r => Cell(r, "n_TYPE") == (int)f);
-			int level = Enumerable.Range(0, 11).TakeWhile(i => player.Info.Consumption >= Cell(vip(VIPFunction.DiamondNum), "n_VIP" + i)).LastOrDefault();
-			discount += Cell(vip(VIPFunction.APDecrease), "n_VIP" + level);
+			discount += Cell(Vip(VIPFunction.APDecrease), "n_VIP" + VipLevel(player));
 			return System.Math.Max((int)System.Math.Floor(cost * (100f - discount) / 100f), 1);
+		}
+
+		/// <summary>The VIP table's (54) row of a perk, one column per level.</summary>
+		private static Dictionary<string, string> Vip(VIPFunction function)
+		{
+			return Table(54).Values.FirstOrDefault(r => Cell(r, "n_TYPE") == (int)function);
+		}
+
+		/// <summary>The VIP level the player's Consumption reaches, as VIPUtility.GetLevel climbs the DiamondNum row.</summary>
+		private static int VipLevel(Player player)
+		{
+			return Enumerable.Range(0, 11).TakeWhile(i => player.Info.Consumption >= Cell(Vip(VIPFunction.DiamondNum), "n_VIP" + i)).LastOrDefault();
 		}
 
 		partial void RegisterBattleHandlers()

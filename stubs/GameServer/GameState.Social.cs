@@ -110,6 +110,7 @@ namespace GameServerStandIn
 				stageType = data.listCondition.Count > 0 ? Cell(Row(9, data.listCondition[0].m_Value), "n_TYPE") : 0,
 				playerLevel = PlayerLevel(player.Info.Exp),
 				currentTime = DateTime.Now,
+				vipLevel = VipLevel(player),
 				pvpGrade = Table(20).Where(r => Cell(r.Value, "n_RANKPOINT") <= player.Pvp.score).Select(r => r.Key).DefaultIfEmpty(1).Max(),
 			};
 			return AchievementUtility.IsAchieved(data, checker);
@@ -183,7 +184,9 @@ namespace GameServerStandIn
 		/// <summary>
 		/// The player's first login (or login time update) of a server day counts a day of
 		/// attendance, of continuous login (back to 1 after a missed day) and of accumulated login,
-		/// each told; the login time is kept either way.
+		/// and, while the player's VIP level is in a VIP_Attendance row's range (slots 3 and 4), of VIP
+		/// attendance, each told; the first login of a month sets both attendance counts back to 1.
+		/// The login time is kept either way.
 		/// </summary>
 		private static void CountLoginDay(Player player, GameServerRes res)
 		{
@@ -192,10 +195,14 @@ namespace GameServerStandIn
 			info.LastLoginTime = Now;
 			if (last >= DateTime.Today)
 				return;
+			bool newMonth = last < DateTime.Today.AddDays(1 - DateTime.Today.Day);
+			int vip = VipLevel(player);
 			info.ContinuousLogin = (short)(last == DateTime.Today.AddDays(-1) ? info.ContinuousLogin + 1 : 1);
 			NotifyPlayer(res, NotifyPlayInfo.NotifyType.ContinuousLogin, info.ContinuousLogin);
 			NotifyPlayer(res, NotifyPlayInfo.NotifyType.AccumulateLogin, ++info.AccumulateLogin);
-			NotifyPlayer(res, NotifyPlayInfo.NotifyType.AttendanceCount, ++info.AttendanceCount);
+			NotifyPlayer(res, NotifyPlayInfo.NotifyType.AttendanceCount, info.AttendanceCount = (byte)(newMonth ? 1 : info.AttendanceCount + 1));
+			if (newMonth || Table(19).Values.Any(r => Cell(r, "n_CONDITION_TYPE") == (int)AchievementType.VIP_Attendance && Cell(r, "n_VALUE_3") <= vip && vip <= Cell(r, "n_VALUE_4")))
+				NotifyPlayer(res, NotifyPlayInfo.NotifyType.VIPAttendanceCount, info.VIPAttendanceCount = (byte)(newMonth ? 1 : info.VIPAttendanceCount + 1));
 		}
 
 		partial void RegisterSocialHandlers()

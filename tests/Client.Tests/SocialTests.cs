@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using DivinaMProtocol;
 using DivinaMProtocol.Achievement;
 using DivinaMProtocol.ActivityQuest;
@@ -499,9 +500,11 @@ public class SocialAchievementTests
 	}
 
 	/// <summary>
-	/// A login on a new server day counts the day (another that day counts nothing, and a missed day
-	/// restarts the continuous count); the attendance book popped up shows this month's tiles, the
-	/// day-2 tile now ready, and a click on it claims its 200 gold once.
+	/// The attendance book as MainController's check pops it. A new account's book lists this
+	/// month's tiles and the newcomer tiles, each day-1 tile ready; a login on a new server day
+	/// counts the day (another that day counts nothing, a missed day restarts the continuous count)
+	/// and readies that day's tile, whose click claims its gold once; a VIP player's login counts a VIP
+	/// day too and lists the VIP tiles; the first login of a month restarts both counts at 1.
 	/// </summary>
 	[Fact]
 	public void ALoginOnANewDayReadiesTheBooksTileWhoseClaimGivesItsRewardOnce()
@@ -513,12 +516,12 @@ public class SocialAchievementTests
 			{
 				game.Login();
 				PlayerInfo p = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData;
-				return new int[] { p.AttendanceCount, p.ContinuousLogin, p.AccumulateLogin };
+				return new int[] { p.AttendanceCount, p.VIPAttendanceCount, p.ContinuousLogin, p.AccumulateLogin };
 			};
-			Assert.Equal(new[] { 1, 1, 1 }, days());
-			server.LastLoginTime -= 86400;
-			Assert.Equal(new[] { 2, 2, 2 }, days());
-			AttendanceBookController book = AccountKit.Screen<AttendanceBookController>((view, go) =>
+			Assert.Equal(new[] { 1, 1, 1, 1 }, days());
+			AttendanceBookController book = null;
+			// The book's prefab, listed among UIManager's views as the scene lists them.
+			Resources.Add("UI/AttendanceBook", AccountKit.Screen<AttendanceBookController>((view, go) =>
 			{
 				view.listView = AccountKit.Part<UIItemList>(go);
 				view.listView.itemRendererPrefab = AccountKit.Screen<AttendanceBookRewardItemRenderer>((tile, o) =>
@@ -528,25 +531,61 @@ public class SocialAchievementTests
 					AccountKit.SetPrivate(tile, "achieveEffect", AccountKit.Part<TweenEffect>(o));
 					AccountKit.SetPrivate(tile, "rewardIcon", AccountKit.Part<ExchangeIcon>(o));
 				}).gameObject;
-			});
-			Singleton<UIManager>.Instance.Popup(book, null, true);
-			game.Until(() => book.listView.ItemRendererNum == 3);
-			EngineLoop.Step(1f / 30f);   // the tiles' first frame
-			var tiles = book.listView.ListItemRenderers().Cast<AttendanceBookRewardItemRenderer>().ToList();
-			int book1 = ServerTime.Date.Month * 100 + 1;   // this month's book: ACHIEVEMENT month * 100 + day
-			Assert.Equal(new[] { book1, book1 + 1, book1 + 2 }, tiles.Select(t => ((ACHIEVEMENT)t.Data).n_ID));
-			Assert.Equal(new[] { AchievementUtility.AchievementStatus.Ready, AchievementUtility.AchievementStatus.Ready, AchievementUtility.AchievementStatus.Unfit }, tiles.Select(t => t.Status));
+			}).gameObject);
+			var views = (Dictionary<UIName, UIManager.UIViewInfo>)typeof(UIManager).GetField("infoMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<UIManager>.Instance);
+			views[UIName.AttendanceBook] = new UIManager.UIViewInfo { Name = UIName.AttendanceBook, PrefabPath = "UI/AttendanceBook" };
+			var town = new GameObject("Main");
+			town.SetActive(false);
+			MainController main = town.AddComponent<MainController>();
+			int month = ServerTime.Date.Month * 100;   // this month's book: ACHIEVEMENT month * 100 + day
+			Func<int, AttendanceBookRewardItemRenderer> tile = id => null;
+			Action pop = () =>
+			{
+				if (book != null)
+					Singleton<UIManager>.Instance.Close(book, true);
+				typeof(MainController).GetMethod("CheckAttendanceBook", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, null);
+				book = (AttendanceBookController)Singleton<UIManager>.Instance.FindUI(UIName.AttendanceBook);
+				game.Until(() => book.listView.ItemRendererNum > 0);
+				EngineLoop.Step(1f / 30f);   // the tiles' first frame
+				var tiles = book.listView.ListItemRenderers().Cast<AttendanceBookRewardItemRenderer>().ToList();
+				tile = id => tiles.Single(t => ((ACHIEVEMENT)t.Data).n_ID == id);
+			};
+			Func<int, int> claim = id =>
+			{
+				Assert.Equal(AchievementUtility.AchievementStatus.Ready, tile(id).Status);
+				int gold = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold;
+				UICamera.Notify(tile(id).gameObject, "OnClick", null);
+				game.Until(() => tile(id).Status == AchievementUtility.AchievementStatus.Got);
+				UICamera.Notify(tile(id).gameObject, "OnClick", null);
+				Assert.False(GameServerService.Instance.IsRunning);
+				return ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold - gold;
+			};
 
-			int gold = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold;
-			UICamera.Notify(tiles[1].gameObject, "OnClick", null);
-			game.Until(() => tiles[1].Status == AchievementUtility.AchievementStatus.Got);
-			UICamera.Notify(tiles[1].gameObject, "OnClick", null);
-			UICamera.Notify(tiles[2].gameObject, "OnClick", null);
+			pop();
+			Assert.True(ModuleBase<PlayerDataModule>.Instance.LocalData.nowNewComerAttendBook);
+			Assert.Equal(new[] { month + 1, month + 2, month + 3, 21, 22, 23 }, book.listView.ListItemRenderers().Select(t => ((ACHIEVEMENT)t.Data).n_ID));
+			Assert.Equal(AchievementUtility.AchievementStatus.Unfit, tile(22).Status);
+			Assert.Equal(500, claim(21));
+			UICamera.Notify(tile(22).gameObject, "OnClick", null);
 			Assert.False(GameServerService.Instance.IsRunning);
-			Assert.Equal(gold + 200, ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold);
 
-			server.LastLoginTime -= 2 * 86400;
-			Assert.Equal(new[] { 3, 1, 3 }, days());
+			// On a month's first day the day before is last month's: the count restarts instead.
+			int day = DateTime.Today.Day > 1 ? 2 : 1;
+			server.LastLoginTime -= 86400;
+			Assert.Equal(new[] { day, 1, 2, 2 }, days());
+			pop();
+			Assert.Equal(AchievementUtility.AchievementStatus.Unfit, tile(month + day + 1).Status);
+			Assert.Equal(day * 100, claim(month + day));
+
+			server.Consumption = 300;   // VIP level 2, the shipped VIP rows' lowest
+			server.LastLoginTime -= 86400;
+			Assert.Equal(new[] { day == 2 ? 3 : 1, day, 3, 3 }, days());
+			pop();
+			Assert.Equal(AchievementUtility.AchievementStatus.Unfit, tile(10000 + month + day + 1).Status);
+			Assert.Equal(day * 500, claim(10000 + month + day));
+
+			server.LastLoginTime = (int)new DateTimeOffset(DateTime.Today.AddDays(-DateTime.Today.Day - 1)).ToUnixTimeSeconds();
+			Assert.Equal(new[] { 1, 1, 1, 4 }, days());
 		}
 	}
 }
