@@ -139,7 +139,8 @@ namespace GameServerStandIn
 		/// <summary>The VIP level the player's Consumption reaches, as VIPUtility.GetLevel climbs the DiamondNum row.</summary>
 		private static int VipLevel(Player player)
 		{
-			return Enumerable.Range(0, 11).TakeWhile(i => player.Info.Consumption >= Cell(Vip(VIPFunction.DiamondNum), "n_VIP" + i)).LastOrDefault();
+			Dictionary<string, string> diamonds = Vip(VIPFunction.DiamondNum);
+			return Enumerable.Range(0, 11).TakeWhile(i => player.Info.Consumption >= Cell(diamonds, "n_VIP" + i)).LastOrDefault();
 		}
 
 		partial void RegisterBattleHandlers()

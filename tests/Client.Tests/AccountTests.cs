@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -68,6 +69,14 @@ static class AccountKit
 		if (typeof(UIButton).IsAssignableFrom(typeof(C)))
 			go.AddComponent<BoxCollider>();
 		return go.AddComponent<C>();
+	}
+
+	/// <summary>A screen's prefab (UI/ and its name), listed among UIManager's views as the scene lists them.</summary>
+	public static UIManager.UIViewInfo View(UIName name, Component screen)
+	{
+		Resources.Add("UI/" + name, screen.gameObject);
+		var views = (Dictionary<UIName, UIManager.UIViewInfo>)typeof(UIManager).GetField("infoMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<UIManager>.Instance);
+		return views[name] = new UIManager.UIViewInfo { Name = name, PrefabPath = "UI/" + name };
 	}
 
 	public static void SetPrivate(object target, string field, object value)

@@ -521,7 +521,7 @@ public class SocialAchievementTests
 			Assert.Equal(new[] { 1, 1, 1, 1 }, days());
 			AttendanceBookController book = null;
 			// The book's prefab, listed among UIManager's views as the scene lists them.
-			Resources.Add("UI/AttendanceBook", AccountKit.Screen<AttendanceBookController>((view, go) =>
+			AccountKit.View(UIName.AttendanceBook, AccountKit.Screen<AttendanceBookController>((view, go) =>
 			{
 				view.listView = AccountKit.Part<UIItemList>(go);
 				view.listView.itemRendererPrefab = AccountKit.Screen<AttendanceBookRewardItemRenderer>((tile, o) =>
@@ -531,9 +531,7 @@ public class SocialAchievementTests
 					AccountKit.SetPrivate(tile, "achieveEffect", AccountKit.Part<TweenEffect>(o));
 					AccountKit.SetPrivate(tile, "rewardIcon", AccountKit.Part<ExchangeIcon>(o));
 				}).gameObject;
-			}).gameObject);
-			var views = (Dictionary<UIName, UIManager.UIViewInfo>)typeof(UIManager).GetField("infoMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<UIManager>.Instance);
-			views[UIName.AttendanceBook] = new UIManager.UIViewInfo { Name = UIName.AttendanceBook, PrefabPath = "UI/AttendanceBook" };
+			}));
 			var town = new GameObject("Main");
 			town.SetActive(false);
 			MainController main = town.AddComponent<MainController>();

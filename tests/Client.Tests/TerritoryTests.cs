@@ -572,15 +572,13 @@ public class TerritoryTutorialTests
 			MakeUIRoot();
 			Singleton<UIManager>.Instance.UpdateCamera();
 			// The boot drama screen's prefab, listed among UIManager's views as the scene lists them.
-			Resources.Add("UI/BootDrama", AccountKit.Screen<BootDramaController2>((view, go) =>
+			AccountKit.View(UIName.BootDrama, AccountKit.Screen<BootDramaController2>((view, go) =>
 			{
 				view.group = AccountKit.Part<UIPanel>(go);
 				view.touchScreenView = NGUITools.AddChild(go);
 				view.skipBtn = NGUITools.AddChild(go);
 				view.touchScreenEffect = AccountKit.Part<TweenEffect>(go);
-			}).gameObject);
-			var views = (Dictionary<UIName, UIManager.UIViewInfo>)typeof(UIManager).GetField("infoMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<UIManager>.Instance);
-			views[UIName.BootDrama] = new UIManager.UIViewInfo { Name = UIName.BootDrama, PrefabPath = "UI/BootDrama", UseOption = false };
+			})).UseOption = false;
 
 			// LoginController's step for a new account starts the tutorial after no flag: the first battle.
 			var login = new GameObject("Login");
@@ -641,9 +639,7 @@ public class TerritoryTutorialTests
 			Singleton<UIManager>.Instance.UpdateCamera();
 			Resources.Add("ActorComponent/SH", new GameObject("SH"));   // the actors' shadow, from the build's Resources
 			// The drama screen's prefab, listed among UIManager's views as the scene lists them.
-			Resources.Add("UI/Drama", TerritoryDramaTests.Screen().gameObject);
-			var views = (Dictionary<UIName, UIManager.UIViewInfo>)typeof(UIManager).GetField("infoMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Singleton<UIManager>.Instance);
-			views[UIName.Drama] = new UIManager.UIViewInfo { Name = UIName.Drama, PrefabPath = "UI/Drama" };
+			AccountKit.View(UIName.Drama, TerritoryDramaTests.Screen());
 
 			// The boss tutorial opens with its drama (VARIABLE 210's group): the boss, then the slime.
 			List<string> shown = TerritoryDramaTests.Play(game, () =>
