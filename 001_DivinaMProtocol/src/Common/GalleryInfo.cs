@@ -62,12 +62,13 @@ namespace DivinaMProtocol.Common
 		}
 		
 		/// <summary>
-		/// Throws a NullReferenceException if Add was never called, because the dictionary is still
+		/// Does nothing if Add was never called, because the dictionary is still
 		/// null.
 		/// </summary>
 		public void Dispose()
 		{
-			dicMultipleNotifyInfo.Clear();
+			if (dicMultipleNotifyInfo != null)
+				dicMultipleNotifyInfo.Clear();
 		}
 	}
 }
