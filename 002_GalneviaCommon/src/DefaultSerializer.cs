@@ -73,6 +73,9 @@ namespace Galnevia.Common
                 case CryptorType.SNAPPY:
                     objBuffer = StringCompressor.SnappyCompress(objBuffer);
                     break;
+                case CryptorType.LZ4:
+                    crytorType = CryptorType.NONE;
+                    break;
             }
 
             if (convertToBase64)
