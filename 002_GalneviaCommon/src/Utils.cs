@@ -446,7 +446,7 @@ namespace Galnevia.Common
                     foreach (string line in lines)
                     {
                         //process every line
-                        string[] entry = line.Split('=');
+                        string[] entry = line.Split(new char[] { '=' }, 2);
                         string mode = entry[1].Substring(0, 1);
                         string param = entry[1].Substring(2);
 
@@ -484,7 +484,8 @@ namespace Galnevia.Common
             {
                 Dictionary<string, byte[]> dataDic = new Dictionary<string, byte[]>();
 
-                using (BinaryReader br = new BinaryReader(Decrypt(new FileStream(inputfilename, FileMode.Open, FileAccess.Read))))
+                using (FileStream fs = new FileStream(inputfilename, FileMode.Open, FileAccess.Read))
+                using (BinaryReader br = new BinaryReader(Decrypt(fs)))
                 {
                     while (true)
                     {
