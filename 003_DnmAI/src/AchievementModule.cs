@@ -469,8 +469,8 @@ public class AchievementModule : ModuleBase<AchievementModule>, INotifyCounter
         checker.playerInfo = PlayerDataModule.Instance.PlayerInfoData;
         checker.playerPVPInfo = PlayerDataModule.Instance.PlayerPVPInfoData;
         checker.dicAchievedAchievement = AchievementData;
-        // Reads the first condition, so a definition with no non-zero conditions throws here.
-        checker.stageType = GetStageType(cacheData.listCondition[0].m_Value);
+        // Reads the first condition; a definition with no non-zero conditions gets stage type 0.
+        checker.stageType = cacheData.listCondition.Count > 0 ? GetStageType(cacheData.listCondition[0].m_Value) : 0;
         checker.playerLevel = ConstDataUtil.GetPlayerLevel(PlayerDataModule.Instance.PlayerInfoData.Exp, 1);
         checker.currentTime = ServerTime.Date;
         checker.vipLevel = PlayerDataModule.Instance.VIPLevel;
