@@ -461,21 +461,23 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
     }
 
     /// <summary>
-    /// onPress fires on both press and release, and isPressed is ignored, so the info is shown on
-    /// each edge.
+    /// onPress fires on both press and release, and the info is shown only on the press edge.
     /// </summary>
     private void OnRewardIconPress_1(GameObject go , bool isPressed)
     {
+        if (!isPressed) return;
         ShowRewardInfo(0);
     }
 
     private void OnRewardIconPress_2(GameObject go , bool isPressed)
     {
+        if (!isPressed) return;
         ShowRewardInfo(1);
     }
 
     private void OnRewardIconPress_3(GameObject go , bool isPressed)
     {
+        if (!isPressed) return;
         ShowRewardInfo(2);
     }
 
@@ -494,8 +496,8 @@ public class ActivityQuestQuestContentItem : AbstractItemRenderer
             return;
         }
 
-        // Uses '>' rather than '>=', so an index equal to Count reaches the indexer.
-        if(index > uiData.AchievementList.Count)
+        // An index at or past Count has no entry to show.
+        if(index >= uiData.AchievementList.Count)
         {
             return;
         }
