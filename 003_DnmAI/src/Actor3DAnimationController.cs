@@ -10,8 +10,8 @@ public class Actor3DAnimationController : MonoBehaviour
     protected Animation actorAnimation;
     protected string currentAnimationName;  //当前播放动画
     /// <summary>
-    /// Maps each action type to a clip name on the Animation component. Entries are only added, so
-    /// a later CreateAnimationTable call keeps the earlier names.
+    /// Maps each action type to a clip name on the Animation component. Each CreateAnimationTable
+    /// call overwrites the names for the types it maps.
     /// </summary>
     SortedDictionary<ActorAnimation, string> animationDict = new SortedDictionary<ActorAnimation, string>();
     public Action OnFinish;
@@ -117,10 +117,7 @@ public class Actor3DAnimationController : MonoBehaviour
                 sb.Append(type.ToString());
             }
 
-            if (!animationDict.ContainsKey(type))
-            {
-                animationDict.Add(type, sb.ToString());
-            }
+            animationDict[type] = sb.ToString();
         }
 
         // MH models also get the fallback aliases, PH models do not.
@@ -215,7 +212,7 @@ public class Actor3DAnimationController : MonoBehaviour
     public void RandomSpeed(ActorAnimation animationType)
     {
         //判断 animationDict中 是否有 animationType 指向的 动画
-        if (animationDict.ContainsKey(animationType))
+        if (animationDict.ContainsKey(animationType) && actorAnimation[animationDict[animationType]] != null)
         {
             // Each call picks a new speed between 0.9 and 1.1.
             actorAnimation[animationDict[animationType]].speed = UnityEngine.Random.Range(0.9f, 1.1f);
@@ -227,7 +224,7 @@ public class Actor3DAnimationController : MonoBehaviour
     /// </summary>
     public void SetSpeed(ActorAnimation animationType, float fSpeed)
     {
-        if (animationDict.ContainsKey(animationType))
+        if (animationDict.ContainsKey(animationType) && actorAnimation[animationDict[animationType]] != null)
         {
             actorAnimation[animationDict[animationType]].speed = fSpeed;
         }
