@@ -574,11 +574,16 @@ public class Actor3DAvatar : MonoBehaviour
 			list.Add(state.name);
 
 		cachedAnimation.clip = null;
+
+		for (int i = 0; i < list.Count; i++)
+			cachedAnimation.RemoveClip(list[i]);
+
+		animationDict.Clear();
 	}
 
 	public bool PlayAnimation(ActorAnimation type)
 	{
-		if (animationDict.ContainsKey(type) == false && LoadAnimation(type) == false)
+		if (animationDict.ContainsKey(type) == false && (LoadAnimation(type) == false || animationDict.ContainsKey(type) == false))
 			return false;
 
 		// Returns false only when the NONE entry is already playing; other types restart with a
