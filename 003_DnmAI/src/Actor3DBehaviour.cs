@@ -1216,10 +1216,12 @@ public class Actor3DBehaviour : BaseActorBehaviour
         {
             Vector3 vMin = new Vector3();
             float fLengt = 0f;
+            Vector3 vDragToWorld = refCamera.ViewportToWorldPoint(vDragTo);
+            vDragToWorld.y = 0f;
             for (int i = 0; i < vPtS.Count; i++)
             {
                 Vector3 vDum = vPtS[i];
-                Vector3 vLen = vDum - vDragTo;
+                Vector3 vLen = vDum - vDragToWorld;
                 float fLenT = vLen.sqrMagnitude;
 
                 if (i == 0)
@@ -1592,6 +1594,8 @@ public class Actor3DBehaviour : BaseActorBehaviour
             foreach (stNormalAtkInfo atkInfo in command.TargetList)
             {
                 DnmAIStateMachine targetMachine = DnmAIModule.Instance.GetAIMachine(atkInfo.TargetID);
+                if (targetMachine == null)
+                    continue;
                 // In the skipped-animation path, nCritical 3 applies the continuous effect and one
                 // hit to the target, and nCritical 4 removes that effect. Any other value does
                 // nothing here.
