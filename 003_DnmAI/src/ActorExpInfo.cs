@@ -214,7 +214,7 @@ public class ActorExpInfo : MonoBehaviour
 		{
 			m_nLvFrom = m_nLvFrom + 1;
 
-			if (m_nLvTo + 1 >= m_nLvMax)
+			if (m_nLvTo > m_nLvMax)
             {
 				m_nLvTo = m_nLvMax;
 			}
