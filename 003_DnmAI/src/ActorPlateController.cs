@@ -169,6 +169,9 @@ public class ActorPlateController : UIView
 					LoadEndHandler();
 				}
 			};
+			for(int i = count;i < ActorLoaders.Length;i ++){
+				RemoveMemberAt(i);
+			}
 		}else{
 			RemoveAllMembers();
 		}
@@ -364,7 +367,7 @@ public class ActorPlateController : UIView
 			Angle = Mathf.LerpAngle(Angle, toAngle, NGUIMath.SpringLerp(8f, RealTime.deltaTime));
 			// The tween ends within TweenThreshold degrees, then snaps exactly and raises
 			// DragEndEvent.
-			if(Mathf.Abs(toAngle - Angle) <= TweenThreshold)
+			if(Mathf.Abs(Mathf.DeltaAngle(Angle, toAngle)) <= TweenThreshold)
 			{
 				StopTween();
 			}
