@@ -466,9 +466,9 @@ public class ActorPlateController2 : UIView {
             timeLeft += RealTime.deltaTime;
             Angle = Mathf.LerpAngle(fromAngle, toAngle, timeLeft / Duration);
 
-            // LerpAngle clamps at t=1, so the distance reaches zero after Duration seconds and the
-            // tween always stops.
-            if (Mathf.Abs(toAngle - Angle) <= TweenThreshold) {
+            // LerpAngle clamps at t=1, so the angular distance reaches zero after Duration seconds
+            // and the tween always stops.
+            if (Mathf.Abs(Mathf.DeltaAngle(Angle, toAngle)) <= TweenThreshold) {
                 StopTween();
             }
         }
