@@ -137,7 +137,7 @@ public class ActorUIObj
         }        
 
         NGUITools.SetActive(m_PressOnActorFx, bShow);
-        if (bSetPos && m_DropSkillFx != null && m_PressOnFxTrans != null)
+        if (bSetPos && m_ActorSpriteBtn != null && m_PressOnFxTrans != null)
         {
             m_PressOnFxTrans.localPosition = m_ActorSpriteBtn.m_DnmIcon.gameObject.transform.localPosition;
         }
