@@ -758,6 +758,7 @@ public class AssetManager :  Singleton<AssetManager>
     public void Stop(string path, bool isForce = false)
     {
         AssetToken token = FindTokenByPath(path);  // 搜尋已經在下載的token(based on path)
+        if (token == null) return;
         Stop(token, isForce);
     }
 
@@ -771,7 +772,7 @@ public class AssetManager :  Singleton<AssetManager>
         AssetToken t = token as AssetToken;
 
         // Without force, the token is cancelled only when this is its last reference; otherwise
-        // the count drops by one. A null token (no download for the path) throws here.
+        // the count drops by one. A null token throws here.
         if (isForce || t.referenceCount <= 1)
         {
             t.Stop();
