@@ -95,8 +95,9 @@ public class AssistBattleListViewItem : UIListViewItem
                 NGUITools.SetActive(remainTimeProgressBar.gameObject, true);
             }
         }
-        // This handler is added on every SetData call, so a reused row gets one more subscription
-        // each time.
+        // The handler is removed before it is added on every SetData call, so a reused row keeps
+        // a single subscription.
+        UIEventListener.Get(btnRetrieveFinderPoint.gameObject).onClick -= this.OnRetrieveFinderPoint;
         UIEventListener.Get(btnRetrieveFinderPoint.gameObject).onClick += this.OnRetrieveFinderPoint;
         NGUITools.SetActive(spriteFinish.gameObject, Battle.m_RemainHP == 0 ? true : false);
     }
