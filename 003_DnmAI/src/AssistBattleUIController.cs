@@ -165,6 +165,7 @@ public class AssistBattleUIController : UIViewContainer
                 // the list is filled and the grid is built.
                 return;
             }
+            btnChallenge.isEnabled = true;
             this.CreateAssistBattleList();
             this.isUpdate = false;
         }
