@@ -84,7 +84,7 @@ public abstract class BaseActorBehaviour : MonoBehaviour
 
         Vector3 originalPosition = CachedTransform.localPosition;
 
-        Vector2 travelDistance = new Vector2(targetPos.x - originalPosition.x, targetPos.y - originalPosition.y);
+        Vector2 travelDistance = new Vector2(targetPos.x - originalPosition.x, targetPos.z - originalPosition.y);
 
         // Duration comes from the longer axis at moveSpeed, so a move of (10, 3) at speed 5 takes
         // 2 seconds and both axes finish together.
