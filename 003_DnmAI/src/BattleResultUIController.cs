@@ -311,6 +311,7 @@ public class BattleResultUIController : UIView
         this.win = bWin;
         // Clicks stay blocked until a reward or score sequence sets canReturnToMain again.
         this.canReturnToMain = false;
+        this.m_bShowActorExp = false;
         this.tweenerActive = true;
 
         NGUITools.SetActive(background, true);
@@ -624,8 +625,8 @@ public class BattleResultUIController : UIView
 		int expNow = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Exp;
 		int lv = ConstDataUtil.GetPlayerLevel(expNow);
 		
-		int actAfter = levelTable.Rows[lv].Field<int>("n_MAX_ACT");
-		int costAfter = levelTable.Rows[lv].Field<int>("n_MAX_COST");
+		int actAfter = levelTable.GetRow<LEVEL_DATA>(lv).n_MAX_ACT;
+		int costAfter = levelTable.GetRow<LEVEL_DATA>(lv).n_MAX_COST;
 		costAfter += ModuleBase<PlayerDataModule>.Instance.CurrentVIPInfo.GetFunctionValue(DivinaMProtocol.VIPFunction.PartyCost);	
 		
 		if(playerTempLv != lv)
@@ -652,11 +653,12 @@ public class BattleResultUIController : UIView
 	}
 	#region 設定獎勵資料	
 	/// <summary>
-	/// Builds the reward list from dropped items, cards and fragments in that order. The list is
-	/// only appended to here. Pages are removed from its front by ClearAndShowNextRewardPage.
+	/// Builds the reward list from dropped items, cards and fragments in that order. Entries left
+	/// from an earlier show are cleared first. Pages are removed from its front by ClearAndShowNextRewardPage.
 	/// </summary>
 	public void SetRewardData()
 	{		
+		if( rewardDataList != null ){ rewardDataList.Clear(); }
 		List<int> dropItemIDList = ModuleBase<SaveDataMgr>.Instance.GetDropItemIDList();
 		if( dropItemIDList != null )
 		{
@@ -850,7 +852,7 @@ public class BattleResultUIController : UIView
 	/// <summary>
 	/// Counts the gold label from goldBefore to goldAfter. A zero or negative gain sets the
 	/// duration to 0, so the label jumps straight to its end value. currentMoney is left holding
-	/// goldAfter - goldBefore.
+	/// goldAfter.
 	/// </summary>
 	public void SetupObtainedGold(int goldBefore, int goldAfter, EventDelegate.Callback callBack = null)
 	{
@@ -875,7 +877,7 @@ public class BattleResultUIController : UIView
 		goldLabelTweener.ResetToBeginning();
 		goldLabelTweener.PlayForward();
 		
-		this.currentMoney = delatGold;
+		this.currentMoney = goldAfter;
 	}
 	
 	
