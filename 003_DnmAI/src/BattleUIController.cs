@@ -969,7 +969,9 @@ public class BattleUIController : Singleton<BattleUIController>
         if (m_OnShowTimeEnd != null)
         {
             Debug.Log("========== OnShowTimeCallback ==========");
-            m_OnShowTimeEnd(null);
+            Action<IOperation> onShowTimeEnd = m_OnShowTimeEnd;
+            m_OnShowTimeEnd = null;
+            onShowTimeEnd(null);
         }
     }
 
@@ -2521,12 +2523,14 @@ public class BattleUIController : Singleton<BattleUIController>
                 m_ListActorUI.RemoveAt(nIdx);
                 m_ListActorUI.Add(GetObj);
             };
-        // The handler is added without the one-shot flag, so it stays on the tween's onFinished
-        // list.
-        EventDelegate.Add(Tw.onFinished, OnShiftCallback);
+        // The handler runs right away when skipping, otherwise once when the fade finishes.
         if (bSkipTween == true)
         {
             OnShiftCallback();
+        }
+        else
+        {
+            EventDelegate.Add(Tw.onFinished, OnShiftCallback, true);
         }
     }
 
