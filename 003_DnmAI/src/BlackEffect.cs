@@ -15,7 +15,7 @@ public class BlackEffect : UIEffect
 
     public float hideDelay = 0f;
 
-    private Color nowColor = Color.white;
+    private Color nowColor = new Color(1f, 1f, 1f, 0f);
 
     public bool IsBlack
     {
