@@ -186,8 +186,8 @@ public class BlackGoddessController : Singleton<BlackGoddessController>
 
 		// These ring names must match children of the background effect prefab; if a ring is
 		// missing its tween is not stopped.
-		GameObject go1 = BackgroundFXObj.FindInChild("ring01_11");
-		GameObject go2 = BackgroundFXObj.FindInChild("ring02_00");
+		GameObject go1 = BackgroundFXObj != null ? BackgroundFXObj.FindInChild("ring01_11") : null;
+		GameObject go2 = BackgroundFXObj != null ? BackgroundFXObj.FindInChild("ring02_00") : null;
 		if(go1 != null)
 		{
 			m_TwScaleRing01 = go1.GetComponent<TweenScale>();
@@ -202,8 +202,11 @@ public class BlackGoddessController : Singleton<BlackGoddessController>
 		}
 
 		// Sent with DontRequireReceiver so effect children without tweens do not raise errors.
-		BackgroundFXObj.SendMessage("ResetToBeginning", SendMessageOptions.DontRequireReceiver);
-		BackgroundFXObj.SendMessage("Play", true, SendMessageOptions.DontRequireReceiver);
+		if(BackgroundFXObj != null)
+		{
+			BackgroundFXObj.SendMessage("ResetToBeginning", SendMessageOptions.DontRequireReceiver);
+			BackgroundFXObj.SendMessage("Play", true, SendMessageOptions.DontRequireReceiver);
+		}
 
 		//add actor obj
 		CreateActorObj();
