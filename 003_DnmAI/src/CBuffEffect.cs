@@ -396,8 +396,8 @@ public class CBuffEffect
                     {   //削弱
                         pCreature.m_Attribute.m_bWeakBuff = false;
 
-                        // This reads m_Behaviour without a null check, unlike the other cases.
-                        pAIMC.m_Behaviour.ColliderH -= 10.0f;
+                        if (pAIMC.m_Behaviour != null)
+                            pAIMC.m_Behaviour.ColliderH -= 10.0f;
                     }
                     break;
                 case (int)EFFECT_KEEP.ADD_TRI_SILENCE:
