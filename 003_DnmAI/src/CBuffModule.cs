@@ -1174,7 +1174,11 @@ public class CBuffModule
                         Buff.m_nExtend = nfinal;
                     }
                 }
-                nHp = Singleton<DnmFightModule>.Instance.RECOVER(Buff, nValueMgc, true, 1);
+                // Kind 2 (ATTACK_MGC) heals, as DoEffect notes (2-heal); ATTACK_WS deals weapon damage.
+                if (EffData.n_EFFECT_DIRECT == (int)EFFECT_CHANGE.ATTACK_MGC)
+                    nHp = Singleton<DnmFightModule>.Instance.RECOVER(Buff, nValueMgc, true, 1);
+                else
+                    nHp = Singleton<DnmFightModule>.Instance.HP_PH_DT(Buff, -nValueMgc, true, 1, 1);
             }
             break;
             case (int)EFFECT_CHANGE.ATTACK_MAXHPATCK:
@@ -1706,26 +1710,26 @@ public class CBuffModule
                     if (nEigen <= 0) return false;
                     // Existing buffs whose eigen equals n_VALUE are removed first. That eigen is
                     // then added to the immunity list, so new ones are refused.
-                    List<long> listBuff = GetListForBuffStack(nValue);
+                    List<long> listBuff = TargetCre.m_BuffSet.GetListForBuffStack(nValue);
                     if (listBuff != null)
                     {
                         for (int i = 0; i < listBuff.Count; i++)
                         {
                             long nBuffId = listBuff[i];
-                            CBuffEffect GetBuff = Get(nBuffId);
-                            if (GetBuff != null) { DelEffect(GetBuff); GetBuff = null; }
-                            if (m_dicBuff != null)
-                                m_dicBuff.Remove(nBuffId);
+                            CBuffEffect GetBuff = TargetCre.m_BuffSet.Get(nBuffId);
+                            if (GetBuff != null) { TargetCre.m_BuffSet.DelEffect(GetBuff); GetBuff = null; }
+                            if (TargetCre.m_BuffSet.m_dicBuff != null)
+                                TargetCre.m_BuffSet.m_dicBuff.Remove(nBuffId);
                         }
                     }
-                    bool bReg = AddResist(nValue);
+                    bool bReg = TargetCre.m_BuffSet.AddResist(nValue);
                     return bReg;
                 }
             #endregion
             case (int)EFFECT_STATE.ATTACK_AFSTIFF:
                 int nMissTimes = nValue;
                 if (nMissTimes < 0)
-                    m_nMissAtkTimes = 0;
+                    nMissTimes = 0;
                 if(TargetCre.m_BuffSet != null)
                     TargetCre.m_BuffSet.m_nMissAtkTimes = nMissTimes;
                 break;
