@@ -191,12 +191,12 @@ public abstract class CardDetail<T> : UIViewContainer where T : BaseCard
         labelActiveSkillDesc.text = ConstDataUtil.GetSkillContent(Data.ActiveSkillID);
         labelActiveSkillName.text = ConstDataUtil.GetSkillName(Data.ActiveSkillID);
         SKILL_DATA dataSkill = ConstDataUtil.GetRowData<SKILL_DATA>(ConstDataTables.SKILL_DATA, ConstDataUtil.FullToHalf(Data.ActiveSkillID));
-        // The else branch still writes to activeSkillCostLabel, so a null label throws when the
-        // skill row is missing.
+        // The else branch clears activeSkillCostLabel only when the label is assigned, so a null
+        // label is skipped when the skill row is missing.
         if (dataSkill != null && activeSkillCostLabel != null) {
             activeSkillCostLabel.text = ConstDataUtil.GetUIText(837).Replace("$V1", dataSkill.n_COST.ToString());
         }
-        else {
+        else if (activeSkillCostLabel != null) {
             activeSkillCostLabel.text = string.Empty;
         }
 
