@@ -270,10 +270,12 @@ public class CardDetailPanelController : CardDetail<CardItem>
                 return;
             }
 
-            btnAutoMountEquipment.gameObject.SetActive(true);
-            bIsTeammate = false;
+            bool bIsAgent = refCard.CardType == BaseCard.eCardType.AGENTCARD;
+            btnAutoMountEquipment.gameObject.SetActive(!bIsAgent);
+            bIsTeammate = bIsAgent;
             UpdateInfo();
-            preservedWeaponID = refCard.WeaponID;
+            if (!bIsAgent)
+                preservedWeaponID = refCard.WeaponID;
         }
 
         base.OnShow(info); 
