@@ -396,6 +396,7 @@ public class CardEvolvePanelController : UIViewContainer
 
     void OnDestroy()
     {
+        ModuleBase<CardModule>.Instance.OnCardEvolveComplete -= HandleOnCardEvolveComplete;
         CloseResource();
     }
 
@@ -774,8 +775,8 @@ public class CardEvolvePanelController : UIViewContainer
                     }
                 }
             }
-            // With needQuantity zero, this array is empty and indexing element 0 throws.
-            if (refSelectedCards[0] == null)
+            // Any empty slot, including those left null when candidates run short, blocks evolving.
+            if (System.Array.IndexOf(refSelectedCards, null) >= 0)
             {
                 hasMaterial = false;
             }
@@ -865,11 +866,17 @@ public class CardEvolvePanelController : UIViewContainer
 
     void HandleOnCardEvolveComplete(bool success)
     {
+        ModuleBase<CardModule>.Instance.OnCardEvolveComplete -= HandleOnCardEvolveComplete;
         if (success)
         {
             // The effect prefab comes from the loader cache. If loading failed on line 469, this
             // content is not there.
             GameObject EffectA = DNMTools.ClonePrefabToParent(GetLoaderContent<GameObject>(evolveFxPrefabPath), gameObject);
+            if (EffectA == null)
+            {
+                OnEvolveComplete();
+                return;
+            }
             NGUITools.SetLayer(EffectA, Root3D.layer);
             Vector3 localPos = EffectA.transform.localPosition;
             // Pushes the effect to z = 100 within this panel.
