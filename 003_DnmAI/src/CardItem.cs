@@ -358,6 +358,7 @@ public class CardItem : BaseCard
         }
         // Rare is stored as a byte, so values outside 0 to 255 wrap.
         this.cardSyncInfo.m_iRare = (byte)rare;
+        this.UpdateEnhanceInfo();
         //触发事件
         if (null != this.OnVariablesChanged)
         {
@@ -372,14 +373,14 @@ public class CardItem : BaseCard
             return;
         }
         this.cardSyncInfo.m_iEXP = exp;
+        // The enhancement rows are recomputed before listeners are notified, so a handler that
+        // reads Attack, Defence or HealthPoint sees the new enhancement cap.
+        this.UpdateEnhanceInfo();
         //触发事件
         if (null != this.OnVariablesChanged)
         {
             this.OnVariablesChanged();
         }
-        // Listeners are notified before the enhancement rows are recomputed, so a handler that
-        // reads Attack, Defence or HealthPoint sees the old enhancement cap.
-        this.UpdateEnhanceInfo();
     }
 
     public virtual void UpdateEquipment(int itemID, ItemType partType)
@@ -605,13 +606,12 @@ public class CardItem : BaseCard
         {
             cardSyncInfo.m_iDefEnhanceExp = exp;
         }
+        this.UpdateEnhanceInfo();
         //触发事件
         if (null != this.OnVariablesChanged)
         {
             this.OnVariablesChanged();
         }
-        // This runs after the event, so listeners see the stale capped enhancement rows.
-        this.UpdateEnhanceInfo();
     }
 
     public STRENGTHEN_INFO EnhanceHPInfo
