@@ -456,10 +456,8 @@ public class CardListPanelController : UIViewContainer
             }
             break;
 		case CardListType.Agent:
-			if (selectedList.Count > 0) {
-				// A card that is already the player's agent cannot be confirmed again.
-				ConfirmBtn.isEnabled = !selectedList [0].IsPlayerAgent ();
-			}
+			// A card that is already the player's agent cannot be confirmed again.
+			ConfirmBtn.isEnabled = selectedList.Count > 0 && !selectedList [0].IsPlayerAgent ();
 			break;
 		case CardListType.ChangeSkill:
 			ConfirmBtn.isEnabled = selectedList.Count > 0;
