@@ -964,8 +964,9 @@ public class CardStrengthenController : UIViewContainer
             tempInfo.Add(temp);
         }
         
-		// The handler is added here and removed in OnHide, so repeated enhances while the screen
-		// stays open add it again each time.
+		// The handler is added here and removed in OnHide; any earlier subscription is removed
+		// first so repeated enhances while the screen stays open keep a single one.
+		ModuleBase<CardModule>.Instance.OnCardEnhanceComplete -= OnEnhanceServerResponse;
 		ModuleBase<CardModule>.Instance.OnCardEnhanceComplete += OnEnhanceServerResponse;
         ModuleBase<CardModule>.Instance.CommandEnhance(sourceCardData, tempInfo, type);
 
@@ -1022,12 +1023,15 @@ public class CardStrengthenController : UIViewContainer
             }
         }
 
+        bool bReported = false;
         for (int i = 1; i <= STRENGTHEN_GROUP_NUM; ++i) {
             if (materialData[i - 1] != null && evolveEffects[i - 1] != null) {
-                // Only the first slot's effect reports completion, and only if slot one holds a
-                // material and has an effect.
-                if (i == 1)
+                // Only the first slot that holds a material and has an effect reports completion.
+                if (!bReported)
+                {
+                    bReported = true;
                     evolveEffects[i - 1].Execute(OnFusionComplete);
+                }
                 else
                     evolveEffects[i - 1].Execute(null);
             }
