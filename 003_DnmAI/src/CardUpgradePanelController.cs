@@ -536,7 +536,7 @@ public class CardUpgradePanelController : UIViewContainer
 					num2 += this.refSelectedCards[j].FusionExp;
 				}
 			}
-			int num3 = this.cardDataCache.CalculateLV(num2);
+			int num3 = this.cardDataCache.CalculateLV(num2 + this.refCard.Exp - ConstDataUtil.GetExpForLevel(this.refCard.Level, false));
 			this.ResetAttrLabel();
 			if (num3 != this.refCard.Level)
 			{
@@ -654,6 +654,7 @@ public class CardUpgradePanelController : UIViewContainer
 	/// </summary>
 	public void CardUpgrade(UIView view)
 	{
+		ModuleBase<CardModule>.Instance.OnCardFusionComplete -= new Action<bool, float>(this.HandleOnCardFusionComplete);
 		ModuleBase<CardModule>.Instance.OnCardFusionComplete += new Action<bool, float>(this.HandleOnCardFusionComplete);
 		ModuleBase<CardModule>.Instance.CommandUpgrade(this.refCard, this.GetSelectedCards());
 	}
