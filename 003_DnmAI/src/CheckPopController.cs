@@ -119,15 +119,14 @@ public class CheckPopController : UIView
 
             CheckUIMsgType = param.Type;
 
-            // OK is assigned, which replaces any earlier handler. Cancel is added with +=, so
-            // every show adds one more cancel handler.
+            // OK and Cancel are assigned, which replaces any earlier handler.
             UIEventListener.Get(OkButton).onClick = param.OnOKButtonClick;
             if (param.OnCancelButtonClick == null)
             {
-                UIEventListener.Get(CancelButton).onClick += Close;
+                UIEventListener.Get(CancelButton).onClick = Close;
             }
             else
-                UIEventListener.Get(CancelButton).onClick += param.OnCancelButtonClick;
+                UIEventListener.Get(CancelButton).onClick = param.OnCancelButtonClick;
         }
 
         // If info is null, this uses the message type left over from the previous show.
@@ -209,9 +208,9 @@ public class CheckPopController : UIView
             MaxSell.text = nValue.ToString();
         MaxNum = nValue;
 
-        // One button step moves the slider by one unit. With MaxNum 1 this divides by zero, and
-        // the float result is infinity, not an exception.
-        rangePerStep = 1f / (MaxNum - 1);
+        // One button step moves the slider by one unit. With MaxNum 1 the whole range is one
+        // step.
+        rangePerStep = MaxNum == 1 ? 1f : 1f / (MaxNum - 1);
         if (MaxNum == 1)
             NumRange = StandardValue;
         else
@@ -290,6 +289,7 @@ public class CheckPopController : UIView
         }
 
         ItemSellNum = num;
+        lastInputValue = num;
         SetSellNum(ItemSellNum);
         SetSellPrice(ItemPrice * ItemSellNum);
 
