@@ -205,9 +205,10 @@ public abstract class ComicBlock : MonoBehaviour, IOperation
         UpdateState(nowState);
         if (transitionCallback != null)
         {
-            transitionCallback(this);
-            // Cleared after the call so a single Execute reports completion once.
+            Action<IOperation> callback = transitionCallback;
+            // Cleared before the call so a single Execute reports completion once.
             transitionCallback = null;
+            callback(this);
         }
     }
 
