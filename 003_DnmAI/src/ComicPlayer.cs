@@ -39,7 +39,7 @@ public class ComicPlayer : UIView
     /// <summary>
     /// 判斷是否正在放映漫畫或是換頁動畫
     /// </summary>
-    public bool IsPlaying { get { return IsLoading ? true : templatePage.IsPlaying || comicPage.IsPlaying; } }
+    public bool IsPlaying { get { return IsLoading ? true : (templatePage != null && templatePage.IsPlaying) || (comicPage != null && comicPage.IsPlaying); } }
 
     /// <summary>
     /// 紀錄此漫畫Item
@@ -347,8 +347,8 @@ public class ComicPlayer : UIView
 
     public void ShowStoryReviewMode()
     {
-        // Assumes the page has loaded and has at least as many stages as blocks.
-        for (int i = 0, iMax = comicPage.BlockNum; i < iMax; ++i)
+        // Assumes the page has loaded; only blocks that have a matching stage are handled.
+        for (int i = 0, iMax = Math.Min(comicPage.BlockNum, item.LocationList.Count); i < iMax; ++i)
         {
             DNMComicBlock block = (DNMComicBlock)comicPage.BlockList[i];
             StageItem entity = item.LocationList[i];
