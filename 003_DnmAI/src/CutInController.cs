@@ -149,16 +149,14 @@ public class CutInController : Singleton<CutInController> {
 	{
 		DnmAI.DnmAIModule.Instance.OnCutInFinish();
 		
-		// Without a callback the play flag stays set and the notify timer keeps running, so later
-		// StartCutIn calls return early.
-		if(m_CallBackFunc == null)
-			return;
-		
+		// The play flag and notify timer are cleared even without a callback, so later
+		// StartCutIn calls can run.
 		m_NotifyTimer.Reset();
 		m_NotifyTimer.IsStop = true;
 		m_CreatureID = 0;
 		m_bPlay = false;
-		m_CallBackFunc.Invoke();
+		if(m_CallBackFunc != null)
+			m_CallBackFunc.Invoke();
 	}
 
 	/// <summary>
