@@ -73,7 +73,7 @@ public class DNMPatchManager
     // 停止
     public void Stop()
     {
-        if (loader.IsRunning == false)
+        if (loader.IsRunning == false && loader.IsPaused == false)
         {
             return;
         }
@@ -85,6 +85,10 @@ public class DNMPatchManager
         // and clears it.
         pathList = new List<string>();
         loader = new MultiLoader();
+        loader.UseLoaderCache = false;
+        loader.OnComplete += new System.Action(LoadCompleteHandler);
+        loader.OnError += new System.Action<string, string>(ErrorHandler);
+        loader.OnItemComplete += new System.Action<string, object>(ItemCompleteHandler);
     }
 
     public void Load(string path)
