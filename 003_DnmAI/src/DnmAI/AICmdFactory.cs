@@ -87,8 +87,8 @@ public class AICmdFactory
 		if (cItem == null)
 			return null;
 
-		// CreateObject builds a default instance, so settings given in Init such as
-		// m_nFindRoleType, m_bLessHP or m_nResFaciton are not present on the returned object.
+		// CreateObject builds a new instance that carries settings given in Init such as
+		// m_nFindRoleType, m_bLessHP or m_nResFaciton.
 		return cItem.CreateObject();
 	}
 }
@@ -630,8 +630,8 @@ public class AI_Act_FromHateTarget : CSyntax_Action
 
 		Creature.CCreature RetCre = null;
 
-		// Lowest HP wins; on equal HP the earlier hate entry stays. Dead units and units out of
-		// the game are not filtered here.
+		// Lowest HP wins; on equal HP the earlier hate entry stays. Dead units are skipped; units
+		// out of the game are not filtered here.
 		for (int i = 0; i < hateList.GetCount(); ++i)
 		{
 			HateData hateAsk = hateList.m_List[i];
@@ -642,6 +642,11 @@ public class AI_Act_FromHateTarget : CSyntax_Action
 			}
 			
 			if (AskCre.ID == FromCre.ID) 
+			{
+				continue;
+			}
+			
+			if (AskCre.IsDead())
 			{
 				continue;
 			}
@@ -685,6 +690,11 @@ public class AI_Act_FromHateTarget : CSyntax_Action
 			}
 			
 			if (AskCre.ID == FromCre.ID) 
+			{
+				continue;
+			}
+
+			if (AskCre.IsDead())
 			{
 				continue;
 			}
@@ -922,7 +932,7 @@ public class AI_Act_FindNearRoleType : AI_Act_FindNear
 
 	public override CSyntaxItem CreateObject()
 	{
-		CSyntaxItem cItem = new AI_Act_FindNearRoleType();
+		CSyntaxItem cItem = new AI_Act_FindNearRoleType() { m_nFindRoleType = m_nFindRoleType };
 		return cItem;
 	}
 
@@ -960,7 +970,7 @@ public class AI_Act_FindHP : CSyntax_Action
 	
 	public override CSyntaxItem CreateObject()
 	{
-		CSyntaxItem cItem = new AI_Act_FindHP();
+		CSyntaxItem cItem = new AI_Act_FindHP() { m_bLessHP = m_bLessHP, m_nResFaciton = m_nResFaciton };
 		return cItem;
 	}
 
