@@ -79,8 +79,8 @@ namespace DnmAI
         }
         public override void Run()
         {
-            // Nothing in Run sets this flag, so Run keeps going on each tick until the status
-            // moves on.
+            // Run sets this flag when it issues the dead command, so later ticks do nothing until
+            // the command finishes.
             if (m_bSendCommand)
                 return;
 
@@ -170,6 +170,7 @@ namespace DnmAI
                 m_bScreenShow = true;
             }
 
+            m_bSendCommand = true;
             ActorDeadCommand kCmd = new ActorDeadCommand();
             kCmd.commandType = ActorCommandType.Dead;
             kCmd.ScreenShow = m_bScreenShow;
