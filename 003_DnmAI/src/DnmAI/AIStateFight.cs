@@ -239,6 +239,7 @@ namespace DnmAI
                 return;
             bool isRemoved = m_DnmMachine.m_Behaviour.RemoveCastingFx();
 
+            bool bWasCasting = m_DnmMachine.MyCreature.Casting;
             m_DnmMachine.MyCreature.Casting = false;
             SKILL_DATA oSkillDat = m_DnmMachine.MyCreature.PrepareSkill;
             if (oSkillDat == null)
@@ -249,9 +250,9 @@ namespace DnmAI
             // 大絕技要進入cutin
             if (m_DnmMachine.MyCreature.PrepareSkill.n_SKILL_TYPE == (int)SkillType.SpecialSkill)
             {
-                // The cut-in, cooldown and cost display fire only while no command is marked sent,
-                // so they happen once per cast.
-                if(m_bSendCommand == false)
+                // The cut-in, cooldown and cost display fire while no command is marked sent, or
+                // when a timed cast ends, so they happen once per cast.
+                if(m_bSendCommand == false || bWasCasting)
                 {
                     // SkillCastOut runs as the cut-in's callback, after the cut-in ends.
                     Singleton<CutInController>.Instance.StartCutIn(m_DnmMachine.MyCreature, SkillCastOut);
