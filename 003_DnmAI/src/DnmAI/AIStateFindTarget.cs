@@ -592,6 +592,7 @@ namespace DnmAI
 						}
 						m_MyAI.MyCreature.PrepareSkill = sdNullTar;
 						m_MyAI.m_vAtkPos = new Vector3(fRandNullPosX, 0, fRandNullPosZ);
+						TargetID = 0;
 					}
 					
 					if ( CheckAtkRange(m_MyAI.MyCreatureID, TargetID) > 0 )
@@ -626,9 +627,9 @@ namespace DnmAI
 
 						MoveToTarget(new Vector3(fAtkPosX, 0, fAtkPosZ));
 						
-						// This stores e_ToFindHp rather than e_ToRandCreTar, so the guard above
-						// does not hold and a new random target is picked every tick.
-						m_MyAI.m_nAICmd = (int)EN_ACTION_CMD.e_ToFindHp;
+						// Marks the command as started, so the guard above skips picking a new
+						// random target on later ticks.
+						m_MyAI.m_nAICmd = (int)EN_ACTION_CMD.e_ToRandCreTar;
 						TarPos = new Vector3(m_MyAI.m_vAtkPos.x, m_MyAI.m_vAtkPos.y, m_MyAI.m_vAtkPos.z);
 						SKILL_DATA sdRandCre = m_MyAI.MyCreature.GetSlotSkill(m_MyAI.m_CurAI.n_X - 1);
 						if ( sdRandCre == null )
@@ -642,6 +643,7 @@ namespace DnmAI
 						}
 						m_MyAI.MyCreature.PrepareSkill = sdRandCre;
 						m_MyAI.m_vAtkPos = new Vector3(fAtkPosX, 0, fAtkPosZ);
+						TargetID = CreRandTar.ID;
 					}
 					
 					if ( CheckAtkRange(m_MyAI.MyCreatureID, TargetID) > 0 )
@@ -692,6 +694,7 @@ namespace DnmAI
 						}
 						m_MyAI.MyCreature.PrepareSkill = sdMaxHate;
 						m_MyAI.m_vAtkPos = new Vector3(fAtkPosX, 0, fAtkPosZ);
+						TargetID = hate.m_nIdentify;
 					}
 					
 					if ( CheckAtkRange(m_MyAI.MyCreatureID, TargetID) > 0 )
