@@ -60,6 +60,10 @@ namespace DnmAI
                 m_MyAI.m_Behaviour.DoCmd(cmd1);
             }
 
+            if (m_MyAI.m_Behaviour == null || m_MyAI.MyCreature == null)
+            {
+                return;
+            }
             float fRate = m_MyAI.MyCreature.m_BaseData.f_MODEL_RATE;
             // Scales uniformly from the base data rate; a rate of 1.5 gives a local scale of (1.5,
             // 1.5, 1.5).
