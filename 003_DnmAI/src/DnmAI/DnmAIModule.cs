@@ -357,8 +357,8 @@ namespace DnmAI
 
             int nBornNum = m_ConstScene.n_MOB_BORN_NUM;
             int nBossID = ModuleBase<SaveDataMgr>.Instance.GetBossID() > 0 ? ModuleBase<SaveDataMgr>.Instance.GetBossID() : m_ConstScene.n_BOSS_ID;
-            // The boss takes the first ID after the field mobs so that GetAIMachine can find it
-            // right after.
+            // The boss takes the first ID after the field mobs; its machine exists only once
+            // the models are built.
             m_nNewMobID--;
             bool bBossInit = InitMob(m_nNewMobID, nBossID, true, 0, nBornNum, null);
 
@@ -518,6 +518,15 @@ namespace DnmAI
 
             MakeActorModel(); //建立模型 
             MakeMobModel();
+
+            Creature.CCreature BossCre = GetBoss();
+            DnmMachineBoss BossAI = BossCre != null ? GetAIMachine(BossCre.ID) as DnmMachineBoss : null;
+            if (BossAI != null && BossAI.m_BossData != null &&
+                BossAI.m_BossData.m_PreAvatar != null && BossAI.m_BossData.m_PreAvatar.m_nGrade > 0)
+            {
+                BossAI.m_Behaviour.m_Behaviour.SendMessage("SetActorGrade",
+                    BossAI.m_BossData.m_PreAvatar.m_nGrade, SendMessageOptions.DontRequireReceiver);
+            }
 
             ModuleBase<BattleModule>.Instance.LoadBattleUIFx();
             Singleton<BattleUIController>.Instance.LoadBattleItem();
@@ -3871,7 +3880,12 @@ namespace DnmAI
             }
 
 
-            // TempAI is used here even when it was not found above.
+            // Without a machine there is nothing to move.
+            if (TempAI == null)
+            {
+                Singleton<PlayCtrller>.Instance.m_n64MoveID = 0;
+                return;
+            }
             if (TempAI.CurState is AIStateMoveTouch)
             {
                 AIStateMoveTouch MoveTouch = (AIStateMoveTouch)TempAI.CurState;
