@@ -487,6 +487,8 @@ namespace DnmAI
 
             //-------沒有設定成功-------
             long nActorID = m_Behaviour.ActorID;
+            if (m_CreaturePool == null)
+                return;
             // An actor missing from the pool is logged and left in its current state.
             if (!m_CreaturePool.ContainsKey(nActorID))
             {
