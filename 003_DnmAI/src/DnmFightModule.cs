@@ -908,9 +908,9 @@ public class DnmFightModule : Singleton<DnmFightModule>
         float fRate = 1f + fAttackBoost + fNewAtk - fDamageDown - fAtkDamageFix;
         float fHurt = nAddHP * fRate;
         nAddHP = Mathf.RoundToInt(fHurt);
-        // The flat defence is subtracted after rounding. Damage is carried as a negative number
-        // here, so subtracting a positive defence makes the hit larger in magnitude, not smaller.
-        nAddHP -= nDamageDown;
+        // The flat defence is applied after rounding. Damage is carried as a negative number
+        // here, so adding a positive defence makes the hit smaller in magnitude.
+        nAddHP += nDamageDown;
         //-- 最小伤害值为-1 --
         if (nAddHP >= 0)
         {
