@@ -45,6 +45,10 @@ public class DnmMachineJoinMob : DnmAI.DnmAIStateMachine
         CCountDownTimer AIActTimer = new CCountDownTimer( DnmAI.DnmAIStateMachine.m_fConstAISec );  // 改成和程式更新時間一樣
         AIActTimer.IsStop = true;
         this.AttachTimer( (int)DnmAI.DnmCountDown.e_Count_AIAction, AIActTimer );
+        if( MyCreature == null )
+        {
+            return;
+        }
         // 讀取起始的AI
         m_CurAI = DnmAI.AIStateBaseFindTarget.Get_AICOMBAT( MyCreature.AIAction );
         if( m_CurAI != null )
