@@ -311,7 +311,10 @@ public class DramaController : UIViewContainer
             transform.localPosition = position;
             transform.localEulerAngles = angle;
             nameGroup.transform.localPosition = namePos;
-            loader.Content.PlayAnimation(message.SpeakerAnimate);
+            if (loader.Content != null)
+            {
+                loader.Content.PlayAnimation(message.SpeakerAnimate);
+            }
             NameField.text = message.SpeakerName;
         }
         else
