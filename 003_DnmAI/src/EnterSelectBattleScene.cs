@@ -255,8 +255,7 @@ public class EnterSelectBattleScene : Singleton<EnterSelectBattleScene>
 	{
 		if(AutoStartTimer != null)
 		{
-			// The timer is never cleared after it ends, so DoCmd is called again every frame while
-			// it stays ended.
+			// The timer is cleared once it ends, so DoCmd is called only once.
 			AutoStartTimer.Update(-1.0f);
 			if(AutoStartTimer.IsEnd)
 			{
@@ -264,6 +263,7 @@ public class EnterSelectBattleScene : Singleton<EnterSelectBattleScene>
 				{
 					SelectScene.DoCmd();
 				}
+				AutoStartTimer = null;
 			}
 		}
 	}
