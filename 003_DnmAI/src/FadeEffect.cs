@@ -89,7 +89,7 @@ public class FadeEffect : UIEffect
             return;
         }
 
-        tween.Sample(1f, false);
+        tween.Sample(IsReverse ? 0f : 1f, false);
         tween.enabled = false;
         EventDelegate.Remove(tween.onFinished, TweenEndHandler);
         TweenEndHandler();
