@@ -74,19 +74,24 @@ public class FrameController : MonoBehaviour
                 int pos = data.name.IndexOf(Prefix);
                 if (pos != -1)
                 {
-                    // Everything after the prefix must parse as an integer, or int.Parse throws.
-                    int frame = int.Parse(data.name.Substring(pos + Prefix.Length));
+                    // Names whose text after the prefix is not an integer are skipped.
+                    int frame;
 
-                    if (frame >= StartFrame && frame <= EndFrame)
+                    if (int.TryParse(data.name.Substring(pos + Prefix.Length), out frame) && frame >= StartFrame && frame <= EndFrame)
                     {
                         result.Add(data.name);
                     }
                 }
             }
-            // The sort is by string, so unpadded numbers order as 1, 10, 2.
-            result.Sort();
+            // The sort is by frame number, so unpadded numbers order as 1, 2, 10.
+            result.Sort((a, b) => ParseFrame(a).CompareTo(ParseFrame(b)));
         }
 
         return result;
+    }
+
+    private int ParseFrame(string name)
+    {
+        return int.Parse(name.Substring(name.IndexOf(Prefix) + Prefix.Length));
     }
 }
