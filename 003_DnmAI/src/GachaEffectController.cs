@@ -474,6 +474,8 @@ public class GachaEffectController : UIView
 	void ResetNeedCheckVar()
 	{
 		ToyFXEggObj = null;
+		LastGachaResultObjData = null;
+		TempGachaResultObjList = null;
 	}
 	
 	void DestroyGachaResultResource()
@@ -1221,6 +1223,10 @@ public class GachaEffectController : UIView
 
     void PlayBlowUpEggFX(string blowUpFXPrefabPath, GameObject parent)
     {
+        // A working copy is taken because results are removed from the front as the player taps
+        // through them. The original list is still needed for cleanup.
+        TempGachaResultObjList = new List<GachaResultObjData>(CurrentGachaResultObjList);
+
         GameObject blowUpFX = AddClonedPrefabObj(blowUpFXPrefabPath, parent);
         
         if (blowUpFX == null)
@@ -1235,10 +1241,6 @@ public class GachaEffectController : UIView
         {
             OnDisableEggTiming();
         }
-
-        // A working copy is taken because results are removed from the front as the player taps
-        // through them. The original list is still needed for cleanup.
-        TempGachaResultObjList = new List<GachaResultObjData>(CurrentGachaResultObjList);
 
         AddFXEffectAutoDestroy(blowUpFX, OnGachaResultObjShowUpFinished);
     }
