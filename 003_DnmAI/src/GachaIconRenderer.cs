@@ -67,7 +67,7 @@ public class GachaIconRenderer:AbstractItemRenderer {
             } catch (DivideByZeroException) {
                 Debug.LogWarning(string.Format("轉蛋價格為零, id={0}",info.DataRef.n_ID));
             }
-            if (counter > 0) ShowCount(counter); 
+            if (counter > 0) ShowCount(counter); else HideCount();
         }
     }
     private void ClickHandler(){
