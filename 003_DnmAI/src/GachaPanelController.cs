@@ -241,7 +241,7 @@ public class GachaPanelController:UIViewContainer {
         gachaTypeSelector.Invalidate(true);
         gachaTypeSelector.Refresh(true);
         gachaTypeSelector.OnSelectionChanged += GachaTypeChangedHandler;
-        GachaTypeChangedHandler();
+        if (gachaTypeSelector.DataProvider != null && gachaTypeSelector.DataProvider.Count > 0) GachaTypeChangedHandler();
         if (gachaEffect != null) gachaEffect.Hide(true);
         UpdateButtons();
     }
