@@ -58,11 +58,11 @@ public class GalleryListSelector :  SelectorBase<IIIUSTRATIONS, SelectorOption>
 		return reObject;
 	}
 
-	public ITEM_DATA FindData(int itemID)
+	public IIIUSTRATIONS FindData(int galleryID)
 	{
-		foreach(ITEM_DATA disc in dataProvider)
+		foreach(IIIUSTRATIONS disc in dataProvider)
 		{
-			if(disc.n_ID == itemID)
+			if(disc.n_ID == galleryID)
 			{
 				return disc;
 			}
