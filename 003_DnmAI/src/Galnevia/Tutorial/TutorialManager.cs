@@ -273,7 +273,23 @@ namespace Galnevia.Tutorial
 
             Debug.Log("開始教學, script=" + scriptName);
 
-            currentScript.Execute(data, TutorialEndHandler);
+            TutorialScript startedScript = currentScript;
+            currentScript.Execute(data, isDone =>
+            {
+                // A script replaced by a newer one only cleans itself up and reports failure.
+                if (startedScript != currentScript)
+                {
+                    string staleName = startedScript.GetType().ToString();
+                    startedScript.StopAllCoroutines();
+                    NGUITools.Destroy(startedScript);
+                    if (TutorialFailEvent != null)
+                    {
+                        TutorialFailEvent.Invoke(staleName);
+                    }
+                    return;
+                }
+                TutorialEndHandler(isDone);
+            });
             return true;
         }
 
