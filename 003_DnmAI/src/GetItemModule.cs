@@ -65,7 +65,8 @@ public class GetItemModule : ModuleBase<GetItemModule> {
             dataList.AddRange(AddPlayerInfoReward(res.PlayerNotifyInfo));
         }
         if (res.PlayerPVPNotifyInfo != null) {
-            dataList.Add(AddPlayerPVPInfoReward(res.PlayerPVPNotifyInfo));
+            var pvpTip = AddPlayerPVPInfoReward(res.PlayerPVPNotifyInfo);
+            if (pvpTip != null) dataList.Add(pvpTip);
         }
         if (res.ItemNotifyInfo != null) {
             dataList.AddRange(AddItemReward(res.ItemNotifyInfo));
