@@ -108,6 +108,7 @@ public class HateData : System.IComparable<HateData>
     public bool UpdateTimer()
     {
         bool bDirty = false;
+        System.Collections.Generic.List<CCountDownTimer> endList = null;
         foreach ( System.Collections.Generic.KeyValuePair<CCountDownTimer, int> Each in m_dicTimer )
         {
             // 無效資料
@@ -120,8 +121,8 @@ public class HateData : System.IComparable<HateData>
             {
                 continue;
             }
-            // A timer that has ended is not removed, so it subtracts its amount again on every
-            // later call while IsEnd stays true; a zero amount skips the timer entirely.
+            // A timer that has ended is removed after the loop, so it subtracts its amount only
+            // once; a zero amount skips the timer entirely.
             Key.Update();
             if ( Key.IsEnd )
             {
@@ -130,6 +131,18 @@ public class HateData : System.IComparable<HateData>
                 int nReg = -Each.Value;
                 bDirty = true;
                 AddTempValue( nReg );
+                if ( endList == null )
+                {
+                    endList = new System.Collections.Generic.List<CCountDownTimer>();
+                }
+                endList.Add( Key );
+            }
+        }
+        if ( endList != null )
+        {
+            foreach ( CCountDownTimer EndKey in endList )
+            {
+                m_dicTimer.Remove( EndKey );
             }
         }
         return bDirty;
@@ -303,8 +316,8 @@ public class HateList
             newData.AddBaseValue( AddBase );
             newData.AddTempValue( AddTemp );
             newData.CreateTimer( AddTemp, fLifeSec );
-            // The first entry is added with no faction check.
-            if ( m_List.Count <= 0 )
+            // The first entry is added directly unless it is of the same faction.
+            if ( m_List.Count <= 0 && m_OwnerID * nHateID <= 0 )
             {
                 m_List.Add( newData );
                 return true;
