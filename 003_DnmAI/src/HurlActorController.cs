@@ -74,8 +74,8 @@ public class HurlActorController : Singleton<HurlActorController>
     public void StartHurl(Actor3DBehaviour actor)
     {
         if (actor == null) return;
-        // Only one character can be thrown at a time; this reference is never cleared, so later
-        // calls return early.
+        // Only one character can be thrown at a time; this reference is cleared when the drop
+        // finishes, so calls made before then return early.
         if ( m_Actor3DBehaviour != null) return;
 
         actor.HideOther();
@@ -222,7 +222,7 @@ public class HurlActorController : Singleton<HurlActorController>
         tweenPostion.method = UITweener.Method.EaseIn;
         tweenPostion.delay = 0.5f;
         tweenPostion.steeperCurves = true;
-        EventDelegate.Add(tweenPostion.onFinished, OnDropFinish);
+        EventDelegate.Add(tweenPostion.onFinished, OnDropFinish, true);
 
         Singleton<CameraShakeController>.Instance.ShakeCamera(20);
 
@@ -241,5 +241,6 @@ public class HurlActorController : Singleton<HurlActorController>
         {
             NGUITools.SetActive(child.gameObject, false);
         }
+        m_Actor3DBehaviour = null;
     }
 }
