@@ -63,7 +63,11 @@ public class ImagePlayer : MonoBehaviour
     public void Play()
     {
         if (isPlaying)
+        {
+            var list = imageList;
             Stop();
+            imageList = list;
+        }
 
         isPlaying = true;
 
@@ -75,13 +79,18 @@ public class ImagePlayer : MonoBehaviour
     public void Stop()
     {
         isPlaying = false;
+        if (tweener != null)
+        {
+            tweener.enabled = false;
+            tweener.RemoveOnFinished();
+        }
         Clean();
     }
 
     private void Clean()
     {
-        // The list is set to null here, so the images from a finished or stopped run are gone.
-        imageList = null;
+        // The list is replaced with a new empty one here, so the images from a finished or stopped run are gone.
+        imageList = new List<ImageInfo>();
 
         image.mainTexture = null;
     }
