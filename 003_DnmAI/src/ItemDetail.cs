@@ -34,7 +34,8 @@ public abstract class ItemDetail<T> : UIView where T : BaseItem
     {
         labelName.text = ConstDataUtil.GetItemName(refItem.ItemID);     
         labelPart.text = ConstDataUtil.GetVariableText(5, (int)refItem.Type);
-        labelTip.text = ConstDataUtil.GetItemInfo(refItem.ItemID);
+        if (null != labelTip)
+            labelTip.text = ConstDataUtil.GetItemInfo(refItem.ItemID);
 
         ItemIcon.UpdateValue(refItem.ItemID);
 
