@@ -190,7 +190,7 @@ public class ItemPanelController : UIViewContainer
             CardItem[] cards = info as CardItem[];
             BackpackItem equipment = ModuleBase<ItemModule>.Instance.FindItemByUID(preservedEquipmentUID);
             
-            if (cards.Length == 0 && equipment != null)
+            if (cards.Length == 0 || equipment == null)
             {
             }
             else
