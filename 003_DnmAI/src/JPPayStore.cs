@@ -208,9 +208,10 @@ public class PayStoreModule : ModuleBase<PayStoreModule>
     private void Call_GetDiamondGoodsCallBack(bool success)
     {
         if (_GetDiamondGoodsCallBack == null) { return; }
-        _GetDiamondGoodsCallBack(success);
-        // The callback is cleared after it is called, so each request reports once.
+        Action<bool> callBack = _GetDiamondGoodsCallBack;
+        // The callback is cleared before it is called, so each request reports once.
         _GetDiamondGoodsCallBack = null;
+        callBack(success);
     }
     /// <summary>
     /// 購買結果為成功時呼叫此方法執行杯購商品的扣款
