@@ -9,9 +9,9 @@ public static class ListExtension
         Random rand = new Random((int)DateTime.Now.Ticks);
         for (int i = 0; i < lst.Count - 1; i++)
         {
-            // Picking only from indices above i means no element ever stays in place, so this is
-            // Sattolo's single-cycle shuffle rather than a uniform shuffle.
-            int n = rand.Next(i + 1, lst.Count);
+            // Picking from indices i and above lets an element stay in place, so this is
+            // a uniform Fisher-Yates shuffle.
+            int n = rand.Next(i, lst.Count);
             T tmp = lst[n];
             lst[n] = lst[i];
             lst[i] = tmp;
