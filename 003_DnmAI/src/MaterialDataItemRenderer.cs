@@ -69,6 +69,7 @@ public class MaterialDataItemRenderer : AbstractItemRenderer
         }
         else
         {
+            isAvaiable = true;
             NGUITools.SetActive(infoView, false);
         }
     }
