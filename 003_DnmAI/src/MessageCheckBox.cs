@@ -133,18 +133,18 @@ public class MessageCheckBox : UIView
                 msg = Enum.GetName(typeof(Response_Result), info);
             }
 
-            // Shown again through OnShow as a message with only the default button.
-            OnShow(new MessageBoxShower(
+            // Shown again through Show as a message with only the default button.
+            Show(new MessageBoxShower(
                 msg
                 , new ButtonParam { buttonText = ConstDataUtil.GetUIText(522) }
-            ));
+            ), null, useTransition);
         }
         else if (info is string)
         {
-            OnShow(new MessageBoxShower(
+            Show(new MessageBoxShower(
                 (string)info
                 , new ButtonParam { buttonText = ConstDataUtil.GetUIText(522) }
-            ));
+            ), null, useTransition);
         }
     }
 
