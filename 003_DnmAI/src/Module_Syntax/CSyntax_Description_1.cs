@@ -47,6 +47,7 @@ namespace Module_Syntax
         //.. Construction
         public CSyntaxItemFactory()
         {
+            m_SyntaxClassPool = new List<CSyntaxItem>();
         }
         /// <summary>
         /// Names are compared without regard to case. Registering a name that already exists
