@@ -103,8 +103,7 @@ public class NotificationManager : UnityEngine.MonoBehaviour {
 	public void ScheduleLocalNotification(DateTime time, string alertBody, int badgeNumber, NotificationEvent.NotificationType notifyType)
 	{
 		UnityEngine.Debug.Log("NotificationManager->ScheduleLocalNotification->" + time.ToString());
-		// The base date has unspecified kind and no offset is applied, so the local clock time is
-		// counted as if it were UTC.
+		// The base date is UTC and the local clock time is converted to UTC before counting.
 		long localTime = transTo1970milSeconds(time);//當地時間要轉成1970 UTC時間
 		NotificationBinding.SetAlarmNotification(localTime, alertBody, notifyType.ToString());
 	}
@@ -136,9 +135,9 @@ public class NotificationManager : UnityEngine.MonoBehaviour {
 	/// <param name="date">Date.</param>
 	private long transTo1970milSeconds(DateTime date)
 	{
-		DateTime script = new DateTime(1970, 1, 1, 0, 0, 0);
+		DateTime script = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 		// A tick is 100 ns, so dividing by 10000 gives milliseconds.
-		long milTicks = (date.Ticks - script.Ticks) / 10000;
+		long milTicks = (date.ToUniversalTime().Ticks - script.Ticks) / 10000;
 		UnityEngine.Debug.Log("Smilsec =" + milTicks + "; sec = " + milTicks / 1000 + "; day = " + milTicks / 1000 / 60 / 60 / 24);
 		return milTicks;
 	}

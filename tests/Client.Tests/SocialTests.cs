@@ -862,7 +862,7 @@ public class SocialNotificationTests
 {
 	static long Millis(DateTime time)
 	{
-		return (time.Ticks - new DateTime(1970, 1, 1).Ticks) / 10000;
+		return (time.ToUniversalTime().Ticks - new DateTime(1970, 1, 1).Ticks) / 10000;
 	}
 
 	[Fact]
