@@ -44,10 +44,16 @@ public class PVPRivalListItem : MonoBehaviour
         labelGrade.text = ModuleBase<PVPModule>.Instance.GetGradeName(info.score);
         
         //  队长Lv显示
-        CardLv.text = ConstDataUtil.GetUIText(95,ConstDataUtil.GetCardLevel(Data.leaderCard.m_iEXP,Data.leaderCard.m_iRare));
+        if (Data.leaderCard != null)
+        {
+            CardLv.text = ConstDataUtil.GetUIText(95,ConstDataUtil.GetCardLevel(Data.leaderCard.m_iEXP,Data.leaderCard.m_iRare));
+        }
        
         //主动技能显示
-        SpriteActiveSkill.spriteName = ConstDataUtil.GetClassIconName((RoleType)(byte)ConstDataUtil.GetRoleType(Data.leaderCard.m_iCardID), ConstDataUtil.GetMagicArea(Data.leaderCard.m_iCardID));
+        if (Data.leaderCard != null)
+        {
+            SpriteActiveSkill.spriteName = ConstDataUtil.GetClassIconName((RoleType)(byte)ConstDataUtil.GetRoleType(Data.leaderCard.m_iCardID), ConstDataUtil.GetMagicArea(Data.leaderCard.m_iCardID));
+        }
         
         spriteGrade.spriteName = ModuleBase<PVPModule>.Instance.GetGradeIconName(info.score);
         spriteGradeBackground.spriteName = ModuleBase<PVPModule>.Instance.GetGradeIconBackgroundName(info.score);
@@ -59,7 +65,7 @@ public class PVPRivalListItem : MonoBehaviour
         }
 
         // 卡片背景色指向
-        int iMagicArea = ConstDataUtil.GetMagicArea(Data.leaderCard.m_iCardID);
+        int iMagicArea = Data.leaderCard != null ? ConstDataUtil.GetMagicArea(Data.leaderCard.m_iCardID) : 0;
         int pos = 1;
 
         // The magic area is expected to be a single bit flag. For example, 1<<2 = 4 gives pos 3
