@@ -79,9 +79,11 @@ public class PartyPanelController : UIViewContainer {
         // Save.
         if (isChangeLeader == true) {
             SelectMember(lastCardSlot);
+            lastCardSlot = null;
         }
         else if (isChangeSupport == true) {
             SelectMember(lastCardSlot);
+            lastCardSlot = null;
         }
         else {
             CardPanelOption option = new CardPanelOption();
