@@ -64,8 +64,8 @@ public class PocketItemRenderer : AbstractSelectorItemRenderer
         {
             if (AllowMultiSelect)
             {
-                // Multi-select shows the selected index plus 2; an index of 0 shows 2.
-                multiSelectionNumber.Number = SelectedIndex + 2;
+                // Multi-select shows the selected index plus 1; an index of 0 shows 1.
+                multiSelectionNumber.Number = SelectedIndex + 1;
             }
             else
             {
