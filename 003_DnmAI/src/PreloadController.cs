@@ -258,6 +258,10 @@ public class PreloadController : UIView
             this.imagePlayer.AddImage(texture, 512, 256);
             this.imagePlayer.Play();
         }
+        else
+        {
+            this.ImagePlayEndHandler();
+        }
     }
 
     private void Next()
