@@ -67,10 +67,15 @@ public class RectMaker
         {
             return;
         }
-        // A null or empty list returns before IdList is filled, and GetRectByIdx then only returns
-        // its fallback.
+        // A null list returns before IdList is filled, and GetRectByIdx then only returns
+        // its fallback. An empty list means every cell is free.
         if (vUsedRect.Count <= 0)
         {
+            IdList.AddRange(RectTable.Keys);
+            if (IdList.Count > 0)
+            {
+                IdList.Shuffle();
+            }
             return;
         }
 
