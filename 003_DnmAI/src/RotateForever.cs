@@ -27,9 +27,10 @@ public class RotateForever : MonoBehaviour
             tweenRotation.from += new Vector3(0, 0, m_fAddAng);
             tweenRotation.to += new Vector3(0, 0, m_fAddAng);
         }
-        // C# % keeps the sign, so clockwise values stay within (-360, 0].
-        tweenRotation.from.z %= 360;
-        tweenRotation.to.z %= 360;
+        // C# % keeps the sign, so clockwise start values stay within (-360, 0].
+        float wrap = tweenRotation.from.z - tweenRotation.from.z % 360;
+        tweenRotation.from.z -= wrap;
+        tweenRotation.to.z -= wrap;
         tweenRotation.ResetToBeginning();
         tweenRotation.Play(true);
     }
