@@ -467,9 +467,9 @@ public class SaveDataMgr : ModuleBase<SaveDataMgr>
 	}
 	
 		/// <summary>
-		/// Splits NormalDropNumber at random across eligible mobs. mobCount counts every pooled
-		/// mob, skipped ones included, so the "last mob takes the rest" branch fires only on the
-		/// final pooled entry. Without it, leftovers stay unassigned.
+		/// Splits NormalDropNumber at random across eligible mobs. mobCount counts only eligible
+		/// mobs, so the "last mob takes the rest" branch fires on the final eligible entry.
+		/// Without it, leftovers stay unassigned.
 		/// </summary>
 		private void AssignDropItem()
 	{
@@ -480,7 +480,12 @@ public class SaveDataMgr : ModuleBase<SaveDataMgr>
 			return;
 
 		System.Random rand = new System.Random();
-		int mobCount = m_SceneMobPool.Count;
+		int mobCount = 0;
+		foreach(KeyValuePair<long, CCreature> kvp in m_SceneMobPool)
+		{
+			if(CanDropItem(kvp.Value))
+				mobCount++;
+		}
 		foreach(KeyValuePair<long, CCreature> kvp in m_SceneMobPool)
 		{
 			if(NormalDropNumber <= 0)
@@ -523,6 +528,16 @@ public class SaveDataMgr : ModuleBase<SaveDataMgr>
 		}		
 	}
 	
+	private bool CanDropItem(CCreature creature)
+	{
+		if(creature == null)
+			return false;
+		CBoss boss = creature.IsBoss ? creature as CBoss : null;
+		if(ModuleBase<BattleModule>.Instance.IsSuddenEventBattle)
+			return boss != null && boss.m_nBossType == 1;
+		return !(boss != null && boss.m_nBossType == 1);
+	}
+
 	/// <summary>
 	/// Each card entry goes to one random mob whose table ID matches its SourceMob. Mobs already
 	/// holding a card are skipped, so two entries for the same source land on two different mobs.
