@@ -53,6 +53,7 @@ public class TextController : UIWindow<TextController>
 		if(obj != null)
 		{
             TextParam parm = (TextParam)obj;
+            HelpID = parm.helpInidex;
             TitleText.Text = parm.title;
             content.text = parm.content;
 		}
