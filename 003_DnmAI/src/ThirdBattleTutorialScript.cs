@@ -66,13 +66,13 @@ public class ThirdBattleTutorialScript : TutorialScript
 		if (item != null && item.needList.Count >= 1)
 		{
 			attackCardID = item.needList[0].value1;
-			// The battle already ended on an earlier run, so the whole tutorial is skipped rather
-			// than replayed.
-			if (item.Status == (int)Status.BattleEnd)
-			{
-				this.Skip();
-				yield break;
-			}
+		}
+		// The battle already ended on an earlier run, so the whole tutorial is skipped rather
+		// than replayed.
+		if (item != null && item.Status == (int)Status.BattleEnd)
+		{
+			this.Skip();
+			yield break;
 		}
 
 		UIManager.Instance.Popup(UIName.Drama, ConstDataUtil.GetIVariable(207), false, false, false);
