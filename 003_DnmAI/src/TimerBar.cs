@@ -56,7 +56,7 @@ public class TimerBar
 
         // The damage bar closes 1/10 of the gap each frame and snaps into place within 0.01. With
         // a gap of 0.5 it moves to 0.45 after one frame. The trailing stops when the timer ends.
-        if (!m_Timer.IsEnd && m_Slider.value != m_DamageSlider.value)
+        if (!m_Timer.IsEnd && m_DamageSlider != null && m_Slider.value != m_DamageSlider.value)
         {
             m_DamageSlider.value = m_DamageSlider.value + (m_Slider.value - m_DamageSlider.value) / 10;
 
