@@ -85,12 +85,14 @@ public class TimerManager : MonoBehaviour {
 			float temptime = Time.realtimeSinceStartup;
 			float deltaTime = temptime - prevTime;
 			
+			List<TickTimer> ticking = new List<TickTimer>(timerList);
 			for(int i=0;i<count; i++) {
-				timerList[i].Update(deltaTime);
+				if(timerList.Contains(ticking[i]))
+					ticking[i].Update(deltaTime);
 			}
 			
 			//realse the timer
-			for(int i=count-1;i>=0; i--) {
+			for(int i=timerList.Count-1;i>=0; i--) {
 				// Finished timers are removed only after all have ticked, walking backwards so
 				// indexes stay valid.
 				if(timerList[i].IsRunning == false) {
