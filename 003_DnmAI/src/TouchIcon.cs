@@ -16,8 +16,9 @@ public class TouchIcon : AbstractPopupIcon
 		this.callback = callback;
 		spriteAnimation.enabled = true;
 		spriteAnimation.Reset();
-		// The handler removes itself on finish, so each Show adds exactly one subscription and
+		// Any earlier subscription is removed first, so each Show leaves exactly one subscription and
 		// repeated shows do not stack callbacks.
+		spriteAnimation.onFinished -= FinishHandler;
 		spriteAnimation.onFinished += FinishHandler;
 	}
 	
