@@ -109,6 +109,11 @@ public class TransactionItemRenderer : AbstractItemRenderer
         // further down.
         if (cacheData.ExchangableMaxTimes == 0)
         {
+            IsItemChangeable = false;
+            ExchangeButton.isEnabled = false;
+            TradeNameLabel.text = string.Empty;
+            ExchangeTimes.text = string.Empty;
+            EndTimeLabel.text = string.Empty;
             return;
         }
 
