@@ -664,9 +664,9 @@ public class TreasureHuntControl : UIViewContainer
     protected void RabbitAnimationFinish_SendGetItemReq()
     {
         ms_bPlayRabbitAnimation = false;
+        if (m_AnimationRabbitObject) Destroy(m_AnimationRabbitObject);
         m_AnimationRabbitObject = null;
 
-        Destroy(UITweener.current.gameObject);
         // Range guard for the InstanceBtns access below.
         if (m_iChooseIndex < 0 || m_iChooseIndex > 2) return;
 
