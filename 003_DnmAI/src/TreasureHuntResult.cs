@@ -60,7 +60,7 @@ public class TreasureHuntResult : UITextureLoader
     {
         base.Awake();
         // The start position is captured once, in Awake; every slide starts from it.
-        InitPos = ResultObj.transform.position;
+        InitPos = ResultObj.transform.localPosition;
 
         if (rewardFxObjectPrefab == null)
         {
