@@ -37,6 +37,7 @@ public class TreasureHuntTipItemRenderer : AbstractItemRenderer
         string NumLabelString = null;
 
         int iCardColor = 0;
+        NGUITools.SetActive(FragmentIcon.gameObject, false);
 
         switch (TipItem.type)
         {
