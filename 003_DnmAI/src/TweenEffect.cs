@@ -206,8 +206,9 @@ public class TweenEffect : UIEffect
 
     private void TweenEndHandler(IOperation target)
     {
-        // Looping reruns the same operation and never calls the callback.
-        if (isLoop)
+        // Looping reruns the same operation and never calls the callback; with nothing to play
+        // there is no operation to rerun, so it finishes and calls it.
+        if (isLoop && currentOp != null)
             currentOp.Execute(TweenEndHandler);
         else
         {
@@ -246,7 +247,7 @@ public class TweenEffect : UIEffect
 
         // Stops first so no tween finishes later and calls the handler a second time.
         currentOp.Stop();
-        MoveToEnd();
+        if (IsReverse) MoveToFirst(); else MoveToEnd();
         TweenEndHandler(currentOp);
     }
 }
