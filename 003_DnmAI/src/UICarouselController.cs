@@ -71,7 +71,7 @@ public class UICarouselController : MonoBehaviour
             // SpringLerp with strength 8 eases toward toAngle independently of frame rate; the
             // threshold below ends the tween instead of waiting forever for exact equality.
             Angle = Mathf.LerpAngle(Angle, toAngle, NGUIMath.SpringLerp(8f, RealTime.deltaTime));
-            if (Mathf.Abs(toAngle - Angle) <= TweenThreshold)
+            if (Mathf.Abs(Mathf.DeltaAngle(Angle, toAngle)) <= TweenThreshold)
             {
                 Angle = toAngle;
                 useTween = false;
@@ -294,7 +294,7 @@ public class UICarouselController : MonoBehaviour
         // A new press cancels any snap tween, so the user can grab the carousel mid-spin.
         if (isPressed)
         {
-            pressPoint = UIHelper.ScreenToWorld(UIHelper.TouchPosition, transform);
+            pressPoint = UIHelper.ScreenToWorld(UIHelper.TouchPosition, transform) - new Vector3(OriginalPoint.x, OriginalPoint.y, 0f);
             pressTime = Time.realtimeSinceStartup;
             pressAngle = Angle;
             useTween = false;
