@@ -123,10 +123,10 @@ public class UIChatBox : UIView
 		}
 
 		var next = lineIndex + PageLineNum;
-		// Capped at the last line index, so on the final page next can equal lineIndex and the
-		// call does nothing.
+		// Capped at the last line index, so on the final page next falls short of a full page
+		// step and the call does nothing.
 		next = Math.Min(next, messageLines.Count - 1);
-		if (next == lineIndex)
+		if (next == lineIndex || next < lineIndex + PageLineNum)
 		{
 			return;
 		}
