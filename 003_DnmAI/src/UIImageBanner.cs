@@ -254,7 +254,7 @@ public class UIImageBanner : UIView
 		// then snaps back to the real first without a visible jump.
 		if (imageList.Count > 1)
 		{
-			drawBannerFunction(bannerInfos[0]);
+			drawBannerFunction(imageList[0].GetComponent<UIImageBannerRenderer>().bannerInfo);
 		}
 		
 		imageGrid.Reposition();
@@ -365,7 +365,10 @@ public class UIImageBanner : UIView
 		
 		// 刷新自動播放時間
 		CancelInvoke("Next");
-		Invoke("Next", duration);
+		if (isPlaying)
+		{
+			Invoke("Next", duration);
+		}
 	}
 	
 	/// <summary>
@@ -390,7 +393,10 @@ public class UIImageBanner : UIView
 		
 		// 刷新自動播放時間
 		CancelInvoke("Next");
-		Invoke("Next", duration);
+		if (isPlaying)
+		{
+			Invoke("Next", duration);
+		}
 	}
 	
 	/// <summary>
@@ -414,7 +420,10 @@ public class UIImageBanner : UIView
 		
 		// 刷新自動播放時間
 		CancelInvoke("Next");
-		Invoke("Next", duration);
+		if (isPlaying)
+		{
+			Invoke("Next", duration);
+		}
 	}
 	
 	/// <summary>
