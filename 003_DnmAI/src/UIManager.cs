@@ -145,6 +145,7 @@ public class UIManager : Singleton<UIManager>
 
     private UIName sceneNextPage;
     private object sceneData;
+    private bool openPageOnLevelLoaded;
     public void LoadScene (string name, UIName next, object data, bool useLoading)
     {
         prevScene = Application.loadedLevelName; // 記錄上個場景
@@ -169,10 +170,12 @@ public class UIManager : Singleton<UIManager>
             SceneLoader.SceneLoadedEvent += SceneLoadedHandler;
         } else {
             CloseAll (true);
-            // LoadLevel only takes effect at frame end. OnLevelWasLoaded then resets the caches
-            // and history, which may discard this page's state.
+            // LoadLevel only takes effect at frame end, so the page is opened from
+            // OnLevelWasLoaded after the caches and history are reset.
+            sceneNextPage = next;
+            sceneData = data;
+            openPageOnLevelLoaded = true;
             Application.LoadLevel (name);
-            OpenNewPage (next, data);
         }
     }
 
@@ -217,6 +220,10 @@ public class UIManager : Singleton<UIManager>
         // A new scene destroys the old views, so the caches, history and popup list are recreated
         // empty.
         ResetManager (); // 換場景需重置ui
+        if (openPageOnLevelLoaded) {
+            openPageOnLevelLoaded = false;
+            OpenNewPage (sceneNextPage, sceneData);
+        }
     }
     
     // 重置目前使用的背景或管理物件
@@ -534,10 +541,11 @@ public class UIManager : Singleton<UIManager>
             }
             pageHistory.Add (name); // 到主頁開啟新介面, 加入此介面歷程
         } else {
-            // Off the main scene, history is cleared first. The coroutine then finds it empty and
-            // treats the page as the first one.
-            CleanHistory (); // 先清空歷史
+            // Off the main scene, the coroutine first records the page to hide, then history is
+            // rebuilt with only the new page.
             StartCoroutine (NextPageTransitionEndHandler (viewInfo, data));
+            CleanHistory (); // 先清空歷史
+            pageHistory.Add (name);
         }
     }
 
@@ -935,10 +943,12 @@ public class UIManager : Singleton<UIManager>
             map = pageTransitionMap [from];
         }
         if (map != null) {
-            // Inside the chosen map, only the None key is looked up first. The fallback then reads
-            // the None map directly, which throws if no None map was ever registered.
-            map.TryGetValue (UIName.None, out transition);
-            if (transition == null) { // 全部轉場到目的介面, 舉例首頁回到大陸
+            // Inside the chosen map, the destination is looked up first, then the None key. The
+            // fallback then reads the None map, if one was registered.
+            if (!map.TryGetValue (to, out transition)) {
+                map.TryGetValue (UIName.None, out transition);
+            }
+            if (transition == null && pageTransitionMap.ContainsKey (UIName.None)) { // 全部轉場到目的介面, 舉例首頁回到大陸
                 pageTransitionMap [UIName.None].TryGetValue (to, out transition);
             }
         }
