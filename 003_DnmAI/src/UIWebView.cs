@@ -96,6 +96,10 @@ public class UIWebView : MonoBehaviour
 			{
 				builder.Append("?");
 			}
+			else if(!url.EndsWith("?") && !url.EndsWith("&"))
+			{
+				builder.Append("&");
+			}
 			int size = values.Length;
 			for(int i=0;i<size;i++)
 			{
