@@ -145,6 +145,7 @@ public class WorkShopController : UIViewContainer
         else
         {
             UIHelper.UseClick = true;
+            this.UpdateButton();
         }
 
         // Gold and materials may have changed, so cost and materials are refreshed.
@@ -244,6 +245,7 @@ public class WorkShopController : UIViewContainer
         GameObject tempFxGo = AssetManager.Instance.GetAssetFromLocal<GameObject>(AssetHelper.GetFX(fxName), true);
         if (tempFxGo == null)
         {
+            this.SuccessEndHandler(null);
             return;
         }
 
@@ -286,6 +288,7 @@ public class WorkShopController : UIViewContainer
         GameObject tempFxGo = AssetManager.Instance.GetAssetFromLocal<GameObject>(AssetHelper.GetFX(failFxName), true);
         if (tempFxGo == null)
         {
+            this.OnFXFinish(null);
             return;
         }
 
