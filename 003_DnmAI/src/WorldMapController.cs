@@ -190,8 +190,7 @@ public class WorldMapController : UIViewContainer {
 		}
 		
 		// A story scene plays only on the first visit and only if it has not been played;
-		// CheckAssistBattle then runs when it ends. If the area is unvisited but the scene is
-		// missing or already played, CheckAssistBattle does not run.
+		// CheckAssistBattle then runs when it ends. Otherwise CheckAssistBattle runs at once.
 		if (area != null && area.DataRef != null && !area.IsVisited) {
 			
 			DramaItem item = ModuleBase<DramaModule>.Instance.FindDrama(area.DataRef.n_STORY_ID);
@@ -201,6 +200,9 @@ public class WorldMapController : UIViewContainer {
 				data.completeCallback = CheckAssistBattle;
 				
 				Singleton<UIManager>.Instance.Popup(UIName.Drama, data, false, false, false);
+			}
+			else {
+				CheckAssistBattle();
 			}
 		}
 		else {
