@@ -195,6 +195,7 @@ public class WorldTreeController : UIViewContainer
 		// Without the effect asset or its instance the skill view opens at once, so the flow never
 		// stalls.
 		if (fx == null) {
+			UIHelper.UseClick = true;
 			ShowLeaderSkillView ();
 			return;
 		}
@@ -202,6 +203,7 @@ public class WorldTreeController : UIViewContainer
 		harvestFxObject = NGUITools.AddChild (fxView, fx);
 
 		if (harvestFxObject == null) {
+			UIHelper.UseClick = true;
 			ShowLeaderSkillView ();
 			return;
 		}
