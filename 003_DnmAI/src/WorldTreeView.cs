@@ -211,13 +211,13 @@ public class WorldTreeView : UIViewContainer
 		// The same button waters below max level and fertilises at max level; EventDelegate.Set
 		// replaces the handler instead of stacking it. Fertilising stays enabled while energy is
 		// below its maximum.
-		if (info.level < ModuleBase<WorldTreeModule>.Instance.MaxLevel) {
+		if (info != null && info.level < ModuleBase<WorldTreeModule>.Instance.MaxLevel) {
 
 			funcBtn.normalSprite = GROWUP_SPRITE_NAME;
 			EventDelegate.Set (funcBtn.onClick, GrowupBtnClickHandler);
 			funcBtn.isEnabled = true;
 
-		} else {
+		} else if (info != null) {
 			funcBtn.normalSprite = MANURE_SPRITE_NAME;
 			EventDelegate.Set (funcBtn.onClick, ManureBtnClickHandler);
 			funcBtn.isEnabled = (info.Energy < ModuleBase<WorldTreeModule>.Instance.MaxEnergy);
