@@ -128,7 +128,8 @@ public class MonthServiceRewardItemRenderer : MonoBehaviour
 
     private void OnRewardIconPress(GameObject go, bool isPressed)
     {           
-        // The tooltip is shown on both press and release, because isPressed is not checked.
+        // The tooltip is shown on the press only; TooltipBase hides it on release.
+        if (!isPressed) return;
         ShowRewardInfo();
     }
 
