@@ -71,13 +71,12 @@ public class BranchListSelector : SelectorBase<IIIUSTRATIONS, SelectorOption>
 	
 	#region public Method
 	/// <summary>
-	/// Returns the first item with a matching ID, or null. The cast inside the loop throws if the
-	/// provider holds anything other than ITEM_DATA.
+	/// Returns the first gallery entry with a matching ID, or null.
 	/// </summary>
-	public ITEM_DATA FindData(int itemID)
+	public IIIUSTRATIONS FindData(int galleryID)
 	{
-        foreach (ITEM_DATA item in base.dataProvider) {
-            if(item.n_ID == itemID) {
+        foreach (IIIUSTRATIONS item in base.dataProvider) {
+            if(item.n_ID == galleryID) {
                 return item;
             }
         }
