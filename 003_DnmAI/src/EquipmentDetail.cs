@@ -57,13 +57,13 @@ public abstract class EquipmentDetail<T> : UIView where T : BaseItem
         labelAntiCriHit.text = refItem.ResistCritical.ToString();
 
         // These two weapon types add the level-1 skill of their effect group to the description.
-        if (refItem.Type == DivinaMProtocol.ItemType.MAIN_SKILL_SLOT || refItem.Type == DivinaMProtocol.ItemType.SUB_SKILL_SLOT)
+        if (null != labelTip && (refItem.Type == DivinaMProtocol.ItemType.MAIN_SKILL_SLOT || refItem.Type == DivinaMProtocol.ItemType.SUB_SKILL_SLOT))
         {
             // The skill is looked up at level 1.
             int nSkillID = ConstDataUtil.GetSkillIDBySkillGroupAndLv(refItem.Data.n_USE_EFFECT, 1);
             labelTip.text = ConstDataUtil.GetItemInfo(refItem.ItemID) + " " + ConstDataUtil.GetSkillContent(nSkillID);
         }
-        else
+        else if (null != labelTip)
         {
             labelTip.text = ConstDataUtil.GetItemInfo(refItem.ItemID);   
         }
@@ -78,8 +78,6 @@ public abstract class EquipmentDetail<T> : UIView where T : BaseItem
             spriteRank.spriteName = ConstDataUtil.GetIntensityIconNameWithBG(refItem.Data.n_INTENSITY); 
         }
 
-        // Runs before the labelTip check, but labelTip has already been written above, so it must
-        // not be null.
         SetRoleSprite(refItem.Role);
         if (null != labelTip)
         {
