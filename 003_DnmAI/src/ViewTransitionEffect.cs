@@ -73,8 +73,8 @@ public class ViewTransitionEffect : UIEffect
 	}
 
 	/// <summary>
-	/// Snaps the tween to its final sample before stopping, so the content ends exactly at ToValue.
-	/// It does nothing when no tween exists.
+	/// Snaps the tween to its final sample before stopping, so the content ends exactly at ToValue,
+	/// or at FromValue when reversed. It does nothing when no tween exists.
 	/// </summary>
 	public override void ToEnd()
 	{
@@ -83,7 +83,7 @@ public class ViewTransitionEffect : UIEffect
 			return;
 		}
 
-		transition.Tween.Sample(1f, false);
+		transition.Tween.Sample(transition.IsReverse ? 0f : 1f, false);
 		transition.Stop();
 		TransitionEndHandler(transition);
 	}
