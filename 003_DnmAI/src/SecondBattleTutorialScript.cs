@@ -54,17 +54,16 @@ public class SecondBattleTutorialScript : TutorialScript
 
         TutorialItem item = data as TutorialItem;
         // needList order is recover card first, attack card second; with fewer than two entries
-        // the hard-coded card IDs above are used and the saved status is not checked.
+        // the hard-coded card IDs above are used.
         if (item != null && item.needList.Count >= 2)
         {
             recoverCardID = item.needList[0].value1;
             attackCardID = item.needList[1].value1;
-
-            if (item.Status == (int)Status.BattleEnd)
-            {
-                Skip();
-                yield break;
-            }
+        }
+        if (item != null && item.Status == (int)Status.BattleEnd)
+        {
+            Skip();
+            yield break;
         }
         
         // 開始
