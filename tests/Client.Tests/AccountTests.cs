@@ -79,6 +79,25 @@ static class AccountKit
 		return views[name] = new UIManager.UIViewInfo { Name = name, PrefabPath = "UI/" + name };
 	}
 
+	/// <summary>The message box's prefab (UIName.CheckBox: the wrapper, its box and the button template), listed among UIManager's views.</summary>
+	public static void MessageBox()
+	{
+		View(UIName.CheckBox, Screen<MessageBoxController>((wrapper, go) =>
+		{
+			wrapper.view = Part<MessageCheckBox>(go);
+			TreasureKit.Fill(wrapper.view);
+			Part<UILabel>(wrapper.view.buttonPrefab);
+		}));
+	}
+
+	/// <summary>Waits for the message box, then clicks its button of that text.</summary>
+	public static void ClickMessage(Game game, string button)
+	{
+		var ui = Singleton<UIManager>.Instance;
+		game.Until(() => ui.CheckIsOpened(UIName.CheckBox));
+		Click(((MessageBoxController)ui.FindUI(UIName.CheckBox)).view.buttonContainer.transform.FindChild(button));
+	}
+
 	public static void SetPrivate(object target, string field, object value)
 	{
 		target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
@@ -199,6 +218,21 @@ public class AccountPatchTests
 			Assert.True(patch.IsDone);
 			Assert.Equal(paths.OrderBy(p => p), items.OrderBy(p => p));
 			Assert.Empty(assets.ListAllNeedUpdateAssets());
+
+			// A file the host lacks: cancelling the error box stops the queue and closes Loading; a later load comes to its end.
+			AccountKit.View(UIName.Loading, AccountKit.Screen<LoadingController>((view, go) => view.mask = NGUITools.AddChild(go)));
+			AccountKit.MessageBox();
+			var ui = Singleton<UIManager>.Instance;
+			patch.Load("Actor/NOT_SHIPPED.unity3d");
+			game.Until(() => ui.CheckIsOpened(UIName.CheckBox));
+			Assert.True(ui.CheckIsOpened(UIName.Loading));
+			AccountKit.ClickMessage(game, ConstDataUtil.GetUIText(8));
+			Assert.False(ui.CheckIsOpened(UIName.Loading));
+			complete = false;
+			patch.LoadCompleteEvent += onComplete;
+			patch.Load(AccountKit.TextData);
+			game.Until(() => complete);
+			patch.LoadCompleteEvent -= onComplete;
 		}
 	}
 
@@ -571,6 +605,28 @@ public class AccountPlayerTests
 			var res = (ChangeNameRes)AccountKit.AwaitReply<ChangeNameReq>(game, () => AccountKit.Click(screen.btnConfirm));
 			Assert.Equal(Response_Result.err_TheSameName, res.iResultValue);
 			Assert.Equal("Alice", ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Name);
+		}
+	}
+
+	[Fact]
+	public void OffTheMainSceneALoadOpensItsPageInTheNewSceneAndTheNextPageHidesIt()
+	{
+		using (var game = new Game())
+		{
+			AccountKit.ReadShippedData();
+			var ui = Singleton<UIManager>.Instance;
+			AccountKit.View(UIName.ChangePlayerName, NameScreen());
+			AccountKit.View(UIName.Exchange_SerialNumber, CodeScreen());
+
+			// A load without the loading screen opens its page once the new scene is in.
+			DNMTools.LoadLevel("3Login", UIName.ChangePlayerName, null, false);
+			game.Until(() => Application.loadedLevelName == "3Login" && ui.CheckIsOpened(UIName.ChangePlayerName));
+			Assert.Equal(UIName.ChangePlayerName, ui.CurrentPage);
+
+			ui.OpenNewPage(UIName.Exchange_SerialNumber);
+			game.Until(() => ui.CheckIsOpened(UIName.Exchange_SerialNumber));
+			Assert.False(ui.CheckIsOpened(UIName.ChangePlayerName));
+			Assert.Equal(UIName.Exchange_SerialNumber, ui.CurrentPage);
 		}
 	}
 
