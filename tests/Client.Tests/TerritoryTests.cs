@@ -95,6 +95,42 @@ public class TerritoryWorldTreeTests
 	}
 
 	[Fact]
+	public void AHarvestOnTheTreeScreenOpensTheSkillViewAndLeavesTheClicksOn()
+	{
+		using (var game = new Game())
+		{
+			TerritorySetup.Start(game);
+			WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
+			tree.Startup();
+			game.Send<GetWorldTreeInfoRes>(cb => tree.SendCommand(new GetWorldTreeInfoReq(), cb));
+			game.Send<GrowUpRes>(cb => tree.SendCommand(new GrowUpReq(), cb));
+			new GameObject("UICamera", typeof(Camera), typeof(UICamera));   // the scene's UI camera, which takes the clicks
+			AccountKit.MessageBox();   // where the harvest asks first
+			WorldTreeController screen = AccountKit.Screen<WorldTreeController>((view, go) =>
+			{
+				TreasureKit.Fill(view);
+				TreasureKit.Fill(view.worldTreeView);
+				TreasureKit.Fill(view.leaderSkillView);
+				TreasureKit.Fill(view.worldTreeTipView);
+				foreach (WorldTreeEnergyBar bar in new[] { view.worldTreeView.energyBar, view.worldTreeTipView.energyBar })
+				{
+					TreasureKit.Fill(bar);
+					bar.energySlider.foregroundWidget = AccountKit.Part<UISprite>(bar.gameObject);
+				}
+			});
+			screen.Show();
+			game.Until(() => screen.worldTreeView.IsOpened);
+
+			EventDelegate.Execute(screen.worldTreeView.harvestBtn.onClick);
+			AccountKit.ClickMessage(game, ConstDataUtil.GetUIText(1123));
+			// No harvest effect is held here: the skill view opens at once, and the screen still takes clicks.
+			game.Until(() => screen.leaderSkillView.IsOpened);
+			Assert.True(tree.Info.LastLeaderSkill > 0);
+			Assert.True(UIHelper.UseClick);
+		}
+	}
+
+	[Fact]
 	public void GrowsPastTheFreeOnesCostTheLevelsDiamonds()
 	{
 		using (var game = new Game())
@@ -357,6 +393,25 @@ public class TerritoryFacilityTests
 			Assert.False(offer.ExchangeButton.isEnabled);
 			var refused = game.Send<TransactionRes>(cb => GameServerService.Instance.SendCommand(new TransactionReq { m_iTransactionID = 1 }, cb));
 			Assert.Equal(Response_Result.err_RequirementItemNotEnough, refused.iResultValue);
+
+			// Offer 2 (card 200005 for three 5100005, once at most): made once, its redrawn row is off and a click sends nothing.
+			game.Send<DivinaMProtocol.Card.CardListRes>(cb => ModuleBase<CardModule>.Instance.SendCommand(new DivinaMProtocol.Card.CardListReq(), cb));
+			offer.Data = screen.listView.DataProvider.Cast<TransactionCacheData>().Single(t => t.m_ID == 2);
+			EngineLoop.Step(1f / 30f);
+			Assert.True(offer.ExchangeButton.isEnabled);
+			UICamera.Notify(offer.ExchangeButton.gameObject, "OnClick", null);
+			game.Until(() => territory.GetTransactableList().Single(t => t.m_iTransactionGroupID == 2).m_iExchangedTimes == 1);
+			offer.Data = screen.listView.DataProvider.Cast<TransactionCacheData>().Single(t => t.m_ID == 2);
+			EngineLoop.Step(1f / 30f);
+			Assert.False(offer.ExchangeButton.isEnabled);
+			int sent = 0;
+			System.Action<object> onSent = data => sent++;
+			GameServerService.Instance.AddResponseHandler<TransactionReq>(onSent);
+			UICamera.Notify(offer.ExchangeButton.gameObject, "OnClick", null);
+			for (int i = 0; i < 20; i++)
+				EngineLoop.Step(1f / 30f);
+			GameServerService.Instance.RemoveResponseHandler<TransactionReq>(onSent);
+			Assert.Equal(0, sent);
 		}
 	}
 }
@@ -713,6 +768,18 @@ public class TerritoryTutorialTests
 
 			Assert.False(manager.StartTutorial("SCRIPT_NOT_THERE"));
 			Assert.Equal("SCRIPT_NOT_THERE", failed[1]);
+
+			// One started while another runs replaces it: the first ends as failed, the new one runs on.
+			manager.StartTutorial("SCRIPT_TEST_WAIT");
+			EngineLoop.Step(1f / 30f);
+			TutorialScript first = manager.CurrentScript;
+			Assert.True(manager.StartTutorial("SCRIPT_TEST_WAIT"));
+			TutorialScript second = manager.CurrentScript;
+			game.Until(() => failed.Count == 3);
+			EngineLoop.Step(1f / 30f);
+			Assert.True(first == null);
+			Assert.Same(second, manager.CurrentScript);
+			Assert.True(manager.IsRunning);
 		}
 	}
 
