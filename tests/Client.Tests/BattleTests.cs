@@ -457,6 +457,42 @@ public class BattleAssistTests
 	}
 
 	[Fact]
+	public void TheChallengeButtonOffOnAnEmptyPageIsOnAgainWhenAFriendsBattleComesIn()
+	{
+		using (var game = new Game())
+		{
+			BattleTown.Enter(game);
+			Game.ReadShipped("DN_TEXTDATA_JP");
+			BattleTown.ClearStageOne(game);
+			int owner = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.InviteCode;
+			int bob = SocialPlay.LoginAs(game, "bob-device", "Bob");
+			// As the first data load brings the assist activity.
+			game.Send<DivinaMProtocol.Player.ActivitySeriesRes>(cb => ModuleBase<PlayerDataModule>.Instance.SendCommand(new DivinaMProtocol.Player.ActivitySeriesReq(), cb));
+			AssistBattleUIController page = AccountKit.Screen<AssistBattleUIController>((view, go) =>
+			{
+				TreasureKit.Fill(view);
+				view.uiGrid.AddComponent<UIGrid>();
+			});
+			// Bob has no battle and no friend yet: the page asks for the list, shows it empty and turns the challenge off.
+			page.Show();
+			game.Until(() => page.IsOpened);
+			EngineLoop.Step(1f / 30f);
+			Assert.True(page.GroupEmptyMessage.activeSelf);
+			Assert.False(page.btnChallenge.isEnabled);
+
+			// Made friends, the next list brings the owner's battle onto the open page, which can challenge it.
+			game.Server.State.SocialOf(owner).Friends.Add(bob);
+			game.Server.State.SocialOf(bob).Friends.Add(owner);
+			game.Send<AssistBattleListRes>(cb => GameServerService.Instance.SendCommand(new AssistBattleListReq(), cb));
+			EngineLoop.Step(1f / 30f);
+			Assert.True(page.GroupMiddle.activeSelf);
+			Assert.Equal(1, page.uiGrid.transform.childCount);
+			Assert.True(page.btnChallenge.gameObject.activeSelf);
+			Assert.True(page.btnChallenge.isEnabled);
+		}
+	}
+
+	[Fact]
 	public void TheBeatenBossStaysForItsFinderWhoseClaimGivesThePointsOfItsLevel()
 	{
 		using (var game = new Game())
