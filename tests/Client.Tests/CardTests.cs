@@ -135,6 +135,42 @@ public class CardUpgradeTests
 		}
 	}
 
+	/// <summary>
+	/// The upgrade screen's preview counts the experience the card already has in its level: a rank-2
+	/// card at 110 (level 2 from 40) with a 300 material reaches 410, level 5, as the upgrade then does.
+	/// </summary>
+	[Fact]
+	public void TheUpgradeScreenPreviewsTheLevelTheCardsOwnExperienceAndTheMaterialReach()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			bool? evolved = null;
+			CardWorld.Cards.CommandEvolve(CardWorld.Card(1), new List<CardItem> { CardWorld.Card(5) }, s => evolved = s);
+			game.Until(() => evolved != null);
+			game.Server.State.FindPlayer(ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.InviteCode).Cards.Single(c => c.m_iUniqueID == CardWorld.Card(1).UniqueID).m_iEXP = 110;
+			CardWorld.Flush(game);
+			CardItem knight = CardWorld.Card(1);
+			Assert.Equal(2, knight.Level);
+			CardUpgradePanelController view = AccountKit.Screen<CardUpgradePanelController>((screen, go) =>
+			{
+				screen.fertilizerSlots = Enumerable.Range(0, 8).Select(i => AccountKit.Part<UISprite>(go)).ToArray();
+				screen.iconFertilizers = Enumerable.Range(0, 8).Select(i => AccountKit.Part<DNMIcon>(go)).ToArray();
+				TreasureKit.Fill(screen);
+			});
+
+			view.Show(knight, null, false);
+			view.Show(new[] { CardWorld.Card(2) }, null, false);   // as the material list returns its choice
+			Assert.Equal("5", view.lvLabelvalueAfterExp.text);
+
+			bool? ok = null;
+			CardWorld.Cards.OnCardFusionComplete += (s, m) => ok = s;
+			CardWorld.Cards.CommandUpgrade(knight, new List<CardItem> { CardWorld.Card(2) });
+			game.Until(() => ok != null);
+			Assert.Equal(5, knight.Level);
+		}
+	}
+
 	[Fact]
 	public void ARefusedUpgradeReportsFailureAndKeepsTheMaterial()
 	{
@@ -427,6 +463,48 @@ public class CardPartyTests
 			Assert.Equal(CardState.MAIN_PARTY, CardWorld.Card(1).State);
 			Assert.Equal(CardState.SUB_PARTY, CardWorld.Card(5).State);
 			Assert.Equal(CardState.IDLE, CardWorld.Card(2).State);
+		}
+	}
+
+	/// <summary>On the party screen: leader mode, a click on the second member, save; closing the screen sends the swap.</summary>
+	[Fact]
+	public void ALeaderChosenOnThePartyScreenIsSentWhenTheScreenCloses()
+	{
+		using (var game = new Game())
+		{
+			CardWorld.Ready(game);
+			PartyModule parties = CardWorld.Parties;
+			parties.BackupParty();
+			parties.FindPartyByGroup(0).ChangeMember(1, CardWorld.Card(5));
+			parties.SendUpdateAllPartyCommand();
+			game.Send<PartyListRes>(cb => parties.SendCommand(new PartyListReq(), cb));
+			PartyPanelController view = AccountKit.Screen<PartyPanelController>((screen, go) =>
+			{
+				TreasureKit.Fill(screen);
+				TreasureKit.Fill(screen.LeaderSkillDisplay);
+				TreasureKit.Fill(screen.PartyListView);
+				screen.PartyListView.PartySelector.itemRendererPrefab = AccountKit.Screen<PartyItemRenderer>((tile, o) =>
+				{
+					tile.MemberListView = AccountKit.Part<UISimpleList>(o);
+					for (int i = 0; i < PartyModule.MAX_MEMBER_NUM; i++)
+						TreasureKit.Fill(AccountKit.Part<CardMemberItemRenderer>(tile.MemberListView.gameObject));
+				}).gameObject;
+			});
+			UnityEngine.EngineLoop.Step(1f / 30f);
+			view.Show(null, null, false);
+			game.Until(() => view.PartyListView.PartySelector.ItemRendererNum == PartyModule.MAX_PARTY_NUM);
+			UnityEngine.EngineLoop.Step(1f / 30f);
+			var tile0 = (PartyItemRenderer)view.PartyListView.PartySelector.FindItemRendererByData(parties.FindPartyByGroup(0));
+
+			AccountKit.Click(view.LeaderBtn);
+			UICamera.Notify(tile0.MemberListView.FindItemRenderer(1).gameObject, "OnClick", null);
+			AccountKit.Click(view.SaveBtn);
+			Assert.Same(CardWorld.Card(5), parties.FindPartyByGroup(0).Leader);
+			view.Hide(true);
+
+			game.Send<PartyListRes>(cb => parties.SendCommand(new PartyListReq(), cb));
+			Assert.Same(CardWorld.Card(5), parties.FindPartyByGroup(0).Leader);
+			Assert.Same(CardWorld.Card(1), parties.FindPartyByGroup(0).MemberList[1].CurrentItem);
 		}
 	}
 
