@@ -296,6 +296,38 @@ public class ItemWorkshopTests
 		}
 	}
 
+	/// <summary>The craft screen's confirm button, locked while the craft is sent, takes the next craft once the reply came.</summary>
+	[Fact]
+	public void TheCraftScreenCraftsOnConfirmAndThenOffersTheNextCraft()
+	{
+		using (var game = ItemGame.Start())
+		{
+			Game.ReadShipped("DN_TEXTDATA_JP");
+			WorkShopController view = AccountKit.Screen<WorkShopController>((screen, go) =>
+			{
+				screen.materialList = AccountKit.Part<UISimpleList>(go);
+				for (int i = 0; i < 5; i++)
+					TreasureKit.Fill(AccountKit.Part<MaterialDataItemRenderer>(screen.materialList.gameObject));
+				TreasureKit.Fill(screen);
+				TreasureKit.Fill(screen.targetIcon);
+				TreasureKit.Fill(screen.detailPanel, typeof(EquipmentDetail<BaseItem>));
+			});
+			UnityEngine.EngineLoop.Step(1f / 30f);
+			view.Show(WorkshopItem.Create(ConstDataUtil.GetRowData<WORKSHOP>(ConstDataTables.WORKSHOP, 1)), null, false);
+			Assert.True(view.confirmBtn.isEnabled);
+
+			UICamera.Notify(view.confirmBtn.gameObject, "OnClick", null);
+			Assert.False(view.confirmBtn.isEnabled);
+			game.Until(() => ItemGame.Player.Gold == 4500);
+			Assert.Equal(3, ItemGame.Items.GetItemOwnNum(ItemGame.Potion));
+			Assert.True(view.confirmBtn.isEnabled);
+
+			UICamera.Notify(view.confirmBtn.gameObject, "OnClick", null);
+			game.Until(() => ItemGame.Player.Gold == 4000);
+			Assert.Equal(1, ItemGame.Items.GetItemOwnNum(ItemGame.Potion));
+		}
+	}
+
 	[Fact]
 	public void WorkshopIsUnavailableWithoutTheRecipesGold()
 	{
