@@ -127,8 +127,16 @@ public class BattleFightTests
 			int expBefore = before.Exp, goldBefore = before.Gold;
 			var seen = ai.m_CreaturePool.Values.ToDictionary(c => c.ID, c => new System.Collections.Generic.List<long> { c.HP });
 			var slows = new System.Collections.Generic.List<int> { 0 };
+			// Once the hero fights, its special skill (SKILL_DATA 2, cast over 1.5 s) is ordered as the battle UI orders
+			// it when its gauge is dropped on the skill icon; the hits card 1 lands after that are counted.
+			bool ordered = false;
+			int heroHitsAfter = 0;
 			game.Until(() =>
 			{
+				if (!ordered && ai.GetAIMachine(hero.ID).CurState.StateName == "AIStateFight" && !hero.Casting)
+					ordered = ai.UseSlotSkill(hero.ID, hero.GetSpSkill());
+				else if (ordered)
+					heroHitsAfter += mobs.Count(mob => seen[mob.ID].Last() - mob.HP == 104);
 				foreach (Creature.CCreature fighter in ai.m_CreaturePool.Values)
 					if (seen[fighter.ID].Last() != fighter.HP) seen[fighter.ID].Add(fighter.HP);
 				int slow = hero.m_BuffSet.m_dicBuff.Values.Count(buff => buff.m_SkillData.n_EFFECT_BUFF > 0);
@@ -147,6 +155,9 @@ public class BattleFightTests
 				Assert.All(seen[mob.ID].Zip(seen[mob.ID].Skip(1)).SkipLast(1), hit => Assert.Contains(hit.First - hit.Second, new long[] { 104, 113 }));
 			});
 			Assert.All(party, actor => Assert.False(actor.IsDead()));
+			// The ordered special went off after its cast (its cut-in, then its hit) and the hero fought on.
+			Assert.Equal(2, hero.GetSpSkill().n_ID);
+			Assert.NotEqual(0, heroHitsAfter);
 			// The mobs walked up to the nearest enemy (their AI row: find near) and hit back, 42 a hit.
 			long[] heroHP = seen[hero.ID].ToArray();
 			Assert.True(heroHP.Length > 1);
