@@ -61,15 +61,15 @@ public class TerritoryController : UIViewContainer
 		// state the prefab had.
 		if(castleFacility != null && castleFacility2D != null)
 		{
-			bool flag = ConstDataUtil.GetIVariable("TALENT_OPEN") == 1;
-			NGUITools.SetActive(castleFacility, flag, false);
-			NGUITools.SetActive(castleFacility2D, flag, false);
+			bool talentOpen = ConstDataUtil.GetIVariable("TALENT_OPEN") == 1;
+			NGUITools.SetActive(castleFacility, talentOpen, false);
+			NGUITools.SetActive(castleFacility2D, talentOpen, false);
 		}
 		if(worldTreeFacility != null && worldTreeFacility2D != null)
 		{
-			bool flag = ConstDataUtil.GetIVariable("WORLD_TREE") == 1;
-			NGUITools.SetActive(worldTreeFacility, flag, false);
-			NGUITools.SetActive(worldTreeFacility2D, flag, false);
+			bool worldTreeOpen = ConstDataUtil.GetIVariable("WORLD_TREE") == 1;
+			NGUITools.SetActive(worldTreeFacility, worldTreeOpen, false);
+			NGUITools.SetActive(worldTreeFacility2D, worldTreeOpen, false);
 		}
 	}
 
