@@ -161,7 +161,7 @@ public class ChangeSkillController : UIViewContainer
 
         // Confirm needs a source skill object and any selected target slot, because the target
         // skill may be replaced or empty.
-        bool flag = sourceSkill != null && targetSkillList.SelectedIndex != -1;
+        bool skillsSelected = sourceSkill != null && targetSkillList.SelectedIndex != -1;
         bool cardFlag = sourceCard != null && targetCard != null;
 
         // GetTransferRate is divided by 100 to get a percent, and the VIP bonus is added in
@@ -174,8 +174,8 @@ public class ChangeSkillController : UIViewContainer
         }
         if (percentage > 100f) percentage = 100f;
         percetangeField.text = percentage.ToString("N2") + "%";
-        arrow.enabled = flag;
-        confirmBtn.isEnabled = flag;
+        arrow.enabled = skillsSelected;
+        confirmBtn.isEnabled = skillsSelected;
         // The extra-rate field is hidden while the server reports a TransRate of 0.
         NGUITools.SetActive(transferRateField.gameObject, ModuleBase<WorldTreeModule>.Instance.Info.TransRate != 0);
         transferRateField.UpdateText(ModuleBase<WorldTreeModule>.Instance.Info.TransRate);
