@@ -323,18 +323,18 @@ public class WorkShopController : UIViewContainer
     //更新按钮状态
     private void UpdateButton()
     {
-        bool flag = true;
+        bool canCraft = true;
         if (this.currentItem != null)
         {
             // Crafting needs enough gold and every material renderer available.
-            flag = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold >= currentItem.dataRef.n_COSTCOIN;
-            if (flag)
+            canCraft = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold >= currentItem.dataRef.n_COSTCOIN;
+            if (canCraft)
             {
                 foreach (MaterialDataItemRenderer renderer in materialList.ListItemRenderers())
                 {
                     if (!renderer.IsAvaiable)
                     {
-                        flag = false;
+                        canCraft = false;
                         break;
                     }
                 }
@@ -342,10 +342,10 @@ public class WorkShopController : UIViewContainer
         }
         else
         {
-            flag = false;
+            canCraft = false;
         }
 
-        confirmBtn.isEnabled = flag;
+        confirmBtn.isEnabled = canCraft;
     }
 
     private void OnBackgroundClick(GameObject obj)
