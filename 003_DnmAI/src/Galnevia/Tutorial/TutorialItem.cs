@@ -40,14 +40,14 @@ namespace Galnevia.Tutorial
             item.needList = new List<NeedData>();
             // Reads up to five need slots, n_NEED_TYPE1 to n_NEED_TYPE5. A slot whose type is 0 is
             // empty and is skipped.
-            int num = 5;
-            for (int i = 1; i <= num; i++)
+            int needSlotCount = 5;
+            for (int i = 1; i <= needSlotCount; i++)
             {
-                int num3 = constData.Field<int>(string.Format("n_NEED_TYPE{0}", i));
-                if (num3 != 0)
+                int needType = constData.Field<int>(string.Format("n_NEED_TYPE{0}", i));
+                if (needType != 0)
                 {
                     NeedData data = new NeedData();
-                    data.type = num3;
+                    data.type = needType;
                     data.value1 = constData.Field<int>(string.Format("n_VALUE{0}_1", i));
                     data.value2 = constData.Field<int>(string.Format("n_VALUE{0}_2", i));
                     item.needList.Add(data);
