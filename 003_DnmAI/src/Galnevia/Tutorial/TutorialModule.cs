@@ -95,22 +95,22 @@ namespace Galnevia.Tutorial
             {
                 return true;
             }
-            bool flag = false;
+            bool needMet = false;
             foreach (NeedData data in item.needList)
             {
                 switch (data.type)
                 {
                     case 1:
-                        flag = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold >= data.value1;
-                        if (!flag)
+                        needMet = ModuleBase<PlayerDataModule>.Instance.PlayerInfoData.Gold >= data.value1;
+                        if (!needMet)
                         {
                             Debug.LogWarning(string.Format("無法起始教學, 金額不足, needGold={0}", data.value1));
                         }
                         break;
 
                     case 2:
-                        flag = ModuleBase<PlayerDataModule>.Instance.TotalDiamond >= data.value1;
-                        if (!flag)
+                        needMet = ModuleBase<PlayerDataModule>.Instance.TotalDiamond >= data.value1;
+                        if (!needMet)
                         {
                             Debug.LogWarning(string.Format("無法起始教學, 鑽石不足, needDiamond={0}", data.value1));
                         }
@@ -121,8 +121,8 @@ namespace Galnevia.Tutorial
                         // Item and card ids in the table are converted with FullToHalf before
                         // lookup, the same conversion TutorialItem.Create uses on its id.
                         int itemID = ConstDataUtil.FullToHalf(data.value1);
-                        flag = ModuleBase<ItemModule>.Instance.GetItemOwnNum(itemID, -1) >= data.value2;
-                        if (!flag)
+                        needMet = ModuleBase<ItemModule>.Instance.GetItemOwnNum(itemID, -1) >= data.value2;
+                        if (!needMet)
                         {
                             Debug.LogWarning(string.Format("無法起始教學, 道具數量不足, itemID={0}, needNum={1}", data.value1, data.value2));
                         }
@@ -131,24 +131,24 @@ namespace Galnevia.Tutorial
                     case 4:
                     {
                         int cardID = ConstDataUtil.FullToHalf(data.value1);
-                        flag = ModuleBase<CardModule>.Instance.GetCardOwnNum(cardID, new CardState[0]) >= data.value2;
-                        if (!flag)
+                        needMet = ModuleBase<CardModule>.Instance.GetCardOwnNum(cardID, new CardState[0]) >= data.value2;
+                        if (!needMet)
                         {
                             Debug.LogWarning(string.Format("無法起始教學, 卡片數量不足, cardID={0}, needNum={1}", data.value1, data.value2));
                         }
                         break;
                     }
                     default:
-                        flag = false;
+                        needMet = false;
                         Debug.LogWarning("無法起始教學, 不支援的類型, type=" + data.type);
                         break;
                 }
-                if (!flag)
+                if (!needMet)
                 {
                     break;
                 }
             }
-            return flag;
+            return needMet;
         }
 
         public TutorialItem FindTutorial(int id)
@@ -411,10 +411,10 @@ namespace Galnevia.Tutorial
 
                     case TutorialType.Level:
                     {
-                        int num = ModuleBase<PlayerDataModule>.Instance.Level;
+                        int playerLevel = ModuleBase<PlayerDataModule>.Instance.Level;
                         foreach (TutorialItem item2 in this.tutorialMap[type])
                         {
-                            if (num >= item2.dataRef.n_VALUE_1)
+                            if (playerLevel >= item2.dataRef.n_VALUE_1)
                             {
                                 if (list2 == null)
                                 {
