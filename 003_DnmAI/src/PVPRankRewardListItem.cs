@@ -63,8 +63,7 @@ public class PVPRankRewardListItem : RewardListItem
         else
         {
             string text = ConstDataUtil.GetUIText(1173);
-            string text2 = text.Replace("$V1", down.ToString());
-            labelRankingRange.text = text2.Replace("$V2", up.ToString());
+            labelRankingRange.text = text.Replace("$V1", down.ToString()).Replace("$V2", up.ToString());
         }
         //设置领奖
         SetRetrieveItem(AchievementUtility.AchievementStatus.Unknown);
