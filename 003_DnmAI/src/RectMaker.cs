@@ -30,29 +30,29 @@ public class RectMaker
         var area = new Rect(vLeftUp.x, vLeftUp.y, fW, fH);
         // Counts round up, so a partial strip still gets a full cell; width 250 with cells of 100
         // gives 3 columns, the last reaching 300.
-        int num = (int)Math.Ceiling(fW / fGridW);
-        int num2 = (int)Math.Ceiling(fH / fGridH);
+        int nCols = (int)Math.Ceiling(fW / fGridW);
+        int nRows = (int)Math.Ceiling(fH / fGridH);
 		// Ids run 0, 1, 2 and so on, row by row and left to right within a row.
 		int nIdx = 0;
-        for (int i = 0; i < num2; i++)
+        for (int i = 0; i < nRows; i++)
         {
 			float fH2 = (float)i * fGridH;
-            for (int j = 0; j < num; j++)
+            for (int j = 0; j < nCols; j++)
             {
                 //目前已有的物件的寬高 + 要分割的寬高
                 float fW2 = (float)j * fGridW;
-                float num6 = vLeftUp.x + fW2;
+                float fX = vLeftUp.x + fW2;
                 // Rows step downward, so each row's y is one cell height below the previous row.
-                float num7 = vLeftUp.y - fH2;
-                var rect = new Rect(num6, num7, fGridW, fGridH);
-                int num8 = nIdx;
-                if (RectTable.ContainsKey(num8))
+                float fY = vLeftUp.y - fH2;
+                var rect = new Rect(fX, fY, fGridW, fGridH);
+                int nRectId = nIdx;
+                if (RectTable.ContainsKey(nRectId))
                 {
                     continue;
                 }
 
-				Debug.Log("RectID = " + num8 + "  { " + rect.x + " , " + rect.y + " )");
-                RectTable.Add(num8, rect);
+				Debug.Log("RectID = " + nRectId + "  { " + rect.x + " , " + rect.y + " )");
+                RectTable.Add(nRectId, rect);
 				nIdx ++;
             }
         }
@@ -151,30 +151,30 @@ public class RectMaker
         FlipNegative(ref a);
         FlipNegative(ref b);
         // Strict comparisons, so cells that only share an edge do not count as overlapping.
-        bool num = a.xMin < b.xMax;
-        bool num2 = a.xMax > b.xMin;
-        bool num3 = a.yMin < b.yMax;
-        bool flag4 = a.yMax > b.yMin;
+        bool aMinXBeforeBMaxX = a.xMin < b.xMax;
+        bool aMaxXAfterBMinX = a.xMax > b.xMin;
+        bool aMinYBeforeBMaxY = a.yMin < b.yMax;
+        bool aMaxYAfterBMinY = a.yMax > b.yMin;
 
-        return num && num2 && num3 && flag4;
+        return aMinXBeforeBMaxX && aMaxXAfterBMinX && aMinYBeforeBMaxY && aMaxYAfterBMinY;
     }
 
 	//防呆，確保Rect的寬高為正數
     public static void FlipNegative(ref Rect r)
     {
         // Keeps the same span: x 10 with width -4 becomes x 6 with width 4.
-        float num;
+        float size;
         if (r.width < 0f)
         {
             float x = r.x;
-            r.width = num = r.width * -1f;
-            r.x = x - num;
+            r.width = size = r.width * -1f;
+            r.x = x - size;
         }
         if (r.height < 0f)
         {
             float y = r.y;
-            r.height = num = r.height * -1f;
-            r.y = y - num;
+            r.height = size = r.height * -1f;
+            r.y = y - size;
         }
     }
 }
