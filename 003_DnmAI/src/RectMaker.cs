@@ -36,11 +36,11 @@ public class RectMaker
 		int nIdx = 0;
         for (int i = 0; i < nRows; i++)
         {
-			float fH2 = (float)i * fGridH;
+			float fH2 = i * fGridH;
             for (int j = 0; j < nCols; j++)
             {
                 //目前已有的物件的寬高 + 要分割的寬高
-                float fW2 = (float)j * fGridW;
+                float fW2 = j * fGridW;
                 float fX = vLeftUp.x + fW2;
                 // Rows step downward, so each row's y is one cell height below the previous row.
                 float fY = vLeftUp.y - fH2;
