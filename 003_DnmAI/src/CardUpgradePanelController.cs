@@ -100,17 +100,17 @@ public class CardUpgradePanelController : UIViewContainer
 				// Example: thresholds of 100 at this level and 200 at the next with 150 exp give
 				// 50 still to go and a bar of (150-100)/(200-100) = 0.5.
 				int expForLevel = ConstDataUtil.GetExpForLevel(this.cardLevel, false);
-				int expForLevel2 = ConstDataUtil.GetExpForLevel(this.cardLevel + 1, false);
-				this.expTillNextLevel = expForLevel2 - cardData.Exp;
-				this.expBarValue = (float)(cardData.Exp - expForLevel) / (float)(expForLevel2 - expForLevel);
+				int expForNextLevel = ConstDataUtil.GetExpForLevel(this.cardLevel + 1, false);
+				this.expTillNextLevel = expForNextLevel - cardData.Exp;
+				this.expBarValue = (float)(cardData.Exp - expForLevel) / (float)(expForNextLevel - expForLevel);
 			}
 		}
 
 		private void CalculateExp(int level)
 		{
 			int expForLevel = ConstDataUtil.GetExpForLevel(this.cardLevel, false);
-			int expForLevel2 = ConstDataUtil.GetExpForLevel(this.cardLevel + 1, false);
-			this.expTillNextLevel = expForLevel2 - expForLevel;
+			int expForNextLevel = ConstDataUtil.GetExpForLevel(this.cardLevel + 1, false);
+			this.expTillNextLevel = expForNextLevel - expForLevel;
 			this.expBarValue = 0f;
 		}
 
@@ -435,10 +435,10 @@ public class CardUpgradePanelController : UIViewContainer
 		if (checkLimit)
 		{
 			int expForLevel = ConstDataUtil.GetExpForLevel(this.refCard.MaxLevel, false);
-			int num = this.expEarn + this.refCard.Exp - expForLevel;
-			if (num > 0)
+			int expBeyondMax = this.expEarn + this.refCard.Exp - expForLevel;
+			if (expBeyondMax > 0)
 			{
-				this.expEarnLabelvalue.text = num.ToString();
+				this.expEarnLabelvalue.text = expBeyondMax.ToString();
 			}
 		}
 	}
@@ -489,12 +489,12 @@ public class CardUpgradePanelController : UIViewContainer
 			return;
 		}
 		this.cardDataCache = new CardUpgradePanelController.CardDataCache(this.refCard);
-		int num = 0;
+		int materialCount = 0;
 		for (int i = 0; i < this.refSelectedCards.Length; i++)
 		{
 			if (this.refSelectedCards[i] != null)
 			{
-				num++;
+				materialCount++;
 			}
 		}
 		this.ResetAttrLabel();
@@ -526,36 +526,36 @@ public class CardUpgradePanelController : UIViewContainer
 		this.ShowExpEarnd(1f, true);
 		// Builds the preview. If the level would change, the new values go into the AfterExp
 		// labels. Otherwise the plain labels show the values at the same level.
-		if (num > 0)
+		if (materialCount > 0)
 		{
-			int num2 = 0;
+			int fusionExp = 0;
 			for (int j = 0; j < this.refSelectedCards.Length; j++)
 			{
 				if (this.refSelectedCards[j] != null)
 				{
-					num2 += this.refSelectedCards[j].FusionExp;
+					fusionExp += this.refSelectedCards[j].FusionExp;
 				}
 			}
-			int num3 = this.cardDataCache.CalculateLV(num2 + this.refCard.Exp - ConstDataUtil.GetExpForLevel(this.refCard.Level, false));
+			int newLevel = this.cardDataCache.CalculateLV(fusionExp + this.refCard.Exp - ConstDataUtil.GetExpForLevel(this.refCard.Level, false));
 			this.ResetAttrLabel();
-			if (num3 != this.refCard.Level)
+			if (newLevel != this.refCard.Level)
 			{
-				this.atkLabelvalueAfterExp.text = this.cardDataCache.GetAttack(num3).ToString();
-				this.defLabelvalueAfterExp.text = this.cardDataCache.GetDeffense(num3).ToString();
-				this.hpLabelvalueAfterExp.text = this.cardDataCache.GetHealth(num3).ToString();
-				this.lvLabelvalueAfterExp.text = num3.ToString();
+				this.atkLabelvalueAfterExp.text = this.cardDataCache.GetAttack(newLevel).ToString();
+				this.defLabelvalueAfterExp.text = this.cardDataCache.GetDeffense(newLevel).ToString();
+				this.hpLabelvalueAfterExp.text = this.cardDataCache.GetHealth(newLevel).ToString();
+				this.lvLabelvalueAfterExp.text = newLevel.ToString();
 			}
 			else
 			{
-				this.atkLabelvalue.text = this.cardDataCache.GetAttack(num3).ToString();
-				this.defLabelvalue.text = this.cardDataCache.GetDeffense(num3).ToString();
-				this.hpLabelvalue.text = this.cardDataCache.GetHealth(num3).ToString();
-				this.lvLabelvalue.text = num3.ToString();
+				this.atkLabelvalue.text = this.cardDataCache.GetAttack(newLevel).ToString();
+				this.defLabelvalue.text = this.cardDataCache.GetDeffense(newLevel).ToString();
+				this.hpLabelvalue.text = this.cardDataCache.GetHealth(newLevel).ToString();
+				this.lvLabelvalue.text = newLevel.ToString();
 			}
 			int expForLevel = ConstDataUtil.GetExpForLevel(this.refCard.MaxLevel, false);
 			// Exp past the max-level threshold is flagged in red with the limit text. It is still
 			// counted in the preview.
-			if (expForLevel < num2 + this.refCard.Exp)
+			if (expForLevel < fusionExp + this.refCard.Exp)
 			{
 				this.expEarnLabel.text = ConstDataUtil.GetUIText(959);
 				this.expEarnLabel.color = Color.red;
@@ -566,23 +566,23 @@ public class CardUpgradePanelController : UIViewContainer
 				this.expEarnLabelvalue.color = Color.green;
 			}
 			NGUITools.SetActive(this.expProgressBarAfterExp.gameObject, true);
-			int num4 = num2 + this.refCard.Exp;
-			int expForLevel2 = ConstDataUtil.GetExpForLevel(num3, false);
-			int expForLevel3 = ConstDataUtil.GetExpForLevel(num3 + 1, false);
-			this.expProgressBarAfterExp.value = (float)(num4 - expForLevel2) / (float)(expForLevel3 - expForLevel2);
+			int totalExp = fusionExp + this.refCard.Exp;
+			int expForNewLevel = ConstDataUtil.GetExpForLevel(newLevel, false);
+			int expForNextLevel = ConstDataUtil.GetExpForLevel(newLevel + 1, false);
+			this.expProgressBarAfterExp.value = (float)(totalExp - expForNewLevel) / (float)(expForNextLevel - expForNewLevel);
 			// A bar fraction inside the new level would mislead when the level changes, so the
 			// preview bar is shown full instead.
-			if (num3 != this.refCard.Level)
+			if (newLevel != this.refCard.Level)
 			{
 				this.expProgressBarAfterExp.value = 1f;
 			}
 		}
 		// Cost scales with the number of filled slots. Example: a cost of 300 with 3 materials
 		// gives 900. With no materials the cost is 0 and confirm is disabled.
-		this.goldCost = this.refCard.FusionCost * num;
+		this.goldCost = this.refCard.FusionCost * materialCount;
 		this.goldCostLabel.text = ConstDataUtil.GetUIText(562);
 		this.goldCostLabelvalue.text = this.goldCost.ToString();
-		this.confirmButton.isEnabled = (num > 0);
+		this.confirmButton.isEnabled = (materialCount > 0);
 		NGUITools.SetActive(this.MaskObject.gameObject, false, false);
 		if (this.mSuccessprefab != null)
 		{
@@ -683,12 +683,12 @@ public class CardUpgradePanelController : UIViewContainer
 		{
 			// Finds the last filled slot. Only that slot's effect gets the completion callback, so
 			// the result stage runs once.
-			int num = 0;
+			int lastSelectedIndex = 0;
 			for (int i = 0; i < this.refSelectedCards.Length; i++)
 			{
 				if (this.refSelectedCards[i] != null)
 				{
-					num = i;
+					lastSelectedIndex = i;
 				}
 			}
 			// Clicks stay blocked until OnRedPointComplete turns them back on.
@@ -731,7 +731,7 @@ public class CardUpgradePanelController : UIViewContainer
 			{
 				if (this.refSelectedCards[k] != null)
 				{
-					if (k == num)
+					if (k == lastSelectedIndex)
 					{
 						this.evolveEffects[k].Execute(new Action<IOperation>(this.OnRedPointComplete));
 					}
@@ -757,14 +757,14 @@ public class CardUpgradePanelController : UIViewContainer
 	private void OnRedPointComplete(IOperation op)
 	{
 		GameObject phase;
-		float num = (float)ConstDataUtil.GetIVariable("BIG_SUCCESS") * 0.01f;
-		float num2 = (float)ConstDataUtil.GetIVariable("SUPER_SUCCESS") * 0.01f;
-		if (this.multiplyExp == num)
+		float bigSuccessMultiplier = (float)ConstDataUtil.GetIVariable("BIG_SUCCESS") * 0.01f;
+		float superSuccessMultiplier = (float)ConstDataUtil.GetIVariable("SUPER_SUCCESS") * 0.01f;
+		if (this.multiplyExp == bigSuccessMultiplier)
 		{
 			phase = Singleton<AssetManager>.Instance.GetAssetFromLocal<GameObject>(AssetHelper.GetFX("U_MAIN_037_FX_04"), true, false);
 			this.mSuccessprefab = NGUITools.AddChild(base.gameObject, phase);
 		}
-		else if (this.multiplyExp == num2)
+		else if (this.multiplyExp == superSuccessMultiplier)
 		{
 			phase = Singleton<AssetManager>.Instance.GetAssetFromLocal<GameObject>(AssetHelper.GetFX("U_MAIN_037_FX_03"), true, false);
 			this.mSuccessprefab = NGUITools.AddChild(base.gameObject, phase);
@@ -835,24 +835,24 @@ public class CardUpgradePanelController : UIViewContainer
 		});
 		// Stops the chain if the shown card changed or has no valid id during the animation, so it
 		// never writes another card's values.
-		bool flag = true;
+		bool cardStillValid = true;
 		if (this.CardUnique <= 0L)
 		{
-			flag = false;
+			cardStillValid = false;
 		}
 		else if (this.refCard == null)
 		{
-			flag = false;
+			cardStillValid = false;
 		}
 		else if (this.refCard.UniqueID <= 0L)
 		{
-			flag = false;
+			cardStillValid = false;
 		}
 		else if (this.CardUnique != this.refCard.UniqueID)
 		{
-			flag = false;
+			cardStillValid = false;
 		}
-		if (!flag)
+		if (!cardStillValid)
 		{
 			if (this.LvUpEffect != null)
 			{
@@ -989,11 +989,11 @@ public class CardUpgradePanelController : UIViewContainer
 		{
 			this.refSelectedCards[i] = null;
 		}
-		int num = 0;
+		int filledCount = 0;
 		for (int j = 1; j <= ConstDataUtil.GetIVariable(267); j++)
 		{
-			num = this.SelectCardListbyType(j, num);
-			if (num >= 8)
+			filledCount = this.SelectCardListbyType(j, filledCount);
+			if (filledCount >= 8)
 			{
 				break;
 			}
