@@ -424,7 +424,7 @@ public class CardUpgradePanelController : UIViewContainer
 				this.expEarn += this.refSelectedCards[i].FusionExp;
 			}
 		}
-		this.expEarn = (int)((float)this.expEarn * mul);
+		this.expEarn = (int)(this.expEarn * mul);
 		this.expEarnLabel.text = ConstDataUtil.GetUIText(561);
 		this.expEarnLabel.color = Color.white;
 		this.expEarnLabelvalue.text = this.expEarn.ToString();
@@ -757,8 +757,8 @@ public class CardUpgradePanelController : UIViewContainer
 	private void OnRedPointComplete(IOperation op)
 	{
 		GameObject phase;
-		float bigSuccessMultiplier = (float)ConstDataUtil.GetIVariable("BIG_SUCCESS") * 0.01f;
-		float superSuccessMultiplier = (float)ConstDataUtil.GetIVariable("SUPER_SUCCESS") * 0.01f;
+		float bigSuccessMultiplier = ConstDataUtil.GetIVariable("BIG_SUCCESS") * 0.01f;
+		float superSuccessMultiplier = ConstDataUtil.GetIVariable("SUPER_SUCCESS") * 0.01f;
 		if (this.multiplyExp == bigSuccessMultiplier)
 		{
 			phase = Singleton<AssetManager>.Instance.GetAssetFromLocal<GameObject>(AssetHelper.GetFX("U_MAIN_037_FX_04"), true, false);
