@@ -795,26 +795,22 @@ public class CardUpgradePanelController : UIViewContainer
 
 	private void OnExpTillNextLevelUpdate(float newValue)
 	{
-		int num = (int)newValue;
-		this.expNextLabelvalue.text = num.ToString();
+		this.expNextLabelvalue.text = ((int)newValue).ToString();
 	}
 
 	private void OnAttackTillNextLevelUpdate(float newValue)
 	{
-		int num = (int)newValue;
-		this.atkLabelvalue.text = num.ToString();
+		this.atkLabelvalue.text = ((int)newValue).ToString();
 	}
 
 	private void OnDefenseTillNextLevelUpdate(float newValue)
 	{
-		int num = (int)newValue;
-		this.defLabelvalue.text = num.ToString();
+		this.defLabelvalue.text = ((int)newValue).ToString();
 	}
 
 	private void OnHpTillNextLevelUpdate(float newValue)
 	{
-		int num = (int)newValue;
-		this.hpLabelvalue.text = num.ToString();
+		this.hpLabelvalue.text = ((int)newValue).ToString();
 	}
 
 	private void TweenLvUpFinished()
