@@ -255,8 +255,8 @@ public class BackpackItemRenderer : AbstractSelectorItemRenderer
 		if (AllowMultiSelect)
 		{
             // A single item toggles straight away, and SellStack follows the selection: 1 when it
-            // becomes selected, 0 when it is removed. The index is read after base.OnClick has
-            // toggled it.
+            // becomes selected, 0 when it is removed. SelectedIndex still holds the state before
+            // the tap, as the list sets it on its next redraw.
             if (refBackpackItem.StackNum == 1)
             {
                 base.OnClick();
