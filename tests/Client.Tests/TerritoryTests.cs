@@ -27,6 +27,17 @@ internal static class TerritorySetup
 
 public class TerritoryWorldTreeTests
 {
+	/// <summary>A new player's tree, taken and grown once.</summary>
+	static WorldTreeModule GrownTree(Game game)
+	{
+		TerritorySetup.Start(game);
+		WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
+		tree.Startup();
+		game.Send<GetWorldTreeInfoRes>(cb => tree.SendCommand(new GetWorldTreeInfoReq(), cb));
+		game.Send<GrowUpRes>(cb => tree.SendCommand(new GrowUpReq(), cb));
+		return tree;
+	}
+
 	[Fact]
 	public void WorldTreeModuleTakesTheTreeAndCountsTheFreeGrowsLeft()
 	{
@@ -57,11 +68,7 @@ public class TerritoryWorldTreeTests
 	{
 		using (var game = new Game())
 		{
-			TerritorySetup.Start(game);
-			WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
-			tree.Startup();
-			game.Send<GetWorldTreeInfoRes>(cb => tree.SendCommand(new GetWorldTreeInfoReq(), cb));
-			game.Send<GrowUpRes>(cb => tree.SendCommand(new GrowUpReq(), cb));
+			WorldTreeModule tree = GrownTree(game);
 			Assert.Equal(tree.CalculateLevel(tree.Info.Energy), tree.NowLevel);
 			Assert.Equal(1, tree.NowLevel);
 
@@ -99,11 +106,7 @@ public class TerritoryWorldTreeTests
 	{
 		using (var game = new Game())
 		{
-			TerritorySetup.Start(game);
-			WorldTreeModule tree = ModuleBase<WorldTreeModule>.Instance;
-			tree.Startup();
-			game.Send<GetWorldTreeInfoRes>(cb => tree.SendCommand(new GetWorldTreeInfoReq(), cb));
-			game.Send<GrowUpRes>(cb => tree.SendCommand(new GrowUpReq(), cb));
+			WorldTreeModule tree = GrownTree(game);
 			new GameObject("UICamera", typeof(Camera), typeof(UICamera));   // the scene's UI camera, which takes the clicks
 			AccountKit.MessageBox();   // where the harvest asks first
 			WorldTreeController screen = AccountKit.Screen<WorldTreeController>((view, go) =>
