@@ -274,22 +274,7 @@ namespace Galnevia.Tutorial
             Debug.Log("開始教學, script=" + scriptName);
 
             TutorialScript startedScript = currentScript;
-            currentScript.Execute(data, isDone =>
-            {
-                // A script replaced by a newer one only cleans itself up and reports failure.
-                if (startedScript != currentScript)
-                {
-                    string staleName = startedScript.GetType().ToString();
-                    startedScript.StopAllCoroutines();
-                    NGUITools.Destroy(startedScript);
-                    if (TutorialFailEvent != null)
-                    {
-                        TutorialFailEvent.Invoke(staleName);
-                    }
-                    return;
-                }
-                TutorialEndHandler(isDone);
-            });
+            currentScript.Execute(data, isDone => TutorialEndHandler(startedScript, isDone));
             return true;
         }
 
@@ -719,16 +704,23 @@ namespace Galnevia.Tutorial
         /// 教學結束Callback
         /// </summary>
         /// <param name="isDone">是否教學順利結束</param>
-        private void TutorialEndHandler(bool isDone)
+        private void TutorialEndHandler(TutorialScript script, bool isDone)
         {
             // currentScript is cleared before any event fires, so listeners already see IsRunning
-            // false and can start another tutorial.
-            TutorialScript script = currentScript;
-            string scriptName = currentScript.GetType().ToString();
+            // false and can start another tutorial. A script replaced by a newer one only cleans
+            // itself up and ends as failed.
+            string scriptName = script.GetType().ToString();
             script.StopAllCoroutines();
             NGUITools.Destroy(script);
-            currentScript = null;
-            Restore();
+            if (script == currentScript)
+            {
+                currentScript = null;
+                Restore();
+            }
+            else
+            {
+                isDone = false;
+            }
 
             if (isDone)
             {
