@@ -21,6 +21,12 @@ public class DNMPatchManager
 
     protected DNMPatchManager()
     {
+        NewLoader();
+    }
+
+    // A new loader, without its cache, that reports to this manager's handlers.
+    private void NewLoader()
+    {
         loader = new MultiLoader();
         loader.UseLoaderCache = false;
         loader.OnComplete += new System.Action(LoadCompleteHandler);
@@ -84,11 +90,7 @@ public class DNMPatchManager
         // An empty list rather than null, so the LoadNext that follows in CancelHandler still runs
         // and clears it.
         pathList = new List<string>();
-        loader = new MultiLoader();
-        loader.UseLoaderCache = false;
-        loader.OnComplete += new System.Action(LoadCompleteHandler);
-        loader.OnError += new System.Action<string, string>(ErrorHandler);
-        loader.OnItemComplete += new System.Action<string, object>(ItemCompleteHandler);
+        NewLoader();
     }
 
     public void Load(string path)
