@@ -80,15 +80,15 @@ public class TimerManager : MonoBehaviour {
 	// Update is called once per frame
 	protected virtual void Update () {
 		if(timerList != null) {
-			// Count is read before ticking, so a timer created in OnTimer first ticks next frame.
-			int count = timerList.Count;
 			float temptime = Time.realtimeSinceStartup;
 			float deltaTime = temptime - prevTime;
 			
+			// The timers tick from a copy taken first, so a timer created in OnTimer first ticks
+			// next frame, and one removed in OnTimer is skipped.
 			List<TickTimer> ticking = new List<TickTimer>(timerList);
-			for(int i=0;i<count; i++) {
-				if(timerList.Contains(ticking[i]))
-					ticking[i].Update(deltaTime);
+			foreach(TickTimer timer in ticking) {
+				if(timerList.Contains(timer))
+					timer.Update(deltaTime);
 			}
 			
 			//realse the timer
