@@ -43,7 +43,7 @@ namespace DivinaMProtocol
 			public int Buff;
 
 			/// <summary>
-			/// DateTime.ToBinary()
+			/// Unix time in seconds, as ServerTime.UnixTimeStamp
 			/// </summary>
 			[JsonFx.Json.JsonNameAttribute("h")]
 			[DefaultValue(0)]

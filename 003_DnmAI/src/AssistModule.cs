@@ -266,10 +266,10 @@ public class AssistModule : ModuleBase<AssistModule>, INotifyCounter
             // comparer does not check null entries.
             listAssistBattle.Sort(
                     (AssistBattle x, AssistBattle y) => {
-                        if (x.m_IamOwner) {
+                        if (x.m_IamOwner && !y.m_IamOwner) {
                             return -1;
                         }
-                        if (y.m_IamOwner) {
+                        if (y.m_IamOwner && !x.m_IamOwner) {
                             return 1;
                         }
                         return x.m_ExpireTime - y.m_ExpireTime;

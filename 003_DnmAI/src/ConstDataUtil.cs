@@ -740,7 +740,7 @@ public class ConstDataUtil
             {
                 int skillID         = skill.n_ID;
                 int skillGroupId    = skill.n_SKILLGROUP;
-                int skillLv         = 1;
+                int skillLv         = skill.n_SKILL_LV;
                 if (skillGroupId == 0)
                 {
                     continue;

@@ -73,9 +73,8 @@ public class CutInPlayer : Singleton<CutInPlayer> {
 		// Fades out to 0.01 over one second.
 		m_TwFadeOut = TweenAlpha.Begin(m_PanelStrips.gameObject, 1f, 0.01f);
 		m_TwFadeOut.from = 1;
-		// Added without one-shot, so each fade-out adds another Revert handler to the reused
-		// tween.
-		EventDelegate.Add(m_TwFadeOut.onFinished, Revert);
+		// One-shot, so a kept tween that fades in next does not call Revert again.
+		EventDelegate.Add(m_TwFadeOut.onFinished, Revert, true);
 		Debug.Log("AlphaFadeOut");
 	}
 	

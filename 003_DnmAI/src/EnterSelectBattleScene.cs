@@ -280,7 +280,7 @@ public class EnterSelectBattleScene : Singleton<EnterSelectBattleScene>
 		//Close Mask Start
         ScenearioListViewController.bIsSelect = false;
 		//Close Mask End
-		if (evt.data != null && evt.data is BattleStartRes)
+		if (evt.data is BattleStartRes && (evt.data as BattleStartRes).iResultValue == DivinaMProtocol.Response_Result.success_EnterBattleScene)
         {
             BattleStartRes res = evt.data as BattleStartRes;
             ModuleBase<WorldModule>.Instance.DoBattle(StageData);

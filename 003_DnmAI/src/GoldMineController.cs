@@ -99,8 +99,8 @@ public class GoldMineController : MonoBehaviour
         {
             return;
         }
-        this.phase = phase;
         CleanEffect();
+        this.phase = phase;
         GameObject prefab = null;
         switch (phase)
         {
@@ -126,7 +126,6 @@ public class GoldMineController : MonoBehaviour
             this.effect.Stop();
             this.effect = null;
         }
-        // UpdatePhase calls this after storing the phase, so the stored phase always ends up -1.
         this.phase = -1;
     }
 

@@ -23,9 +23,7 @@ public class LoadingController : UIView {
 
 	protected override void OnShow(object info) {
         bool isNoBlock = info != null ? (bool)info : false;
-        // Once isNoBlock has been set to true it stays true; passing false later never turns the
-        // blocking mask back on.
-        if (!this.isNoBlock && this.isNoBlock != isNoBlock) {
+        if (this.isNoBlock != isNoBlock) {
             this.isNoBlock = isNoBlock;
         }
 		NGUITools.SetActive(mask, !this.isNoBlock);

@@ -641,7 +641,8 @@ public class LoginController : UIView
             else
             {
                 DNMTools.ShowMessage((int)response.iResultValue);
-                collider.enabled = true;
+                queue.Enqueue(Login);
+                SwitchTouchScreenEnable(true);
             }
         }
         else
@@ -693,7 +694,7 @@ public class LoginController : UIView
         if (!isChekced)
         {
             SwitchTouchScreenEnable(true);
-            Singleton<UIManager>.Instance.Popup(UIName.TermsOfUse, new Action(Next), true, false);
+            Singleton<UIManager>.Instance.Popup(UIName.TermsOfUse, new Action(StartLogin), true, false);
         }
         else
         {

@@ -299,7 +299,7 @@ public class PartyModule : ModuleBase<PartyModule>
         set
         {
             // Out-of-range values are ignored. The event is raised before the new index is stored,
-            // so handlers receive the party that was selected before the change.
+            // with the newly selected party.
             if (value < 0 || value >= partyList.Count)
             {
                 return;
@@ -307,7 +307,7 @@ public class PartyModule : ModuleBase<PartyModule>
 
             if (SelectedPartyUpdateEvent != null)
             {
-                SelectedPartyUpdateEvent(SelectedParty);
+                SelectedPartyUpdateEvent(partyList[value]);
             }
 
             localData.SelectedParty = value;

@@ -15,6 +15,7 @@ public class ScenearioListViewController : UIListViewController
 	public override UIListViewItem ItemAtIndex (int index) 
 	{
 		ScenearioListViewItem item = NGUITools.AddChild(listView.gameObject, listViewItemPrefab).GetComponent<ScenearioListViewItem>();
+		LoadTextData(int.Parse(ScenearioList[index].s_STAGE_ID), item);
 		return item;
 	}
 

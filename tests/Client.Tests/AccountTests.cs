@@ -223,6 +223,15 @@ public class AccountPatchTests
 			AccountKit.View(UIName.Loading, AccountKit.Screen<LoadingController>((view, go) => view.mask = NGUITools.AddChild(go)));
 			AccountKit.MessageBox();
 			var ui = Singleton<UIManager>.Instance;
+			// Shown without its block (as the download screen shows it), then as a load shows it: the mask blocks again.
+			ui.Open(UIName.Loading, true);
+			game.Until(() => ui.CheckIsOpened(UIName.Loading));
+			var loading = (LoadingController)ui.FindUI(UIName.Loading);
+			Assert.False(loading.mask.activeSelf);
+			ui.Close(UIName.Loading, false);
+			ui.Open(UIName.Loading);
+			Assert.True(loading.mask.activeSelf);
+			ui.Close(UIName.Loading, false);
 			patch.Load("Actor/NOT_SHIPPED.unity3d");
 			game.Until(() => ui.CheckIsOpened(UIName.CheckBox));
 			Assert.True(ui.CheckIsOpened(UIName.Loading));
@@ -471,6 +480,52 @@ public class AccountLoginTests
 			EventDelegate.Execute(confirm.onClick);
 			Assert.True(continued);
 			Assert.Equal(1, PlayerPrefs.GetInt(LoginController.TERMS_OF_USE_CHECKED_NAME, 0));
+		}
+	}
+
+	[Fact]
+	public void TheTitleTapAcceptsTheTermsLogsInAndAfterARejectedEntryTheNextTapLogsInAgain()
+	{
+		using (var game = new Game())
+		{
+			AccountKit.MessageBox();
+			AccountKit.View(UIName.TermsOfUse, AccountKit.Screen<TermsOfUseController>((view, go) =>
+			{
+				AccountKit.SetPrivate(view, "contextField", AccountKit.Part<UILinkLabel>(go));
+				AccountKit.SetPrivate(view, "checkBox", AccountKit.Part<UIToggle>(go));
+				AccountKit.SetPrivate(view, "confirmBtn", AccountKit.Part<DNMButton>(go));
+			}));
+			LoginController login = AccountKit.Screen<LoginController>((view, go) =>
+			{
+				go.AddComponent<BoxCollider>();
+				view.labelVersion = view.StatusLabel = view.nowAccountField = view.labelSelectedRegion = AccountKit.Part<UILabel>(go);
+				view.btnInheritance = view.btnSelectRegion = view.accountBtn = view.guestLoginBtn = AccountKit.Part<UIButton>(go);
+				view.editorLoginGroup = view.releaseLoginGroup = view.accountGroup = view.accountLoginGroup = view.touchScreenButton = NGUITools.AddChild(go);
+				view.touchScreenEffect = AccountKit.Part<TweenEffect>(go);
+				var panels = new GameObject("Panels");
+				panels.SetActive(false);
+				view.accountPanel = AccountKit.Part<AccountPanelController>(panels);
+				view.regionListPanel = AccountKit.Part<RegionListController>(panels);
+			});
+			UnityEngine.EngineLoop.Step(1f / 30f);
+
+			// The tap starts the steps; the terms come first, and once accepted the screen takes no tap while the rest run.
+			login.SendMessage("OnClick");
+			game.Until(() => Singleton<UIManager>.Instance.CheckIsOpened(UIName.TermsOfUse));
+			var terms = (TermsOfUseController)Singleton<UIManager>.Instance.FindUI(UIName.TermsOfUse);
+			UnityEngine.EngineLoop.Step(1f / 30f);
+			((UIToggle)typeof(TermsOfUseController).GetField("checkBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(terms)).value = true;
+			var confirm = (DNMButton)typeof(TermsOfUseController).GetField("confirmBtn", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(terms);
+			var entry = (EnterGameServerRes)AccountKit.AwaitReply<EnterGameServerReq>(game, () => EventDelegate.Execute(confirm.onClick));
+			Assert.Equal(Response_Result.success_NewPlayer, entry.iResultValue);
+			Assert.False(login.touchScreenButton.activeSelf);
+
+			// An entry the game server rejects is told, and the next tap logs in again.
+			typeof(LoginController).GetMethod("OnEnterGameServerRes", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(login,
+				new object[] { new ServerServiceEvent { data = new EnterGameServerRes { iResultValue = Response_Result.err_ServerInMaintenance } } });
+			game.Until(() => Singleton<UIManager>.Instance.CheckIsOpened(UIName.CheckBox));
+			entry = (EnterGameServerRes)AccountKit.AwaitReply<EnterGameServerReq>(game, () => login.SendMessage("OnClick"));
+			Assert.Equal(Response_Result.success_NewPlayer, entry.iResultValue);
 		}
 	}
 }

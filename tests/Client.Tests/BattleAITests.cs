@@ -117,6 +117,28 @@ public class BattleAIMachineTests
 			Assert.Equal(new Vector3(-20, 0, 0), mob.m_vAtkPos);
 		}
 	}
+
+	[Fact]
+	public void TheLevelSearchTakesTheHighestLevelEnemyAndAmongThoseTheLowestHP()
+	{
+		using (new Game())
+		{
+			DnmAIModule ai = BattleArena.Open();
+			DnmAIStateMachine mob = BattleArena.Join(ai, BattleArena.Mob(-1), new Vector3(0, 0, 0));
+			int[][] heroes = { new[] { 5, 300 }, new[] { 5, 200 }, new[] { 5, 400 }, new[] { 3, 100 } };
+			for (int i = 0; i < heroes.Length; i++)
+			{
+				CActor hero = BattleArena.Hero(i + 1);
+				BattleArena.Join(ai, hero, new Vector3(10 * i, 0, 0));
+				hero.m_Attribute.m_nLevel = heroes[i][0];
+				hero.HP = heroes[i][1];
+			}
+			Assert.Equal(1, new AI_Act_FindLV { m_nResFaciton = (int)ResFaction.eEnemy }.Action(System.IntPtr.Zero, -1));
+			Assert.Equal(2, mob.TargetCreature.ID);
+			new AI_Act_FindLV { m_nCond = 2, m_nResFaciton = (int)ResFaction.eEnemy }.Action(System.IntPtr.Zero, -1);
+			Assert.Equal(4, mob.TargetCreature.ID);
+		}
+	}
 }
 
 public class BattleAIBuffTests

@@ -1173,18 +1173,16 @@ public class AI_Act_FindLV : CSyntax_Action
 				}
 
 				if (m_nCond == 1) {
-					// For m_nCond 1 a candidate is skipped only when its level is not higher and
-					// its HP is greater, so any candidate with a higher level or with HP no
-					// greater replaces the current pick. Example: current level 5 HP 100,
-					// candidate level 3 HP 80 replaces it; candidate level 3 HP 120 does not.
-					if (CreTarget.Level <= nFindPoint && CreTarget.HP > TargetCre.HP) {
+					// For m_nCond 1 a candidate is skipped when its level is lower, or equal with
+					// greater HP, so the pick is the highest level and, among those, the lowest HP.
+					if (CreTarget.Level < nFindPoint || (CreTarget.Level == nFindPoint && CreTarget.HP > TargetCre.HP)) {
 						continue;
 					}
 				}
 				else if (m_nCond == 2) {
-					// For m_nCond 2 a candidate is skipped only when its level is not lower and
-					// its HP is smaller; any other combination replaces the current pick.
-					if (CreTarget.Level >= nFindPoint && CreTarget.HP < TargetCre.HP) {
+					// For m_nCond 2 a candidate is skipped when its level is higher, or equal with
+					// smaller HP, so the pick is the lowest level and, among those, the highest HP.
+					if (CreTarget.Level > nFindPoint || (CreTarget.Level == nFindPoint && CreTarget.HP < TargetCre.HP)) {
 						continue;
 					}
 				}

@@ -59,7 +59,7 @@ namespace DnmAI
             }
             // Arrival compares truncated ints, so any position within the same whole unit counts
             // as reached.
-            if ((int)MyMachine.CurPosX == (int)m_vTarPos.x && (int)MyMachine.CurPosY == (int)m_vTarPos.y)
+            if ((int)MyMachine.CurPosX == (int)m_vTarPos.x && (int)MyMachine.CurPosZ == (int)m_vTarPos.y)
             {
                 m_bMoving = false;
             }
