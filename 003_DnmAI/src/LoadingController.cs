@@ -23,9 +23,7 @@ public class LoadingController : UIView {
 
 	protected override void OnShow(object info) {
         bool isNoBlock = info != null ? (bool)info : false;
-        if (this.isNoBlock != isNoBlock) {
-            this.isNoBlock = isNoBlock;
-        }
+        this.isNoBlock = isNoBlock;
 		NGUITools.SetActive(mask, !this.isNoBlock);
 	}
 
